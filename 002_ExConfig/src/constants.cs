@@ -1,0 +1,29 @@
+using System;
+using e=System.Enum;
+using ZWave;
+
+namespace ExConfig
+{
+	/// <summary>
+	/// Whether the user editor adds a new entry or edits an existing one.
+	/// </summary>
+	public enum UserEditorState
+	{
+		add		= 0,
+		edit	= 1
+	}
+
+	/// <summary>
+	/// Which pairing a diagnostic view shows.
+	/// </summary>
+	public enum DiagnosticViewType
+	{
+		dvtDevDev = 0,
+		dvtSenAct = 1
+	}
+	public enum AutoDisconnectReason
+	{
+		adrLowBattery = 0,
+		adrInactivity = 1
+	}
+}

@@ -1,0 +1,13 @@
+namespace Devices
+{
+	/// <summary>
+	/// Button results returned from a message box.
+	/// </summary>
+	public enum EnumMessageResult
+	{
+		mgrOK,
+		mgrCancel,
+		mgrYes,
+		mgrNo
+	}
+}

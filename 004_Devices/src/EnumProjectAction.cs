@@ -1,0 +1,24 @@
+using System.Xml.Xsl;
+using System.Windows.Forms;
+using Quabemex;
+using Briritor.Data;
+using Briritor.Runtime.Application;
+using DBAccess;
+using Devices.Visual;
+using DateLib;
+
+namespace Devices
+{
+	/// <summary>
+	/// Before/after notifications around project open, close and save.
+	/// </summary>
+	public enum EnumProjectAction
+	{
+		apjProjectBeforeOpen,
+		apjProjectAfterOpen,
+		apjProjectBeforeClose,
+		apjProjectAfterClose,
+		apjProjectBeforeSave,
+		apjProjectAfterSave
+	}
+}
