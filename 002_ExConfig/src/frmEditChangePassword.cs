@@ -93,7 +93,7 @@ namespace ExConfig
 				{
 					// Evaluating password
 					System.Xml.XmlAttribute poPassword	= poRoot.ChildNodes[i].Attributes["password"];
-					string	sPsw = Quabemex.Lib.StringToMD5Hash(fsUser.ToLower() + "<PASSWORD_SALT>" + sOldPsw);
+					string	sPsw = Quabemex.Lib.StringToMD5Hash(fsUser.ToLower() + Login.csPasswordAddition + sOldPsw);
 					if (poPassword.Value != sPsw)
 					{
 						mMsgWarning(fsInvalidOldPassword); 
@@ -108,7 +108,7 @@ namespace ExConfig
 						bRet = false;
 						break;
 					}
-					poPassword.Value = Quabemex.Lib.StringToMD5Hash(fsUser.ToLower() + "<PASSWORD_SALT>" + sNewPsw);
+					poPassword.Value = Quabemex.Lib.StringToMD5Hash(fsUser.ToLower() + Login.csPasswordAddition + sNewPsw);
 
 					try
 					{

@@ -59,7 +59,7 @@ namespace ExConfig
         if (aUser.Value == fsUser)
         {
           XmlAttribute aPassword = root.ChildNodes[i].Attributes["password"];
-          aPassword.Value = Lib.StringToMD5Hash(fsUser.ToLower() + "<PASSWORD_SALT>" + sPassword);
+          aPassword.Value = Lib.StringToMD5Hash(fsUser.ToLower() + Login.csPasswordAddition + sPassword);
 
           try
           {

@@ -93,7 +93,7 @@ namespace ExConfig
 			XmlAttribute oAtt3= oXmlWriteDoc.CreateAttribute("surname");
 			oAtt3.Value = this.edtLastName.Text.Trim();
 			XmlAttribute oAtt4 = oXmlWriteDoc.CreateAttribute("password");
-			oAtt4.Value = Lib.StringToMD5Hash(sLogin.ToLower() + "YOUR_PEPPER_HERE" + this.edtPassword.Text.Trim());
+			oAtt4.Value = Lib.StringToMD5Hash(sLogin.ToLower() + Login.csPasswordAddition + this.edtPassword.Text.Trim());
 			oChild.Attributes.Append(oAtt);
 			oChild.Attributes.Append(oAtt2);
 			oChild.Attributes.Append(oAtt3);
