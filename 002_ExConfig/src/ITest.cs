@@ -1,0 +1,10 @@
+namespace ExConfig
+{
+	/// <summary>
+	/// A form that can show itself as a test dialog.
+	/// </summary>
+	public interface ITest
+	{
+		void DisplayDialog();
+	}
+}
