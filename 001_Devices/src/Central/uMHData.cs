@@ -189,6 +189,49 @@ namespace Devices.Central
         public bool pbDisplayed;
     }
 
+    public class CGenPart
+    {
+        private ArrayList faoDPs = new ArrayList();
+
+        public DevicePart poPart;
+        public ushort piChannelDP;
+        public string psChannelName;
+        public ushort piBridgeDP;
+
+        public void gAddDP(ushort iDP, string sType, string sFunction, bool bDisplayed)
+        {
+            CGenDP oDP = new CGenDP();
+            oDP.piDP = iDP;
+            oDP.psType = sType;
+            oDP.psFunction = sFunction;
+            oDP.pbDisplayed = bDisplayed;
+            faoDPs.Add(oDP);
+        }
+
+        public ArrayList goGetDPs()
+        {
+            return faoDPs;
+        }
+
+        /// <summary>
+        /// Returns the first DP added with the type, or 0.
+        /// </summary>
+        public ushort giGetDPByType(string sType)
+        {
+            foreach (CGenDP oDP in faoDPs) if (oDP.psType == sType) return oDP.piDP;
+            return 0;
+        }
+
+        /// <summary>
+        /// Returns the first DP added with the function, or 0.
+        /// </summary>
+        public ushort giGetDPByFunction(string sFunction)
+        {
+            foreach (CGenDP oDP in faoDPs) if (oDP.psFunction == sFunction) return oDP.piDP;
+            return 0;
+        }
+    }
+
     public class CGenList
     {
         private ArrayList faoGenPart = new ArrayList();
