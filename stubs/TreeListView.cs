@@ -20,11 +20,15 @@ namespace System.Windows.Forms
 		}
 	}
 
-	public class TreeListViewItemCollection : ListView.ListViewItemCollection
+	/// <summary>
+	/// The items are the ListView's own (reached through a ListView reference); this adds the
+	/// tree sort.
+	/// </summary>
+	public class TreeListViewItemCollection
 	{
 		private ListView foOwner;
 
-		public TreeListViewItemCollection(ListView oOwner) : base(oOwner)
+		public TreeListViewItemCollection(ListView oOwner)
 		{
 			foOwner = oOwner;
 		}
