@@ -14,5 +14,8 @@ namespace ZWrapperLib
         /// </summary>
         public byte[] abyRoutingMask = null;
          
+        public AppCmdDataWriteDeviceInfo(TypeApplicationCommand eAppCmd) : base(eAppCmd)
+        {
+        }
     }
 }
