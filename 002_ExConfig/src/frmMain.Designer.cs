@@ -958,21 +958,28 @@ namespace ExConfig
 
 		public EnumMessageResult geMessageBox(EnumMessageBox eMsgBox, IWin32Window oOwner, string sMsg)
 		{
-			MessageBoxButtons eButtons = MessageBoxButtons.OK;
-			MessageBoxIcon eIcon = MessageBoxIcon.Warning;
-			if (eMsgBox == EnumMessageBox.mgbInformation)
-				eIcon = MessageBoxIcon.Information;
-			else if (eMsgBox == EnumMessageBox.mgbQuestionYesNo || eMsgBox == EnumMessageBox.mgbQuestionYesNoCancel)
+			switch (eMsgBox)
 			{
-				eIcon = MessageBoxIcon.Question;
-				eButtons = eMsgBox == EnumMessageBox.mgbQuestionYesNo ? MessageBoxButtons.YesNo : MessageBoxButtons.YesNoCancel;
-			}
-			switch (MessageBox.Show(oOwner, sMsg, fsAppName, eButtons, eIcon))
-			{
-				case DialogResult.Yes: return EnumMessageResult.mgrYes;
-				case DialogResult.No: return EnumMessageResult.mgrNo;
-				case DialogResult.Cancel: return EnumMessageResult.mgrCancel;
-				default: return EnumMessageResult.mgrOK;
+				case EnumMessageBox.mgbInformation:
+					Messages.MsgInfo(oOwner, sMsg);
+					return EnumMessageResult.mgrOK;
+				case EnumMessageBox.mgbEmptyField:
+					Messages.gMsgEmptyField(oOwner, sMsg);
+					return EnumMessageResult.mgrOK;
+				case EnumMessageBox.mgbNotValidField:
+					Messages.gMsgNotValidField(oOwner, sMsg);
+					return EnumMessageResult.mgrOK;
+				case EnumMessageBox.mgbDemoMode:
+					Messages.gMsgNotInDemoMode(oOwner);
+					return EnumMessageResult.mgrOK;
+				case EnumMessageBox.mgbQuestionYesNo:
+					return Messages.MsgYN(oOwner, sMsg) ? EnumMessageResult.mgrYes : EnumMessageResult.mgrNo;
+				case EnumMessageBox.mgbQuestionYesNoCancel:
+					DialogResult eResult = Messages.MsgYNCancel(oOwner, sMsg);
+					return eResult == DialogResult.Yes ? EnumMessageResult.mgrYes : eResult == DialogResult.No ? EnumMessageResult.mgrNo : EnumMessageResult.mgrCancel;
+				default:
+					Messages.MsgWarning(oOwner, sMsg);
+					return EnumMessageResult.mgrOK;
 			}
 		}
 
