@@ -366,7 +366,7 @@ namespace ExConfig
 				this.btnToolScan, this.btnToolProgram, this.btnToolDeleteDevice, this.btnToolRediscovery, this.btnToolSep2,
 				this.btnToolConnect, this.btnToolDisconnect, this.btnToolSecurity, this.btnToolSep3,
 				this.btnToolReport, this.btnToolReportArchive });
-			this.toolbar.Dock = DockStyle.Fill;
+			this.toolbar.Dock = DockStyle.Top;
 			this.toolbar.DropDownArrows = true;
 			this.toolbar.ShowToolTips = true;
 			this.toolbar.Name = "toolbar";
