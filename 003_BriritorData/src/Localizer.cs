@@ -397,7 +397,7 @@ namespace Briritor.Data
 					// break.
 					sText = sText.Replace("\\r\\n", "\r\n");
 					// A non-numeric item id throws here, and a repeated item id throws
-					// ExceptionLocalizer from gAddItem. A repeated catalogue id throws from
+					// ExceptionLocalizerEx from gAddItem. A repeated catalogue id throws from
 					// SortedList.Add.
 					int iId = System.Convert.ToInt32(sId);  
 					mItem = new LocCatalogItem(iId, sText, "");
@@ -563,7 +563,7 @@ namespace Briritor.Data
 		public void gAddItem(int iItemID, LocCatalogItem rItem)
 		{
 			if (oItems.ContainsKey(iItemID))
-				throw new ExceptionLocalizer(string.Format(fsMsgCatalogDuplicatedValue, iItemID));
+				throw new ExceptionLocalizerEx(string.Format(fsMsgCatalogDuplicatedValue, iItemID));
 			oItems.Add(iItemID, rItem);
 		}
 
