@@ -114,6 +114,23 @@ namespace Briritor.Data
 		
 		public delegate void EventLocalizerMethod();
 
+		/// <summary>
+		/// Items of catalogue 1 (general) for the buttons that many dialogs share.
+		/// </summary>
+		public enum EnumCommonButtons
+		{
+			btnClose = 106,
+			btnHelp = 107
+		}
+
+		/// <summary>
+		/// Items of catalogue 1 about the application itself.
+		/// </summary>
+		public enum EnumExConfigApp
+		{
+			eaExConfigApp = 108
+		}
+
 
 		/// <summary>
 		/// Metoda pro registraci local. metoda pro jeji volani pri zmene jazyka.
@@ -131,6 +148,18 @@ namespace Briritor.Data
 				foMethodList = new ArrayList();
 			CLocalizeMethod oLocalizeMethod = new CLocalizeMethod(ePriority, pMethod);
 			foMethodList.Add(oLocalizeMethod);
+		}
+
+		/// <summary>
+		/// Removes the registrations of the method (same target and method), so a closed form is
+		/// no longer called on a language change.
+		/// </summary>
+		public static void gUnregister(EventLocalizerMethod pMethod)
+		{
+			if (foMethodList == null) return;
+			for (int i = foMethodList.Count - 1; i >= 0; i--)
+				if (((CLocalizeMethod)foMethodList[i]).poMethod == pMethod)
+					foMethodList.RemoveAt(i);
 		}
 
 		//nacte katalog pro lokalizaci z xml souboru a seznam jazyku
@@ -197,6 +226,39 @@ namespace Briritor.Data
 			return s;
 		}
 
+
+		/// <summary>
+		/// Sets the text of a control, menu item, list view column or list view item. When the
+		/// catalogue has no text for the id, the text it has stays.
+		/// </summary>
+		public static void gLocalize(int iCatalog, int iItem, object oObject)
+		{
+			if (oObject is Control)
+				((Control)oObject).Text = gsText(iCatalog, iItem, ((Control)oObject).Text);
+			else if (oObject is MenuItem)
+				((MenuItem)oObject).Text = gsText(iCatalog, iItem, ((MenuItem)oObject).Text);
+			else if (oObject is ColumnHeader)
+				((ColumnHeader)oObject).Text = gsText(iCatalog, iItem, ((ColumnHeader)oObject).Text);
+			else if (oObject is ListViewItem)
+				((ListViewItem)oObject).Text = gsText(iCatalog, iItem, ((ListViewItem)oObject).Text);
+		}
+
+		/// <summary>
+		/// The culture of the selected language, or the current culture when none is selected or
+		/// its code names no culture.
+		/// </summary>
+		public static CultureInfo goSelectedCulture()
+		{
+			if (fsActualLanguage == null) return CultureInfo.CurrentCulture;
+			try
+			{
+				return new CultureInfo(fsActualLanguage);
+			}
+			catch (ArgumentException)
+			{
+				return CultureInfo.CurrentCulture;
+			}
+		}
 
 		/// <summary>
 		/// An unknown code, an empty code or a language list that has not loaded yet leaves the

@@ -34,6 +34,29 @@ namespace Briritor.Data
 
 		}
 
+		/// <summary>
+		/// The owner of the message boxes that take none: the form that is active now.
+		/// </summary>
+		public static IWin32Window poMsgOwner
+		{
+			get { return Form.ActiveForm; }
+		}
+
+		public static void gMsgWarning(string sMsg)
+		{
+			MsgWarning(poMsgOwner, sMsg);
+		}
+
+		public static bool gbMsgYN(string sMsg)
+		{
+			return MsgYN(poMsgOwner, sMsg);
+		}
+
+		public static bool gbMsgDelete(string sItem)
+		{
+			return MsgYN(poMsgOwner, string.Format(fsDeleteItem, sItem));
+		}
+
 		//Pripravi Title pro zpravy
 		static private string msGetDialogTitle()
 		{

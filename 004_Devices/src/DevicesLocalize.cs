@@ -1,0 +1,14 @@
+namespace Devices
+{
+	/// <summary>
+	/// Items of the ModuleId catalogues.
+	/// </summary>
+	public enum DevicesLocalize
+	{
+		enFileNotFound = 101,
+		enInvalidTemplate = 102,
+		enTopologyTypeExcessMaxCount = 103,
+		enUnknownTopologyDefNode = 104,
+		enUnknown = 105
+	}
+}
