@@ -10,10 +10,10 @@ namespace ExConfig
 		/// </summary>
 		public enum EnumTips
 		{
-			btnOpenNextTip = 101,
-			btnOpenPrevTip = 102,
-			cbTipOnStart = 103,
-			wTipOfTheDay = 104
+			wTipOfTheDay = 101,
+			btnOpenNextTip = 102,
+			btnOpenPrevTip = 103,
+			cbTipOnStart = 104
 		}
 	}
 }

@@ -128,7 +128,7 @@ namespace Briritor.Data
 		/// </summary>
 		public enum EnumExConfigApp
 		{
-			eaExConfigApp = 108
+			eaExConfigApp = 501
 		}
 
 

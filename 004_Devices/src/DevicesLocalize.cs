@@ -8,7 +8,7 @@ namespace Devices
 		enFileNotFound = 101,
 		enInvalidTemplate = 102,
 		enTopologyTypeExcessMaxCount = 103,
-		enUnknownTopologyDefNode = 104,
-		enUnknown = 105
+		enUnknown = 104,
+		enUnknownTopologyDefNode = 105
 	}
 }

@@ -1,5 +1,3 @@
-using Briritor.Data;
-
 namespace Devices
 {
 	/// <summary>
@@ -7,7 +5,7 @@ namespace Devices
 	/// </summary>
 	public class ModuleId
 	{
-		public const int Producers = Catalog.ciCatalogProducer;
-		public const int Devices = 1005;
+		public const int Devices = 602;
+		public const int Producers = 603;
 	}
 }
