@@ -208,23 +208,23 @@ namespace ExConfig
 				}
 				switch(feMode)
 				{
-					case HandlerMode.Connect : 
+					case HandlerMode.hmConnect : 
 						oHandler.gbConnect();
 						break;
-					case HandlerMode.Disconnect :
+					case HandlerMode.hmDisconnect :
 						if (!gbCheckRoutingTable())
 						{
 							return;
 						}
 						oHandler.gbDisconnect();
 						break;
-					case HandlerMode.Scan : 
+					case HandlerMode.hmScan : 
 						if (oHandler.gbConnect())
 						{
 							oHandler.gScan();
 						}
 						break;
-					case HandlerMode.Program :
+					case HandlerMode.hmUpdate :
 						if (!gbCheckRoutingTable())
 						{
 							return;
@@ -234,22 +234,22 @@ namespace ExConfig
 							oHandler.gUpdate();
 						}
 						break;
-					case HandlerMode.Delete : 
+					case HandlerMode.hmDelete : 
 						if (oHandler.gbConnect())
 						{
 							oHandler.gDelete();
 						}
 						break;
-					case HandlerMode.CheckOverflow : 
+					case HandlerMode.hmMeasure : 
 						oHandler.gbConnect();
 						break;
-					case HandlerMode.Lock : 
+					case HandlerMode.hmSecurityLock : 
 						if (oHandler.gbConnect()) oHandler.gSecurity(true);
 						break;
-					case HandlerMode.Unlock : 
+					case HandlerMode.hmSecurityUnlock : 
 						if (oHandler.gbConnect()) oHandler.gSecurity(false);
 						break;
-					case HandlerMode.Rediscovery : 
+					case HandlerMode.hmRediscovery : 
 						if (oHandler.gbConnect()) oHandler.gRediscovery();
 						break;
 				}
@@ -272,29 +272,29 @@ namespace ExConfig
 			ffrmNotification.gSetCaption(Localizer.gsText(118, 106));
 			switch (feMode)
 			{
-				case HandlerMode.Scan : 
-					// Delete uses the same texts as Scan; Lock, Unlock and CheckOverflow keep the
+				case HandlerMode.hmScan : 
+					// Delete uses the same texts as Scan; Lock, Unlock and Measure keep the
 					// designer texts.
 					Localizer.gLocalize(118, 101, this);
 					Localizer.gLocalize(118, 104, lblProgressInfo);
 					break;
-				case HandlerMode.Program : 
+				case HandlerMode.hmUpdate : 
 					Localizer.gLocalize(123, 101, this);
 					Localizer.gLocalize(123, 104, lblProgressInfo);
 					break;
-				case HandlerMode.Delete : 
+				case HandlerMode.hmDelete : 
 					Localizer.gLocalize(118, 101, this);
 					Localizer.gLocalize(118, 104, lblProgressInfo);
 					break;
-				case HandlerMode.Connect : 
+				case HandlerMode.hmConnect : 
 					Localizer.gLocalize(118, 107, this);
 					Localizer.gLocalize(118, 107, lblProgressInfo);
 					break;
-				case HandlerMode.Disconnect : 
+				case HandlerMode.hmDisconnect : 
 					Localizer.gLocalize(118, 108, this);
 					Localizer.gLocalize(118, 108, lblProgressInfo);
 					break;
-				case HandlerMode.Rediscovery : 
+				case HandlerMode.hmRediscovery : 
 					Localizer.gLocalize(118, 109, this);
 					Localizer.gLocalize(118, 104, lblProgressInfo);
 					break;
@@ -593,9 +593,9 @@ namespace ExConfig
 		/// </summary>
 		protected override int miGetCatalog()
 		{
-			if (feMode == HandlerMode.Program)
+			if (feMode == HandlerMode.hmUpdate)
 				return 123;
-			else if (feMode == HandlerMode.Scan)
+			else if (feMode == HandlerMode.hmScan)
 				return 118;
 			else
 				return 0;

@@ -88,7 +88,7 @@ namespace ExConfig
                     oDevice.pbHandlerPerform = true;
             }
 
-            using (frmHandler oFrmHandler = new frmHandler(bLock ? HandlerMode.SecurityLock : HandlerMode.SecurityUnlock))
+            using (frmHandler oFrmHandler = new frmHandler(bLock ? HandlerMode.hmSecurityLock : HandlerMode.hmSecurityUnlock))
             {
                 oFrmHandler.gbShowDialog();
             }
@@ -201,7 +201,7 @@ namespace ExConfig
                 oDevice.pbHandlerPerform = true;
             }
 
-            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.DeviceDelete))
+            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.hmDelete))
             {
                 oFrmHandler.pevOnDeviceAdded += mDoOnDeviceAdded;
                 oFrmHandler.gbShowDialog();
@@ -246,7 +246,7 @@ namespace ExConfig
             }
             Globals.poDeviceHandler.poHandlerData.pbCraved =  oDeviceList != null;
 
-            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.DeviceProgram))
+            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.hmUpdate))
             {
                 oFrmHandler.gbShowDialog();
             }
@@ -427,7 +427,7 @@ namespace ExConfig
             // this is a targeted run rather than a run over the whole project.
             Globals.poDeviceHandler.poHandlerData.pbCraved = oDeviceList != null;
 
-            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.DeviceRediscovery))
+            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.hmRediscovery))
             {
                 oFrmHandler.gbShowDialog();
             }

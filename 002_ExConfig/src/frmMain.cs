@@ -977,7 +977,7 @@ namespace ExConfig
                         if (!mbProjectSave(false, null)) return;
 
                         // Start scanning
-                        using (frmHandler oFrm = new frmHandler(HandlerMode.iScan))
+                        using (frmHandler oFrm = new frmHandler(HandlerMode.hmScan))
                         {
                               oFrm.pevOnDeviceAdded +=
                                     new frmHandler.EventDeviceAdded(mDoOnDeviceAdded);
@@ -1025,7 +1025,7 @@ namespace ExConfig
                         if (!mbProjectSave(false, null)) return;
 
                         // Start process
-                        using (frmHandler oFrm = new frmHandler(HandlerMode.iConnect))
+                        using (frmHandler oFrm = new frmHandler(HandlerMode.hmConnect))
                         {
                               oFrm.pevOnDeviceAdded +=
                                     new frmHandler.EventDeviceAdded(mDoOnDeviceAdded);
@@ -1071,7 +1071,7 @@ namespace ExConfig
                         if (!mbProjectSave(false, null)) return false;
 
                         // Start process
-                        using (frmHandler oFrm = new frmHandler(HandlerMode.iDisconnect))
+                        using (frmHandler oFrm = new frmHandler(HandlerMode.hmDisconnect))
                               oFrm.gbShowDialog();
 
                         // Save project to have a backup of the current status

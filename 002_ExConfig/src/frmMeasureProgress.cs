@@ -150,7 +150,7 @@ namespace ExConfig
 			CDeviceHandler oHandler = Globals.poDeviceHandler;
 			oHandler.pevInformation += new CDeviceHandler.EventHandlerInformation(this.mDoInformation);
 			int iRetResult;
-			frmHandler.gPrepareHandler(oHandler, HandlerMode.SuperInfo, out iRetResult);
+			frmHandler.gPrepareHandler(oHandler, HandlerMode.hmMeasure, out iRetResult);
 			// Reset after handler preparation so Cancel aborts the run instead of closing the
 			// dialog.
 			fbMeasureCompleted = false;

@@ -1302,7 +1302,7 @@ namespace Devices
             if (!CApplication.poApp.gbProjectSave (null))
                 return false;
 
-            using (frmZWVHandler form = new frmZWVHandler(bLock ? CHandlerAction.hmReset_Lock : CHandlerAction.hmReset_Unlock)) {
+            using (frmZWVHandler form = new frmZWVHandler(bLock ? CHandlerAction.hmSecurityLock : CHandlerAction.hmSecurityUnlock)) {
                 form.gbShowDialog();
             }
             CApplication.poApp.gbProjectSave (null);
