@@ -311,7 +311,7 @@ namespace ExConfig {
 		}
 
 		private bool mbNewView() {
-			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.eaMBNewDiagnoseView)) return false;
+			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseInsert)) return false;
 			if (Globals.poDevices.Count == 0) {
 				Messages.MsgWarning(fsMsgNoDevicesInProject);
 				return false;
@@ -346,7 +346,7 @@ namespace ExConfig {
 		}
 
 		private void mEditView(DiagnosticView oView) {
-			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.eaMBEDiagnoseView)) return;
+			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseUpdate)) return;
 			using (frmEditDiagnosticView frmDialog = new frmEditDiagnosticView(foViewList, oView)) {
 				if (frmDialog.gbShowDialog()) {
 					oView.psName = frmDialog.edtViewName.Text;
@@ -363,7 +363,7 @@ namespace ExConfig {
 		}
 		private void mDeleteView(DiagnosticView oView) {
 			if (oView == null) return;
-			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.eaMBDDiagnoseView)) return;
+			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseDelete)) return;
 			if (Messages.MsgYN(String.Format(fsMsgDeleteView, oView.psName))) {
 				for (int i = 0; i < foViewList.Count; i++) {
 					if ((foViewList[i] as DiagnosticView) == oView) {
@@ -552,7 +552,7 @@ namespace ExConfig {
 
 		private void mDoMeasureItem(bool bForceMeasure, bool bFromPopUp) {
 			if (fbMeasuring) return;
-			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.eaMBMeasureItem)) return;
+			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun)) return;
 			fbMeasuring = true;
 			try {
 				int iRow = ddcDiagram.piMouseOverRow;
@@ -609,7 +609,7 @@ namespace ExConfig {
 
 		private void mDoMeasureRow(bool bForceMeasure, bool bFromPopUp) {
 			if (fbMeasuring) return;
-			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.eaMBMeasureItem)) return;
+			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun)) return;
 			// Unlike a single item, a row needs the connection check before anything else. It
 			// always measures, and never falls back to showing a graph.
 			if (!this.mbCheckConnected()) return;
@@ -677,7 +677,7 @@ namespace ExConfig {
 		}
 		private void mDoMeasureAll(bool bForceNewMeasuring) {
 			if (fbMeasuring) return;
-			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.eaMBMeasureItem)) return;
+			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun)) return;
 
 			if (!this.mbCheckConnected()) return;
 			bool bWasMeasured = false;

@@ -791,7 +791,7 @@ namespace ExConfig
         /// </summary>
         public void ddcLink_OnDeviceLinked(Device oSrc, Device oDst, DevicePart oSrcPart, DevicePart oDstPart)
         {
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaSimpleLink))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacLinkInsert))
                 return;    
 
             if (Globals.poLinkControler.gbLinkExist(oSrc, oDst, oSrcPart.psId, oDstPart.psId))
@@ -871,7 +871,7 @@ namespace ExConfig
         /// </summary>
         public void ddcLink_OnRemoveModule(DevicePart oModule)
         {
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaRemoveModule))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDeviceModuleDelete))
                 return;    
 
             if (oModule.gbIsModule())
@@ -941,7 +941,7 @@ namespace ExConfig
             if (oLink == null)
                 return;
 
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaRemoveLink))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacLinkDelete))
                 return;               
 
             if (!oLink.poDst.gbLinkBeforeDelete(oLink))
@@ -966,7 +966,7 @@ namespace ExConfig
             if (oPart == null)
                 return;
 
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaRemoveLink))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacLinkDelete))
                 return;               
 
             // The count shown in the prompt is the part's outgoing plus incoming links.
@@ -998,7 +998,7 @@ namespace ExConfig
 
         public void gDisplayDeviceLinkProperties(DeviceLink oLink, bool bReadOnly)
         {
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaEditLink))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacLinkUpdate))
                 return;               
 
             using (frmEditLink ofrmLink = new frmEditLink())
@@ -1012,7 +1012,7 @@ namespace ExConfig
 
         public void gDisplayDeviceProperties(Device oDevice, DevicePart oPart)
         {
-            bool bReadOnly = !CApplication.poApp.gbActionAccess(EnumActionAccess.aaDeviceProperties);
+            bool bReadOnly = !CApplication.poApp.gbActionAccess(EnumActionAccess.aacDeviceUpdate);
             if (oDevice.gbEdit(new CDeviceEditorCfg(bReadOnly, false)))
             {
                 TreeViewUtils.gRefreshDevicePartsCaptions(fofrmDeviceViews.poMainTreeView.Nodes[0]);
@@ -1023,14 +1023,14 @@ namespace ExConfig
 
         public void gDisplayPartProperties(DevicePart oPart)
         {
-            EnumActionAccess eAccess = EnumActionAccess.aaEditParam;
+            EnumActionAccess eAccess = EnumActionAccess.aacDeviceModuleUpdate;
             switch (oPart.peKind)
             {                
                 case PartKinds.pkAction:
-                    eAccess = EnumActionAccess.aaEditAction;
+                    eAccess = EnumActionAccess.aacDeviceActuatorUpdate;
                     break;
                 case PartKinds.pkSensor:
-                    eAccess = EnumActionAccess.aaEditSensor;
+                    eAccess = EnumActionAccess.aacDeviceSensorUpdate;
                     break;
             }
 
@@ -1104,7 +1104,7 @@ namespace ExConfig
         private bool mbCreateNewModule(string sModuleType, TreeNode oNode)
         {
             if (sModuleType == null) return false;
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaInsertModule)) return false;
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDeviceModuleInsert)) return false;
 
             DevicePart oPart = moGetAvailableModule(sModuleType);
             if (oPart == null)

@@ -205,7 +205,7 @@ namespace ExConfig
 		}
 		private void mDeleteUser()
 		{
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementDelete) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserDelete) )
 				return;
 
 			if (lvwUsers.SelectedItems.Count==0)
@@ -272,7 +272,7 @@ namespace ExConfig
 			if (lvwUsers.SelectedItems.Count==0)
 				return;
 
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementProperties) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserUpdate) )
 				return;
 
 			XmlDocument XmlUsers=new XmlDocument();
@@ -349,7 +349,7 @@ namespace ExConfig
 		}
 		public void gAddUser()
 		{
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementAdd) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserInsert) )
 				return;
 
 			using (frmEditUser oDlg = new frmEditUser(UserEditorState.add,""))
@@ -402,7 +402,7 @@ namespace ExConfig
 		}
 		private void mResetPassword()
 		{
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementReset) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserPassword) )
 				return;
 
 			if (lvwUsers.SelectedItems.Count==0)
@@ -607,7 +607,7 @@ namespace ExConfig
 
 		private void miChangePassword_Click(object sender, System.EventArgs e)
 		{
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementReset) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserPassword) )
 				return;
 
 			// The change-password dialog always targets the logged-in user, not the selected row.

@@ -1322,7 +1322,7 @@ namespace ExConfig
          if (lvwDevices.SelectedItems.Count == 0) return;
 
          Device oDev = lvwDevices.SelectedItems[0].Tag as Device;
-         bool bViewMode = !mbCheckActionAccess(EnumActionAccess.psProjTopEditDeviceProp);
+         bool bViewMode = !mbCheckActionAccess(EnumActionAccess.aacDeviceUpdate);
 
          // With several devices selected the focused one is edited, otherwise the first selected.
          // Without the edit right the editor opens read-only.
@@ -1566,7 +1566,7 @@ namespace ExConfig
          // Access is checked before the question is asked, so users without the right never see
          // the confirmation.
          if (!CApplication.poApp.gbActionAccess(
-                                                EnumActionAccess.psProjTopRemoveFBlock))
+                                                EnumActionAccess.aacDeviceModuleDelete))
             return;
 
          if (!Briritor.Data.Messages.MsgYN(fsMsgDeleteSelectedFBlock)) return;
@@ -1637,19 +1637,19 @@ namespace ExConfig
          // three leaves bAccess false, so its editor always opens read-only.
          switch (oPart.peKind)
          {
-            case (PartKinds.paFunctionBlock):
+            case (PartKinds.pkModule):
                {
-                  bAccess = mbCheckActionAccess(EnumActionAccess.psProjTopEditIRProp);
+                  bAccess = mbCheckActionAccess(EnumActionAccess.aacDeviceModuleUpdate);
                   break;
                }
-            case (PartKinds.paTimeoutButton):
+            case (PartKinds.pkSensor):
                {
-                  bAccess = mbCheckActionAccess(EnumActionAccess.psProjTopEditBIProp);
+                  bAccess = mbCheckActionAccess(EnumActionAccess.aacDeviceSensorUpdate);
                   break;
                }
-            case (PartKinds.paDimmingController):
+            case (PartKinds.pkAction):
                {
-                  bAccess = mbCheckActionAccess(EnumActionAccess.psProjTopEditResIOProp);
+                  bAccess = mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorUpdate);
                   break;
                }
          }
@@ -1908,17 +1908,17 @@ namespace ExConfig
          // miPartsProperties_Click. Parts of any kind not listed can always be moved.
          switch (oPart.peKind)
          {
-            case (PartKinds.paFunctionBlock):
+            case (PartKinds.pkModule):
                {
-                  return mbCheckActionAccess(EnumActionAccess.psProjTopEditFBlockProp);
+                  return mbCheckActionAccess(EnumActionAccess.aacDeviceModulePlace);
                }
-            case (PartKinds.paTimeoutButton):
+            case (PartKinds.pkSensor):
                {
-                  return mbCheckActionAccess(EnumActionAccess.psProjTopEditADPane);
+                  return mbCheckActionAccess(EnumActionAccess.aacDeviceSensorPlace);
                }
-            case (PartKinds.paDimmingController):
+            case (PartKinds.pkAction):
                {
-                  return mbCheckActionAccess(EnumActionAccess.psProjTopEditChProp);
+                  return mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorPlace);
                }
             default: return true;
          }

@@ -37,7 +37,7 @@ namespace ExConfig
         /// <returns>bool</returns>
         private bool mbDoSecurityAction(bool bLock)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.Lock))
+            if (!mbCheckActionAccess(EnumActionAccess.aacNetLockUnlock))
                 return false;
 
             // Get the selected devices
@@ -135,7 +135,7 @@ namespace ExConfig
 
         private void miToolsDeleteDevice_Click(object sender, EventArgs e)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.DeviceRemove))
+            if (!mbCheckActionAccess(EnumActionAccess.aacNetDelete))
                 return;
 
             // Get the selected devices
@@ -222,7 +222,7 @@ namespace ExConfig
 
         private void mDoProgramDevices(DeviceList oDeviceList)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.DeviceProgram))
+            if (!mbCheckActionAccess(EnumActionAccess.aacNetProgram))
                 return;
 
             // Prepare program all Devices attempt			
@@ -346,7 +346,7 @@ namespace ExConfig
         private void mDoOpenReport(object sender, EventArgs e)
         {
             // Check if the access rights are correct
-            if (!mbCheckActionAccess(EnumActionAccess.OpenReport))
+            if (!mbCheckActionAccess(EnumActionAccess.aacReportOpen))
                 return;
 
             string sFilePath = null;
@@ -389,7 +389,7 @@ namespace ExConfig
 
         private void mDoRediscoveryDevices(DeviceList oDeviceList)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.DiscoverDevices))
+            if (!mbCheckActionAccess(EnumActionAccess.aacNetRouting))
                 return;
 
             int iBatteryCount = 0;
@@ -442,7 +442,7 @@ namespace ExConfig
         private void mDoCreateReport(object sender, EventArgs e)
         {
             // Check if the access rights are correct.
-            if (!mbCheckActionAccess(EnumActionAccess.PrintReport))
+            if (!mbCheckActionAccess(EnumActionAccess.aacReportNew))
                 return;
 
             // With no report template configured for the current language, the command does
@@ -550,7 +550,7 @@ namespace ExConfig
                 return;
             DevicePart oPart = treeData.SelectedNode.Tag as DevicePart;
 
-            if (!mbCheckActionAccess(EnumActionAccess.ModuleRemove))
+            if (!mbCheckActionAccess(EnumActionAccess.aacDeviceModuleDelete))
                 return;
 
             if (!Messages.MsgDelete(treeData.SelectedNode.Text))
@@ -615,7 +615,7 @@ namespace ExConfig
 
         private void mDoRemoveTreeItem(TreeNode oNode)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.TopologyDeleteContainer))
+            if (!mbCheckActionAccess(EnumActionAccess.aacTopologyDelete))
                 return;
 
             // A Delete key press only acts while the tree has focus, so Delete typed in another
@@ -890,7 +890,7 @@ namespace ExConfig
 
         private bool mbProjectClose(bool bShowDisconnectDlg, bool bAskIfDisconnectFailed)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.ProjectClose))
+            if (!mbCheckActionAccess(EnumActionAccess.aacProjectClose))
                 return false;
 
             if (!mbCheckInvokeProjectAction(EnumProjectAction.Close, Globals.poProject.psName, Globals.poProject.psFileName, Globals.poProject.psVersion, Globals.poProject.psToolVersion, null))

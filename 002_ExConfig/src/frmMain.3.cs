@@ -384,7 +384,7 @@ namespace ExConfig
 		/// </summary>
 		private TreeNode moEditTreeViewNode(TreeNode oNode)
 		{
-			if (!mbCheckActionAccess(EnumActionAccess.CanEditDeviceLocation))
+			if (!mbCheckActionAccess(EnumActionAccess.aacTopologyUpdate))
 				return null;
 
 			TreeNode oParentNode = oNode.Parent;

@@ -107,7 +107,7 @@ namespace ExConfig
                         {
                               // An access check that fails returns before anything is removed, so
                               // the tree stays unchanged.
-                              if (!mbCheckActionAccess(EnumActionAccess.iChangeAdministratedNodePosition)) return;
+                              if (!mbCheckActionAccess(EnumActionAccess.aacTopologyPlace)) return;
 
                               // The node is removed first, so oDropTarget.Index below is the index
                               // after removal and the dragged node takes the target's place,
@@ -128,7 +128,7 @@ namespace ExConfig
                         {
                               // Devices and parts are checked separately; any other tag kind
                               // passes without an access check.
-                              if (oDraggedNode.Tag is Device && !mbCheckActionAccess(EnumActionAccess.iChangeNodeOfDevice)) return;
+                              if (oDraggedNode.Tag is Device && !mbCheckActionAccess(EnumActionAccess.aacDevicePlace)) return;
 
                               if (oDraggedNode.Tag is DevicePart && !mbCheckPartAccessPlace(oDraggedNode.Tag as DevicePart)) return;
                               // remove node from one parent and adds it to the selected one
@@ -190,7 +190,7 @@ namespace ExConfig
                         ListViewItem oSelected = (ListViewItem)e.Data.GetData(typeof(ListViewItem));
                         if (oSelected.Tag is Device)
                         {
-                              if (!mbCheckActionAccess(EnumActionAccess.iChangeNodeOfDevice)) return;
+                              if (!mbCheckActionAccess(EnumActionAccess.aacDevicePlace)) return;
                               // A device from the list passes the access check but creates no tree
                               // node; only the detail update and change flag follow.
                               Device oDevice = (Device)oSelected.Tag;
@@ -311,12 +311,12 @@ namespace ExConfig
             {
                   switch (oPart.peKind)
                   {
-                        case PartKinds.iModule:
-                              return mbCheckActionAccess(EnumActionAccess.iChangeNodeOfModule);
-                        case PartKinds.iDevice:
-                              return mbCheckActionAccess(EnumActionAccess.iChangeNodeOfPart);
-                        case PartKinds.iRedundancy:
-                              return mbCheckActionAccess(EnumActionAccess.iRedundancyChangeParentNode);
+                        case PartKinds.pkModule:
+                              return mbCheckActionAccess(EnumActionAccess.aacDeviceModulePlace);
+                        case PartKinds.pkAction:
+                              return mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorPlace);
+                        case PartKinds.pkRedundancy:
+                              return mbCheckActionAccess(EnumActionAccess.aacRedundancyPlace);
                         default:
                               return true;
                   }
@@ -458,7 +458,7 @@ namespace ExConfig
                   }
 
                   //  Only if Project was not defined or was not possible to open
-                  if ((!bOpenOK) && mbCheckActionAccess(EnumActionAccess.iProjectOpen))
+                  if ((!bOpenOK) && mbCheckActionAccess(EnumActionAccess.aacProjectOpen))
                   {
                         // The autosave file lives in the PRJ folder under the executable path.
                         sAutoSaveFilename = Briritor.Data.CInstallationDir.psExePath + @"PRJ\autosave.prj";
@@ -482,7 +482,7 @@ namespace ExConfig
                   }
 
                   // Pokud se nepodarilo otevrit zadny projekt, zalozit novy
-                  if ((!bOpenOK) && mbCheckActionAccess(EnumActionAccess.iProjectNew))
+                  if ((!bOpenOK) && mbCheckActionAccess(EnumActionAccess.aacProjectNew))
                         bChanged = mbProjectNew(true);
 
                   if (bChanged)
@@ -523,7 +523,7 @@ namespace ExConfig
             /// </summary>
             private void miTreeAddItem_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iOrganizationStructureChange)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacTopologyInsert)) return;
                   TreeNode oNode = null;
                   if (treeData.SelectedNode != null)
                   {
@@ -591,7 +591,7 @@ namespace ExConfig
 
             private void miTreeOpenTpl_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iTplOpen)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacTopologyTemplateOpen)) return;
 
 
 
@@ -627,7 +627,7 @@ namespace ExConfig
 
             private void miTreeSaveTpl_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iTplSave)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacTopologyTemplateNew)) return;
                   using (SaveFileDialog oDialog = new SaveFileDialog())
                   {
                         oDialog.InitialDirectory = Briritor.Data.CInstallationDir.psExePath + @"TPL\";
@@ -790,7 +790,7 @@ namespace ExConfig
                   // only if dialog should be shown
                   if (bDialog)
                   {
-                        bCanChangeProperty = mbCheckActionAccess(EnumActionAccess.iProjectNew);
+                        bCanChangeProperty = mbCheckActionAccess(EnumActionAccess.aacProjectNew);
                         oNewProject = new CProject();
                         oNewProject.psFileName = null;
                         oNewProject.pdtCreatedDateTime = DateTime.Now;
@@ -865,7 +865,7 @@ namespace ExConfig
 
             private void miProjectNew_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iProjectNew)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacProjectNew)) return;
       
                   if (Globals.poDeviceHandler.pbConnected)
                         mMsgWarning(fsMsgNewProjectConnect);
@@ -875,7 +875,7 @@ namespace ExConfig
 
             private void miProjectOpen_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iProjectOpen)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacProjectOpen)) return;
                   if (Globals.poDeviceHandler.pbConnected)
                         mMsgWarning(fsMsgNewProjectConnect);
                   else
@@ -911,7 +911,7 @@ namespace ExConfig
             /// </summary>
             private bool mbProjectSave(bool bAutoSave, object oCaller)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iProjectSave)) return false;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacProjectSave)) return false;
                   if ( !bAutoSave && (Globals.poProject.psFileName == null))
                         return mbProjectSaveAs(oCaller);
                   else
@@ -920,13 +920,13 @@ namespace ExConfig
 
             private void miProjectSaveAs_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iProjectSave)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacProjectSave)) return;
                   mbProjectSaveAs(null);
             }
 
             private void miProjectProperites_Click(object sender, EventArgs e)
             {
-                  bool bCanChangeProperty = mbCheckActionAccess(EnumActionAccess.iProjectPropertiesEdit);
+                  bool bCanChangeProperty = mbCheckActionAccess(EnumActionAccess.aacProjectProperties);
                   mbShowPrjProperties(false, Globals.poProject,!bCanChangeProperty);
             }
 
@@ -953,7 +953,7 @@ namespace ExConfig
 
             private void miToolsScanDevices_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iDeviceRediscovery)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacNetScan)) return;
 
                   // The devices can be placed only in device tab
                   if (fiSelectedPage != 101)
@@ -1010,7 +1010,7 @@ namespace ExConfig
             private void mDoConnect()
             {
 
-                  if (!mbCheckActionAccess(EnumActionAccess.iConnectTopology)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacNetConnect)) return;
 
                   ArrayList oList = new ArrayList();
                   Globals.poTopology.gGetDeviceContainersTopology(oList);
@@ -1053,7 +1053,7 @@ namespace ExConfig
                         if (!Globals.poDeviceHandler.pbConnected) return true;
 
                         // Test access rights
-                        if (!mbCheckActionAccess(EnumActionAccess.iDisconnectTopology)) return false;
+                        if (!mbCheckActionAccess(EnumActionAccess.aacNetDisconnect)) return false;
 
                         // Confirm 
                         if (!mbMsgYN(fsMsgDisconnectApplication)) return false;

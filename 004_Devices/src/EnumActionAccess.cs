@@ -56,6 +56,7 @@ namespace Devices
 		aacDiagnoseUpdate,
 		aacDiagnoseDelete,
 		aacDiagnoseRun,
+		aacRedundancyPlace,
 		aacLast
 	}	
 }

@@ -24,5 +24,9 @@ namespace Devices
     /// Unknown device.
     /// </summary>
     pkUnknown,
+    /// <summary>
+    /// Redundancy part.
+    /// </summary>
+    pkRedundancy,
   }
 }

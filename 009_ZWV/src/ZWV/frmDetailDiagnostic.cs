@@ -303,7 +303,7 @@ namespace ZWV
     {
       if (fbMeasuring)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.searchDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun))
         return;
       if (!mbCheckConnected())
         return;
@@ -391,7 +391,7 @@ namespace ZWV
     }
     private bool mbMakeSnapshot()
     {
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.modifyDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseInsert))
         return false;
       // Checks for an empty project first, then for an empty grid, so the user sees the more
       // specific warning.
@@ -440,7 +440,7 @@ namespace ZWV
     {
       if (oView == null)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.removeDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseDelete))
         return;
       bool lbB = Messages.MsgYN(string.Format(fsMsgDeleteView, oView.psName));
 
@@ -580,7 +580,7 @@ namespace ZWV
     {
       if (fbMeasuring)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.searchDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun))
         return;
       fbMeasuring = true;
       try
@@ -663,7 +663,7 @@ namespace ZWV
     {
       if (fbMeasuring)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.searchDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun))
         return;
       if (!mbCheckConnected())
         return;
@@ -758,7 +758,7 @@ namespace ZWV
     {
       if (fbMeasuring)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.searchDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun))
         return;
       if (!mbCheckConnected())
         return;

@@ -105,7 +105,7 @@ namespace ZWV
 		/// </summary>
 		private void miMeasureSelected_Click(object sender, System.EventArgs e)
 		{
-			if(CApplication.poApp.gbActionAccess(EnumActionAccess.ACCDIAGNOSTIC_MEASURELINK) == false) return;
+			if(CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun) == false) return;
 			if(foGraph.poSelectedLink == null) return;
 			int iSrcDev = foGraph.poSelectedLink.piDevice1;
 			int iDstDev = foGraph.poSelectedLink.piDevice2;
@@ -129,7 +129,7 @@ namespace ZWV
 		/// </summary>
 		private void mDoMeasureItem(bool bForceMeasure)
 		{
-			if(CApplication.poApp.gbActionAccess(EnumActionAccess.ACCDIAGNOSTIC_MEASURELINK) == false) return;
+			if(CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun) == false) return;
 			int iSrcDev = fiSrcDev;
 			int iDstDev = fiDstDev;
 			Device dstDevice = DiagnosticData.poDiagDevices[iDstDev];

@@ -1056,17 +1056,17 @@ namespace ZWV
 			// moved.
 			switch (oPart.peKind)
 			{
-				case PartKinds.In:
+				case PartKinds.pkSensor:
 				{
-					return mbCheckActionAccess(EnumActionAccess.ActionPartChangeInPlace);
+					return mbCheckActionAccess(EnumActionAccess.aacDeviceSensorPlace);
 				}
-				case PartKinds.Out:
+				case PartKinds.pkAction:
 				{
-					return mbCheckActionAccess(EnumActionAccess.ActionPartChangeOutPlace); 
+					return mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorPlace); 
 				}
-				case PartKinds.Normally:
+				case PartKinds.pkModule:
 				{
-					return mbCheckActionAccess(EnumActionAccess.ActionPartChangeOtherPlace);
+					return mbCheckActionAccess(EnumActionAccess.aacDeviceModulePlace);
 				}
 				default:
 				{
@@ -1251,7 +1251,7 @@ namespace ZWV
 		{
 			// Access is checked before the confirmation, so a user without the right never sees
 			// the question.
-			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.ActionPartDeleteFunctional))
+			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDeviceModuleDelete))
 				return;
 			if (!Messages.MsgYN(CApplication.poApp.poDialogOwner,fsMsgDeleteSelectedFBlock))
 				return;
@@ -1308,19 +1308,19 @@ namespace ZWV
 			// leaves it false, and the negated value is passed to the editor config.
 			switch (loDevPart.peKind)
 			{
-				case PartKinds.In:
+				case PartKinds.pkSensor:
 				{
-					lbAccess=mbCheckActionAccess(EnumActionAccess.ActionPartEditIn);
+					lbAccess=mbCheckActionAccess(EnumActionAccess.aacDeviceSensorUpdate);
 					break;
 				}
-				case PartKinds.Out:
+				case PartKinds.pkAction:
 				{
-					lbAccess=mbCheckActionAccess(EnumActionAccess.ActionPartEditOut);
+					lbAccess=mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorUpdate);
 					break;
 				}
-				case PartKinds.Normally:
+				case PartKinds.pkModule:
 				{
-					lbAccess=mbCheckActionAccess(EnumActionAccess.ActionPartEditOther);
+					lbAccess=mbCheckActionAccess(EnumActionAccess.aacDeviceModuleUpdate);
 					break;
 				}
 			}
@@ -1460,7 +1460,7 @@ namespace ZWV
 			if (loView.SelectedItems.Count==0)
 				return;
 			
-			bool lbAccess=mbCheckActionAccess(EnumActionAccess.ActionDeviceEdit);
+			bool lbAccess=mbCheckActionAccess(EnumActionAccess.aacDeviceUpdate);
 			
 			Device loDevice=loView.SelectedItems[0].Tag as Device;
 			

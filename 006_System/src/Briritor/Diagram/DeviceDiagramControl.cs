@@ -978,7 +978,7 @@ namespace Briritor.Diagram
 
 				eIsInside = d.geCheckHit(p);
 				
-				if (eIsInside == eHitPos.InMark)
+				if (eIsInside == eHitPos.hpCheckBox)
 				{
 					d.pbFixedView = !d.pbFixedView;
 					Invalidate();
@@ -1015,12 +1015,12 @@ namespace Briritor.Diagram
 				
 					// A hit on a part's mark shows a hand cursor and returns false, so the later
 					// lists are still checked and can override the hit.
-					if (eIsInside == eHitPos.InMark)
+					if (eIsInside == eHitPos.hpCheckBox)
 					{
 						Cursor = Cursors.Hand;
 						return false;
 					}//:if
-					if (eIsInside != eHitPos.InBack)
+					if (eIsInside != eHitPos.hpNotHit)
 					{
 						// A module becomes selected even while a wire starts from it. For other
 						// kinds, the selection is kept clear while a part of that list is stored,
@@ -1041,7 +1041,7 @@ namespace Briritor.Diagram
 								Cursor = Cursors.PanEast;
 							else if (d.gbIsActuator())
 								Cursor = Cursors.PanWest;
-							else if (eIsInside == eHitPos.InLeftHalf)
+							else if (eIsInside == eHitPos.hpRight)
 								Cursor = Cursors.PanEast;
 							else
 								Cursor = Cursors.PanWest;
@@ -1378,9 +1378,9 @@ namespace Briritor.Diagram
 
 			// All three kinds share one list, so the collision checks in a column also see parts
 			// of the other kinds. Sensors are placed first, then modules, then actors.
-			bool iCol1 = this.mbArrangeList( oList , PartKinds.Sensor, ciSensorDrawingStartX, ciTopMostPartY, bOnlyNew);
-			bool iCol2 = this.mbArrangeList( oList , PartKinds.Module, ciModuleMinX, ciTopMostModuleY, bOnlyNew);
-			bool iCol3 = this.mbArrangeList( oList , PartKinds.Actor , ciActorDrawingStartX, ciTopMostPartY, bOnlyNew);
+			bool iCol1 = this.mbArrangeList( oList , PartKinds.pkSensor, ciSensorDrawingStartX, ciTopMostPartY, bOnlyNew);
+			bool iCol2 = this.mbArrangeList( oList , PartKinds.pkModule, ciModuleMinX, ciTopMostModuleY, bOnlyNew);
+			bool iCol3 = this.mbArrangeList( oList , PartKinds.pkAction , ciActorDrawingStartX, ciTopMostPartY, bOnlyNew);
 
 			// True when any column placed at least one part.
 			bResult = (iCol1 || iCol2);
@@ -1492,9 +1492,9 @@ namespace Briritor.Diagram
 
 		public void gAutoArrange()
 		{
-			this.mAutoArrangeList(this.foSensors , PartKinds.Sensor, ciSensorDrawingStartX, ciTopMostPartY);
-			this.mAutoArrangeList(this.foModules , PartKinds.Module, ciModuleMinX, ciTopMostModuleY);
-			this.mAutoArrangeList(this.foActions , PartKinds.Actor , ciActorDrawingStartX, ciTopMostPartY);
+			this.mAutoArrangeList(this.foSensors , PartKinds.pkSensor, ciSensorDrawingStartX, ciTopMostPartY);
+			this.mAutoArrangeList(this.foModules , PartKinds.pkModule, ciModuleMinX, ciTopMostModuleY);
+			this.mAutoArrangeList(this.foActions , PartKinds.pkAction , ciActorDrawingStartX, ciTopMostPartY);
 
 			this.mPartPositionChanged();
 			Invalidate();
@@ -1600,7 +1600,7 @@ namespace Briritor.Diagram
 			ArrayList oList=new ArrayList();
 			onGetPartList(oList,false);		// Get device-part-list
 			// bCheckPartType is false, so every part in the list changes, whatever its kind.
-			this.mDoFixedActionList(oList,PartKinds.Module , false, bFix, bToggle);
+			this.mDoFixedActionList(oList,PartKinds.pkModule , false, bFix, bToggle);
 			Invalidate();
 			onPartFixedViewChanged(null);
 		}
@@ -1618,32 +1618,32 @@ namespace Briritor.Diagram
 
 		private void miOnMarkAllActors(object sender, EventArgs e)
 		{
-			this.mDoFixedSimpleActionList(PartKinds.Actor,true);
+			this.mDoFixedSimpleActionList(PartKinds.pkAction,true);
 		}
 
 		private void miOnUnMarkAllActors(object sender, EventArgs e)
 		{
-			this.mDoFixedSimpleActionList(PartKinds.Actor,false);
+			this.mDoFixedSimpleActionList(PartKinds.pkAction,false);
 		}
 
 		private void miOnMarkAllSensors(object sender, EventArgs e)
 		{
-			this.mDoFixedSimpleActionList(PartKinds.Sensor,true);
+			this.mDoFixedSimpleActionList(PartKinds.pkSensor,true);
 		}
 
 		private void miOnUnMarkAllSensors(object sender, EventArgs e)
 		{
-			this.mDoFixedSimpleActionList(PartKinds.Sensor,false);
+			this.mDoFixedSimpleActionList(PartKinds.pkSensor,false);
 		}
 
 		private void miOnMarkAllModules(object sender, EventArgs e)
 		{
-			this.mDoFixedSimpleActionList(PartKinds.Module,true);
+			this.mDoFixedSimpleActionList(PartKinds.pkModule,true);
 		}
 
 		private void miOnUnMarkAllModules(object sender, EventArgs e)
 		{
-			this.mDoFixedSimpleActionList(PartKinds.Module,false);
+			this.mDoFixedSimpleActionList(PartKinds.pkModule,false);
 		}
 
 		private void miOnMassUnFixedAll(object sender, System.EventArgs e)
