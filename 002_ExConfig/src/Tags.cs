@@ -598,7 +598,7 @@ namespace ExConfig
                 string sIconFile = sDev;
                 
                 Device oDevChild = (bDevView) ? (Device)o : ((DevicePart)o).poOwner;                
-                if (oDevChild.pePowerSource == PowerType.Battery)
+                if (oDevChild.pePowerSource == PowerType.ptDC)
                     sIconFile = sBat;
 
                 // The link numbers are 1-based absolute column positions, so page two of a
@@ -654,7 +654,7 @@ namespace ExConfig
 
                 Device oDevChild = (bDevView) ? (Device)o : ((DevicePart)o).poOwner;
          
-                if (oDevChild.pePowerSource == PowerType.Battery)
+                if (oDevChild.pePowerSource == PowerType.ptDC)
                     sIconFile = sBat;
 
                 string sDevName = (bDevView) ? ((Device)o).psName : ((DevicePart)o).poOwner.psName;

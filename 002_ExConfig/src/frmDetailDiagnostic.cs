@@ -579,7 +579,7 @@ namespace ExConfig {
 				}
 				// Only pairs whose column device has a DC power source are measured. Other cells
 				// are ignored silently.
-				if (DiagnosticData.poDiagDevices[iColDev].pePowerSource != PowerType.eDC) return;
+				if (DiagnosticData.poDiagDevices[iColDev].pePowerSource != PowerType.ptDC) return;
 				// A device paired with itself is the matrix diagonal and has nothing to measure.
 				if (iColDev == iRowDev) return;
 

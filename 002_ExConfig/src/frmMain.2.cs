@@ -394,7 +394,7 @@ namespace ExConfig
 
             int iBatteryCount = 0;
             foreach (Device oDevice in Globals.poDevices)
-                if (!oDevice.pbIgnore  && oDevice.pePowerSource == PowerType.Battery)
+                if (!oDevice.pbIgnore  && oDevice.pePowerSource == PowerType.ptDC)
                     iBatteryCount++;
             // Rediscovery only runs when more than one non-ignored battery-powered device exists;
             // with zero or one such device the method returns before saving or touching any device
@@ -418,7 +418,7 @@ namespace ExConfig
                 // The else pairs with the inner if: a selected device that is ignored or not on
                 // battery power is switched back off instead of being flagged for discovery.
                 if (oDevice.pbHandlerPerform)
-                    if (!oDevice.pbIgnore && oDevice.pePowerSource == PowerType.Battery)
+                    if (!oDevice.pbIgnore && oDevice.pePowerSource == PowerType.ptDC)
                         oDevice.gSetFlags((int)DeviceModeFlags.DiscoverDevice);
                     else
                         oDevice.pbHandlerPerform = false;

@@ -296,7 +296,7 @@ namespace ExConfig
 			int iDCDevicesCount = 0;
 			for (int i = 0; i < DiagnosticData.poDiagDevices.piCount; i ++)
 			{
-				if (DiagnosticData.poDiagDevices[i].pePowerSource != PowerType.AC)
+				if (DiagnosticData.poDiagDevices[i].pePowerSource != PowerType.ptAC)
 					continue;
 				aiDstIndex[iDCDevicesCount] = i;
 				iDCDevicesCount ++;
@@ -310,7 +310,7 @@ namespace ExConfig
 			foreach (int iSourceIndex in faiSrcDevs)
 			{
 				Device oDevice = DiagnosticData.poDiagDevices[iSourceIndex];
-				if (oDevice.pePowerSource != PowerType.DC) continue;
+				if (oDevice.pePowerSource != PowerType.ptDC) continue;
 
 				int iSignalsCount = 0;
 				imgDevSrc.Image = IconManagers.oDeviceLarge[oDevice.piIconLargeIndex];
@@ -361,12 +361,12 @@ namespace ExConfig
 			foreach (int iSourceIndex in faiSrcDevs)
 			{
 				Device oSrcDevice = DiagnosticData.poDiagDevices[iSourceIndex];
-				if (oSrcDevice.pePowerSource != PowerType.DC) continue;
+				if (oSrcDevice.pePowerSource != PowerType.ptDC) continue;
 				for (int i = 0; i < DiagnosticData.poDiagDevices.piCount; i ++)
 				{
 					if (iSourceIndex == i) continue;
 					Device oDstDevice = DiagnosticData.poDiagDevices[i];
-					if (oDstDevice.pePowerSource != PowerType.AC) continue;
+					if (oDstDevice.pePowerSource != PowerType.ptAC) continue;
 
 					DiagMatrixItem oItem = DiagnosticData.poDiagMatrix.goGetItem(iSourceIndex, i);
 					oItem.poPaths = new DiagPaths();
@@ -446,7 +446,7 @@ namespace ExConfig
 					iDst = faiDstDevs[fiCurrentDstIndex];
 					// Pairs with the same device on both ends, or with a target that is not AC
 					// powered, are skipped without a request.
-					if (iSrc != iDst && DiagnosticData.poDiagDevices[iDst].pePowerSource == PowerType.AC)
+					if (iSrc != iDst && DiagnosticData.poDiagDevices[iDst].pePowerSource == PowerType.ptAC)
 						break; 
 					fiCurrentDstIndex ++; 
 					foPaths = null;
@@ -552,7 +552,7 @@ namespace ExConfig
 			if (!fbMeasuredSrcDest)
 			{
 				Device oSrcDevice = DiagnosticData.poDiagDevices[frMeasureData.iSectorFrom];
-				if (oSrcDevice.pePowerSource == PowerType.AC)
+				if (oSrcDevice.pePowerSource == PowerType.ptAC)
 				{
 					// MeasureData is handed back by value and then reversed, so frMeasureData
 					// keeps the forward direction for the next toggle.
@@ -583,9 +583,9 @@ namespace ExConfig
 			else
 			{
 				// Results are only expected for hops between AC devices.
-				if (DiagnosticData.poDiagDevices[frMeasureData.iSectorInto].pePowerSource == PowerType.DC)
+				if (DiagnosticData.poDiagDevices[frMeasureData.iSectorInto].pePowerSource == PowerType.ptDC)
 					throw new Exception("Targed device is DC powered");
-				if (DiagnosticData.poDiagDevices[frMeasureData.iSectorFrom].pePowerSource == PowerType.DC)
+				if (DiagnosticData.poDiagDevices[frMeasureData.iSectorFrom].pePowerSource == PowerType.ptDC)
 					throw new Exception("Source device is DC powered");
 			
 				mUpdateStatus(false);

@@ -127,10 +127,10 @@ namespace Devices.Diagnostic
 
 				switch (oDev.pePowerSource)
 				{
-					case PowerType.AC:
+					case PowerType.ptAC:
 						oImage = foControl.poACSupplyImage;
 						break;
-					case PowerType.DC:
+					case PowerType.ptDC:
 						oImage = foControl.poDCSupplyImage;
 						break;
 				}
@@ -156,10 +156,10 @@ namespace Devices.Diagnostic
 
 				switch (oDev.pePowerSource)
 				{
-					case PowerType.AC:
+					case PowerType.ptAC:
 						oImage = foControl.poACSupplyImage;
 						break;
-					case PowerType.DC:
+					case PowerType.ptDC:
 						oImage = foControl.poDCSupplyImage;
 						break;
 				}
@@ -561,7 +561,7 @@ namespace Devices.Diagnostic
 				{
 				// DC column devices that are not always listening get a flat grey fill and no
 				// quality colour.
-				if ((oDevCol != null) && (oDevCol.pePowerSource == PowerType.DC)
+				if ((oDevCol != null) && (oDevCol.pePowerSource == PowerType.ptDC)
 					&& (!gbIsSlaveListen(oDevCol)))
 					g.FillRectangle(foBrushCache_Gray, oUnitRectangle);
 
@@ -629,7 +629,7 @@ namespace Devices.Diagnostic
 					else
 					if (iSigOff > iSigOffRev)
 					{
-						if (poDevice1.pePowerSource != PowerType.DC)
+						if (poDevice1.pePowerSource != PowerType.ptDC)
 						if (poDevice2.pbDiagnostic)
 							iSigOff = iSigOffRev;
 					}
@@ -677,7 +677,7 @@ namespace Devices.Diagnostic
 
 				// DC column devices that do not always listen get no text in any mode. Returning
 				// here skips the quality and signal strings.
-				if ((oDevCol != null) && (oDevCol.pePowerSource == PowerType.DC)
+				if ((oDevCol != null) && (oDevCol.pePowerSource == PowerType.ptDC)
 					&& (!gbIsSlaveListen(oDevCol)))
 					return;
 

@@ -88,10 +88,10 @@ namespace Devices.Diagnostic
 				// Power types other than AC or DC give a null image.
 				switch(device.pePowerSource)
 				{
-					case PowerType.ePowerAC:
+					case PowerType.ptAC:
 						image = foControl.poACSupplyImage;
 						break;
-					case PowerType.ePowerDC:
+					case PowerType.ptDC:
 						image = foControl.poDCSupplyImage;
 						break;
 				}
@@ -112,10 +112,10 @@ namespace Devices.Diagnostic
                 Image image = null;
                 switch (device.pePowerSource)
                 {
-                    case PowerType.ePowerAC:
+                    case PowerType.ptAC:
                         image = foControl.poACSupplyImage;
                         break;
-                    case PowerType.ePowerDC:
+                    case PowerType.ptDC:
                         image = foControl.poDCSupplyImage;
                         break;
                 }
@@ -216,7 +216,7 @@ namespace Devices.Diagnostic
                 if (dev2==null) dev2=poActuator.poOwner;
                 // Only the second (column) device's power source decides whether the cell is
                 // greyed out and its text hidden.
-                if (dev2!=null && dev2.pePowerSource!=PowerType.ePowerAC)
+                if (dev2!=null && dev2.pePowerSource!=PowerType.ptAC)
                   g.FillRectangle(foBrushCache_Gray,oUnitRectangle);
                 else if (!pbMeasured)
 					g.FillRectangle(foBrushCache_LightGray, oUnitRectangle);
@@ -232,7 +232,7 @@ namespace Devices.Diagnostic
 				}
 
 				//draw text over unit (only for AC powered devices)
-				if (dev2 != null && dev2.pePowerSource != PowerType.ePowerAC) return;
+				if (dev2 != null && dev2.pePowerSource != PowerType.ptAC) return;
 
 				if(foDiagOptions.pbDisplayQuality)
 					g.DrawString(string.Format("{0}", pdQuality), foFont,foBrushCache_Black , oUnitRectangle.X+2, oUnitRectangle.Y+5);

@@ -332,12 +332,12 @@ namespace Devices.Diagnostic
 		public void gCalcQuality(int iDevSrc, int iDevDst, bool bUpdateMeasured)
 		{
 			// Links to battery-powered destinations are never rated.
-			if(DiagnosticData.poDiagDevices[iDevDst].pePowerSource == PowerType.ptBat)
+			if(DiagnosticData.poDiagDevices[iDevDst].pePowerSource == PowerType.ptDC)
 				return;
 
 			double	dcalDstSrc  = mdCalcQuality(iDevSrc, iDevDst);
 			double	dCalSrcDst	= int.MaxValue;
-			bool	bBat		= DiagnosticData.poDiagDevices[iDevSrc].pePowerSource == PowerType.ptBat;
+			bool	bBat		= DiagnosticData.poDiagDevices[iDevSrc].pePowerSource == PowerType.ptDC;
 			
 			if(!bBat)
 				dCalSrcDst	= mdCalcQuality(iDevDst, iDevSrc);

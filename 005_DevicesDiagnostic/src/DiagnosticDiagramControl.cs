@@ -537,7 +537,7 @@ namespace Devices.Diagnostic
                 // diagnostic device index. It is also skipped when the destination device is
                 // powered from the utility supply.
                 bool bDecideIfMeasured = oCurrentUnit.piDiagColPosition != oCurrentUnit.piDiagRowPosition;
-                if (oCurrentUnit.poDevice2 != null && oCurrentUnit.poDevice2.pePowerSource == PowerType.Utility) bDecideIfMeasured = false;
+                if (oCurrentUnit.poDevice2 != null && oCurrentUnit.poDevice2.pePowerSource == PowerType.ptAC) bDecideIfMeasured = false;
 
                 if (bDecideIfMeasured)
                     if (!oCurrentUnit.pbMeasured)

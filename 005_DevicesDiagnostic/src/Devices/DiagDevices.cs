@@ -18,7 +18,7 @@ namespace Devices
 		public Device this[int index]{get{return (Device)foDevices[index];}}
 		public int piCount{get{return foDevices.Count;}}
 		/// <summary>
-		/// Count of devices with the PowerType=ePowerAC
+		/// Count of devices with the PowerType=ptAC
 		/// </summary>
 		public int piACDevicesCount{get{return fiACDevicesCount;}}
 
@@ -42,7 +42,7 @@ namespace Devices
 			int iIndex=foDevices.Count;
 			foDevices.Add(iIndex, oDevice);
 
-			if(oDevice.pePowerSource==PowerType.ePowerAC)
+			if(oDevice.pePowerSource==PowerType.ptAC)
 				fiACDevicesCount++;
 		}
 

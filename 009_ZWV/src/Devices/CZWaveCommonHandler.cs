@@ -128,7 +128,7 @@ namespace Devices
                     // neighbour values, because the whole row is skipped.
                     if (bIgnoreDC) {
 					   // when bIgnoreDC, skip all DC-Devices
-                       if ((DiagnosticData.poDiagDevices[row].pePowerSource == PowerType.DC) && (!CDiagDiagramUnit.gbIsSlave (DiagnosticData.poDiagDevices[row]))) {
+                       if ((DiagnosticData.poDiagDevices[row].pePowerSource == PowerType.ptDC) && (!CDiagDiagramUnit.gbIsSlave (DiagnosticData.poDiagDevices[row]))) {
                           continue;
                        }
                     }
@@ -790,8 +790,8 @@ namespace Devices
         private bool mbRediscoverySupport (Device oDevice) 
         {
             if (oDevice.pbIgnore) return false;
-            if  (oDevice.pePowerSource == PowerType.AC) return true;
-            if ((oDevice.pePowerSource == PowerType.DC) && (oDevice.poDeviceInfo != null)) {
+            if  (oDevice.pePowerSource == PowerType.ptAC) return true;
+            if ((oDevice.pePowerSource == PowerType.ptDC) && (oDevice.poDeviceInfo != null)) {
                 object oIsSlave = oDevice.poDeviceInfo.poProperty ("IsSlave");
                 if (oIsSlave != null) return (bool) oIsSlave;
             }
@@ -811,8 +811,8 @@ namespace Devices
             foreach (Device device in devices) {
                 if (!mbRediscoverySupport(device)) continue;
                 switch (device.pePowerSource) {
-                    case PowerType.AC: acDevices++; break;
-                    case PowerType.DC: dcDevices++; break;
+                    case PowerType.ptAC: acDevices++; break;
+                    case PowerType.ptDC: dcDevices++; break;
                     default: break;
                 }
             }
@@ -834,10 +834,10 @@ namespace Devices
                 device.pbHandlerPerform = false;
                 if (!mbRediscoverySupport (device)) continue;
                 
-                if ((device.pePowerSource == PowerType.AC) && (acDevices > 1)) 
+                if ((device.pePowerSource == PowerType.ptAC) && (acDevices > 1)) 
                     device.pbHandlerPerform = true;
                 else 
-                    if (device.pePowerSource == PowerType.DC) 
+                    if (device.pePowerSource == PowerType.ptDC) 
                         device.pbHandlerPerform = true;
                 
                 // Flag 512 marks a device for pending rediscovery. mbCheckRoutingTable reads it to
@@ -1224,7 +1224,7 @@ namespace Devices
             ArrayList oList = new ArrayList ();
             foreach (Device oDevice in CApplication.poApp.goDevices(psSystem)) {
                 if (oDevice.psDeviceSystem != CZWVGlobals.poDeviceHandler.psSystem) continue;
-                if (!oDevice.pbDiagnostic && oDevice.pePowerSource != PowerType.AC) continue;
+                if (!oDevice.pbDiagnostic && oDevice.pePowerSource != PowerType.ptAC) continue;
                 oList.Add (oDevice);
             }
             CZWVGlobals.poDiagDevices.gLoadFromDevices (oList, true);
@@ -1253,7 +1253,7 @@ namespace Devices
         internal static void gAddDeviceToDiagnostic (Device oDevice)
         {
             if (oDevice.pbDiagnostic ||
-                (!oDevice.pbDiagnostic && oDevice.pePowerSource == PowerType.AC)) {
+                (!oDevice.pbDiagnostic && oDevice.pePowerSource == PowerType.ptAC)) {
                 CZWVGlobals.poDiagDevices.gAddDiagDevice(oDevice);
                 CZWVGlobals.poDiagMatrix.gAddDevice(CZWVGlobals.poDiagDevices.giIndexOf(oDevice));
             }
@@ -1399,7 +1399,7 @@ namespace Devices
         private bool mbRediscoveryCheck (Device oDevice)
         {
             if (!mbRediscoverySupport (oDevice)) return false;
-            if (oDevice.pePowerSource == PowerType.DC) {
+            if (oDevice.pePowerSource == PowerType.ptDC) {
                return false;
             }
             return true;

@@ -114,10 +114,10 @@ namespace ZWV
 				// Power sources other than solid state and battery get no column image.
 				switch(oDevice.pePowerSource)
 				{
-					case PowerType.ptSolidState:
+					case PowerType.ptAC:
 						ListViewUt.gSetSubItemImage(oItem, 1, IconManagers.oSmall.iSmallPowerIconIndex);
 						break;
-					case PowerType.ptBattery:
+					case PowerType.ptDC:
 						ListViewUt.gSetSubItemImage(oItem, 1, IconManagers.oSmall.iSmallBatteryIconIndex);
 						break;
 				}//switch

@@ -600,7 +600,7 @@ namespace ZWV
 
         // A battery-powered target that does not support diagnostics cannot be queried, so the
         // user is warned.
-        if (loDiagUnit.poDevice2.pbDiagnostic == false && loDiagUnit.poDevice2.pePowerSource == PowerType.batteryPowered)
+        if (loDiagUnit.poDevice2.pbDiagnostic == false && loDiagUnit.poDevice2.pePowerSource == PowerType.ptDC)
         {
           Messages.gMsgWarning(CZWVGlobals.poDeviceHandler.poLocalizerEx.gsGetTextValue("lngMsg_DiagnosticNotSupportDiagnostic"));
           return;
@@ -614,7 +614,7 @@ namespace ZWV
         Device loDev = loDiagUnit.poDevice2;
         // Other battery-powered targets are skipped without a message unless they are listening
         // slaves.
-        if (loDev.pePowerSource == PowerType.batteryPowered && !CDiagDiagramUnit.gbIsSlaveListen(loDev))
+        if (loDev.pePowerSource == PowerType.ptDC && !CDiagDiagramUnit.gbIsSlaveListen(loDev))
           return;
 
 
@@ -704,7 +704,7 @@ namespace ZWV
       ArrayList loDestDevices = new ArrayList();
       foreach (Device loDev in ddcDiagram.poDevices)
       {
-        if (loDev.pbDiagnostic == false && loDev.pePowerSource != PowerType.mainsPowered)
+        if (loDev.pbDiagnostic == false && loDev.pePowerSource != PowerType.ptAC)
           continue;
         loDestDevices.Add(loDev);
       }
@@ -987,8 +987,8 @@ namespace ZWV
           loUnit = ddcDiagram.paoDiagDiagramUnits[fiPopUpRow][fiPopUpCol];
         // Rediscovery needs a mains-powered device or a slave. Measuring entry points applies only
         // to battery devices that are not slaves.
-        miRediscoverRoutingSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.mainsPowered || CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
-        miMeasureEntryPointsSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.batteryPowered && !CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
+        miRediscoverRoutingSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.ptAC || CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
+        miMeasureEntryPointsSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.ptDC && !CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
       }
 
       if (fiPopUpRow < 0 || fiPopUpCol < 0)

@@ -110,7 +110,7 @@ namespace ZWV
 			int iSrcDev = foGraph.poSelectedLink.piDevice1;
 			int iDstDev = foGraph.poSelectedLink.piDevice2;
 			Device srcDevice = DiagnosticData.poDiagDevices[iDstDev];
-			if(srcDevice.pePowerSource == PowerType.moistEnergyHarvesting && CDiagDiagramUnit.gbIsSlaveListen(srcDevice) == false) return;
+			if(srcDevice.pePowerSource == PowerType.ptDC && CDiagDiagramUnit.gbIsSlaveListen(srcDevice) == false) return;
 			if(iDstDev == iSrcDev) return;
 			DiagMatrixItem oDMI = DiagnosticData.poDiagMatrix.goGetItem(iSrcDev, iDstDev);
 			if(mbCheckConnected() == false) return;
@@ -134,7 +134,7 @@ namespace ZWV
 			int iDstDev = fiDstDev;
 			Device dstDevice = DiagnosticData.poDiagDevices[iDstDev];
 			// An energy-harvesting destination is measured only when gbIsSlaveListen accepts it.
-			if(dstDevice.pePowerSource == PowerType.moistEnergyHarvesting && CDiagDiagramUnit.gbIsSlaveListen(dstDevice) == false) return;
+			if(dstDevice.pePowerSource == PowerType.ptDC && CDiagDiagramUnit.gbIsSlaveListen(dstDevice) == false) return;
 			if(iDstDev == iSrcDev) return;
 			DiagMatrixItem oDMI = DiagnosticData.poDiagMatrix.goGetItem(iSrcDev, iDstDev);
 			// The connection check comes after the silent checks, so the warning appears only when

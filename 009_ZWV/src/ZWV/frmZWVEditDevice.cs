@@ -765,12 +765,12 @@ namespace ZWV
 
 			switch (oDev.pePowerSource)
 			{
-				case PowerType.ptAlwaysOn:
+				case PowerType.ptAC:
 					imgPower.Image = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallPowerIconIndex];
 					edtPower.Text = Device.gsPowerToString(oDev.pePowerSource);
 					break;
 
-				case PowerType.ptBattery:
+				case PowerType.ptDC:
 					imgPower.Image = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallBatteryIconIndex];
 					edtPower.Text = Device.gsPowerToString(oDev.pePowerSource);
 					break;

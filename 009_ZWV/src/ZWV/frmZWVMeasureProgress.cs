@@ -293,7 +293,7 @@ namespace ZWV
                 foreach (int iDeviceIndexDst in faiDstDevs)
                 {
                     Device oDst = DiagnosticData.poDiagDevices[iDeviceIndexDst];
-                    bool bIsDCNotSlaveListen = (oDst.pePowerSource == PowerType.pwPower) && (!this.mbIsSlaveListen(oDst));
+                    bool bIsDCNotSlaveListen = (oDst.pePowerSource == PowerType.ptAC) && (!this.mbIsSlaveListen(oDst));
                     if ((iDeviceIndexSrc != iDeviceIndexDst) && (!bIsDCNotSlaveListen))
                     {
                         DiagMatrixItem oMatrixItem = this.moGetCreateItem(iDeviceIndexSrc, iDeviceIndexDst, false);
@@ -347,13 +347,13 @@ namespace ZWV
                                         Device oDevDst = DiagnosticData.poDiagDevices[iIndexDst];
                                         // A mains-powered source hop is skipped here, since its
                                         // result came from the DC phases.
-                                        if (oDevSrc.pePowerSource != PowerType.pwPower)
+                                        if (oDevSrc.pePowerSource != PowerType.ptAC)
                                         {
                                             miAddMeasureItem(iIndexSrc, iIndexDst);
                                             // The reverse direction is also queued when the
                                             // destination is battery-powered or a listening slave
                                             // and can itself run a link test.
-                                            if ((oDevDst.pePowerSource == PowerType.pwBattery) || this.mbIsSlaveListen(oDevDst))
+                                            if ((oDevDst.pePowerSource == PowerType.ptDC) || this.mbIsSlaveListen(oDevDst))
                                                 if (oDevDst.pbDiagnostic)
                                                     miAddMeasureItem(iIndexDst, iIndexSrc);
                                         }
@@ -525,7 +525,7 @@ namespace ZWV
                 {
                     oMeasureData = new MeasureData();
                     foreach (int devSrc in faiSrcDevs)
-                        if (DiagnosticData.poDiagDevices[devSrc].pePowerSource == PowerType.pwPower)
+                        if (DiagnosticData.poDiagDevices[devSrc].pePowerSource == PowerType.ptAC)
                         {
                             mDirectMeasureDC(devSrc, faiDstDevs, ref oMeasureData);
                             // A listening slave can also be reached from the destinations, so the
@@ -707,7 +707,7 @@ namespace ZWV
 
                 // Only battery devices and listening slaves are targets here. Other mains devices
                 // are compared in the route phase.
-                if (oDev.pePowerSource != PowerType.pwBattery && ! mbIsSlaveListen(oDev))
+                if (oDev.pePowerSource != PowerType.ptDC && ! mbIsSlaveListen(oDev))
                     continue;
                 aiDevIndexes[iRSSICount] = iDeviceIndex;
                 iRSSICount += 1;
@@ -729,7 +729,7 @@ namespace ZWV
             foreach (int iDevIndex in faiSrcDevs)
             {
                 Device oDevSrc = DiagnosticData.poDiagDevices[iDevIndex];
-                if (oDevSrc.pePowerSource != PowerType.pwPower)
+                if (oDevSrc.pePowerSource != PowerType.ptAC)
                     continue;
                 if (mbIsSlave(oDevSrc))
                     continue;
@@ -786,7 +786,7 @@ namespace ZWV
             foreach (int iDevIndex in faiSrcDevs)
             {
                 Device oDevSrc = DiagnosticData.poDiagDevices[iDevIndex];
-                if (oDevSrc.pePowerSource != PowerType.pwPower)
+                if (oDevSrc.pePowerSource != PowerType.ptAC)
                     continue;
                 if (mbIsSlave(oDevSrc))
                     continue;
@@ -797,7 +797,7 @@ namespace ZWV
                         continue;
 
                     Device oDevDst = DiagnosticData.poDiagDevices[iIndex1];
-                    if (oDevDst.pePowerSource == PowerType.pwPower && !mbIsSlaveListen(oDevDst))
+                    if (oDevDst.pePowerSource == PowerType.ptAC && !mbIsSlaveListen(oDevDst))
                         continue;
 
                     // Assumes the loop above created this item. A target skipped by the done check
@@ -829,7 +829,7 @@ namespace ZWV
             foreach (int iDevIndex in faiSrcDevs)
             {
                 Device oDevSrc = DiagnosticData.poDiagDevices[iDevIndex];
-                if (oDevSrc.pePowerSource != PowerType.pwPower)
+                if (oDevSrc.pePowerSource != PowerType.ptAC)
                     continue;
                 if (!this.mbIsSlave(oDevSrc)) // specifické pro ZWave
                     continue;
@@ -846,7 +846,7 @@ namespace ZWV
                 int iRSSICount = 0;
                 for (int iDevIndexDst = 0; iDevIndexDst < iDevCount; iDevIndexDst++)
                 {
-                    if (DiagnosticData.poDiagDevices[iDevIndexDst].pePowerSource != PowerType.pwBattery)
+                    if (DiagnosticData.poDiagDevices[iDevIndexDst].pePowerSource != PowerType.ptDC)
                     {
                         if (bListeningSlave)
                             continue;
@@ -918,7 +918,7 @@ namespace ZWV
                 for (int iIndex1 = 0; iIndex1 < DiagnosticData.poDiagDevices.piCount; iIndex1++)
                 {
                     Device oDevDst = DiagnosticData.poDiagDevices[iIndex1];
-                    if (oDevDst.pePowerSource != PowerType.pwBattery)
+                    if (oDevDst.pePowerSource != PowerType.ptDC)
                     {
                         if (bListeningSlave)
                             continue;
@@ -956,7 +956,7 @@ namespace ZWV
             foreach (int iDevIndex in this.faiSrcDevs)
             {
                 Device oDevSrc = DiagnosticData.poDiagDevices[iDevIndex];
-                if (oDevSrc.pePowerSource != PowerType.pwPower)
+                if (oDevSrc.pePowerSource != PowerType.ptAC)
                     continue;
                 if (!this.mbIsSlave(oDevSrc)) // specifické pro ZWave
                     continue;
@@ -967,7 +967,7 @@ namespace ZWV
                         continue;
 
                     Device oDevDst = DiagnosticData.poDiagDevices[iDevIndexDst];
-                    if (oDevDst.pePowerSource == PowerType.pwPower && !mbIsSlaveListen(oDevDst))
+                    if (oDevDst.pePowerSource == PowerType.ptAC && !mbIsSlaveListen(oDevDst))
                         continue;
 
                     DiagMatrixItem oItem = DiagnosticData.poDiagMatrix.goGetItem(iDevIndex, iDevIndexDst);
@@ -1117,10 +1117,10 @@ namespace ZWV
             Device oDevSrc = DiagnosticData.poDiagDevices[rMeasure.iSectorFrom];
             // Handler results must never cover a mains device that is not a listening slave. Those
             // pairs are measured only in the DC phases.
-            if (oDev.pePowerSource == PowerType.pwPower && !mbIsSlaveListen(oDev))
+            if (oDev.pePowerSource == PowerType.ptAC && !mbIsSlaveListen(oDev))
                 throw new Exception("Targed device is DC powered not listen slave");
 
-            if (oDevSrc.pePowerSource == PowerType.pwPower && !mbIsSlaveListen(oDevSrc))
+            if (oDevSrc.pePowerSource == PowerType.ptAC && !mbIsSlaveListen(oDevSrc))
                 throw new Exception("Source device is DC powered");
 
             this.mUpdateStatus(false);
@@ -1136,7 +1136,7 @@ namespace ZWV
 
             /* Jeden ze dvojice rozhodně není napájen, pokud ano tak druhý není bateriové napájen 
              * V případě že je DC potom Measure je na DC se naslouchajícím requestovaný přes for zamčený */
-            if (oDev.pePowerSource == PowerType.pwPower)
+            if (oDev.pePowerSource == PowerType.ptAC)
                 DiagnosticData.poDiagMatrix.gCalcQualityDCSlave(rMeasure.iTraceFrom, rMeasure.iTraceInto, true, false);
             else
                 DiagnosticData.poDiagMatrix.gCalcQuality(rMeasure.iTraceFrom, rMeasure.iTraceInto, false);

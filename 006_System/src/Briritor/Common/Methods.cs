@@ -72,12 +72,12 @@ namespace Briritor.Common
 
 				switch (oDevice.pePowerSource)
 				{
-					case PowerType.Battery:
+					case PowerType.ptDC:
 						{
 							Quabemex.ListViewUt.gSetSubItemImage(oItem, 1, IconManagers.oSmall.iSmallBatteryIconIndex);
 							break;
 						}
-					case PowerType.Power:
+					case PowerType.ptAC:
 						{
 							Quabemex.ListViewUt.gSetSubItemImage(oItem, 1, IconManagers.oSmall.iSmallPowerIconIndex);
 							break;
