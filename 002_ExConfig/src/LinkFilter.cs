@@ -37,7 +37,7 @@ public class LinkFilter {
         this.foPanel = new System.Windows.Forms.Panel();
         // The callback fires a virtual method, so subclass mLocalize overrides run even though the
         // subclass constructor has not finished.
-        Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(this.mLocalize), Briritor.Data.LocalizePriority.Normal);
+        Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(this.mLocalize), Briritor.Data.LocalizePriority.lpDependOnIndependent);
         foGrayedParts = new DevicePartList(null);
         foVisibleParts = new DevicePartList(null);
         foInvisibleParts = new DevicePartList(null);

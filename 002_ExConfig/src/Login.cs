@@ -27,7 +27,7 @@ namespace ExConfig
 
 		static Login()
 		{
-			Briritor.Data.Localizer.gRegister( new Localizer.EventLocalizerMethod( gLocalize ), LocalizePriority.Low );
+			Briritor.Data.Localizer.gRegister( new Localizer.EventLocalizerMethod( gLocalize ), LocalizePriority.lpDependOnDependent );
 		}
 
 

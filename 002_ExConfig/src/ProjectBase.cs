@@ -452,7 +452,7 @@ namespace ExConfig
       public CProject()
       {
          foInstaller = new CInstaller();
-         Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.app);
+         Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
       }
       #endregion
 

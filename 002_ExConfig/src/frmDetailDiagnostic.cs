@@ -307,7 +307,7 @@ namespace ExConfig {
 			}
 			// The menu items must exist before mLocalize runs, because it sets their texts.
 			mBuildMenu();
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize), LocalizePriority.lpNormal);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 
 		private bool mbNewView() {

@@ -33,7 +33,7 @@ namespace ExConfig {
 			mBuilMenu();   
 			// mLocalize uses miSaveLog, so the menu is built before registering with the
 			// localizer.
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.High);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpIndependent);
 		}
 
 		/// <summary>

@@ -150,7 +150,7 @@ namespace ExConfig
             pnlDiagram.Controls.Add(ddcLink);
             // Registering here keeps gLocalize rerunning whenever the language changes, and it
             // needs ddcLink to exist already.
-            Localizer.gRegister(new Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpLocalize);
+            Localizer.gRegister(new Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpDependOnIndependent);
         }
 
         public void gSetLinkStyle(Color oStartColor, Color oEndColor, Color oStartColorFBlocks, Color oEndColorFBlocks, 

@@ -139,7 +139,7 @@ namespace ExConfig
 			
 			// mLocalize runs later through the localizer, so the menu items it renames must
 			// already exist; mBuildMenu therefore runs first.
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpMedium);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 		private void mArrangeButtons()
 		{

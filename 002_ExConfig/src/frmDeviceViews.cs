@@ -406,7 +406,7 @@ namespace ExConfig
          Localizer.gRegister(
                              new Briritor.Data.Localizer.EventLocalizerMethod(
                                                     mLocalize),
-                                                    LocalizePriority.DefLocalize);
+                                                    LocalizePriority.lpDependOnIndependent);
 
          tlpDevices = new ToolTip();
          tlpDeviceParts = new ToolTip();

@@ -828,7 +828,7 @@ namespace ExConfig
 
 		private void mInitializeContainer()
 		{
-			Localizer.gRegister (new Localizer.EventLocalizerMethod (this.mLocalize), LocalizePriority.Normal);
+			Localizer.gRegister (new Localizer.EventLocalizerMethod (this.mLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 
 		private void mLocalize ()

@@ -338,7 +338,7 @@ namespace Devices
          Messages.MsgWarning( sErrExtra );
 
 			// register for localizing
-			Localizer.gRegister( new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.localizePrioDefault );
+			Localizer.gRegister( new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.lpDependOnIndependent );
    }
    }
 }

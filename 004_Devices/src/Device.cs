@@ -1564,7 +1564,7 @@ namespace Devices
         /// </summary>
         static Device()
         {
-            Localizer.gRegister(mLocalize, LocalizePriority.Highest);
+            Localizer.gRegister(mLocalize, LocalizePriority.lpIndependent);
         }
 
         protected string fsHtmlFileDir = null; // html soubor

@@ -17,7 +17,7 @@ namespace Devices {
 		private static SortedList foDeviceConvertor = new SortedList();
     
 		static DeviceDefs() {
-			Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpDefault);
+			Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 
 		public static void gAddDeviceConvertor(string sDeviceType, IDeviceConvertor oDeviceConvertor) {

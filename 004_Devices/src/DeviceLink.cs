@@ -184,7 +184,7 @@ namespace Devices
 		protected DeviceLinks foLinks = new DeviceLinks();
 
 		public LinkControler() {
-      Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(gLocalizeFromTemplate), LocalizePriority.lpAfterServicesClientsLoadedForFunctions);
+      Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(gLocalizeFromTemplate), Briritor.Data.LocalizePriority.lpDependOnDependent);
 
 		}
 

@@ -31,7 +31,7 @@ namespace Devices
 			// Registered with After priority, so template localization runs after the earlier
 			// localizers.
 			if(bRegisterByTemplate)
-				Localizer.gRegister(new Localizer.EventLocalizerMethod(this.gLocalizeFromTemplate), LocalizePriority.After);
+				Localizer.gRegister(new Localizer.EventLocalizerMethod(this.gLocalizeFromTemplate), LocalizePriority.lpDependOnDependent);
 		}
 		#endregion
 		

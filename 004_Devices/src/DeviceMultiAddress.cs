@@ -56,7 +56,7 @@ namespace Devices
 		static TypeDeviceSecurity()
 		{
 			// Registered once per type so the state names follow the current language.
-			Briritor.Data.Localizer.gRegister( new Briritor.Data.Localizer.EventLocalizerMethod( mLocalize ), Briritor.Data.LocalizePriority.Normal );
+			Briritor.Data.Localizer.gRegister( new Briritor.Data.Localizer.EventLocalizerMethod( mLocalize ), Briritor.Data.LocalizePriority.lpDependOnIndependent );
 		}
 
 		private eState	feState = eState.ssUnsupported;

@@ -64,7 +64,7 @@ namespace Devices
 		
 		static DeviceParamList()
 		{
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpHigh);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpIndependent);
 		}
 		
 		#endregion

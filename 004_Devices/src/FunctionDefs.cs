@@ -53,7 +53,7 @@ namespace Devices
 			// parameters from this shared list.
 			foParams = new DeviceParamList(null);
 			foParamGroups = new DeviceParamGroupList();
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpEarly); 
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpIndependent); 
 		}
 
 		/// <summary>

@@ -44,7 +44,7 @@ namespace Devices
 			sMsgUnknownGenericType = "Unknown generic type [{0}]!";
 			sMsgUnknownFunction = "Unknown function [{0}]!";
 
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpEarly); 
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpIndependent); 
 		}
 
 		/// <summary>

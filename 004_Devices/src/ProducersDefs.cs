@@ -20,7 +20,7 @@ namespace Devices
 		static ProducersDefs()
 		{
 			Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize),
-				Briritor.Data.LocalizePriority.ProjectTopologyPriority);
+				Briritor.Data.LocalizePriority.lpIndependent);
 		}
 		//-------------------
 		static protected string fsProducerExist = "Producer [{0}, {1}] already exists!";

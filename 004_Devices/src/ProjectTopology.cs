@@ -298,7 +298,7 @@ namespace Devices
 			// Every Topology instance registers its own callback; gLocalize is static, so each
 			// call updates the same shared texts.
 			Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(gLocalize),
-				Briritor.Data.LocalizePriority.ProjectTopologyPriority);
+				Briritor.Data.LocalizePriority.lpIndependent);
 			
 			gClear();
 		}
@@ -691,7 +691,7 @@ namespace Devices
 			// The definition file is read once for the whole process; every static method below
 			// works on this document.
 			mOpen(CInstallationDir.psExePath + @"SYS\topology.sys");
-			Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(gLocalize),Briritor.Data.LocalizePriority.ProjectTopologyPriority);
+			Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(gLocalize),Briritor.Data.LocalizePriority.lpIndependent);
 		}
 		//*******************************************************************
 		// Open select xml file.

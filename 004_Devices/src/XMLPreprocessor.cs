@@ -226,7 +226,7 @@ namespace Devices
             if (foInstance == null)
             {
                 if (!fbDisableLocalizer)
-                    Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.Normal);
+                    Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
                 foInstance = new CXMLPreprocessor(sPath, bDumpPartialXml);
             }
 			faoGuard = new SortedList();

@@ -725,7 +725,7 @@ namespace Devices
         
         public override void gRegisterLocalization()
 		{
-			Localizer.gRegister( new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.Normal );
+			Localizer.gRegister( new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.lpDependOnIndependent );
         }
         
         /// <summary>

@@ -312,7 +312,7 @@ namespace Devices
 
 		public override void gRegisterLocalization()
 		{
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.ParamDialog);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 
 		private void mLocalize()

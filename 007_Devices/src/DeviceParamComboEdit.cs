@@ -296,7 +296,7 @@ namespace Devices
 
 		public DeviceParamComboEditPanel()
 		{
-			Localizer.gRegister(new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.NORMAL);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.lpDependOnIndependent);
 		}
 		
 		/// <summary>

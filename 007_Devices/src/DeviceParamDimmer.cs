@@ -312,7 +312,7 @@ namespace Devices {
 
 		#region Localize
 		public override void gRegisterLocalization() {
-			Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(this.mLocalize), Briritor.Data.LocalizePriority.Normal);
+			Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(this.mLocalize), Briritor.Data.LocalizePriority.lpDependOnIndependent);
 		}
 
 		/// <summary>

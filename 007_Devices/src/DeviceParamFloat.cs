@@ -40,7 +40,7 @@ namespace Devices
 		{
 			fsMsgOutOfRangeValue = "Value in field [{0}] is out of parameter range [{1}-{2}]!";
 			fsMsgDecimalPlacesExcess = "Value in field [{0}] exceeded decimal places limit [{1}]!";
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.Normal);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 		private static void mLocalize()
 		{

@@ -45,7 +45,7 @@ namespace Devices
         static DeviceParamFloatSlider()
         {
             fsMsgOutOfRangeValue = "Value in field [{0}] is out of parameter range [{1}-{2}] or is not a multiple of step [{3}]!";
-            Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.Low);
+            Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnDependent);
         }
 
         private static void mLocalize()

@@ -554,7 +554,7 @@ namespace Devices
 		 */
 		public override void gRegisterLocalization()
 		{
-			Briritor.Data.Localizer.gRegister( new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.High);
+			Briritor.Data.Localizer.gRegister( new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.lpIndependent);
 		}
 
 		private void mLocalize()

@@ -79,7 +79,7 @@ namespace Devices
 
 			// Registered once per type in the static constructor, so the shared message texts
 			// follow the active language.
-			Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(DeviceParamMaskedTime.mLocalize), Briritor.Data.LocalizePriority.High);
+			Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(DeviceParamMaskedTime.mLocalize), Briritor.Data.LocalizePriority.lpIndependent);
 		}
 
 		// Localizes texts

@@ -52,7 +52,7 @@ namespace Devices
 
 		public override void gRegisterLocalization()
 		{
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.ASAP);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpIndependent);
 		}
 		private void mLocalize()
 		{

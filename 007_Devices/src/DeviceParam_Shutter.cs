@@ -376,7 +376,7 @@ namespace Devices
 		{
 			// Runs early in localization so that the panel texts are set before the editors are
 			// built.
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize),LocalizePriority.lpFirst);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize),LocalizePriority.lpIndependent);
 		}
 		private void mLocalize()
 		{

@@ -50,7 +50,7 @@ namespace Devices
         {
             // Registering in the static constructor lets the localized message replace the
             // built-in English text before any instance is checked.
-            Localizer.gRegister(mLocalize, LocalizePriority.Assembly);
+            Localizer.gRegister(mLocalize, LocalizePriority.lpIndependent);
         }
 
         static void mLocalize()
@@ -650,7 +650,7 @@ namespace Devices
 
         static DeviceParamInt()
         {
-            Localizer.gRegister(mLocalize, LocalizePriority.Assembly);
+            Localizer.gRegister(mLocalize, LocalizePriority.lpIndependent);
         }
 
         static void mLocalize()

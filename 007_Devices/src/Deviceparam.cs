@@ -329,7 +329,7 @@ namespace Devices
 
     public override void gRegisterLocalization()
     {
-      Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.ParameterSpecific);
+      Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
     }
 
     private void mLocalize()

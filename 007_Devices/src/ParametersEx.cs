@@ -625,7 +625,7 @@ namespace Devices
 		{
 				// Registered once per type, so the out-of-range message text is refreshed for
 				// every instance at localization time.
-				Localizer.gRegister( new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.Level5 );
+				Localizer.gRegister( new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.lpDependOnIndependent );
 		}
 
 

@@ -33,7 +33,7 @@ namespace Devices
 			//
 			InitializeComponent();
 
-		    Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.lpNormal);
+		    Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.lpDependOnIndependent);
 			Icon = IconManagers.oSmall.poProperties;
 		}
 

@@ -30,7 +30,7 @@ namespace Devices
 			//
 			InitializeComponent();
 
-			Localizer.gRegister(new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.NORMAL);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.lpDependOnIndependent);
 			this.Icon = IconManagers.oSmall.poProperties;
 		}
 

@@ -227,7 +227,7 @@ namespace Quabemex
 				treeTopology.SelectedNode = treeTopology.Nodes[0];
 
 			// Registered only after the tree is built; Dispose removes this registration.
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.Normal);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.lpDependOnIndependent);
 		}
 		#endregion
 	}

@@ -41,7 +41,7 @@ namespace Quabemex
 			
 			Icon = Devices.IconManagers.oSmall.poProperties;
 
-			Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.lpNormal);
+			Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.lpDependOnIndependent);
 		}
 
 		#endregion

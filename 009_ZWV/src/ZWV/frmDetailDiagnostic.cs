@@ -387,7 +387,7 @@ namespace ZWV
       // mLocalize writes to every menu item and would fail on a null item.
       mBuildMenu();
 
-      Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.SelfAdjacent);
+      Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
     }
     private bool mbMakeSnapshot()
     {

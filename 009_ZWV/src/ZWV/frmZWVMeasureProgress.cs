@@ -1372,7 +1372,7 @@ namespace ZWV
         // *** Multiple language support ***
         private void mInitializeContainer()
         {
-            Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize), LocalizePriority.lpDisplayOrder);
+            Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize), LocalizePriority.lpDependOnIndependent);
         }
 
         private void mLocalize()

@@ -294,7 +294,7 @@ namespace ZWV
 			mLoadDesktop();
 			
 			// The low priority runs this form's texts after higher-priority localizers.
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize),LocalizePriority.lpLow);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize),LocalizePriority.lpDependOnDependent);
 			
 			tlpDevices=new System.Windows.Forms.ToolTip();
 			tlpDeviceParts=new System.Windows.Forms.ToolTip();

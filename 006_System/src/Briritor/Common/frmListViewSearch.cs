@@ -530,7 +530,7 @@ namespace Briritor.Common
 		#endregion
 
 		private void frmListViewSearch_Load(object sender, System.EventArgs e) {
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpNormal);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
 			// "All columns" is inserted at position 0 here rather than in the constructor so that
 			// it uses the text already localized by mLocalize.
 			cmbSearchArea.Items.Insert(0, new ColumnData(fsAllColumns, ciAllColumnsIndex, false));

@@ -391,7 +391,7 @@ namespace Briritor.Common
 
 			// This registration is undone in Dispose.
 			Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize),
-				Briritor.Data.LocalizePriority.Normal);
+				Briritor.Data.LocalizePriority.lpDependOnIndependent);
 		}
 
 		private void btnOK_Click(object sender, System.EventArgs e)
