@@ -232,7 +232,7 @@ namespace ExConfig
 			// The move event is raised only while the application event flag is set.
 			if(CApplication.pbAppEventBusy)
 			{
-				CAppEventTopologyChange oAppEvent = new CAppEventTopologyChange(EnumTopologyAction.TreeNodeMoved, sTopologyTarget, oPart, sTopologyOrigin);
+				CAppEventTopologyChange oAppEvent = new CAppEventTopologyChange(EnumTopologyAction.atcPartMove, sTopologyTarget, oPart, sTopologyOrigin);
 				CApplication.pevOnAppEvent(oAppEvent);
 			}
 			return oRes;

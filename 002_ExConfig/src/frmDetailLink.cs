@@ -903,7 +903,7 @@ namespace ExConfig
                 // set.
                 if (CApplication.pbAppEventBusy)
                 {
-                    CAppEventTopologyChange oChange = new CAppEventTopologyChange(EnumTopologyAction.taRemoveModuleExThroughDvc, null, oModule, oModule.psLogicalLocation);
+                    CAppEventTopologyChange oChange = new CAppEventTopologyChange(EnumTopologyAction.atcPartMove, null, oModule, oModule.psLogicalLocation);
                     CApplication.pevOnAppEvent(oChange);
                 }
 
@@ -1132,7 +1132,7 @@ namespace ExConfig
                 {
                     // This insert path raises the same removal action constant used by
                     // ddcLink_OnRemoveModule, with the locations in swapped order.
-                    CAppEventTopologyChange oChange = new CAppEventTopologyChange(EnumTopologyAction.taRemoveModuleExThroughDvc, oPart.psLogicalLocation, oPart, null);
+                    CAppEventTopologyChange oChange = new CAppEventTopologyChange(EnumTopologyAction.atcPartMove, oPart.psLogicalLocation, oPart, null);
                     CApplication.pevOnAppEvent(oChange);
                 }
                 oPart.poOwner.gModuleAfterInsert(oPart);

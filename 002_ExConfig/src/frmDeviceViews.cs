@@ -1590,7 +1590,7 @@ namespace ExConfig
                // location, so receivers can still find where the module was. The location is
                // cleared a few lines below.
                CAppEventTopologyChange oChange =
-                  new CAppEventTopologyChange(EnumTopologyAction.raParameterRemove,
+                  new CAppEventTopologyChange(EnumTopologyAction.atcPartMove,
                                               null, oModule, oModule.psLogicalLocation);
                CApplication.pevOnAppEvent(oChange);
             }

@@ -157,14 +157,14 @@ namespace ExConfig
             {
                 // Every selected device is checked before any deletion, so one device that cannot
                 // be deleted cancels the whole batch.
-                if (oDevice.peDeleteTerm == DeleteTerm.No)
+                if (oDevice.peDeleteTerm == DeleteTerm.dtNever)
                 {
                     mMsgWarning(string.Format(fsMsgDeviceCantBeDeleted, oDevice.psName));
                     return;
                 }
-                // A LastOfDevice device may only be removed when it is the last non-ignored device
+                // A dtLast device may only be removed when it is the last non-ignored device
                 // left in the project.
-                if (oDevice.peDeleteTerm == DeleteTerm.LastOfDevice && !mbIsLastDevice(oDevice))
+                if (oDevice.peDeleteTerm == DeleteTerm.dtLast && !mbIsLastDevice(oDevice))
                 {
                     mMsgWarning(string.Format(fsMsgDeviceDeletedLast, oDevice.psName));
                     return;
@@ -533,7 +533,7 @@ namespace ExConfig
             oPart.psLogicalLocation = null;
 
             treeData.Nodes.Remove(treeData.SelectedNode);
-            mCheckInvokeTopologyChanged(EnumTopologyAction.ClearLocationInPart, null, oPart, sLocation);
+            mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, null, oPart, sLocation);
             fofrmDeviceViews.gRefreshParts();
             mUpdateDetailOfSelectedNode();
             mProjectChanged();
@@ -579,7 +579,7 @@ namespace ExConfig
             oPart.poUsedParams.gClearValues();
 
             treeData.Nodes.Remove(treeData.SelectedNode);
-            mCheckInvokeTopologyChanged(EnumTopologyAction.ClearLocationInPart, null, oPart, sLocation);
+            mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, null, oPart, sLocation);
             fofrmDeviceViews.gRefreshParts();
             mUpdateDetailOfSelectedNode();
             mProjectChanged();
@@ -659,7 +659,7 @@ namespace ExConfig
                 fofrmDeviceViews.gRefreshDeviceList();
                 mProjectChanged();
 
-                mCheckInvokeTopologyChanged(EnumTopologyAction.DeleteTopologyItem, sRemoved, null, null);
+                mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyDelete, sRemoved, null, null);
             }
             // The node is removed even when its Tag is not a TopologyItem, for example a folder
             // node.
@@ -893,7 +893,7 @@ namespace ExConfig
             if (!mbCheckActionAccess(EnumActionAccess.aacProjectClose))
                 return false;
 
-            if (!mbCheckInvokeProjectAction(EnumProjectAction.Close, Globals.poProject.psName, Globals.poProject.psFileName, Globals.poProject.psVersion, Globals.poProject.psToolVersion, null))
+            if (!mbCheckInvokeProjectAction(EnumProjectAction.apjProjectBeforeClose, Globals.poProject.psName, Globals.poProject.psFileName, Globals.poProject.psVersion, Globals.poProject.psToolVersion, null))
                 return false;
 
             if (mbAbortDueChangedProject())
@@ -921,7 +921,7 @@ namespace ExConfig
             // psFileName is cleared below.
             oDesk.gWriteString(csDSKProject, csDSKProjectLast, Globals.poProject.psFileName);
 
-            mbCheckInvokeProjectAction(EnumProjectAction.AfterClose, sOldProjectName, Globals.poProject.psFileName, Globals.poProject.psVersion, Globals.poProject.psToolVersion, null);
+            mbCheckInvokeProjectAction(EnumProjectAction.apjProjectAfterClose, sOldProjectName, Globals.poProject.psFileName, Globals.poProject.psVersion, Globals.poProject.psToolVersion, null);
 
             Globals.poProject.psFileName = null;
             mResetChanges();

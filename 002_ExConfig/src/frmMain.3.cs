@@ -333,7 +333,7 @@ namespace ExConfig
 					moGetRootLogicalNode().Expand();
 				}
 
-				mCheckInvokeTopologyChanged(EnumTopologyAction.Add, (oNewNode.Tag as TopologyItem).psGuid, null, null);
+				mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyInsert, (oNewNode.Tag as TopologyItem).psGuid, null, null);
 				fofrmDetailLink.gLocationUpdated(oEditTopology.edtName.Text);
 				mProjectChanged();
 				treeData.SelectedNode = oNewNode;
@@ -437,7 +437,7 @@ namespace ExConfig
 					fofrmDeviceViews.gRefreshDeviceList();
 				}
 
-				mCheckInvokeTopologyChanged(EnumTopologyAction.Edit, (oNode.Tag as TopologyItem).psGuid, null, null);
+				mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyUpdate, (oNode.Tag as TopologyItem).psGuid, null, null);
 				fofrmDetailLink.gLocationUpdated(oEditTopology.edtName.Text);
 				mProjectChanged();
 				treeData.SelectedNode = oNode;

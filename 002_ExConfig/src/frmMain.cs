@@ -48,7 +48,7 @@ namespace ExConfig
                         // index computed above.
                         Globals.poTopology.gChangePositionInLevel(siNewPosition, oNode.Tag as TopologyItem);
                         oDropNode.Parent.Nodes.Insert(siNewPosition, oNode);
-                        mCheckInvokeTopologyChanged(EnumTopologyAction.iSiblingNodePositionChanged, (oDropNode.Parent.Tag as TopologyItem).psGuid, null, null);
+                        mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyPosition, (oDropNode.Parent.Tag as TopologyItem).psGuid, null, null);
                   }
                   else
                         oDropNode.Parent.Nodes.Insert(siNewPosition, oNode);
@@ -67,9 +67,9 @@ namespace ExConfig
                         string sNewLocation = (oDropNode.Parent.Tag as TopologyItem).psGuid;
 
                         if (sOldLocation == sNewLocation)
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iSiblingPartPositionChanged, sOldLocation, null, null);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartPosition, sOldLocation, null, null);
                         else
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iPartMovedInTopology, sNewLocation, oPart, sOldLocation);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, sNewLocation, oPart, sOldLocation);
                   }
 
 
@@ -119,7 +119,7 @@ namespace ExConfig
                               // here.
                               oDropTarget.Parent.Nodes.Insert(oDropTarget.Index, oDraggedNode);
 
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iSiblingNodePositionChanged, (oDropTarget.Parent.Tag as TopologyItem).psGuid, null, null);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyPosition, (oDropTarget.Parent.Tag as TopologyItem).psGuid, null, null);
                               mProjectChanged();
                         }
                         #endregion
@@ -167,10 +167,10 @@ namespace ExConfig
                                           // the event can name both the old and new location.
                                           oPart.psLogicalLocationText = oDraggedNode.Parent.Text;
                                           oPart.psLogicalLocation = sNewLogicalLocation;
-                                          mCheckInvokeTopologyChanged(EnumTopologyAction.iPartMovedInTopology, sNewLogicalLocation, oPart, sOldLocation);
+                                          mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, sNewLogicalLocation, oPart, sOldLocation);
                                     }
                                     else
-                                          mCheckInvokeTopologyChanged(EnumTopologyAction.iSiblingPartPositionChanged, sNewLogicalLocation, oPart, null);
+                                          mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartPosition, sNewLogicalLocation, oPart, null);
                               }
 
 
@@ -211,7 +211,7 @@ namespace ExConfig
                               string sLocation = (oNewNode.Parent.Tag as TopologyItem).psGuid;
                               // There is no previous location to report, so null is passed as the
                               // old location.
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iPartMovedInTopology, sLocation, oPart, null);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, sLocation, oPart, null);
                         }
                         mUpdateDetailOfSelectedNode();
                         mProjectChanged();
@@ -261,7 +261,7 @@ namespace ExConfig
                               // no event.
                               if (sOldLocationGuid == sNewLocationGuid) continue;
                               TreeNode oNewNode = TreeViewUtils.goMovePartInTreeTargetNode(treeData, oDevPart.psLogicalLocation, oDropTarget, oDevPart);
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iPartMovedInTopology, sNewLocationGuid, oDevPart, sOldLocationGuid);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, sNewLocationGuid, oDevPart, sOldLocationGuid);
                         }
 
                         treeData.SelectedNode = oDropTarget;
@@ -557,7 +557,7 @@ namespace ExConfig
                   mClearDeviceLocations();
                   Globals.poGraphPos.Clear();
                   mCreateTopologyTree();
-                  mCheckInvokeTopologyChanged(EnumTopologyAction.iJSLoaded, null, null, null);
+                  mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyTemplate, null, null, null);
 
                   if (Globals.poOptions.pbExpandTopologyAfterOpen) treeData.ExpandAll();
                   fofrmDeviceViews.gDisplayDeviceFromList(fofrmDeviceViews.lvwDevices, Globals.poDevices);

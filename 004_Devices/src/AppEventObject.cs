@@ -9,6 +9,7 @@ namespace Devices
     aevNone,
     aevTopologyChange,
     aevProject,
+    aevHandlerAction,
   }
 
   public enum EnumTopologyAction

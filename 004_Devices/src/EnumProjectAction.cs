@@ -19,6 +19,7 @@ namespace Devices
 		apjProjectBeforeClose,
 		apjProjectAfterClose,
 		apjProjectBeforeSave,
-		apjProjectAfterSave
+		apjProjectAfterSave,
+		apjUserChange
 	}
 }

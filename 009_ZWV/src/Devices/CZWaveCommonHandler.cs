@@ -505,7 +505,7 @@ namespace Devices
         {
             EnumTypeAppEvent eEvent = oEventObject.peAppEvent;
             switch (eEvent) {
-                case EnumTypeAppEvent.evProject:
+                case EnumTypeAppEvent.aevProject:
                     mAppEventProject (oEventObject as CAppEventProject);
                    break;
             }
@@ -529,19 +529,19 @@ namespace Devices
         private void mAppEventProject (CAppEventProject oEvent)
         {
             switch (oEvent.peAction) {
-                case EnumProjectAction.atUserChange:
+                case EnumProjectAction.apjUserChange:
                     oEvent.pbCancel = pbConnected;
                     if (pbConnected) {
                         Messages.gMsgWarning (msGetMsg("lngMsg_ChangeUser"));
                     }
                     break;
-                case EnumProjectAction.atNew:
+                case EnumProjectAction.apjProjectBeforeOpen:
                     oEvent.pbCancel = pbConnected;
                     if (pbConnected) {
                         Messages.gMsgWarning (msGetMsg("lngMsg_NewProjectConnect"));
                     }
                     break;
-                case EnumProjectAction.atClose:
+                case EnumProjectAction.apjProjectBeforeClose:
                     if (pbConnected) {
                         if (oEvent.pbQuit) { // Application wird beendet
                            oEvent.pbCancel = !mbDoActionDisconnect (true);
@@ -560,15 +560,15 @@ namespace Devices
                        }
                     }
                     break;
-                case EnumProjectAction.atPostLoadproject:
+                case EnumProjectAction.apjProjectAfterOpen:
                     mDiagnosticNotChanged (false);
                     break;
-                case EnumProjectAction.atAfterSave:
+                case EnumProjectAction.apjProjectAfterSave:
                     mDiagnosticNotChanged (true);
                     break;
                 // The network id is cleared first. Views, diagnostic devices and the matrix are
                 // then emptied before the matrix is resynced to the empty device list.
-                case EnumProjectAction.atPostClose:
+                case EnumProjectAction.apjProjectAfterClose:
                     CZWVGlobals.poInstance.psNetworkId = null;
                     foDetailDiagnostic.gClearViews ();
                     CZWVGlobals.poDiagDevices.gClear ();
@@ -1178,11 +1178,11 @@ namespace Devices
                 Device oDevice = (Device) item.Tag;
                 oDevice.pbHandlerPerform = true;
                 sList += string.Format("{0}\r", oDevice.psName);
-                if (oDevice.peDeleteTerm == DeleteTerm.cantBeDeleted) {
+                if (oDevice.peDeleteTerm == DeleteTerm.dtNever) {
                     Messages.gMsgWarning (string.Format (msGetMsg ("lngMsg_DeviceCantBeDeleted"), oDevice.psName));
                     return false;
                 }
-                if (oDevice.peDeleteTerm == DeleteTerm.lastRemaining) {
+                if (oDevice.peDeleteTerm == DeleteTerm.dtLast) {
                     if (!mbIsLastDevice (oDevice)) {
                         Messages.gMsgWarning (string.Format (msGetMsg ("lngMsg_DeviceDeleteLast"), oDevice.psName));
                         return false;

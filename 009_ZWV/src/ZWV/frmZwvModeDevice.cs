@@ -1272,7 +1272,7 @@ namespace ZWV
 				// The topology event is raised only while application events are being handled.
 				if (CApplication.pbAppEventBusy)
 				{
-					CAppEventTopologyChange loAppEvent=new CAppEventTopologyChange(EnumTopologyAction.ActionNodeChanged,null,loPart,loPart.psLogicalLocation);
+					CAppEventTopologyChange loAppEvent=new CAppEventTopologyChange(EnumTopologyAction.atcPartMove,null,loPart,loPart.psLogicalLocation);
 					CApplication.pevOnAppEvent(loAppEvent);
 				}
 				
