@@ -491,7 +491,7 @@ namespace ExConfig
                 string sValue;
                 // In dBm mode the measured value is shown; otherwise the strength is shown as a
                 // percentage.
-                if (Globals.poOptions.poDiagnosticOptions.peSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.dsmDbm)
+                if (Globals.poOptions.poDiagnosticOptions.peSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.ssDecibel)
                 {
                     sValue = oItem.pdSignalStrenghtMeasured.ToString();
                 }

@@ -27,7 +27,7 @@ namespace ExConfig
     {
       edtDevice1.Text = oLink.poDevice1.psName;
       edtDevice2.Text = oLink.poDevice2.psName;
-      if (Globals.poOptions.poDiagnosticOptions.peSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.Percentage)
+      if (Globals.poOptions.poDiagnosticOptions.peSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.ssNative)
         edtSignalStrength.Text = string.Format("{0} %", DiagnosticData.poDiagMatrix.goGetItem(oLink.piDevice1, oLink.piDevice2).pdSignalStrenght.ToString());
       else
         edtSignalStrength.Text = DiagnosticData.poDiagMatrix.goGetItem(oLink.piDevice1, oLink.piDevice2).pdSignalStrenghtMeasured.ToString();

@@ -307,7 +307,7 @@ namespace ExConfig
 		protected void mDumpNotUnique(string sDeviceAddress, string sDeviceSystem)
 			{
 				string sInf = string.Format(fsDeviceAddressNotUnique, sDeviceAddress, sDeviceSystem);
-				Globals.poDeviceHandler.pevInformation(sInf, CDeviceHandler.HandlerInfoType.Error);
+				Globals.poDeviceHandler.pevInformation(sInf, CDeviceHandler.HandlerInfoType.hitError);
 			}
 
 		/// <summary>
@@ -380,7 +380,7 @@ namespace ExConfig
 			{
 				string s = string.Format(DeviceList.gsMsgDeviceTypeUnknown, sDeviceType, sDeviceSystem);
 				// notify
-				Globals.poDeviceHandler.pevInformation(s, CDeviceHandler.HandlerInfoType.Error);
+				Globals.poDeviceHandler.pevInformation(s, CDeviceHandler.HandlerInfoType.hitError);
 			}
 
 			// create device
@@ -396,7 +396,7 @@ namespace ExConfig
 			{
 				string s = string.Format(DeviceList.gsMsgDeviceTypeUnknown, sDeviceType, sDeviceSystem);
 				// notify
-				Globals.poDeviceHandler.pevInformation(s, CDeviceHandler.HandlerInfoType.Error);
+				Globals.poDeviceHandler.pevInformation(s, CDeviceHandler.HandlerInfoType.hitError);
 				// notification
 				Messages.MsgWarning(this, s);
 				return;
@@ -489,7 +489,7 @@ namespace ExConfig
 			// call event
 			if (pevOnDeviceAdded!=null) pevOnDeviceAdded(oDevice);
 			if (bCancel)
-				Globals.poDeviceHandler.pevInformation(fsScanningAbort, CDeviceHandler.HandlerInfoType.Normal);
+				Globals.poDeviceHandler.pevInformation(fsScanningAbort, CDeviceHandler.HandlerInfoType.hitInfo);
 			// do event to update screen
 			Application.DoEvents();
 		}
@@ -513,7 +513,7 @@ namespace ExConfig
 
 		private void mDoNotification(CDeviceHandler.HandlerNotificationType eType, string sNotification)
 		{
-			if (eType==CDeviceHandler.HandlerNotificationType.Wait)
+			if (eType==CDeviceHandler.HandlerNotificationType.hntShow)
 			{
 				ffrmNotification.gSetNotification(sNotification);
 				// Makes the notification a child window of this form so it moves with it and stays

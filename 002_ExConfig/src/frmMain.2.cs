@@ -60,7 +60,7 @@ namespace ExConfig
 
                 // A single device without security support aborts the whole action, before the
                 // user is even asked to confirm.
-                if (oDevice.prSecurity.peState == TypeDeviceSecurity.eState.NotSupported)
+                if (oDevice.prSecurity.peState == TypeDeviceSecurity.eState.ssUnsupported)
                 {
                     mMsgWarning(fsMsgDeviceDoesntSupportSecurity);
                     return false;
@@ -84,7 +84,7 @@ namespace ExConfig
                 // Devices that report NotSupported are rejected by the check above, so in practice
                 // every selected device gets flagged. Ignored devices are not filtered out here,
                 // unlike in the check loop.
-                if (oDevice.prSecurity.peState != TypeDeviceSecurity.eState.NotSupported)
+                if (oDevice.prSecurity.peState != TypeDeviceSecurity.eState.ssUnsupported)
                     oDevice.pbHandlerPerform = true;
             }
 

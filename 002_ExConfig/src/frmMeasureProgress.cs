@@ -631,7 +631,7 @@ namespace ExConfig
 			if (fbAborted) return;
 			if (!foThread.Equals(Thread.CurrentThread)) 
 				Invoke(new EventNotification(mDoNotification), new object[]{eType, sNotification});
-			else if (eType == CDeviceHandler.HandlerNotificationType.Sure)
+			else if (eType == CDeviceHandler.HandlerNotificationType.hntShow)
 			{
 				ffrmNotification.gSetNotification(sNotification);
 				Lib.SetParent(ffrmNotification.Handle.ToInt32(), this.Handle.ToInt32());

@@ -43,7 +43,7 @@ namespace Devices {
 	/// only goCreateDevice must be implemented.
 	/// </summary>
 	public abstract class CDeviceHandler : IDisposable {		
-		public enum HandlerInfoType {hitInfo, hitError};
+		public enum HandlerInfoType {hitInfo, hitError, hitWarning};
 		public enum HandlerNotificationType {hntShow, hntHide};
 		/// <summary>
 		/// Callbacks are plain public delegate fields, so raising one while it is null throws;

@@ -242,7 +242,7 @@ namespace Devices.Diagnostic
 					string rs;
 					// Measured strength is shown raw; otherwise the computed strength is shown as
 					// a percentage.
-					if (foDiagOptions.peSignalDisplayMode == eSignalDisplayMode.eStrength)
+					if (foDiagOptions.peSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.ssDecibel)
 					    rs = pdSignalStrenghtMeasured.ToString();
 					else
 					    rs = pdSignalStrenght + "%"; //measured units are %

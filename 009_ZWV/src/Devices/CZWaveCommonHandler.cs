@@ -1286,7 +1286,7 @@ namespace Devices
                 Device oDevice = (Device) item.Tag;
                 if (oDevice.pbIgnore)  continue;
                 
-                if (oDevice.prSecurity.peState == TypeDeviceSecurity.eState.NoS2Support) {
+                if (oDevice.prSecurity.peState == TypeDeviceSecurity.eState.ssUnsupported) {
                     Messages.gMsgWarning (msGetMsg ("lngMsg_DeviceDoesntSupportSecurity"));
                     return false;
                 }

@@ -493,7 +493,7 @@ namespace ZWV
         /// </summary>
         private void mDoNotification(CDeviceHandler.HandlerNotificationType eType, string sNotification)
         {
-            if (eType == CDeviceHandler.HandlerNotificationType.hntRequestDimLights)
+            if (eType == CDeviceHandler.HandlerNotificationType.hntShow)
             {
                 ffrmNotification.gSetNotification(sNotification);
                 Quabemex.Lib.SetParent(ffrmNotification.Handle.ToInt32(), Handle.ToInt32());

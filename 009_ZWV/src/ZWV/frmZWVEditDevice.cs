@@ -746,13 +746,13 @@ namespace ZWV
 			// Security states other than these three leave the picture empty.
 			switch (oDev.prSecurity.peState)
 			{
-				case TypeDeviceSecurity.eState.Unsupported:
+				case TypeDeviceSecurity.eState.ssUnsupported:
 					securityModeIcon = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallUnsupported];
 					break;
-				case TypeDeviceSecurity.eState.Locked:
+				case TypeDeviceSecurity.eState.ssLocked:
 					securityModeIcon = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallLocked];
 					break;
-				case TypeDeviceSecurity.eState.Unlocked:
+				case TypeDeviceSecurity.eState.ssUnlocked:
 					securityModeIcon = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallUnlocked];
 					break;
 			}

@@ -1169,7 +1169,7 @@ namespace ZWV
                 return;
             }
 
-            if (eType == Devices.CDeviceHandler.HandlerNotificationType.ntMessage)
+            if (eType == Devices.CDeviceHandler.HandlerNotificationType.hntShow)
             {
                 this.ffrmNotification.gSetNotification(sNotification);
                 // The notification window is made a child of this dialog, so it is centred over

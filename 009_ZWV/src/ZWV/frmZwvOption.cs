@@ -496,7 +496,7 @@ namespace ZWV {
 		private void mSaveGlobals() {
 			CZWVGlobals oGlob = CZWVGlobals.poInstance;
 			oGlob.pbAutoLockDevice = cbAutoLock.Checked;
-			// meGetSignalDisplayMode always returns dsmDb, so saving through gSave always sets the
+			// meGetSignalDisplayMode always returns ssDecibel, so saving through gSave always sets the
 			// Db mode, whatever radio button is checked.
 			oGlob.poDiagnosticOptions.peSignalDisplayMode = meGetSignalDisplayMode();
 		}
@@ -680,9 +680,9 @@ namespace ZWV {
 			oOpt.pbDisplaySignal = cbDiagDisplaySignal.Checked;
 			oOpt.pbLegendDown = cbDiagXLegendDown.Checked;
 			// Any state other than rbSignalMeasured being checked, including neither button
-			// checked, is saved as dsmDb.
-			if (rbSignalMeasured.Checked) oOpt.peSignalDisplayMode = DiagnosticOptions.SignalDisplayMode.dsmLevel;
-			else oOpt.peSignalDisplayMode = DiagnosticOptions.SignalDisplayMode.dsmDb;
+			// checked, is saved as ssDecibel.
+			if (rbSignalMeasured.Checked) oOpt.peSignalDisplayMode = DiagnosticOptions.SignalDisplayMode.ssNative;
+			else oOpt.peSignalDisplayMode = DiagnosticOptions.SignalDisplayMode.ssDecibel;
 		}
 
 		//__________________________________________________________________________
@@ -721,8 +721,8 @@ namespace ZWV {
 			// Loading reads feSignalDisplayMode while mSaveAdv writes peSignalDisplayMode, so the
 			// radio buttons reflect whatever feSignalDisplayMode holds. If it matches neither
 			// mode, both radio buttons end up unchecked.
-			rbSignalMeasured.Checked = (oOpt.feSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.dsmLevel);
-			rbSignalMeasuredDb.Checked = (oOpt.feSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.dsmDb);
+			rbSignalMeasured.Checked = (oOpt.feSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.ssNative);
+			rbSignalMeasuredDb.Checked = (oOpt.feSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.ssDecibel);
 
 			// The designer wires the checkbox to cbDiagDisplaySignal_CheckedChanged_1, which
 			// enables the radio buttons. This overload only re-enables OK, so loading always
@@ -797,7 +797,7 @@ namespace ZWV {
 			cbDiagDisplayQuality.Checked = false;
 			cbDiagDisplayQualityNrLegend.Checked = false;
 			cbDiagXLegendDown.Checked = false;
-			mSetSignalDisplayMode(DiagnosticOptions.SignalDisplayMode.dsmDb);
+			mSetSignalDisplayMode(DiagnosticOptions.SignalDisplayMode.ssDecibel);
 		}
 
 		//__________________________________________________________________________
@@ -808,7 +808,7 @@ namespace ZWV {
 		//__________________________________________________________________________
 
 		private DiagnosticOptions.SignalDisplayMode meGetSignalDisplayMode() {
-			return DiagnosticOptions.SignalDisplayMode.dsmDb;
+			return DiagnosticOptions.SignalDisplayMode.ssDecibel;
 		}
 
 		//__________________________________________________________________________
