@@ -90,7 +90,7 @@ namespace ExConfig
 	/// Default transparency used when inactive devices are drawn as transparent.
 	/// </summary>
 	public const int ciGrayedDeviceTransparency = 45;	// neaktivni zarizeni se zobrazuje jako pruhledne
-	public const eDrawText ceDrawText = eDrawText.dtAll;
+	public const eDrawText ceDrawText = eDrawText.dwtTypeName | eDrawText.dwtPartName | eDrawText.dwtPartLocation;
 
 	public const frmOption.EnumLinkWidth ceLinkWidth = frmOption.EnumLinkWidth.elwStandard;
 	public const bool cbShowFunctionNameAboveLink = true;

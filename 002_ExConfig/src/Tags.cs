@@ -31,16 +31,16 @@ namespace ExConfig
         static private Quabemex.TagPreprocessor.eProcessTagResult gePreprocesRepeaterTag(string sTag, string sParam, int iIndex, ref object o)
         {
             // Each repeated part tag picks element iIndex of the list. Running past the end
-            // returns orMissing, which marks the end of the repetition.
+            // returns ptEOF, which marks the end of the repetition.
             if (sParam==csRepeatedParts)
             {
                 if ((o is DeviceList)
                     && (iIndex < ((DeviceList)o).Count))
                 {
                     o = ((DeviceList)o)[iIndex];
-                    return Quabemex.TagPreprocessor.eProcessTagResult.nlRecognised;
+                    return Quabemex.TagPreprocessor.eProcessTagResult.ptOK;
                 }
-                else return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+                else return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
             }
             else if (sParam == csRepeatedDevices)
             {
@@ -56,16 +56,16 @@ namespace ExConfig
                     oDev.Add(dev);
                 }
                 o = oDev;
-                return Quabemex.TagPreprocessor.eProcessTagResult.nlRecognised;
+                return Quabemex.TagPreprocessor.eProcessTagResult.ptOK;
             }
             else if (sParam == csRepeatedLinks)
             {
                 // Links are repeated straight from the global controller. Element tags are then
                 // indexed against giCount().
                 o = Globals.poLinkControler;
-                return Quabemex.TagPreprocessor.eProcessTagResult.nlRecognised;
+                return Quabemex.TagPreprocessor.eProcessTagResult.ptOK;
             }
-            else return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+            else return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
         } //gePreprocessRepeaterTag
 
         //******************************************************************
@@ -170,7 +170,7 @@ namespace ExConfig
                     rindex = 0;
                     oDevicePart = null;
                     if (oDevice == null)
-                        return Quabemex.TagPreprocessor.eProcessTagResult.nlNotRecognised;
+                        return Quabemex.TagPreprocessor.eProcessTagResult.ptUnknown;
 
                     // iIndex counts only the parts that pass both filters, so hidden parts do not
                     // leave gaps in the numbering.
@@ -193,10 +193,10 @@ namespace ExConfig
                         }
                         rindex++;
                     } //in
-                    // An index past the last visible part returns orMissing, which ends the
+                    // An index past the last visible part returns ptEOF, which ends the
                     // repetition.
                     if (oDevicePart == null)
-                        return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+                        return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
 
                 }
                 else if (sTag.StartsWith("[%device."))
@@ -204,7 +204,7 @@ namespace ExConfig
                     if ((oDevList != null) && (iIndex < oDevList.Count))
                         oDevice = oDevList[iIndex]; //в списке приборов
                     else
-                        return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+                        return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
 
                 }
                 else if (sTag.StartsWith("[%link."))
@@ -212,11 +212,11 @@ namespace ExConfig
                     if ((oLinkControler != null) && (iIndex < oLinkControler.giCount()))
                         oLink = oLinkControler[iIndex]; //в списке связей
                     else
-                        return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+                        return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
                 }
 
                 else
-                    return Quabemex.TagPreprocessor.eProcessTagResult.nlNotRecognised;
+                    return Quabemex.TagPreprocessor.eProcessTagResult.ptUnknown;
             } //если индекс
 
 
@@ -385,11 +385,11 @@ namespace ExConfig
                     break;
                 
                 default:
-                    return Quabemex.TagPreprocessor.eProcessTagResult.nlNotRecognised;
+                    return Quabemex.TagPreprocessor.eProcessTagResult.ptUnknown;
                     
             } //switch
 
-            return Quabemex.TagPreprocessor.eProcessTagResult.nlRecognised;
+            return Quabemex.TagPreprocessor.eProcessTagResult.ptOK;
         } //gePreprocessTag
 
         //********************************************************************

@@ -186,7 +186,7 @@ namespace ExConfig
             int iEndBrushColorFBlocks = oDesktop.giReadInteger(csLinkStyleSection, csEndLinkColorKeyFBlocks, -9001638);
             bool bAsTranspartent = oDesktop.gbReadBoolean(csLinkStyleSection, csGreyedDeviceAsTransparent, true);
             int iTransparency = oDesktop.giReadInteger(csLinkStyleSection, csGreyedDeviceTransparency, 45);
-            DiagramOptions.peDrawText = (eDrawText)oDesktop.giReadInteger(csLinkStyleSection, csDrawText, (int)eDrawText.dtLongLogicalAddress);
+            DiagramOptions.peDrawText = (eDrawText)oDesktop.giReadInteger(csLinkStyleSection, csDrawText, (int)eDrawText.dwtPartLocation);
             // The width is stored as the enum name string. A missing entry falls back to the
             // standard width, while an unknown name makes Enum.Parse throw.
             string sLinkWidth = oDesktop.gsReadString(csLinkStyleSection, csLinkWidth, null);
@@ -673,7 +673,7 @@ namespace ExConfig
 
         protected void mMsgWarning(string sMessage)
         {
-            CApplication.poApp.geMessageBox(EnumMessageBox.mbOk, sMessage);
+            CApplication.poApp.geMessageBox(EnumMessageBox.mgbWarning, sMessage);
         }
 
         public void gLocationUpdated(string sText)
@@ -775,7 +775,7 @@ namespace ExConfig
                 if (!bOk)
                 {
                     string sMessage = string.Format(fsMsgAlreadyConfiguredSrcPart, FunctionDefs.goFindById(sLinkedFuncId).psName);
-                    CApplication.poApp.geMessageBox(EnumMessageBox.mbOk, sMessage);
+                    CApplication.poApp.geMessageBox(EnumMessageBox.mgbWarning, sMessage);
                     return false;
                 }
             }

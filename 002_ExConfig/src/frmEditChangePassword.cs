@@ -62,7 +62,7 @@ namespace ExConfig
 			sOldPsw = edtOldPassword.Text.Trim();
 			if (sOldPsw == "")
 			{
-				Devices.CApplication.poApp.geMessageBox(Devices.EnumMessageBox.Warning, lblOldPassword.Text);
+				Devices.CApplication.poApp.geMessageBox(Devices.EnumMessageBox.mgbEmptyField, lblOldPassword.Text);
 				edtOldPassword.Focus();
 				bRet = false;
 				return bRet;
@@ -71,7 +71,7 @@ namespace ExConfig
 			sNewPsw = edtNewPassword.Text.Trim();
 			if (sNewPsw == "")
 			{
-				Devices.CApplication.poApp.geMessageBox(Devices.EnumMessageBox.Warning, lblNewPassword.Text);
+				Devices.CApplication.poApp.geMessageBox(Devices.EnumMessageBox.mgbEmptyField, lblNewPassword.Text);
 				edtNewPassword.Focus();
 				bRet = false;
 				return bRet;
@@ -113,7 +113,7 @@ namespace ExConfig
 					try
 					{
 						Briritor.Data.ZipHandler.gSave(poXml.OuterXml, Briritor.Data.CInstallationDir.psExePath + "SYS\\access.sys");
-						Devices.CApplication.poApp.geMessageBox(Devices.EnumMessageBox.Info, string.Format(Briritor.Data.Localizer.gsText(104, 107), fsUser));
+						Devices.CApplication.poApp.geMessageBox(Devices.EnumMessageBox.mgbInformation, string.Format(Briritor.Data.Localizer.gsText(104, 107), fsUser));
 						bRet = true;
 					}
 					catch (System.Exception ex)

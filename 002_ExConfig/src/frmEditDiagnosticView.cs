@@ -489,7 +489,7 @@ namespace ExConfig
 			if (foView==null)
 				return null;
 
-			if (foView.peType==DiagnosticViewType.dvtDevicesXDevices)
+			if (foView.peType==DiagnosticViewType.dvtDevDev)
 				return foView.poDevices;
 			else
 			{
@@ -525,7 +525,7 @@ namespace ExConfig
 			fiViewTypeSA=cmbViewTypes.Items.Add(fsViewTypeSA);
 			fiViewTypeDD=cmbViewTypes.Items.Add(fsViewTypeDD);
 			
-			if (oType==DiagnosticViewType.dvtDevicesXDevices)
+			if (oType==DiagnosticViewType.dvtDevDev)
 				cmbViewTypes.SelectedIndex=fiViewTypeDD;
 			else
 				cmbViewTypes.SelectedIndex=fiViewTypeSA;

@@ -646,7 +646,7 @@ namespace ExConfig
             {
                 oParam.pbActive = true;
 
-                if (oParam.peFunctionBind  != DeviceParamFunctionBind.IS_OUT_OR_IN) continue;
+                if (oParam.peFunctionBind  != DeviceParamFunctionBind.fbShow) continue;
 
                 oParam.pbActive = (oParam.psOutFunction == oFunc.psId || oParam.psInFunction == oFunc.psId);
 

@@ -33,7 +33,7 @@ namespace ExConfig
       string sPassword = edtNewPassword.Text.Trim();
       if (sPassword == "")
       {
-        CApplication.poApp.geMessageBox(EnumMessageBox.Warning, lblNewPassword.Text);
+        CApplication.poApp.geMessageBox(EnumMessageBox.mgbEmptyField, lblNewPassword.Text);
         edtNewPassword.Focus();
         return false;
       }
@@ -64,7 +64,7 @@ namespace ExConfig
           try
           {
             ZipHandler.gSave(xmlFile.OuterXml, CInstallationDir.psExePath + @"SYS\access.sys");
-            CApplication.poApp.geMessageBox(EnumMessageBox.Information, string.Format(Localizer.gsText(104, 107), fsUser));
+            CApplication.poApp.geMessageBox(EnumMessageBox.mgbInformation, string.Format(Localizer.gsText(104, 107), fsUser));
             return true;
           }
           catch(Exception ex)

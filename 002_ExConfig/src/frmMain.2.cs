@@ -233,7 +233,7 @@ namespace ExConfig
             // program every device whose pbUpdateNeeded is set. The same flag selects the event
             // for both the before and after notifications.
             bool advanceMode = oDeviceList != null;
-            mInvokeEvent(advanceMode ? DeviceEvent.goAdvance : DeviceEvent.goParameterDownload, DeviceEventType.BeforeAction);
+            mInvokeEvent(advanceMode ? DeviceEvent.dePrototypeNetProgramSelected : DeviceEvent.dePrototypeNetProgram, DeviceEventType.detBefore);
 
             // Every device in the project is assigned here, so stale pbHandlerPerform values from
             // a previous run cannot leak into this programming pass.
@@ -254,7 +254,7 @@ namespace ExConfig
             gRefreshDeviceList();
             // The after-action event must use the same DeviceEvent as the before-action event so
             // listeners see a matching pair.
-            mInvokeEvent(advanceMode ? DeviceEvent.goAdvance : DeviceEvent.goParameterDownload, DeviceEventType.AfterAction); 
+            mInvokeEvent(advanceMode ? DeviceEvent.dePrototypeNetProgramSelected : DeviceEvent.dePrototypeNetProgram, DeviceEventType.detAfter); 
 
             mbProjectSave(false, null);			
         }

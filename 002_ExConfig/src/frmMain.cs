@@ -995,13 +995,13 @@ namespace ExConfig
 
             private void mMsgWarning(string sMsg)
             {
-                  CApplication.poApp.geMessageBox(EnumMessageBox.iMsgOK,sMsg);
+                  CApplication.poApp.geMessageBox(EnumMessageBox.mgbWarning,sMsg);
             }
 
             private bool mbMsgYN(string sMsg)
             {
-                  EnumMessageResult eResult = CApplication.poApp.geMessageBox(EnumMessageBox.iMsgOKCancel, sMsg);
-                  return (eResult == EnumMessageResult.iOK);
+                  EnumMessageResult eResult = CApplication.poApp.geMessageBox(EnumMessageBox.mgbQuestionYesNo, sMsg);
+                  return (eResult == EnumMessageResult.mgrYes);
             }
 
             #endregion

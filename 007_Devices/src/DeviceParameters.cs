@@ -1128,7 +1128,7 @@ namespace Devices
             }
             catch
             {
-                CApplication.poApp.geMessageBox(EnumMessageBox.mbaString, sCaption);
+                CApplication.poApp.geMessageBox(EnumMessageBox.mgbNotValidField, sCaption);
                 if (oEdit.CanFocus) oEdit.Focus();
                 return false;
             }
@@ -1138,7 +1138,7 @@ namespace Devices
                 // arguments are the caption, min and max.
                 string sMsg = Localizer.gsText(1000, 188);
                 // Bounds are inclusive, as in DeviceParamInt.gbCheckValue.
-                CApplication.poApp.geMessageBox(EnumMessageBox.mbaOutOfRange, string.Format(sMsg, sCaption, iMin, iMax));
+                CApplication.poApp.geMessageBox(EnumMessageBox.mgbWarning, string.Format(sMsg, sCaption, iMin, iMax));
                 if (oEdit.CanFocus) oEdit.Focus();
                 return false;
             }

@@ -1174,7 +1174,7 @@ namespace Devices.Central
 			int iIndex = lvi.Length;
 			// Normal programs get 9 rows plus a weekday row; other types get 9 rows plus 12 month
 			// rows, which is 21.
-			if (feProgramType == ProgramTypes.ptNormal)
+			if (feProgramType == ProgramTypes.ptDefault)
 				lvi = (System.Windows.Forms.ListViewItem[])Lib.gaResizeArray(lvi, iIndex + 9 + 1);
 			else
 				lvi = (System.Windows.Forms.ListViewItem[])Lib.gaResizeArray(lvi, iIndex + 21);
@@ -1188,7 +1188,7 @@ namespace Devices.Central
 			lvi[iIndex+6] = moGenerateListViewItem(fsLabelTime2, foTimer2.psTime);
 			lvi[iIndex+7] = moGenerateListViewItem(fsLabelTime1Enable, foTimer1.pbEnable.ToString());
 			lvi[iIndex+8] = moGenerateListViewItem(fsLabelTime2Enable, foTimer2.pbEnable.ToString());
-			if (feProgramType == ProgramTypes.ptNormal)
+			if (feProgramType == ProgramTypes.ptDefault)
 			{
 				lvi[iIndex+9] = moGenerateListViewItem(fsLabelWeekdays, fsWeekdays);
 			}
@@ -1274,7 +1274,7 @@ namespace Devices.Central
 			}
 			// Normal programs keep the first timer's weekdays as text; the other types read days
 			// for all 12 months instead.
-			if (feProgramType == ProgramTypes.ptNormal)
+			if (feProgramType == ProgramTypes.ptDefault)
 				fsWeekdays = foTimer1.gsWeekDaysToString();
 			else
 				mSetYearDays(progDP);

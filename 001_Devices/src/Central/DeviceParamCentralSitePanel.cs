@@ -61,16 +61,16 @@ namespace Devices.Central {
     public void gFillValuesByMode(int iMode) {
       ArrayList fsRefreshList = null;
       switch (iMode) {
-        case DeviceParamCentralSite.ciModeRoom:
+        case DeviceParamCentralSite.ciModeRooms:
           fsRefreshList = oRooms;
           break;
         case DeviceParamCentralSite.ciModeFloor:
           fsRefreshList = oFloors;
           break;
-        case DeviceParamCentralSite.ciModeGroup:
+        case DeviceParamCentralSite.ciModeGroups:
           fsRefreshList = oGroups;
           break;
-        case DeviceParamCentralSite.ciModeProgram:
+        case DeviceParamCentralSite.ciModePrograms:
           fsRefreshList = oPrograms;
           break;
       }

@@ -204,7 +204,7 @@ namespace Devices
             TreeView  tvwGroups      = oParams[0] as TreeView;
             TabControl tabControl    = oParams[1] as TabControl;
             switch (eOps) {
-                case EnumAddOnOps.aoInit:
+                case EnumAddOnOps.aooInit:
                     foZwvOption = new frmZwvOption ();
                     Button btnOk = oParams[2] as Button;
                     foZwvOption.gSetButtonOK (btnOk);
@@ -218,18 +218,18 @@ namespace Devices
                        tvwGroups.Nodes.Add (foZwvOption.tabAdvanced.Text).Tag = foZwvOption.tabAdvanced;
                     }
                     break;
-                case EnumAddOnOps.aoDone:
+                case EnumAddOnOps.aooDone:
                     foZwvOption.Dispose ();
                     foZwvOption = null;
                     break;
-                case EnumAddOnOps.aoCheckValues:
+                case EnumAddOnOps.aooCheck:
                     return foZwvOption.gbCheckValues (tvwGroups);
-                case EnumAddOnOps.aoSave:
+                case EnumAddOnOps.aooSave:
                     foZwvOption.gSave();
                     CZWVGlobals.poInstance.gSaveDesktop (CApplication.poApp.poActiveDesktop);
                     poDetailDiagnostic.gInvalidate();
                     break;
-                case EnumAddOnOps.aoResetDefaults:
+                case EnumAddOnOps.aooDefault:
                     foZwvOption.gSetDefaultValues();
                     break;
                 default:
@@ -1124,12 +1124,12 @@ namespace Devices
                 return false;
             // Pre- and post-action events are raised only while the application event dispatcher
             // is busy (see mbInvokeHandlerAction). Their cancel results are ignored here.
-            mbInvokeHandlerAction (EnumHandlerAction.haPreAction, csActProgram, base.poHandlerData.pbCraved);
+            mbInvokeHandlerAction (EnumHandlerAction.ahaHandlerActionBefore, csActProgram, base.poHandlerData.pbCraved);
             using (frmZWVHandler form = new frmZWVHandler(CHandlerAction.hmUpdate)) {
                 form.gbShowDialog();
             }
             gRefreshDeviceList();
-            mbInvokeHandlerAction (EnumHandlerAction.haPostAction, csActProgram, base.poHandlerData.pbCraved);
+            mbInvokeHandlerAction (EnumHandlerAction.ahaHandlerActionAfter, csActProgram, base.poHandlerData.pbCraved);
             CApplication.poApp.gbProjectSave (null);
 
             return true;

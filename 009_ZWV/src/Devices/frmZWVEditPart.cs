@@ -665,8 +665,8 @@ namespace Devices
 			// and only when they match a non-null function id. Passing null for one side disables
 			// that side of the match.
 			foreach (DeviceParam oParam in foPart.poUsedParams)
-				if ((oParam.peFunctionBind == DeviceParamFunctionBind.InAndOut) ||
-					(oParam.peFunctionBind == DeviceParamFunctionBind.OutOnly))
+				if ((oParam.peFunctionBind == DeviceParamFunctionBind.fbShow) ||
+					(oParam.peFunctionBind == DeviceParamFunctionBind.fbFix))
 					if (oParam.pbActive)
 						if (((oParam.psInFunction == sInFunc) && (sInFunc != null)) ||
 							((oParam.psOutFunction == sOutFunc) && (sOutFunc != null)))

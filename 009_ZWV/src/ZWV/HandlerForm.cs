@@ -475,7 +475,7 @@ namespace ZWV
             // Each message is shown in the dialog and also logged. Errors are logged as errors,
             // and everything else, warnings included, as information.
             Lib.gAppendFormatedTextToRichText(edtProgressInfo, sInformation);
-            CApplication.poApp.gLog("ZWV - " + sInformation, (hit == CDeviceHandler.HandlerInfoType.hitError) ? EnumLogType.lgtError : EnumLogType.lgtInformation);
+            CApplication.poApp.gLog("ZWV - " + sInformation, (hit == CDeviceHandler.HandlerInfoType.hitError) ? EnumLogType.lgtError : EnumLogType.lgtInfo);
             Application.DoEvents();
         }
 

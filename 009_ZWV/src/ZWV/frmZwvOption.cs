@@ -519,7 +519,7 @@ namespace ZWV {
 
 		protected void mMsgWarning(string sMessage)
 		{
-			CApplication.poApp.geMessageBox(EnumMessageBox.msgbBeep, sMessage);
+			CApplication.poApp.geMessageBox(EnumMessageBox.mgbWarning, sMessage);
 		}
 
 		//__________________________________________________________________________
