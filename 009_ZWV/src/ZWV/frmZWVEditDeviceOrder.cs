@@ -233,12 +233,12 @@ namespace ZWV
 		{
 			// If no previous search can be repeated, the search dialog opens instead.
 			if(!frmListViewSearch.gbCanSearch(lvwDevices))miSearching_Click(null,null);
-			else frmListViewSearch.gbSearch("",lvwDevices,null,SearchDirection.down,false);
+			else frmListViewSearch.gbSearch("",lvwDevices,null,SearchDirection.sdForward,false);
 		}
 		private void miSearchingPrevious_Click(object sender, System.EventArgs e)
 		{
 			if(!frmListViewSearch.gbCanSearch(lvwDevices))miSearching_Click(null,null);
-			else frmListViewSearch.gbSearch("",lvwDevices,null,SearchDirection.up,false);
+			else frmListViewSearch.gbSearch("",lvwDevices,null,SearchDirection.sdBackward,false);
 		}
 		private void lvwDevices_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
 		{

@@ -1672,7 +1672,7 @@ namespace ZWV
 			if (!frmListViewSearch.gbCanSearch(lvwDeviceParts))
 				miPartsSearching_Click(null,null);
 			else
-                frmListViewSearch.gbSearch("",lvwDeviceParts,null,SearchDirection.Down,false);
+                frmListViewSearch.gbSearch("",lvwDeviceParts,null,SearchDirection.sdForward,false);
 		}
 
 		private void miPartsSearchingPrevious_Click(object sender, System.EventArgs e)
@@ -1681,7 +1681,7 @@ namespace ZWV
 				miPartsSearching_Click(null,null);
 			else
 			{
-				frmListViewSearch.gbSearch("",lvwDeviceParts,null,SearchDirection.Up,false);
+				frmListViewSearch.gbSearch("",lvwDeviceParts,null,SearchDirection.sdBackward,false);
 			}
 		}
 		private void miDeviceSearching_Click(object sender, System.EventArgs e)
@@ -1698,7 +1698,7 @@ namespace ZWV
 			if (!frmListViewSearch.gbCanSearch(moActiveList()))
 				miDeviceSearching_Click(null,null);
 			else
-				Briritor.Common.frmListViewSearch.gbSearch("",moActiveList(),null,SearchDirection.Down,false);
+				Briritor.Common.frmListViewSearch.gbSearch("",moActiveList(),null,SearchDirection.sdForward,false);
 		}
 
 		private void miDeviceSearchingPrevious_Click(object sender, System.EventArgs e)
@@ -1707,7 +1707,7 @@ namespace ZWV
 				miDeviceSearching_Click(null,null);
 			else
 			{
-				Briritor.Common.frmListViewSearch.gbSearch("",moActiveList(),null,SearchDirection.Up,false);
+				Briritor.Common.frmListViewSearch.gbSearch("",moActiveList(),null,SearchDirection.sdBackward,false);
 			}
 		}
 		
