@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections;  
 
-using Parameters;
 
 public class DeviceParamMHPanel : GroupBox {
     public static string psMHEnable = "Enable M@H";

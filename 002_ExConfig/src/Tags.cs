@@ -5,15 +5,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
-using Quabemex.WinControls.DataGrid;
 
 using Quabemex;
 
-using Briritor.GUI;
 using Briritor.Data;
 using Devices;
-using ZWaveLib;
-using Devices.ModbusMaster;
 using Devices.Diagnostic;
 
 namespace ExConfig

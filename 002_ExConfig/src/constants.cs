@@ -1,6 +1,5 @@
 using System;
 using e=System.Enum;
-using ZWave;
 
 namespace ExConfig
 {

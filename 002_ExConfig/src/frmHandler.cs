@@ -7,9 +7,7 @@ using System.Windows.Forms;
 
 using Quabemex;
 using Briritor.Data;
-using GExplorer;
 using Devices;
-using Routines;
 
 namespace ExConfig
 {

@@ -11,12 +11,8 @@ using AxSHDocVw;
 using Briritor.Data;
 using Quabemex;
 using Quabemex.Components;
-using Quabemex.Components.LinkConfigComponents;
 using Devices;
 using Devices.Diagnostic;
-using Devices.Views;
-using ZWave.DeviceClasses.ControllerSetup;
-using Message = ZWave.Xml.Application.Message;
 
 namespace ExConfig
 {

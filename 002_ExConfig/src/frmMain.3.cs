@@ -3,12 +3,9 @@ using System.IO.Ports;
 using System.Security.Permissions;
 using System.Windows.Forms;
 using Briritor.Data;
-using Briritor.UI;
-using Briritor.Storage;
 using Devices;
 using Quabemex;
 using Quabemex.Components;
-using Quabemex.Security.Cryptography;
 
 using FBrwsr = AxSHDocVw.AxWebBrowser;
 

@@ -9,7 +9,6 @@ namespace ExConfig
 
       using Devices;
       using Quabemex;
-      using Quabemex.Data.XmlTopologies;
 
       using Devices.Diagnostic;
 

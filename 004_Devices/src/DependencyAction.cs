@@ -1,6 +1,5 @@
 using Quabemex;
 using Briritor.Data;
-using Briritor.Eval;
 
 
 

@@ -8,11 +8,7 @@ using System.IO;
 using System.Xml;
 using Briritor;
 using Briritor.Data;
-using Briritor.Devices;
-using Briritor.Devices.Drivers;
-using Briritor.Drawing;
 using Quabemex;
-using Quabemex.LIB.Structs;
 
 #endregion
 

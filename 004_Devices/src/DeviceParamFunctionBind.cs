@@ -1,8 +1,5 @@
 using Briritor.Data;
 using Quabemex;
-using Briritor.Eval;
-using Devices.Visual;
-using Devices.Setup;
 
 namespace Devices
 {

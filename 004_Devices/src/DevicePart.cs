@@ -4,9 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
 using Briritor.Data;
-using Briritor.Types;
-using Briritor.Data.Forms;
-using LibDB;
 
 using Quabemex;
 

@@ -2,10 +2,6 @@ using System.Xml.Xsl;
 using System.Windows.Forms;
 using Quabemex;
 using Briritor.Data;
-using Briritor.Runtime.Application;
-using DBAccess;
-using Devices.Visual;
-using DateLib;
 
 namespace Devices
 {

@@ -5,7 +5,6 @@ namespace Devices.Diagnostic
 	using System.Xml;
 	using Briritor.Data;
 	using Quabemex;
-	using CooperativeLinking;
 
 	/// <summary>
 	/// Square matrix of link items between diagnostic devices, indexed by device position, plus

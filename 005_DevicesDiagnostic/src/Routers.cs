@@ -3,7 +3,6 @@ namespace Devices.Diagnostic
 	using System.Drawing;
 	using Devices;
 	using Quabemex;
-	using CooperativeLinking;
 
 	/// <summary>
 	/// Provides element for diagnostic way.

@@ -5,7 +5,6 @@ using System.Xml;
 using System.Windows.Forms;
 
 using Briritor.Data;
-using Briritor.Data.Html;
 using Quabemex;
 
 namespace Devices

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Briritor.Data;
-using Briritor.Data.Html;
 using Quabemex;
 
 namespace Devices

@@ -3,7 +3,6 @@ using Briritor;
 using System.Windows.Forms;
 using System.Xml;
 using Quabemex;
-using Briritor.Data.Base;
 using Briritor.Data;
 
 namespace Devices

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Xml;
 using Quabemex;
-using Briritor.Data.Base;
 
 namespace Devices
 {

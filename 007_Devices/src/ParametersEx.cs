@@ -3,21 +3,11 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Xml;
 using System.ComponentModel;
-using CLibMessages;
 
 using Briritor;
-using Briritor.Lib;
 using Briritor.Data;
-using Briritor.Data.MDControls;
-using Briritor.Data.Database;
-using Briritor.Data.Security;
-using Briritor.Data.MDNavigator;
-using Briritor.Data.MDGrid;
 
 using Quabemex;
-using Quabemex.Lib;
-using Quabemex.dlgStdForm;
-using Quabemex.frmPreview;
 
 
 namespace Devices

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Parameters;
 using Quabemex;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Management;

@@ -1,4 +1,3 @@
-using Quabemex.Devices.Param;
 
 #region usings
 
@@ -7,8 +6,6 @@ using System.Windows.Forms;
 using Quabemex;
 using System;
 using Briritor.Data;
-using Quabemex.Common.Param;
-using Briritor.Data.NodeView;
 
 #endregion
 

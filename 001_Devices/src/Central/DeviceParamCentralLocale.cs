@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Xml;
 using Briritor.Data;
 using Quabemex;
-using Quabemex.Common.Param;
-using Quabemex.Devices.Param;
 
 namespace Devices.Central {
   /// <summary>

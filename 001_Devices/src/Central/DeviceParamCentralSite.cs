@@ -3,7 +3,6 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Xml;
 using Quabemex;
-using QuabemexGUI;
 
 
 namespace Devices.Central

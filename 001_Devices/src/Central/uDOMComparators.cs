@@ -4,7 +4,6 @@ using System.Collections;
 using System.Xml;
 
 using FWrapperLib;
-using Parameters;
 using Quabemex;
 using Briritor.Data;
 

@@ -4,12 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Briritor.Data;
-using Briritor.UDK;
-using Quabemex.Classes;
 using Quabemex;
-using ZWrapper.ZDongle;
-using ZWrapper.ZConstants;
-using ZWrapper.ZWaveTransport;
 
 #endregion
 

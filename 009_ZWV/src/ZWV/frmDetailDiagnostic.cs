@@ -8,9 +8,7 @@ using Quabemex.Components;
 using Devices.Diagnostic;
 using Devices;
 using Briritor.Data;
-using PCComm;
 using System.Xml;
-using ZWavePC;
 
 namespace ZWV
 {

@@ -5,7 +5,6 @@ namespace ZWV
 	using System.Drawing;
 	using System.Windows.Forms;
 
-	using Quabemex.Common;
 	using Quabemex.Components;
 
 	using Briritor.Data;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Quabemex.Common;
 
 using Briritor.Data;
 using Briritor.Common;

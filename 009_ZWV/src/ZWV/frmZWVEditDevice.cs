@@ -8,9 +8,6 @@ using System.Timers;
 using System.Management;
 using System.Windows.Forms;
 using Devices;
-using Quabemex.Lib;
-using Quabemex.Lib.Collections;
-using ManagedWrapper; 
 
 namespace ZWV
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Quabemex;
 
 using Briritor.Data;
-using Briritor.Common.Security;
 
 namespace Briritor.Common
 {

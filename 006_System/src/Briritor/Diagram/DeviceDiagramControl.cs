@@ -8,7 +8,7 @@ using System.Threading;
 
 using Quabemex.Components;
 using Briritor.Data;
-using Briritor.Devices;
+using Devices;
 
 namespace Briritor.Diagram
 {
@@ -466,7 +466,7 @@ namespace Briritor.Diagram
 			miFurtherMenu.MenuItems.Clear();
 			IconMenuItem oItem;
 
-			foreach(CGenericType e in Briritor.Devices.GenericPackDefs.poGenericTypes)
+			foreach(CGenericType e in Devices.GenericPackDefs.poGenericTypes)
 			{
 				if (!e.pbFixedMenu) continue;
 
