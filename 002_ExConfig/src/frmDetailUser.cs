@@ -131,7 +131,7 @@ namespace ExConfig
 		{
 			// The sorter must be set before loading so items are ordered by ColumnSorter as they
 			// are added.
-			lvwUsers.ListViewItemSorter = new ColumnSorter();
+			lvwUsers.ListViewItemSorter = new CColumnSorter();
 
 			mLoadUsers();
 			mBuildMenu();
@@ -581,11 +581,11 @@ namespace ExConfig
 		private void lvwUsers_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
 		{
 			// columns --> ColumnClick
-			if (((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Count > 0
-				&& (((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns[0] as ColumnData).piIndex == e.Column)
+			if (((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Count > 0
+				&& (((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns[0] as ColumnData).piIndex == e.Column)
 			{
 				// We sorted with this column already, and the sort will be reverse with reverse this column's ordering //
-				(((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns[0] as ColumnData).gReverseSorting();
+				(((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns[0] as ColumnData).gReverseSorting();
 				lvwUsers.Sort();
 			}
 			else
@@ -593,8 +593,8 @@ namespace ExConfig
 				// sorting happens the first time //
 				ColumnData oCol = new ColumnData((string)lvwUsers.Columns[e.Column].Text, e.Column, true);
  
-				((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Clear();
-				((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Add(oCol);
+				((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Clear();
+				((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Add(oCol);
  				
 				lvwUsers.Sort();
 			}

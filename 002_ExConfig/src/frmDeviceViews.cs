@@ -381,8 +381,8 @@ namespace ExConfig
       #region Initialisation
       private void mInitializeContainer()
       {
-         lvwDeviceParts.ListViewItemSorter = new ColumnSorter();
-         lvwDevices.ListViewItemSorter = new ColumnSorter();
+         lvwDeviceParts.ListViewItemSorter = new CColumnSorter();
+         lvwDevices.ListViewItemSorter = new CColumnSorter();
 
          // The icon index chosen by miDevicePartIconIndex assumes LargeImageList in icon view and
          // SmallImageList in every other view.
@@ -1348,13 +1348,13 @@ namespace ExConfig
          // Clicking the column that is already the first sort column reverses it. Any other column
          // replaces all sort columns, including several set in the sort dialog, with that single
          // column.
-         if (((lvwDevices.ListViewItemSorter as ColumnSorter)
+         if (((lvwDevices.ListViewItemSorter as CColumnSorter)
                                             .poColumns.Count > 0) &&
-             (((lvwDevices.ListViewItemSorter as ColumnSorter)
+             (((lvwDevices.ListViewItemSorter as CColumnSorter)
                                             .poColumns[0] as ColumnData)
                                             .piIndex == e.Column))
          {
-            ((lvwDevices.ListViewItemSorter as ColumnSorter)
+            ((lvwDevices.ListViewItemSorter as CColumnSorter)
                .poColumns[0] as ColumnData).gReverseSorting();
             lvwDevices.Sort();
          }
@@ -1374,8 +1374,8 @@ namespace ExConfig
                oColData.pbSortAsNumber = true;
             }
             
-            (lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Clear();
-            (lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Add(oColData);
+            (lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Clear();
+            (lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Add(oColData);
             lvwDevices.Sort();
          }
       }
@@ -1533,13 +1533,13 @@ namespace ExConfig
       #region ColumnClick - DevicePart
       private void lvwDeviceParts_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
       {
-         if (((lvwDeviceParts.ListViewItemSorter as ColumnSorter)
+         if (((lvwDeviceParts.ListViewItemSorter as CColumnSorter)
                                           .poColumns.Count > 0) &&
-               (((lvwDeviceParts.ListViewItemSorter as ColumnSorter)
+               (((lvwDeviceParts.ListViewItemSorter as CColumnSorter)
                                  .poColumns[0] as ColumnData)
                                  .piIndex == e.Column))
          {
-            ((lvwDeviceParts.ListViewItemSorter as ColumnSorter)
+            ((lvwDeviceParts.ListViewItemSorter as CColumnSorter)
                .poColumns[0] as ColumnData).gReverseSorting();
             lvwDeviceParts.Sort();
          }
@@ -1550,8 +1550,8 @@ namespace ExConfig
                                           lvwDeviceParts.Columns[e.Column].Text,
                                           e.Column, true);
 
-            (lvwDeviceParts.ListViewItemSorter as ColumnSorter).poColumns.Clear();
-            (lvwDeviceParts.ListViewItemSorter as ColumnSorter).poColumns.Add(oColData);
+            (lvwDeviceParts.ListViewItemSorter as CColumnSorter).poColumns.Clear();
+            (lvwDeviceParts.ListViewItemSorter as CColumnSorter).poColumns.Add(oColData);
             lvwDeviceParts.Sort();
          }
       }

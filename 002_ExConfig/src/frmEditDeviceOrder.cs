@@ -225,7 +225,7 @@ namespace ExConfig
 		{
 			ArrayList	loSortableColumns;
 			if(this.lvwDevices.ListViewItemSorter == null)
-				this.lvwDevices.ListViewItemSorter = new ColumnSorter();
+				this.lvwDevices.ListViewItemSorter = new CColumnSorter();
 
 			loSortableColumns = new ArrayList();
 			loSortableColumns.Add(colAddress);
@@ -270,14 +270,14 @@ namespace ExConfig
 		private void lvwDevices_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
 		{
 			if(this.lvwDevices.ListViewItemSorter == null)
-				this.lvwDevices.ListViewItemSorter = new ColumnSorter();
+				this.lvwDevices.ListViewItemSorter = new CColumnSorter();
 
 			// A second click on the current sort column reverses its direction instead of
 			// resetting it.
-			if(((this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Count > 0) &&
-			   (((this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns[0] as ColumnData).piIndex == e.Column)) // click on sorted column, just reverse sorting
+			if(((this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Count > 0) &&
+			   (((this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns[0] as ColumnData).piIndex == e.Column)) // click on sorted column, just reverse sorting
 			{
-				((this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns[0] as ColumnData).gReverseSorting();
+				((this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns[0] as ColumnData).gReverseSorting();
 				this.lvwDevices.Sort();
 				mCheckAfterOrder();
 			}
@@ -292,8 +292,8 @@ namespace ExConfig
 				   (e.Column == this.lvwDevices.Columns.IndexOf(colAddress)))
 					loColumn.pbSortAsNumber = true;
 
-				(this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Clear();
-				(this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Add(loColumn);
+				(this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Clear();
+				(this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Add(loColumn);
 
 				this.lvwDevices.Sort();
 				mCheckAfterOrder();

@@ -401,10 +401,10 @@ namespace ExConfig
 		
 			// Clicking the column that is already the primary sort key reverses its direction.
 			// Clicking any other column replaces all sort keys with that single column, ascending.
-			if (( (lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns.Count > 0)
-				&& ( (lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns[0] as ColumnData).piIndex==e.Column)
+			if (( (lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns.Count > 0)
+				&& ( (lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns[0] as ColumnData).piIndex==e.Column)
 			{
-				((lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns[0] as ColumnData).gReverseSorting();
+				((lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns[0] as ColumnData).gReverseSorting();
 
 				lvwDevicesView.Sort();
 			}
@@ -421,8 +421,8 @@ namespace ExConfig
 					)
 					oColumn.pbSortAsNumber=true;
 
-				(lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns.Clear();
-				(lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns.Add(oColumn);
+				(lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns.Clear();
+				(lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns.Add(oColumn);
 			
 				lvwDevicesView.Sort();
 			}
