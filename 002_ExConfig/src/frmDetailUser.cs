@@ -129,7 +129,7 @@ namespace ExConfig
 		}
 		private void mInitializeContainer()
 		{
-			// The sorter must be set before loading so items are ordered by ColumnSorter as they
+			// The sorter must be set before loading so items are ordered by CColumnSorter as they
 			// are added.
 			lvwUsers.ListViewItemSorter = new CColumnSorter();
 
