@@ -641,17 +641,17 @@ namespace ExConfig
 		}
 		private void miSearchingNext_Click(object sender, System.EventArgs e)
 		{
-			if (!frmListViewSearch.pbCanSearch(lvwUsers))
+			if (!frmListViewSearch.gbCanSearch(lvwUsers))
 				miSearching_Click(null, null);	/* no Item was searched before */
 			else
-				frmListViewSearch.pbSearch("", lvwUsers, null, SearchDirection.sdForward, false);
+				frmListViewSearch.gbSearch("", lvwUsers, null, SearchDirection.sdForward, false);
 		}
 		private void miSearchingPrevious_Click(object sender, System.EventArgs e)
 		{
-			if (!frmListViewSearch.pbCanSearch(lvwUsers))
+			if (!frmListViewSearch.gbCanSearch(lvwUsers))
 				miSearching_Click(null, null);	/* no Item was searched before */
 			else
-				frmListViewSearch.pbSearch("", lvwUsers, null, SearchDirection.sdBackward, false);
+				frmListViewSearch.gbSearch("", lvwUsers, null, SearchDirection.sdBackward, false);
 		}
 
 

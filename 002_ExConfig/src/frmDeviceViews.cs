@@ -2033,25 +2033,25 @@ namespace ExConfig
       private void miPartsSearchingNext_Click(object sender, System.EventArgs e)
       {
          // When this list has no search that can be repeated, the search dialog opens instead.
-         if (!frmListViewSearch.pbCanSearch(lvwDeviceParts))
+         if (!frmListViewSearch.gbCanSearch(lvwDeviceParts))
          {
             miPartsSearching_Click(null, null);
             return;
          }
 
-         frmListViewSearch.pbSearch("", lvwDeviceParts, null,
+         frmListViewSearch.gbSearch("", lvwDeviceParts, null,
                                     SearchDirection.sdForward, false);
       }
 
       private void miPartsSearchingPrevious_Click(object sender, System.EventArgs e)
       {
-         if (!frmListViewSearch.pbCanSearch(lvwDeviceParts))
+         if (!frmListViewSearch.gbCanSearch(lvwDeviceParts))
          {
             miPartsSearching_Click(null, null);
             return;
          }
 
-         frmListViewSearch.pbSearch("", lvwDeviceParts, null,
+         frmListViewSearch.gbSearch("", lvwDeviceParts, null,
                                     SearchDirection.sdBackward, false);
       }
 
@@ -2066,25 +2066,25 @@ namespace ExConfig
 
       private void miDeviceSearchingNext_Click(object sender, System.EventArgs e)
       {
-         if (!frmListViewSearch.pbCanSearch(lvwDevices))
+         if (!frmListViewSearch.gbCanSearch(lvwDevices))
          {
             miDeviceSearching_Click(null, null);
             return;
          }
 
-         frmListViewSearch.pbSearch("", lvwDevices, null,
+         frmListViewSearch.gbSearch("", lvwDevices, null,
                                     SearchDirection.sdForward, false);
       }
 
       private void miDeviceSearchingPrevious_Click(object sender, System.EventArgs e)
       {
-         if (!frmListViewSearch.pbCanSearch(lvwDevices))
+         if (!frmListViewSearch.gbCanSearch(lvwDevices))
          {
             miDeviceSearching_Click(null, null);
             return;
          }
 
-         frmListViewSearch.pbSearch("", lvwDevices, null,
+         frmListViewSearch.gbSearch("", lvwDevices, null,
                                     SearchDirection.sdBackward, false);
       }
       #endregion

@@ -253,18 +253,18 @@ namespace ExConfig
 		private void miSearchingNext_Click(object sender, System.EventArgs e)
 		{
 			// With no previous search to repeat, the full search dialog is opened instead.
-			if(!frmListViewSearch.pbCanSearch(this.lvwDevices))
+			if(!frmListViewSearch.gbCanSearch(this.lvwDevices))
 				this.miSearching_Click(null, null);
 			else
-				frmListViewSearch.pbSearch("", this.lvwDevices, null, SearchDirection.sdForward, false);
+				frmListViewSearch.gbSearch("", this.lvwDevices, null, SearchDirection.sdForward, false);
 		}
 
 		private void miSearchingPrevious_Click(object sender, System.EventArgs e)
 		{
-			if(!frmListViewSearch.pbCanSearch(this.lvwDevices))
+			if(!frmListViewSearch.gbCanSearch(this.lvwDevices))
 				this.miSearching_Click(null, null);
 			else
-				frmListViewSearch.pbSearch("", this.lvwDevices, null, SearchDirection.sdBackward, false);
+				frmListViewSearch.gbSearch("", this.lvwDevices, null, SearchDirection.sdBackward, false);
 		}
 
 		private void lvwDevices_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)

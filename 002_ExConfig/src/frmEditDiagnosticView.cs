@@ -468,16 +468,16 @@ namespace ExConfig
 		/// </summary>
 		private void miSearchingNext_Click(object sender, System.EventArgs e)
 		{
-			if (frmListViewSearch.pbCanSearch(lvwDevicesView))
-				frmListViewSearch.pbSearch("",lvwDevicesView,null,SearchDirection.sdForward,false);
+			if (frmListViewSearch.gbCanSearch(lvwDevicesView))
+				frmListViewSearch.gbSearch("",lvwDevicesView,null,SearchDirection.sdForward,false);
 			else
 				miSearching_Click(null,null);
 		}
 
 		private void miSearchingPrevious_Click(object sender, System.EventArgs e)
 		{
-			if (frmListViewSearch.pbCanSearch(lvwDevicesView))
-				frmListViewSearch.pbSearch("",lvwDevicesView,null,SearchDirection.sdBackward,false);
+			if (frmListViewSearch.gbCanSearch(lvwDevicesView))
+				frmListViewSearch.gbSearch("",lvwDevicesView,null,SearchDirection.sdBackward,false);
 			else
 				miSearching_Click(null,null);
 		}
