@@ -12,8 +12,6 @@ using Devices;
 
 namespace ExConfig
 {
-	public enum UserEditorState { insert  = 0, edit = 1 };
-
 	public partial class frmEditUser : Quabemex.frmBasicDialog
 	{
 		private UserEditorState mEditorState;
@@ -53,7 +51,7 @@ namespace ExConfig
 				this.Icon = Globals.poIcons.poIconEdit;
 				this.fsUserName = sUserName;
 			}
-			if (eState == UserEditorState.insert)
+			if (eState == UserEditorState.add)
 			{
 				Font oFont = new Font(this.lblLogin.Font.FontFamily, this.lblLogin.Font.Size, FontStyle.Bold);
 				this.lblLogin.Font = oFont;
@@ -176,7 +174,7 @@ namespace ExConfig
 		protected override void mLocalize()
 		{
 			base.mLocalize();
-			if (this.mEditorState == UserEditorState.insert)
+			if (this.mEditorState == UserEditorState.add)
 				this.fsFormCaption = Localizer.gsText(103, 106);
 			if (this.mEditorState == UserEditorState.edit)
 				this.fsFormCaption = Localizer.gsText(103, 107);
@@ -363,7 +361,7 @@ namespace ExConfig
 
 		private void btnOK_Click(object sender, System.EventArgs e)
 		{
-			if (this.mEditorState == UserEditorState.insert)
+			if (this.mEditorState == UserEditorState.add)
 			{
 				this.fsUserName = this.edtLogin.Text.Trim();
 				if (this.mbCheckForm() == false)
@@ -390,7 +388,7 @@ namespace ExConfig
 
 		private void frmEditUser_Activated(object sender, System.EventArgs e)
 		{
-			if (this.mEditorState == UserEditorState.insert)
+			if (this.mEditorState == UserEditorState.add)
 				if (this.edtLogin.CanFocus)
 					this.edtLogin.Focus();
 			if (this.mEditorState == UserEditorState.edit)
