@@ -20,9 +20,4 @@ namespace ExConfig
 		dvtDevDev = 0,
 		dvtSenAct = 1
 	}
-	public enum AutoDisconnectReason
-	{
-		adrLowBattery = 0,
-		adrInactivity = 1
-	}
 }
