@@ -745,8 +745,8 @@ namespace ExConfig {
 				iRowDev = DiagnosticData.poDiagDevices.giIndexOf(oUnit.poSensor.poOwner);
 				iColDev = DiagnosticData.poDiagDevices.giIndexOf(oUnit.poActuator.poOwner);
 			}
-			using (frmDiagnosticDlg frmDiagnostic = new frmDiagnosticDlg()) {
-				frmDiagnostic.gPassData(DiagnosticData.poDiagMatrix.goGetItem(iRowDev, iColDev).poPaths);
+			using (ZWV.frmDiagnosticDlg frmDiagnostic = new ZWV.frmDiagnosticDlg()) {
+				frmDiagnostic.gPassData(DiagnosticData.poDiagMatrix.goGetItem(iRowDev, iColDev).poPaths, iRowDev, iColDev, ddcDiagram);
 				frmDiagnostic.gbShowDialog();
 			}
 		}

@@ -103,9 +103,9 @@ namespace ExConfig
 				DiagPaths oPaths = oItem.poPaths;
 				if (oPaths != null)
 				{
-					using (frmDiagnosticDlg oDialog = new frmDiagnosticDlg())
+					using (ZWV.frmDiagnosticDlg oDialog = new ZWV.frmDiagnosticDlg())
 					{
-						oDialog.gPassData(oPaths);
+						oDialog.gPassData(oPaths, faiSrcDevs[0], faiDstDevs[0], foDiagram);
 						oDialog.ShowDialog(CApplication.poApp.poDialogOwner);
 					}
 				}
