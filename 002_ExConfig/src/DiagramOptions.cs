@@ -61,8 +61,8 @@ namespace ExConfig
 		set {feDrawText = value;}
 		}
 
-	private static frmOption.EnumLinkWidth feLinkWidth = frmOption.EnumLinkWidth.elwStandard;
-	public static frmOption.EnumLinkWidth peLinkWidth
+	private static ZWV.frmZwvOption.EnumLinkWidth feLinkWidth = ZWV.frmZwvOption.EnumLinkWidth.elwStandard;
+	public static ZWV.frmZwvOption.EnumLinkWidth peLinkWidth
 		{
 		get {return feLinkWidth;}
 		set {feLinkWidth = value;}
@@ -92,7 +92,7 @@ namespace ExConfig
 	public const int ciGrayedDeviceTransparency = 45;	// neaktivni zarizeni se zobrazuje jako pruhledne
 	public const eDrawText ceDrawText = eDrawText.dwtTypeName | eDrawText.dwtPartName | eDrawText.dwtPartLocation;
 
-	public const frmOption.EnumLinkWidth ceLinkWidth = frmOption.EnumLinkWidth.elwStandard;
+	public const ZWV.frmZwvOption.EnumLinkWidth ceLinkWidth = ZWV.frmZwvOption.EnumLinkWidth.elwStandard;
 	public const bool cbShowFunctionNameAboveLink = true;
 	
 	}

@@ -200,12 +200,12 @@ namespace ExConfig
             DiagramOptions.pbGrayedDeviceAsTransparent = bAsTranspartent;
             DiagramOptions.pbShowFunctionNameAboveLink = bShowFunctionNameAboveLink;
             if (sLinkWidth == null)
-                DiagramOptions.peLinkWidth = frmOption.EnumLinkWidth.elwStandard;
+                DiagramOptions.peLinkWidth = ZWV.frmZwvOption.EnumLinkWidth.elwStandard;
             else
-                DiagramOptions.peLinkWidth = (frmOption.EnumLinkWidth)Enum.Parse(typeof(frmOption.EnumLinkWidth), sLinkWidth);
+                DiagramOptions.peLinkWidth = (ZWV.frmZwvOption.EnumLinkWidth)Enum.Parse(typeof(ZWV.frmZwvOption.EnumLinkWidth), sLinkWidth);
 
             // The enum width is converted to a real pen width before it is passed to the diagram.
-            float fLinkWidth = frmOption.CLinkWidthItem.gfGetRealWidth(DiagramOptions.peLinkWidth);
+            float fLinkWidth = ZWV.frmZwvOption.CLinkWidthItem.gfGetRealWidth(DiagramOptions.peLinkWidth);
             gSetLinkStyle(Color.FromArgb(iStartBrushColor), Color.FromArgb(iEndBrushColor), Color.FromArgb(iStartBrushColorFBlocks),
                 Color.FromArgb(iEndBrushColorFBlocks), fLinkWidth, bShowFunctionNameAboveLink);
 

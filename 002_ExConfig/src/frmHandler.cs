@@ -29,7 +29,7 @@ namespace ExConfig
 		private CDeviceEditorCfg foEditParams;
 		private HandlerMode feMode;
 		private RichTextBox edtProgressInfo;
-		private frmNotification ffrmNotification;
+		private ZWV.frmNotification ffrmNotification;
 		private Label lblTimeEstimation;
 	
 		public EventDeviceAdded pevOnDeviceAdded;
@@ -48,7 +48,7 @@ namespace ExConfig
 
 			feMode				= eMode;
 
-			ffrmNotification = new frmNotification();
+			ffrmNotification = new ZWV.frmNotification();
 			foEditParams = new CDeviceEditorCfg(false, true);	
 		}
 

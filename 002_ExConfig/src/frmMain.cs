@@ -938,7 +938,7 @@ namespace ExConfig
             #region Tools
             private void miToolsOption_Click(object sender, EventArgs e)
             {
-                  using (frmOption oFrmOption = new frmOption())
+                  using (ZWV.frmZwvOption oFrmOption = new ZWV.frmZwvOption())
                   {
                         if (!oFrmOption.gbShowDialog()) return;
                         fofrmDetailLink.gRefreshDiagram(false);

@@ -47,7 +47,7 @@ namespace ExConfig
 		private bool fbForceMeasure = false;
 		private bool fbForceRoutingTable = false;
 		private frmDeviceViews foDeviceViews;
-		private frmNotification ffrmNotification;
+		private ZWV.frmNotification ffrmNotification;
 		private PictureBox imgProgress;
 		private RichTextBox rtbInformation;
 		private Thread foThread;
@@ -62,7 +62,7 @@ namespace ExConfig
 			Icon = Globals.poIcons.poIconDeviceScan;
 			foDeviceViews = ofrmDeviceViews;
 			foThread = Thread.CurrentThread;
-			ffrmNotification = new frmNotification();
+			ffrmNotification = new ZWV.frmNotification();
 			mInitializeContainer();
 			System.Reflection.Assembly oAssembly = System.Reflection.Assembly.GetExecutingAssembly();
 		}
