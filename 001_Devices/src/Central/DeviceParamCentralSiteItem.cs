@@ -20,11 +20,11 @@ namespace Devices.Central {
       string sValue = "";
       switch (iMode) {
         case DeviceParamCentralSite.ciModeFloor:
-        case DeviceParamCentralSite.ciModeRoom:
+        case DeviceParamCentralSite.ciModeRooms:
           sValue = ((TopologyItem)oValue).psText;
           break;
-        case DeviceParamCentralSite.ciModeGroup:
-        case DeviceParamCentralSite.ciModeProgram:
+        case DeviceParamCentralSite.ciModeGroups:
+        case DeviceParamCentralSite.ciModePrograms:
           sValue = ((int)oValue).ToString();
           break;
       }
