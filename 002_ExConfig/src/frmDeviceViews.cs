@@ -1371,7 +1371,7 @@ namespace ExConfig
                // Address, scan order and program order compare as numbers, so 9 sorts before 10.
                // The same three columns are passed as non-text to the sort dialog in
                // miDeviceSort_Click.
-               oColData.pbSortAsNumber = true;
+               oColData.gSortAsNumber();
             }
             
             (lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Clear();

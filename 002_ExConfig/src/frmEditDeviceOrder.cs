@@ -290,7 +290,7 @@ namespace ExConfig
 				// after 1.
 				if((e.Column == this.lvwDevices.Columns.IndexOf(colScanOrder)) ||
 				   (e.Column == this.lvwDevices.Columns.IndexOf(colAddress)))
-					loColumn.pbSortAsNumber = true;
+					loColumn.gSortAsNumber();
 
 				(this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Clear();
 				(this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Add(loColumn);

@@ -419,7 +419,7 @@ namespace ExConfig
 					|| e.Column==lvwDevicesView.Columns.IndexOf(colParts)
 					|| e.Column==lvwDevicesView.Columns.IndexOf(colProgramOrder)
 					)
-					oColumn.pbSortAsNumber=true;
+					oColumn.gSortAsNumber();
 
 				(lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns.Clear();
 				(lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns.Add(oColumn);

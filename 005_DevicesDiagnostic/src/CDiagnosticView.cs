@@ -140,7 +140,7 @@ namespace Devices.Diagnostic
 					oItem.poPaths = new DiagPaths();
 
 					// route here
-					oRouter.gRoute(y, x, oItem.poPaths, 
+					oRouter.gbRoute(y, x, oItem.poPaths, 
 						DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
 				}
 			}

@@ -1254,7 +1254,7 @@ namespace Devices
         {
             if (oDevice.pbDiagnostic ||
                 (!oDevice.pbDiagnostic && oDevice.pePowerSource == PowerType.ptAC)) {
-                CZWVGlobals.poDiagDevices.gAddDiagDevice(oDevice);
+                CZWVGlobals.poDiagDevices.gAddDevice(oDevice);
                 CZWVGlobals.poDiagMatrix.gAddDevice(CZWVGlobals.poDiagDevices.giIndexOf(oDevice));
             }
             poDetailDiagnostic.gDevicesChanged ();

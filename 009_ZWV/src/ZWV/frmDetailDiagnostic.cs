@@ -841,7 +841,7 @@ namespace ZWV
         {
           loItem.poPaths = new DiagPaths();
           // The number of calculated routes is capped by the matrix limit.
-          loRouter.gRoute(liSrc, liDest, loItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
+          loRouter.gbRoute(liSrc, liDest, loItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
         }
         oPaths = loItem.poPaths;
       }

@@ -223,7 +223,7 @@ namespace ZWV
                 if (oItem.poPaths == null)
                 {
                     oItem.poPaths = new DiagPaths();
-                    this.foRouter.gRoute(iSrcDev, iDstDev, oItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
+                    this.foRouter.gbRoute(iSrcDev, iDstDev, oItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
                 }
 
                 oItem.pdSignalStrenghtMeasured = iRSSIForDiagnosticUnuse;
@@ -270,7 +270,7 @@ namespace ZWV
                 if (oItem.poPaths == null)
                 {
                     oItem.poPaths = new DiagPaths();
-                    this.foRouter.gRoute(iSrcDev, aiDstDev[iIndex], oItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
+                    this.foRouter.gbRoute(iSrcDev, aiDstDev[iIndex], oItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
                 }
                 
                 oItem.pdSignalStrenghtMeasured = aiRSSI[iIndex];
@@ -665,7 +665,7 @@ namespace ZWV
             if (oItem.poPaths == null && fbEnableRouter)
             {
                 oItem.poPaths = new DiagPaths();
-                this.foRouter.gRoute(iDevSrc, iDevDst, oItem.poPaths, 1);
+                this.foRouter.gbRoute(iDevSrc, iDevDst, oItem.poPaths, 1);
             }
             return oItem;
         }
@@ -806,7 +806,7 @@ namespace ZWV
                     if (this.fbEnableRouter)
                     {
                         oItem.poPaths = new DiagPaths();
-                        this.foRouter.gRoute(iDevIndex, iIndex1, oItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
+                        this.foRouter.gbRoute(iDevIndex, iIndex1, oItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
                     }
                 }
             }
@@ -974,7 +974,7 @@ namespace ZWV
                     if (this.fbEnableRouter)
                     {
                         oItem.poPaths = new DiagPaths();
-                        this.foRouter.gRoute(iDevIndex, iDevIndexDst, oItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
+                        this.foRouter.gbRoute(iDevIndex, iDevIndexDst, oItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
                     }
                 }
             }
