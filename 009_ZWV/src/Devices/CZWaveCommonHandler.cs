@@ -196,7 +196,7 @@ namespace Devices
             if ((Lib.gbNullOrEmpty(openNetworkId)) || (openNetworkId == fileNetworkId))
                  return true;
             string fmt = msGetMsg("lngMsg_MsgProjectOverwriteDiffNetID");
-            Messages.gMsgWarning (string.Format (fmt, sFile));
+            Messages.MsgWarning (string.Format (fmt, sFile));
             return false;
         }
         public override bool gbAddOnOption (EnumAddOnOps eOps, object[] oParams)
@@ -233,7 +233,7 @@ namespace Devices
                     foZwvOption.gSetDefaultValues();
                     break;
                 default:
-                    Messages.gMsgWarning ("Unhandled  EnumAddOnOps:" + Enum.GetName(typeof (EnumAddOnOps), eOps));
+                    Messages.MsgWarning ("Unhandled  EnumAddOnOps:" + Enum.GetName(typeof (EnumAddOnOps), eOps));
                     break;
             }
             return true;
@@ -532,13 +532,13 @@ namespace Devices
                 case EnumProjectAction.apjUserChange:
                     oEvent.pbCancel = pbConnected;
                     if (pbConnected) {
-                        Messages.gMsgWarning (msGetMsg("lngMsg_ChangeUser"));
+                        Messages.MsgWarning (msGetMsg("lngMsg_ChangeUser"));
                     }
                     break;
                 case EnumProjectAction.apjProjectBeforeOpen:
                     oEvent.pbCancel = pbConnected;
                     if (pbConnected) {
-                        Messages.gMsgWarning (msGetMsg("lngMsg_NewProjectConnect"));
+                        Messages.MsgWarning (msGetMsg("lngMsg_NewProjectConnect"));
                     }
                     break;
                 case EnumProjectAction.apjProjectBeforeClose:
@@ -547,7 +547,7 @@ namespace Devices
                            oEvent.pbCancel = !mbDoActionDisconnect (true);
                         }
                         else {
-                           Messages.gMsgWarning (msGetMsg("lngMsg_NewProjectConnect"));
+                           Messages.MsgWarning (msGetMsg("lngMsg_NewProjectConnect"));
                            oEvent.pbCancel = true;
                         }
                     }
@@ -907,7 +907,7 @@ namespace Devices
             ArrayList devices = new ArrayList();
             CApplication.poApp.poTopology.gGetDeviceContainersTopology (devices);
             if (devices.Count == 0) {
-                Messages.gMsgWarning (msGetMsg ("lngMsg_MsgDeviceScanNotAllowed"));
+                Messages.MsgWarning (msGetMsg ("lngMsg_MsgDeviceScanNotAllowed"));
                 return false;
             }
             return true;
@@ -939,7 +939,7 @@ namespace Devices
             DeviceList devices = CApplication.poApp.goDevices(psSystem);
             if (devices.Count == 0) return false;
             if (pbConnected) {
-                Messages.gMsgWarning (msGetMsg ("lngMsg_RecreateConnect"));
+                Messages.MsgWarning (msGetMsg ("lngMsg_RecreateConnect"));
                 return false;
             }
             if (!CApplication.poApp.gbProjectSave (null))
@@ -956,23 +956,23 @@ namespace Devices
         private bool mbDoActionChangePrimary() 
         {
             if (!pbConnected) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_ChangePrimaryNotConnected"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_ChangePrimaryNotConnected"));
                return false;
             }
             if (foDeviceView.lvwDevices.SelectedItems.Count == 0) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_ChangePrimaryNoSelection"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_ChangePrimaryNoSelection"));
                return false;
             }
             Device dev = (Device) foDeviceView.lvwDevices.SelectedItems[0].Tag;
             if (!dev.pbPrimarySupport) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_ChangePrimarySupport"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_ChangePrimarySupport"));
                return false;
             }
             if (dev.pbPrimary) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_ChangePrimaryIsPrimary"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_ChangePrimaryIsPrimary"));
                return false;
             }
-            if (!Messages.gbMsgYN (String.Format (msGetMsg ("lngMsg_ChangePrimaryConfirmation"), dev.psName))) {
+            if (!Messages.MsgYN (String.Format (msGetMsg ("lngMsg_ChangePrimaryConfirmation"), dev.psName))) {
                return false;
             }
             
@@ -987,7 +987,7 @@ namespace Devices
         {
             if (!mbCheckDeviceContainerIsPresent()) return false;
 
-            if (!Messages.gbMsgYN (msGetMsg ("lngMsg_QueryConnect")))
+            if (!Messages.MsgYN (msGetMsg ("lngMsg_QueryConnect")))
                 return false;
 
             mbActivateDeviceMode();
@@ -1033,7 +1033,7 @@ namespace Devices
                    }
                 }
                 else {
-                   if (!Messages.gbMsgYN (msGetMsg ("lngMsg_QueryDisconnect")))
+                   if (!Messages.MsgYN (msGetMsg ("lngMsg_QueryDisconnect")))
                       return false;
                    if (mbSomeDeviceUpdateNeeded()) {
                       if (!Messages.MsgYNWarning (Messages.poMsgOwner, msGetMsg ("lngMsg_DeviceChangedReallyDisconnect")))
@@ -1103,7 +1103,7 @@ namespace Devices
             DeviceList devices = CApplication.poApp.goDevices(psSystem);
 
             if (devices.Count == 0) {
-                Messages.gMsgWarning (msGetMsg ("lngMsg_MsgDeviceProgramNotAllowed"));
+                Messages.MsgWarning (msGetMsg ("lngMsg_MsgDeviceProgramNotAllowed"));
                 return false;
             }
             
@@ -1155,7 +1155,7 @@ namespace Devices
         private bool mbNoDeviceSelection()
         {
             if (foDeviceView.lvwDevices.SelectedItems.Count == 0) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_NoDeviceSelected"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_NoDeviceSelected"));
                return true;
             }
             return false;
@@ -1179,21 +1179,21 @@ namespace Devices
                 oDevice.pbHandlerPerform = true;
                 sList += string.Format("{0}\r", oDevice.psName);
                 if (oDevice.peDeleteTerm == DeleteTerm.dtNever) {
-                    Messages.gMsgWarning (string.Format (msGetMsg ("lngMsg_DeviceCantBeDeleted"), oDevice.psName));
+                    Messages.MsgWarning (string.Format (msGetMsg ("lngMsg_DeviceCantBeDeleted"), oDevice.psName));
                     return false;
                 }
                 if (oDevice.peDeleteTerm == DeleteTerm.dtLast) {
                     if (!mbIsLastDevice (oDevice)) {
-                        Messages.gMsgWarning (string.Format (msGetMsg ("lngMsg_DeviceDeleteLast"), oDevice.psName));
+                        Messages.MsgWarning (string.Format (msGetMsg ("lngMsg_DeviceDeleteLast"), oDevice.psName));
                         return false;
                     }
                 }
                 if (CApplication.poApp.poLinkControler.gbDeviceIsLinked (oDevice))
                     bLinked = true;
             }
-            if (!Messages.gbMsgDelete ("\r" + sList + "\r")) return false;
+            if (!Messages.MsgDelete ("\r" + sList + "\r")) return false;
             if (bLinked) { // Zusatzfrage, ob verlinkung geloescht werden sollen
-               if (!Messages.gbMsgYN (msGetMsg (216, "All connections will be deleted. Continue?")))
+               if (!Messages.MsgYN (msGetMsg (216, "All connections will be deleted. Continue?")))
                    return false;
             }
 
@@ -1287,7 +1287,7 @@ namespace Devices
                 if (oDevice.pbIgnore)  continue;
                 
                 if (oDevice.prSecurity.peState == TypeDeviceSecurity.eState.ssUnsupported) {
-                    Messages.gMsgWarning (msGetMsg ("lngMsg_DeviceDoesntSupportSecurity"));
+                    Messages.MsgWarning (msGetMsg ("lngMsg_DeviceDoesntSupportSecurity"));
                     return false;
                 }
                 oDevice.pbHandlerPerform = true;
@@ -1296,7 +1296,7 @@ namespace Devices
             string msg;
             if (bLock) msg = msGetMsg ("lngMsg_DeviceLock");
             else msg = msGetMsg ("lngMsg_DeviceUnlock");
-            if (!Messages.gbMsgYN (msg + "\r\r" + sList + "\r")) return false;
+            if (!Messages.MsgYN (msg + "\r\r" + sList + "\r")) return false;
             mbActivateDeviceMode();
 
             if (!CApplication.poApp.gbProjectSave (null))
@@ -1317,7 +1317,7 @@ namespace Devices
         public override bool gbDoAction(string sAction)
         {
             if (CApplication.poApp.pbIsAdmin) {
-                Messages.gMsgWarning (msGetMsg (236, "You are logged on as the admin user. The admin user cannot use all program functions. Restart the program and log on as an other user!"));
+                Messages.MsgWarning (msGetMsg (236, "You are logged on as the admin user. The admin user cannot use all program functions. Restart the program and log on as an other user!"));
                 return false;
             }
             switch (sAction) {
@@ -1417,7 +1417,7 @@ namespace Devices
                 mbDoRediscovery (selection);
                 // Wenn rediscovery geklappt hat, dann daneben nicht interviewn
                 if (oDevice.pbHandlerExecuted) {
-                    Messages.gMsgWarning (msGetMsg ("lngMsg_View_IgnoreExist"));
+                    Messages.MsgWarning (msGetMsg ("lngMsg_View_IgnoreExist"));
                     return;
                 }
             }

@@ -600,7 +600,7 @@ namespace ZWV
         // user is warned.
         if (loDiagUnit.poDevice2.pbDiagnostic == false && loDiagUnit.poDevice2.pePowerSource == PowerType.ptDC)
         {
-          Messages.gMsgWarning(CZWVGlobals.poDeviceHandler.poLocalizerEx.gsGetTextValue("lngMsg_DiagnosticNotSupportDiagnostic"));
+          Messages.MsgWarning(CZWVGlobals.poDeviceHandler.poLocalizerEx.gsGetTextValue("lngMsg_DiagnosticNotSupportDiagnostic"));
           return;
         }
 

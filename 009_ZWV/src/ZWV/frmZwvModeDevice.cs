@@ -1136,7 +1136,7 @@ namespace ZWV
 			Briritor.Data.CLocalizerEx loLoc=CZWVGlobals.poDeviceHandler.poLocalizerEx;
 			
 			//if clicked NO message, stop.
-			if(!Briritor.Data.Messages.gbMsgYN(loLoc.gsGetTextValue("lngMsg_View_RestoreIgnoreMsg")))
+			if(!Briritor.Data.Messages.MsgYN(loLoc.gsGetTextValue("lngMsg_View_RestoreIgnoreMsg")))
 				return;
 			
 			//else unignore device:
@@ -1153,14 +1153,14 @@ namespace ZWV
 			{
 				Briritor.Data.CLocalizerEx loLoc=CZWVGlobals.poDeviceHandler.poLocalizerEx;
 				//Sicherheitsabfrage, ob Tatsächlich Ignoriert werden soll 
-				if(!Briritor.Data.Messages.gbMsgYN(loLoc.gsGetTextValue("lngMsg_View_IgnoreMsg")))
+				if(!Briritor.Data.Messages.MsgYN(loLoc.gsGetTextValue("lngMsg_View_IgnoreMsg")))
 					//Wenn nicht, Abbruch
 					return;
 				// The user is asked first, and only then is a linked device refused with a
 				// warning. Answering no skips the link check.
 				if(CApplication.poApp.poLinkControler.gbDeviceIsLinked(oDev))
 				{
-					Briritor.Data.Messages.gMsgWarning(loLoc.gsGetTextValue("lngMsg_View_IgnoreLinked"));
+					Briritor.Data.Messages.MsgWarning(loLoc.gsGetTextValue("lngMsg_View_IgnoreLinked"));
 					return;
 				}
 			}
