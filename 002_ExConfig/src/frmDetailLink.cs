@@ -150,7 +150,7 @@ namespace ExConfig
             pnlDiagram.Controls.Add(ddcLink);
             // Registering here keeps gLocalize rerunning whenever the language changes, and it
             // needs ddcLink to exist already.
-            Localizer.gRegister(new Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpLocalize);
+            Localizer.gRegister(new Localizer.EventLocalizerMethod(gLocalize), LocalizePriority.lpDependOnIndependent);
         }
 
         public void gSetLinkStyle(Color oStartColor, Color oEndColor, Color oStartColorFBlocks, Color oEndColorFBlocks, 
@@ -186,7 +186,7 @@ namespace ExConfig
             int iEndBrushColorFBlocks = oDesktop.giReadInteger(csLinkStyleSection, csEndLinkColorKeyFBlocks, -9001638);
             bool bAsTranspartent = oDesktop.gbReadBoolean(csLinkStyleSection, csGreyedDeviceAsTransparent, true);
             int iTransparency = oDesktop.giReadInteger(csLinkStyleSection, csGreyedDeviceTransparency, 45);
-            DiagramOptions.peDrawText = (eDrawText)oDesktop.giReadInteger(csLinkStyleSection, csDrawText, (int)eDrawText.dtLongLogicalAddress);
+            DiagramOptions.peDrawText = (eDrawText)oDesktop.giReadInteger(csLinkStyleSection, csDrawText, (int)eDrawText.dwtPartLocation);
             // The width is stored as the enum name string. A missing entry falls back to the
             // standard width, while an unknown name makes Enum.Parse throw.
             string sLinkWidth = oDesktop.gsReadString(csLinkStyleSection, csLinkWidth, null);
@@ -200,12 +200,12 @@ namespace ExConfig
             DiagramOptions.pbGrayedDeviceAsTransparent = bAsTranspartent;
             DiagramOptions.pbShowFunctionNameAboveLink = bShowFunctionNameAboveLink;
             if (sLinkWidth == null)
-                DiagramOptions.peLinkWidth = frmOption.EnumLinkWidth.elwStandard;
+                DiagramOptions.peLinkWidth = ZWV.frmZwvOption.EnumLinkWidth.elwStandard;
             else
-                DiagramOptions.peLinkWidth = (frmOption.EnumLinkWidth)Enum.Parse(typeof(frmOption.EnumLinkWidth), sLinkWidth);
+                DiagramOptions.peLinkWidth = (ZWV.frmZwvOption.EnumLinkWidth)Enum.Parse(typeof(ZWV.frmZwvOption.EnumLinkWidth), sLinkWidth);
 
             // The enum width is converted to a real pen width before it is passed to the diagram.
-            float fLinkWidth = frmOption.CLinkWidthItem.gfGetRealWidth(DiagramOptions.peLinkWidth);
+            float fLinkWidth = ZWV.frmZwvOption.CLinkWidthItem.gfGetRealWidth(DiagramOptions.peLinkWidth);
             gSetLinkStyle(Color.FromArgb(iStartBrushColor), Color.FromArgb(iEndBrushColor), Color.FromArgb(iStartBrushColorFBlocks),
                 Color.FromArgb(iEndBrushColorFBlocks), fLinkWidth, bShowFunctionNameAboveLink);
 
@@ -673,7 +673,7 @@ namespace ExConfig
 
         protected void mMsgWarning(string sMessage)
         {
-            CApplication.poApp.geMessageBox(EnumMessageBox.mbOk, sMessage);
+            CApplication.poApp.geMessageBox(EnumMessageBox.mgbWarning, sMessage);
         }
 
         public void gLocationUpdated(string sText)
@@ -775,7 +775,7 @@ namespace ExConfig
                 if (!bOk)
                 {
                     string sMessage = string.Format(fsMsgAlreadyConfiguredSrcPart, FunctionDefs.goFindById(sLinkedFuncId).psName);
-                    CApplication.poApp.geMessageBox(EnumMessageBox.mbOk, sMessage);
+                    CApplication.poApp.geMessageBox(EnumMessageBox.mgbWarning, sMessage);
                     return false;
                 }
             }
@@ -791,7 +791,7 @@ namespace ExConfig
         /// </summary>
         public void ddcLink_OnDeviceLinked(Device oSrc, Device oDst, DevicePart oSrcPart, DevicePart oDstPart)
         {
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaSimpleLink))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacLinkInsert))
                 return;    
 
             if (Globals.poLinkControler.gbLinkExist(oSrc, oDst, oSrcPart.psId, oDstPart.psId))
@@ -871,7 +871,7 @@ namespace ExConfig
         /// </summary>
         public void ddcLink_OnRemoveModule(DevicePart oModule)
         {
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaRemoveModule))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDeviceModuleDelete))
                 return;    
 
             if (oModule.gbIsModule())
@@ -903,7 +903,7 @@ namespace ExConfig
                 // set.
                 if (CApplication.pbAppEventBusy)
                 {
-                    CAppEventTopologyChange oChange = new CAppEventTopologyChange(EnumTopologyAction.taRemoveModuleExThroughDvc, null, oModule, oModule.psLogicalLocation);
+                    CAppEventTopologyChange oChange = new CAppEventTopologyChange(EnumTopologyAction.atcPartMove, null, oModule, oModule.psLogicalLocation);
                     CApplication.pevOnAppEvent(oChange);
                 }
 
@@ -941,7 +941,7 @@ namespace ExConfig
             if (oLink == null)
                 return;
 
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaRemoveLink))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacLinkDelete))
                 return;               
 
             if (!oLink.poDst.gbLinkBeforeDelete(oLink))
@@ -966,7 +966,7 @@ namespace ExConfig
             if (oPart == null)
                 return;
 
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaRemoveLink))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacLinkDelete))
                 return;               
 
             // The count shown in the prompt is the part's outgoing plus incoming links.
@@ -998,7 +998,7 @@ namespace ExConfig
 
         public void gDisplayDeviceLinkProperties(DeviceLink oLink, bool bReadOnly)
         {
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaEditLink))
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacLinkUpdate))
                 return;               
 
             using (frmEditLink ofrmLink = new frmEditLink())
@@ -1012,7 +1012,7 @@ namespace ExConfig
 
         public void gDisplayDeviceProperties(Device oDevice, DevicePart oPart)
         {
-            bool bReadOnly = !CApplication.poApp.gbActionAccess(EnumActionAccess.aaDeviceProperties);
+            bool bReadOnly = !CApplication.poApp.gbActionAccess(EnumActionAccess.aacDeviceUpdate);
             if (oDevice.gbEdit(new CDeviceEditorCfg(bReadOnly, false)))
             {
                 TreeViewUtils.gRefreshDevicePartsCaptions(fofrmDeviceViews.poMainTreeView.Nodes[0]);
@@ -1023,14 +1023,14 @@ namespace ExConfig
 
         public void gDisplayPartProperties(DevicePart oPart)
         {
-            EnumActionAccess eAccess = EnumActionAccess.aaEditParam;
+            EnumActionAccess eAccess = EnumActionAccess.aacDeviceModuleUpdate;
             switch (oPart.peKind)
             {                
                 case PartKinds.pkAction:
-                    eAccess = EnumActionAccess.aaEditAction;
+                    eAccess = EnumActionAccess.aacDeviceActuatorUpdate;
                     break;
                 case PartKinds.pkSensor:
-                    eAccess = EnumActionAccess.aaEditSensor;
+                    eAccess = EnumActionAccess.aacDeviceSensorUpdate;
                     break;
             }
 
@@ -1104,7 +1104,7 @@ namespace ExConfig
         private bool mbCreateNewModule(string sModuleType, TreeNode oNode)
         {
             if (sModuleType == null) return false;
-            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aaInsertModule)) return false;
+            if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDeviceModuleInsert)) return false;
 
             DevicePart oPart = moGetAvailableModule(sModuleType);
             if (oPart == null)
@@ -1132,7 +1132,7 @@ namespace ExConfig
                 {
                     // This insert path raises the same removal action constant used by
                     // ddcLink_OnRemoveModule, with the locations in swapped order.
-                    CAppEventTopologyChange oChange = new CAppEventTopologyChange(EnumTopologyAction.taRemoveModuleExThroughDvc, oPart.psLogicalLocation, oPart, null);
+                    CAppEventTopologyChange oChange = new CAppEventTopologyChange(EnumTopologyAction.atcPartMove, oPart.psLogicalLocation, oPart, null);
                     CApplication.pevOnAppEvent(oChange);
                 }
                 oPart.poOwner.gModuleAfterInsert(oPart);

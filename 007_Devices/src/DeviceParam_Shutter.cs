@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Xml;
 using Quabemex;
-using Briritor.Data.Base;
 
 namespace Devices
 {
@@ -376,7 +375,7 @@ namespace Devices
 		{
 			// Runs early in localization so that the panel texts are set before the editors are
 			// built.
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize),LocalizePriority.lpFirst);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize),LocalizePriority.lpIndependent);
 		}
 		private void mLocalize()
 		{

@@ -3,21 +3,11 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Xml;
 using System.ComponentModel;
-using CLibMessages;
 
 using Briritor;
-using Briritor.Lib;
 using Briritor.Data;
-using Briritor.Data.MDControls;
-using Briritor.Data.Database;
-using Briritor.Data.Security;
-using Briritor.Data.MDNavigator;
-using Briritor.Data.MDGrid;
 
 using Quabemex;
-using Quabemex.Lib;
-using Quabemex.dlgStdForm;
-using Quabemex.frmPreview;
 
 
 namespace Devices
@@ -625,7 +615,7 @@ namespace Devices
 		{
 				// Registered once per type, so the out-of-range message text is refreshed for
 				// every instance at localization time.
-				Localizer.gRegister( new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.Level5 );
+				Localizer.gRegister( new Localizer.EventLocalizerMethod( mLocalize ), LocalizePriority.lpDependOnIndependent );
 		}
 
 

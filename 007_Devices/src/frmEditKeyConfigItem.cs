@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Data;
 using Briritor.Data;
 
 namespace Devices
@@ -33,7 +32,7 @@ namespace Devices
 			//
 			InitializeComponent();
 
-		    Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.lpNormal);
+		    Briritor.Data.Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(mLocalize), Briritor.Data.LocalizePriority.lpDependOnIndependent);
 			Icon = IconManagers.oSmall.poProperties;
 		}
 

@@ -5,7 +5,6 @@ namespace ZWV
 	using System.Drawing;
 	using System.Windows.Forms;
 
-	using Quabemex.Common;
 	using Quabemex.Components;
 
 	using Briritor.Data;
@@ -105,12 +104,12 @@ namespace ZWV
 		/// </summary>
 		private void miMeasureSelected_Click(object sender, System.EventArgs e)
 		{
-			if(CApplication.poApp.gbActionAccess(EnumActionAccess.ACCDIAGNOSTIC_MEASURELINK) == false) return;
+			if(CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun) == false) return;
 			if(foGraph.poSelectedLink == null) return;
 			int iSrcDev = foGraph.poSelectedLink.piDevice1;
 			int iDstDev = foGraph.poSelectedLink.piDevice2;
 			Device srcDevice = DiagnosticData.poDiagDevices[iDstDev];
-			if(srcDevice.pePowerSource == PowerType.moistEnergyHarvesting && CDiagDiagramUnit.gbIsSlaveListen(srcDevice) == false) return;
+			if(srcDevice.pePowerSource == PowerType.ptDC && CDiagDiagramUnit.gbIsSlaveListen(srcDevice) == false) return;
 			if(iDstDev == iSrcDev) return;
 			DiagMatrixItem oDMI = DiagnosticData.poDiagMatrix.goGetItem(iSrcDev, iDstDev);
 			if(mbCheckConnected() == false) return;
@@ -129,12 +128,12 @@ namespace ZWV
 		/// </summary>
 		private void mDoMeasureItem(bool bForceMeasure)
 		{
-			if(CApplication.poApp.gbActionAccess(EnumActionAccess.ACCDIAGNOSTIC_MEASURELINK) == false) return;
+			if(CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun) == false) return;
 			int iSrcDev = fiSrcDev;
 			int iDstDev = fiDstDev;
 			Device dstDevice = DiagnosticData.poDiagDevices[iDstDev];
 			// An energy-harvesting destination is measured only when gbIsSlaveListen accepts it.
-			if(dstDevice.pePowerSource == PowerType.moistEnergyHarvesting && CDiagDiagramUnit.gbIsSlaveListen(dstDevice) == false) return;
+			if(dstDevice.pePowerSource == PowerType.ptDC && CDiagDiagramUnit.gbIsSlaveListen(dstDevice) == false) return;
 			if(iDstDev == iSrcDev) return;
 			DiagMatrixItem oDMI = DiagnosticData.poDiagMatrix.goGetItem(iSrcDev, iDstDev);
 			// The connection check comes after the silent checks, so the warning appears only when
