@@ -42,21 +42,6 @@ namespace Briritor.Data
 			get { return Form.ActiveForm; }
 		}
 
-		public static void gMsgWarning(string sMsg)
-		{
-			MsgWarning(poMsgOwner, sMsg);
-		}
-
-		public static bool gbMsgYN(string sMsg)
-		{
-			return MsgYN(poMsgOwner, sMsg);
-		}
-
-		public static bool gbMsgDelete(string sItem)
-		{
-			return MsgYN(poMsgOwner, string.Format(fsDeleteItem, sItem));
-		}
-
 		//Pripravi Title pro zpravy
 		static private string msGetDialogTitle()
 		{
