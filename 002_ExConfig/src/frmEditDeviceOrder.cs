@@ -225,7 +225,7 @@ namespace ExConfig
 		{
 			ArrayList	loSortableColumns;
 			if(this.lvwDevices.ListViewItemSorter == null)
-				this.lvwDevices.ListViewItemSorter = new ColumnSorter();
+				this.lvwDevices.ListViewItemSorter = new CColumnSorter();
 
 			loSortableColumns = new ArrayList();
 			loSortableColumns.Add(colAddress);
@@ -253,31 +253,31 @@ namespace ExConfig
 		private void miSearchingNext_Click(object sender, System.EventArgs e)
 		{
 			// With no previous search to repeat, the full search dialog is opened instead.
-			if(!frmListViewSearch.pbCanSearch(this.lvwDevices))
+			if(!frmListViewSearch.gbCanSearch(this.lvwDevices))
 				this.miSearching_Click(null, null);
 			else
-				frmListViewSearch.pbSearch("", this.lvwDevices, null, SearchDirection.sdForward, false);
+				frmListViewSearch.gbSearch("", this.lvwDevices, null, SearchDirection.sdForward, false);
 		}
 
 		private void miSearchingPrevious_Click(object sender, System.EventArgs e)
 		{
-			if(!frmListViewSearch.pbCanSearch(this.lvwDevices))
+			if(!frmListViewSearch.gbCanSearch(this.lvwDevices))
 				this.miSearching_Click(null, null);
 			else
-				frmListViewSearch.pbSearch("", this.lvwDevices, null, SearchDirection.sdBackward, false);
+				frmListViewSearch.gbSearch("", this.lvwDevices, null, SearchDirection.sdBackward, false);
 		}
 
 		private void lvwDevices_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
 		{
 			if(this.lvwDevices.ListViewItemSorter == null)
-				this.lvwDevices.ListViewItemSorter = new ColumnSorter();
+				this.lvwDevices.ListViewItemSorter = new CColumnSorter();
 
 			// A second click on the current sort column reverses its direction instead of
 			// resetting it.
-			if(((this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Count > 0) &&
-			   (((this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns[0] as ColumnData).piIndex == e.Column)) // click on sorted column, just reverse sorting
+			if(((this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Count > 0) &&
+			   (((this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns[0] as ColumnData).piIndex == e.Column)) // click on sorted column, just reverse sorting
 			{
-				((this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns[0] as ColumnData).gReverseSorting();
+				((this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns[0] as ColumnData).gReverseSorting();
 				this.lvwDevices.Sort();
 				mCheckAfterOrder();
 			}
@@ -290,10 +290,10 @@ namespace ExConfig
 				// after 1.
 				if((e.Column == this.lvwDevices.Columns.IndexOf(colScanOrder)) ||
 				   (e.Column == this.lvwDevices.Columns.IndexOf(colAddress)))
-					loColumn.pbSortAsNumber = true;
+					loColumn.gSortAsNumber();
 
-				(this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Clear();
-				(this.lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Add(loColumn);
+				(this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Clear();
+				(this.lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Add(loColumn);
 
 				this.lvwDevices.Sort();
 				mCheckAfterOrder();

@@ -7,9 +7,7 @@ using System.Windows.Forms;
 
 using Quabemex;
 using Briritor.Data;
-using GExplorer;
 using Devices;
-using Routines;
 
 namespace ExConfig
 {
@@ -31,7 +29,7 @@ namespace ExConfig
 		private CDeviceEditorCfg foEditParams;
 		private HandlerMode feMode;
 		private RichTextBox edtProgressInfo;
-		private frmNotification ffrmNotification;
+		private ZWV.frmNotification ffrmNotification;
 		private Label lblTimeEstimation;
 	
 		public EventDeviceAdded pevOnDeviceAdded;
@@ -50,7 +48,7 @@ namespace ExConfig
 
 			feMode				= eMode;
 
-			ffrmNotification = new frmNotification();
+			ffrmNotification = new ZWV.frmNotification();
 			foEditParams = new CDeviceEditorCfg(false, true);	
 		}
 
@@ -208,23 +206,23 @@ namespace ExConfig
 				}
 				switch(feMode)
 				{
-					case HandlerMode.Connect : 
+					case HandlerMode.hmConnect : 
 						oHandler.gbConnect();
 						break;
-					case HandlerMode.Disconnect :
+					case HandlerMode.hmDisconnect :
 						if (!gbCheckRoutingTable())
 						{
 							return;
 						}
 						oHandler.gbDisconnect();
 						break;
-					case HandlerMode.Scan : 
+					case HandlerMode.hmScan : 
 						if (oHandler.gbConnect())
 						{
 							oHandler.gScan();
 						}
 						break;
-					case HandlerMode.Program :
+					case HandlerMode.hmUpdate :
 						if (!gbCheckRoutingTable())
 						{
 							return;
@@ -234,22 +232,22 @@ namespace ExConfig
 							oHandler.gUpdate();
 						}
 						break;
-					case HandlerMode.Delete : 
+					case HandlerMode.hmDelete : 
 						if (oHandler.gbConnect())
 						{
 							oHandler.gDelete();
 						}
 						break;
-					case HandlerMode.CheckOverflow : 
+					case HandlerMode.hmMeasure : 
 						oHandler.gbConnect();
 						break;
-					case HandlerMode.Lock : 
+					case HandlerMode.hmSecurityLock : 
 						if (oHandler.gbConnect()) oHandler.gSecurity(true);
 						break;
-					case HandlerMode.Unlock : 
+					case HandlerMode.hmSecurityUnlock : 
 						if (oHandler.gbConnect()) oHandler.gSecurity(false);
 						break;
-					case HandlerMode.Rediscovery : 
+					case HandlerMode.hmRediscovery : 
 						if (oHandler.gbConnect()) oHandler.gRediscovery();
 						break;
 				}
@@ -272,29 +270,29 @@ namespace ExConfig
 			ffrmNotification.gSetCaption(Localizer.gsText(118, 106));
 			switch (feMode)
 			{
-				case HandlerMode.Scan : 
-					// Delete uses the same texts as Scan; Lock, Unlock and CheckOverflow keep the
+				case HandlerMode.hmScan : 
+					// Delete uses the same texts as Scan; Lock, Unlock and Measure keep the
 					// designer texts.
 					Localizer.gLocalize(118, 101, this);
 					Localizer.gLocalize(118, 104, lblProgressInfo);
 					break;
-				case HandlerMode.Program : 
+				case HandlerMode.hmUpdate : 
 					Localizer.gLocalize(123, 101, this);
 					Localizer.gLocalize(123, 104, lblProgressInfo);
 					break;
-				case HandlerMode.Delete : 
+				case HandlerMode.hmDelete : 
 					Localizer.gLocalize(118, 101, this);
 					Localizer.gLocalize(118, 104, lblProgressInfo);
 					break;
-				case HandlerMode.Connect : 
+				case HandlerMode.hmConnect : 
 					Localizer.gLocalize(118, 107, this);
 					Localizer.gLocalize(118, 107, lblProgressInfo);
 					break;
-				case HandlerMode.Disconnect : 
+				case HandlerMode.hmDisconnect : 
 					Localizer.gLocalize(118, 108, this);
 					Localizer.gLocalize(118, 108, lblProgressInfo);
 					break;
-				case HandlerMode.Rediscovery : 
+				case HandlerMode.hmRediscovery : 
 					Localizer.gLocalize(118, 109, this);
 					Localizer.gLocalize(118, 104, lblProgressInfo);
 					break;
@@ -307,7 +305,7 @@ namespace ExConfig
 		protected void mDumpNotUnique(string sDeviceAddress, string sDeviceSystem)
 			{
 				string sInf = string.Format(fsDeviceAddressNotUnique, sDeviceAddress, sDeviceSystem);
-				Globals.poDeviceHandler.pevInformation(sInf, CDeviceHandler.HandlerInfoType.Error);
+				Globals.poDeviceHandler.pevInformation(sInf, CDeviceHandler.HandlerInfoType.hitError);
 			}
 
 		/// <summary>
@@ -380,7 +378,7 @@ namespace ExConfig
 			{
 				string s = string.Format(DeviceList.gsMsgDeviceTypeUnknown, sDeviceType, sDeviceSystem);
 				// notify
-				Globals.poDeviceHandler.pevInformation(s, CDeviceHandler.HandlerInfoType.Error);
+				Globals.poDeviceHandler.pevInformation(s, CDeviceHandler.HandlerInfoType.hitError);
 			}
 
 			// create device
@@ -396,7 +394,7 @@ namespace ExConfig
 			{
 				string s = string.Format(DeviceList.gsMsgDeviceTypeUnknown, sDeviceType, sDeviceSystem);
 				// notify
-				Globals.poDeviceHandler.pevInformation(s, CDeviceHandler.HandlerInfoType.Error);
+				Globals.poDeviceHandler.pevInformation(s, CDeviceHandler.HandlerInfoType.hitError);
 				// notification
 				Messages.MsgWarning(this, s);
 				return;
@@ -489,7 +487,7 @@ namespace ExConfig
 			// call event
 			if (pevOnDeviceAdded!=null) pevOnDeviceAdded(oDevice);
 			if (bCancel)
-				Globals.poDeviceHandler.pevInformation(fsScanningAbort, CDeviceHandler.HandlerInfoType.Normal);
+				Globals.poDeviceHandler.pevInformation(fsScanningAbort, CDeviceHandler.HandlerInfoType.hitInfo);
 			// do event to update screen
 			Application.DoEvents();
 		}
@@ -513,7 +511,7 @@ namespace ExConfig
 
 		private void mDoNotification(CDeviceHandler.HandlerNotificationType eType, string sNotification)
 		{
-			if (eType==CDeviceHandler.HandlerNotificationType.Wait)
+			if (eType==CDeviceHandler.HandlerNotificationType.hntShow)
 			{
 				ffrmNotification.gSetNotification(sNotification);
 				// Makes the notification a child window of this form so it moves with it and stays
@@ -593,9 +591,9 @@ namespace ExConfig
 		/// </summary>
 		protected override int miGetCatalog()
 		{
-			if (feMode == HandlerMode.Program)
+			if (feMode == HandlerMode.hmUpdate)
 				return 123;
-			else if (feMode == HandlerMode.Scan)
+			else if (feMode == HandlerMode.hmScan)
 				return 118;
 			else
 				return 0;
