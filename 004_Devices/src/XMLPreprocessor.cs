@@ -360,11 +360,12 @@ namespace Devices
 			{
 				int iLastEndPos = 0, j;
 				string sValue = "";
-				// The loop header adds the literal text before each "[%" and moves past the "%]"
-				// just handled.
-				for ( ; i != -1; sValue += sText.Substring(iLastEndPos, i - iLastEndPos), iLastEndPos = j+2, i = sText.IndexOf("[%", iLastEndPos))
+				// The body adds the literal text before each "[%"; the loop header moves past the
+				// "%]" just handled.
+				for ( ; i != -1; iLastEndPos = j+2, i = sText.IndexOf("[%", iLastEndPos))
 				{
 					j = sText.IndexOf("%]", i);
+					sValue += sText.Substring(iLastEndPos, i - iLastEndPos);
 					string sExpression = sText.Substring(i+2, j - i - 2);
 					string sResult = msEvaluate(sExpression);
 					sValue += sResult;
