@@ -1,6 +1,5 @@
 using System;
 using e=System.Enum;
-using ZWave;
 
 namespace ExConfig
 {
@@ -20,10 +19,5 @@ namespace ExConfig
 	{
 		dvtDevDev = 0,
 		dvtSenAct = 1
-	}
-	public enum AutoDisconnectReason
-	{
-		adrLowBattery = 0,
-		adrInactivity = 1
 	}
 }

@@ -401,10 +401,10 @@ namespace ExConfig
 		
 			// Clicking the column that is already the primary sort key reverses its direction.
 			// Clicking any other column replaces all sort keys with that single column, ascending.
-			if (( (lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns.Count > 0)
-				&& ( (lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns[0] as ColumnData).piIndex==e.Column)
+			if (( (lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns.Count > 0)
+				&& ( (lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns[0] as ColumnData).piIndex==e.Column)
 			{
-				((lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns[0] as ColumnData).gReverseSorting();
+				((lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns[0] as ColumnData).gReverseSorting();
 
 				lvwDevicesView.Sort();
 			}
@@ -419,10 +419,10 @@ namespace ExConfig
 					|| e.Column==lvwDevicesView.Columns.IndexOf(colParts)
 					|| e.Column==lvwDevicesView.Columns.IndexOf(colProgramOrder)
 					)
-					oColumn.pbSortAsNumber=true;
+					oColumn.gSortAsNumber();
 
-				(lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns.Clear();
-				(lvwDevicesView.ListViewItemSorter as ColumnSorter).poColumns.Add(oColumn);
+				(lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns.Clear();
+				(lvwDevicesView.ListViewItemSorter as CColumnSorter).poColumns.Add(oColumn);
 			
 				lvwDevicesView.Sort();
 			}
@@ -468,16 +468,16 @@ namespace ExConfig
 		/// </summary>
 		private void miSearchingNext_Click(object sender, System.EventArgs e)
 		{
-			if (frmListViewSearch.pbCanSearch(lvwDevicesView))
-				frmListViewSearch.pbSearch("",lvwDevicesView,null,SearchDirection.sdForward,false);
+			if (frmListViewSearch.gbCanSearch(lvwDevicesView))
+				frmListViewSearch.gbSearch("",lvwDevicesView,null,SearchDirection.sdForward,false);
 			else
 				miSearching_Click(null,null);
 		}
 
 		private void miSearchingPrevious_Click(object sender, System.EventArgs e)
 		{
-			if (frmListViewSearch.pbCanSearch(lvwDevicesView))
-				frmListViewSearch.pbSearch("",lvwDevicesView,null,SearchDirection.sdBackward,false);
+			if (frmListViewSearch.gbCanSearch(lvwDevicesView))
+				frmListViewSearch.gbSearch("",lvwDevicesView,null,SearchDirection.sdBackward,false);
 			else
 				miSearching_Click(null,null);
 		}
@@ -489,7 +489,7 @@ namespace ExConfig
 			if (foView==null)
 				return null;
 
-			if (foView.peType==DiagnosticViewType.dvtDevicesXDevices)
+			if (foView.peType==DiagnosticViewType.dvtDevDev)
 				return foView.poDevices;
 			else
 			{
@@ -525,7 +525,7 @@ namespace ExConfig
 			fiViewTypeSA=cmbViewTypes.Items.Add(fsViewTypeSA);
 			fiViewTypeDD=cmbViewTypes.Items.Add(fsViewTypeDD);
 			
-			if (oType==DiagnosticViewType.dvtDevicesXDevices)
+			if (oType==DiagnosticViewType.dvtDevDev)
 				cmbViewTypes.SelectedIndex=fiViewTypeDD;
 			else
 				cmbViewTypes.SelectedIndex=fiViewTypeSA;

@@ -3,12 +3,9 @@ using System.IO.Ports;
 using System.Security.Permissions;
 using System.Windows.Forms;
 using Briritor.Data;
-using Briritor.UI;
-using Briritor.Storage;
 using Devices;
 using Quabemex;
 using Quabemex.Components;
-using Quabemex.Security.Cryptography;
 
 using FBrwsr = AxSHDocVw.AxWebBrowser;
 
@@ -333,7 +330,7 @@ namespace ExConfig
 					moGetRootLogicalNode().Expand();
 				}
 
-				mCheckInvokeTopologyChanged(EnumTopologyAction.Add, (oNewNode.Tag as TopologyItem).psGuid, null, null);
+				mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyInsert, (oNewNode.Tag as TopologyItem).psGuid, null, null);
 				fofrmDetailLink.gLocationUpdated(oEditTopology.edtName.Text);
 				mProjectChanged();
 				treeData.SelectedNode = oNewNode;
@@ -384,7 +381,7 @@ namespace ExConfig
 		/// </summary>
 		private TreeNode moEditTreeViewNode(TreeNode oNode)
 		{
-			if (!mbCheckActionAccess(EnumActionAccess.CanEditDeviceLocation))
+			if (!mbCheckActionAccess(EnumActionAccess.aacTopologyUpdate))
 				return null;
 
 			TreeNode oParentNode = oNode.Parent;
@@ -437,7 +434,7 @@ namespace ExConfig
 					fofrmDeviceViews.gRefreshDeviceList();
 				}
 
-				mCheckInvokeTopologyChanged(EnumTopologyAction.Edit, (oNode.Tag as TopologyItem).psGuid, null, null);
+				mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyUpdate, (oNode.Tag as TopologyItem).psGuid, null, null);
 				fofrmDetailLink.gLocationUpdated(oEditTopology.edtName.Text);
 				mProjectChanged();
 				treeData.SelectedNode = oNode;

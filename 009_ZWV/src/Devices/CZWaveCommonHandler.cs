@@ -128,7 +128,7 @@ namespace Devices
                     // neighbour values, because the whole row is skipped.
                     if (bIgnoreDC) {
 					   // when bIgnoreDC, skip all DC-Devices
-                       if ((DiagnosticData.poDiagDevices[row].pePowerSource == PowerType.DC) && (!CDiagDiagramUnit.gbIsSlave (DiagnosticData.poDiagDevices[row]))) {
+                       if ((DiagnosticData.poDiagDevices[row].pePowerSource == PowerType.ptDC) && (!CDiagDiagramUnit.gbIsSlave (DiagnosticData.poDiagDevices[row]))) {
                           continue;
                        }
                     }
@@ -196,7 +196,7 @@ namespace Devices
             if ((Lib.gbNullOrEmpty(openNetworkId)) || (openNetworkId == fileNetworkId))
                  return true;
             string fmt = msGetMsg("lngMsg_MsgProjectOverwriteDiffNetID");
-            Messages.gMsgWarning (string.Format (fmt, sFile));
+            Messages.MsgWarning (string.Format (fmt, sFile));
             return false;
         }
         public override bool gbAddOnOption (EnumAddOnOps eOps, object[] oParams)
@@ -204,7 +204,7 @@ namespace Devices
             TreeView  tvwGroups      = oParams[0] as TreeView;
             TabControl tabControl    = oParams[1] as TabControl;
             switch (eOps) {
-                case EnumAddOnOps.aoInit:
+                case EnumAddOnOps.aooInit:
                     foZwvOption = new frmZwvOption ();
                     Button btnOk = oParams[2] as Button;
                     foZwvOption.gSetButtonOK (btnOk);
@@ -218,22 +218,22 @@ namespace Devices
                        tvwGroups.Nodes.Add (foZwvOption.tabAdvanced.Text).Tag = foZwvOption.tabAdvanced;
                     }
                     break;
-                case EnumAddOnOps.aoDone:
+                case EnumAddOnOps.aooDone:
                     foZwvOption.Dispose ();
                     foZwvOption = null;
                     break;
-                case EnumAddOnOps.aoCheckValues:
+                case EnumAddOnOps.aooCheck:
                     return foZwvOption.gbCheckValues (tvwGroups);
-                case EnumAddOnOps.aoSave:
+                case EnumAddOnOps.aooSave:
                     foZwvOption.gSave();
                     CZWVGlobals.poInstance.gSaveDesktop (CApplication.poApp.poActiveDesktop);
                     poDetailDiagnostic.gInvalidate();
                     break;
-                case EnumAddOnOps.aoResetDefaults:
+                case EnumAddOnOps.aooDefault:
                     foZwvOption.gSetDefaultValues();
                     break;
                 default:
-                    Messages.gMsgWarning ("Unhandled  EnumAddOnOps:" + Enum.GetName(typeof (EnumAddOnOps), eOps));
+                    Messages.MsgWarning ("Unhandled  EnumAddOnOps:" + Enum.GetName(typeof (EnumAddOnOps), eOps));
                     break;
             }
             return true;
@@ -505,7 +505,7 @@ namespace Devices
         {
             EnumTypeAppEvent eEvent = oEventObject.peAppEvent;
             switch (eEvent) {
-                case EnumTypeAppEvent.evProject:
+                case EnumTypeAppEvent.aevProject:
                     mAppEventProject (oEventObject as CAppEventProject);
                    break;
             }
@@ -529,25 +529,25 @@ namespace Devices
         private void mAppEventProject (CAppEventProject oEvent)
         {
             switch (oEvent.peAction) {
-                case EnumProjectAction.atUserChange:
+                case EnumProjectAction.apjUserChange:
                     oEvent.pbCancel = pbConnected;
                     if (pbConnected) {
-                        Messages.gMsgWarning (msGetMsg("lngMsg_ChangeUser"));
+                        Messages.MsgWarning (msGetMsg("lngMsg_ChangeUser"));
                     }
                     break;
-                case EnumProjectAction.atNew:
+                case EnumProjectAction.apjProjectBeforeOpen:
                     oEvent.pbCancel = pbConnected;
                     if (pbConnected) {
-                        Messages.gMsgWarning (msGetMsg("lngMsg_NewProjectConnect"));
+                        Messages.MsgWarning (msGetMsg("lngMsg_NewProjectConnect"));
                     }
                     break;
-                case EnumProjectAction.atClose:
+                case EnumProjectAction.apjProjectBeforeClose:
                     if (pbConnected) {
                         if (oEvent.pbQuit) { // Application wird beendet
                            oEvent.pbCancel = !mbDoActionDisconnect (true);
                         }
                         else {
-                           Messages.gMsgWarning (msGetMsg("lngMsg_NewProjectConnect"));
+                           Messages.MsgWarning (msGetMsg("lngMsg_NewProjectConnect"));
                            oEvent.pbCancel = true;
                         }
                     }
@@ -560,15 +560,15 @@ namespace Devices
                        }
                     }
                     break;
-                case EnumProjectAction.atPostLoadproject:
+                case EnumProjectAction.apjProjectAfterOpen:
                     mDiagnosticNotChanged (false);
                     break;
-                case EnumProjectAction.atAfterSave:
+                case EnumProjectAction.apjProjectAfterSave:
                     mDiagnosticNotChanged (true);
                     break;
                 // The network id is cleared first. Views, diagnostic devices and the matrix are
                 // then emptied before the matrix is resynced to the empty device list.
-                case EnumProjectAction.atPostClose:
+                case EnumProjectAction.apjProjectAfterClose:
                     CZWVGlobals.poInstance.psNetworkId = null;
                     foDetailDiagnostic.gClearViews ();
                     CZWVGlobals.poDiagDevices.gClear ();
@@ -790,8 +790,8 @@ namespace Devices
         private bool mbRediscoverySupport (Device oDevice) 
         {
             if (oDevice.pbIgnore) return false;
-            if  (oDevice.pePowerSource == PowerType.AC) return true;
-            if ((oDevice.pePowerSource == PowerType.DC) && (oDevice.poDeviceInfo != null)) {
+            if  (oDevice.pePowerSource == PowerType.ptAC) return true;
+            if ((oDevice.pePowerSource == PowerType.ptDC) && (oDevice.poDeviceInfo != null)) {
                 object oIsSlave = oDevice.poDeviceInfo.poProperty ("IsSlave");
                 if (oIsSlave != null) return (bool) oIsSlave;
             }
@@ -811,8 +811,8 @@ namespace Devices
             foreach (Device device in devices) {
                 if (!mbRediscoverySupport(device)) continue;
                 switch (device.pePowerSource) {
-                    case PowerType.AC: acDevices++; break;
-                    case PowerType.DC: dcDevices++; break;
+                    case PowerType.ptAC: acDevices++; break;
+                    case PowerType.ptDC: dcDevices++; break;
                     default: break;
                 }
             }
@@ -834,10 +834,10 @@ namespace Devices
                 device.pbHandlerPerform = false;
                 if (!mbRediscoverySupport (device)) continue;
                 
-                if ((device.pePowerSource == PowerType.AC) && (acDevices > 1)) 
+                if ((device.pePowerSource == PowerType.ptAC) && (acDevices > 1)) 
                     device.pbHandlerPerform = true;
                 else 
-                    if (device.pePowerSource == PowerType.DC) 
+                    if (device.pePowerSource == PowerType.ptDC) 
                         device.pbHandlerPerform = true;
                 
                 // Flag 512 marks a device for pending rediscovery. mbCheckRoutingTable reads it to
@@ -907,7 +907,7 @@ namespace Devices
             ArrayList devices = new ArrayList();
             CApplication.poApp.poTopology.gGetDeviceContainersTopology (devices);
             if (devices.Count == 0) {
-                Messages.gMsgWarning (msGetMsg ("lngMsg_MsgDeviceScanNotAllowed"));
+                Messages.MsgWarning (msGetMsg ("lngMsg_MsgDeviceScanNotAllowed"));
                 return false;
             }
             return true;
@@ -939,7 +939,7 @@ namespace Devices
             DeviceList devices = CApplication.poApp.goDevices(psSystem);
             if (devices.Count == 0) return false;
             if (pbConnected) {
-                Messages.gMsgWarning (msGetMsg ("lngMsg_RecreateConnect"));
+                Messages.MsgWarning (msGetMsg ("lngMsg_RecreateConnect"));
                 return false;
             }
             if (!CApplication.poApp.gbProjectSave (null))
@@ -956,23 +956,23 @@ namespace Devices
         private bool mbDoActionChangePrimary() 
         {
             if (!pbConnected) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_ChangePrimaryNotConnected"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_ChangePrimaryNotConnected"));
                return false;
             }
             if (foDeviceView.lvwDevices.SelectedItems.Count == 0) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_ChangePrimaryNoSelection"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_ChangePrimaryNoSelection"));
                return false;
             }
             Device dev = (Device) foDeviceView.lvwDevices.SelectedItems[0].Tag;
             if (!dev.pbPrimarySupport) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_ChangePrimarySupport"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_ChangePrimarySupport"));
                return false;
             }
             if (dev.pbPrimary) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_ChangePrimaryIsPrimary"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_ChangePrimaryIsPrimary"));
                return false;
             }
-            if (!Messages.gbMsgYN (String.Format (msGetMsg ("lngMsg_ChangePrimaryConfirmation"), dev.psName))) {
+            if (!Messages.MsgYN (String.Format (msGetMsg ("lngMsg_ChangePrimaryConfirmation"), dev.psName))) {
                return false;
             }
             
@@ -987,7 +987,7 @@ namespace Devices
         {
             if (!mbCheckDeviceContainerIsPresent()) return false;
 
-            if (!Messages.gbMsgYN (msGetMsg ("lngMsg_QueryConnect")))
+            if (!Messages.MsgYN (msGetMsg ("lngMsg_QueryConnect")))
                 return false;
 
             mbActivateDeviceMode();
@@ -1033,7 +1033,7 @@ namespace Devices
                    }
                 }
                 else {
-                   if (!Messages.gbMsgYN (msGetMsg ("lngMsg_QueryDisconnect")))
+                   if (!Messages.MsgYN (msGetMsg ("lngMsg_QueryDisconnect")))
                       return false;
                    if (mbSomeDeviceUpdateNeeded()) {
                       if (!Messages.MsgYNWarning (Messages.poMsgOwner, msGetMsg ("lngMsg_DeviceChangedReallyDisconnect")))
@@ -1103,7 +1103,7 @@ namespace Devices
             DeviceList devices = CApplication.poApp.goDevices(psSystem);
 
             if (devices.Count == 0) {
-                Messages.gMsgWarning (msGetMsg ("lngMsg_MsgDeviceProgramNotAllowed"));
+                Messages.MsgWarning (msGetMsg ("lngMsg_MsgDeviceProgramNotAllowed"));
                 return false;
             }
             
@@ -1124,12 +1124,12 @@ namespace Devices
                 return false;
             // Pre- and post-action events are raised only while the application event dispatcher
             // is busy (see mbInvokeHandlerAction). Their cancel results are ignored here.
-            mbInvokeHandlerAction (EnumHandlerAction.haPreAction, csActProgram, base.poHandlerData.pbCraved);
+            mbInvokeHandlerAction (EnumHandlerAction.ahaHandlerActionBefore, csActProgram, base.poHandlerData.pbCraved);
             using (frmZWVHandler form = new frmZWVHandler(CHandlerAction.hmUpdate)) {
                 form.gbShowDialog();
             }
             gRefreshDeviceList();
-            mbInvokeHandlerAction (EnumHandlerAction.haPostAction, csActProgram, base.poHandlerData.pbCraved);
+            mbInvokeHandlerAction (EnumHandlerAction.ahaHandlerActionAfter, csActProgram, base.poHandlerData.pbCraved);
             CApplication.poApp.gbProjectSave (null);
 
             return true;
@@ -1155,7 +1155,7 @@ namespace Devices
         private bool mbNoDeviceSelection()
         {
             if (foDeviceView.lvwDevices.SelectedItems.Count == 0) {
-               Messages.gMsgWarning (msGetMsg ("lngMsg_NoDeviceSelected"));
+               Messages.MsgWarning (msGetMsg ("lngMsg_NoDeviceSelected"));
                return true;
             }
             return false;
@@ -1178,22 +1178,22 @@ namespace Devices
                 Device oDevice = (Device) item.Tag;
                 oDevice.pbHandlerPerform = true;
                 sList += string.Format("{0}\r", oDevice.psName);
-                if (oDevice.peDeleteTerm == DeleteTerm.cantBeDeleted) {
-                    Messages.gMsgWarning (string.Format (msGetMsg ("lngMsg_DeviceCantBeDeleted"), oDevice.psName));
+                if (oDevice.peDeleteTerm == DeleteTerm.dtNever) {
+                    Messages.MsgWarning (string.Format (msGetMsg ("lngMsg_DeviceCantBeDeleted"), oDevice.psName));
                     return false;
                 }
-                if (oDevice.peDeleteTerm == DeleteTerm.lastRemaining) {
+                if (oDevice.peDeleteTerm == DeleteTerm.dtLast) {
                     if (!mbIsLastDevice (oDevice)) {
-                        Messages.gMsgWarning (string.Format (msGetMsg ("lngMsg_DeviceDeleteLast"), oDevice.psName));
+                        Messages.MsgWarning (string.Format (msGetMsg ("lngMsg_DeviceDeleteLast"), oDevice.psName));
                         return false;
                     }
                 }
                 if (CApplication.poApp.poLinkControler.gbDeviceIsLinked (oDevice))
                     bLinked = true;
             }
-            if (!Messages.gbMsgDelete ("\r" + sList + "\r")) return false;
+            if (!Messages.MsgDelete ("\r" + sList + "\r")) return false;
             if (bLinked) { // Zusatzfrage, ob verlinkung geloescht werden sollen
-               if (!Messages.gbMsgYN (msGetMsg (216, "All connections will be deleted. Continue?")))
+               if (!Messages.MsgYN (msGetMsg (216, "All connections will be deleted. Continue?")))
                    return false;
             }
 
@@ -1224,7 +1224,7 @@ namespace Devices
             ArrayList oList = new ArrayList ();
             foreach (Device oDevice in CApplication.poApp.goDevices(psSystem)) {
                 if (oDevice.psDeviceSystem != CZWVGlobals.poDeviceHandler.psSystem) continue;
-                if (!oDevice.pbDiagnostic && oDevice.pePowerSource != PowerType.AC) continue;
+                if (!oDevice.pbDiagnostic && oDevice.pePowerSource != PowerType.ptAC) continue;
                 oList.Add (oDevice);
             }
             CZWVGlobals.poDiagDevices.gLoadFromDevices (oList, true);
@@ -1253,8 +1253,8 @@ namespace Devices
         internal static void gAddDeviceToDiagnostic (Device oDevice)
         {
             if (oDevice.pbDiagnostic ||
-                (!oDevice.pbDiagnostic && oDevice.pePowerSource == PowerType.AC)) {
-                CZWVGlobals.poDiagDevices.gAddDiagDevice(oDevice);
+                (!oDevice.pbDiagnostic && oDevice.pePowerSource == PowerType.ptAC)) {
+                CZWVGlobals.poDiagDevices.gAddDevice(oDevice);
                 CZWVGlobals.poDiagMatrix.gAddDevice(CZWVGlobals.poDiagDevices.giIndexOf(oDevice));
             }
             poDetailDiagnostic.gDevicesChanged ();
@@ -1286,8 +1286,8 @@ namespace Devices
                 Device oDevice = (Device) item.Tag;
                 if (oDevice.pbIgnore)  continue;
                 
-                if (oDevice.prSecurity.peState == TypeDeviceSecurity.eState.NoS2Support) {
-                    Messages.gMsgWarning (msGetMsg ("lngMsg_DeviceDoesntSupportSecurity"));
+                if (oDevice.prSecurity.peState == TypeDeviceSecurity.eState.ssUnsupported) {
+                    Messages.MsgWarning (msGetMsg ("lngMsg_DeviceDoesntSupportSecurity"));
                     return false;
                 }
                 oDevice.pbHandlerPerform = true;
@@ -1296,13 +1296,13 @@ namespace Devices
             string msg;
             if (bLock) msg = msGetMsg ("lngMsg_DeviceLock");
             else msg = msGetMsg ("lngMsg_DeviceUnlock");
-            if (!Messages.gbMsgYN (msg + "\r\r" + sList + "\r")) return false;
+            if (!Messages.MsgYN (msg + "\r\r" + sList + "\r")) return false;
             mbActivateDeviceMode();
 
             if (!CApplication.poApp.gbProjectSave (null))
                 return false;
 
-            using (frmZWVHandler form = new frmZWVHandler(bLock ? CHandlerAction.hmReset_Lock : CHandlerAction.hmReset_Unlock)) {
+            using (frmZWVHandler form = new frmZWVHandler(bLock ? CHandlerAction.hmSecurityLock : CHandlerAction.hmSecurityUnlock)) {
                 form.gbShowDialog();
             }
             CApplication.poApp.gbProjectSave (null);
@@ -1317,7 +1317,7 @@ namespace Devices
         public override bool gbDoAction(string sAction)
         {
             if (CApplication.poApp.pbIsAdmin) {
-                Messages.gMsgWarning (msGetMsg (236, "You are logged on as the admin user. The admin user cannot use all program functions. Restart the program and log on as an other user!"));
+                Messages.MsgWarning (msGetMsg (236, "You are logged on as the admin user. The admin user cannot use all program functions. Restart the program and log on as an other user!"));
                 return false;
             }
             switch (sAction) {
@@ -1399,7 +1399,7 @@ namespace Devices
         private bool mbRediscoveryCheck (Device oDevice)
         {
             if (!mbRediscoverySupport (oDevice)) return false;
-            if (oDevice.pePowerSource == PowerType.DC) {
+            if (oDevice.pePowerSource == PowerType.ptDC) {
                return false;
             }
             return true;
@@ -1417,7 +1417,7 @@ namespace Devices
                 mbDoRediscovery (selection);
                 // Wenn rediscovery geklappt hat, dann daneben nicht interviewn
                 if (oDevice.pbHandlerExecuted) {
-                    Messages.gMsgWarning (msGetMsg ("lngMsg_View_IgnoreExist"));
+                    Messages.MsgWarning (msGetMsg ("lngMsg_View_IgnoreExist"));
                     return;
                 }
             }

@@ -8,9 +8,7 @@ using Quabemex.Components;
 using Devices.Diagnostic;
 using Devices;
 using Briritor.Data;
-using PCComm;
 using System.Xml;
-using ZWavePC;
 
 namespace ZWV
 {
@@ -303,7 +301,7 @@ namespace ZWV
     {
       if (fbMeasuring)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.searchDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun))
         return;
       if (!mbCheckConnected())
         return;
@@ -387,11 +385,11 @@ namespace ZWV
       // mLocalize writes to every menu item and would fail on a null item.
       mBuildMenu();
 
-      Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.SelfAdjacent);
+      Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
     }
     private bool mbMakeSnapshot()
     {
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.modifyDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseInsert))
         return false;
       // Checks for an empty project first, then for an empty grid, so the user sees the more
       // specific warning.
@@ -440,7 +438,7 @@ namespace ZWV
     {
       if (oView == null)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.removeDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseDelete))
         return;
       bool lbB = Messages.MsgYN(string.Format(fsMsgDeleteView, oView.psName));
 
@@ -580,7 +578,7 @@ namespace ZWV
     {
       if (fbMeasuring)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.searchDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun))
         return;
       fbMeasuring = true;
       try
@@ -600,9 +598,9 @@ namespace ZWV
 
         // A battery-powered target that does not support diagnostics cannot be queried, so the
         // user is warned.
-        if (loDiagUnit.poDevice2.pbDiagnostic == false && loDiagUnit.poDevice2.pePowerSource == PowerType.batteryPowered)
+        if (loDiagUnit.poDevice2.pbDiagnostic == false && loDiagUnit.poDevice2.pePowerSource == PowerType.ptDC)
         {
-          Messages.gMsgWarning(CZWVGlobals.poDeviceHandler.poLocalizerEx.gsGetTextValue("lngMsg_DiagnosticNotSupportDiagnostic"));
+          Messages.MsgWarning(CZWVGlobals.poDeviceHandler.poLocalizerEx.gsGetTextValue("lngMsg_DiagnosticNotSupportDiagnostic"));
           return;
         }
 
@@ -614,7 +612,7 @@ namespace ZWV
         Device loDev = loDiagUnit.poDevice2;
         // Other battery-powered targets are skipped without a message unless they are listening
         // slaves.
-        if (loDev.pePowerSource == PowerType.batteryPowered && !CDiagDiagramUnit.gbIsSlaveListen(loDev))
+        if (loDev.pePowerSource == PowerType.ptDC && !CDiagDiagramUnit.gbIsSlaveListen(loDev))
           return;
 
 
@@ -663,7 +661,7 @@ namespace ZWV
     {
       if (fbMeasuring)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.searchDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun))
         return;
       if (!mbCheckConnected())
         return;
@@ -704,7 +702,7 @@ namespace ZWV
       ArrayList loDestDevices = new ArrayList();
       foreach (Device loDev in ddcDiagram.poDevices)
       {
-        if (loDev.pbDiagnostic == false && loDev.pePowerSource != PowerType.mainsPowered)
+        if (loDev.pbDiagnostic == false && loDev.pePowerSource != PowerType.ptAC)
           continue;
         loDestDevices.Add(loDev);
       }
@@ -758,7 +756,7 @@ namespace ZWV
     {
       if (fbMeasuring)
         return;
-      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.searchDiagnosticData))
+      if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseRun))
         return;
       if (!mbCheckConnected())
         return;
@@ -843,7 +841,7 @@ namespace ZWV
         {
           loItem.poPaths = new DiagPaths();
           // The number of calculated routes is capped by the matrix limit.
-          loRouter.gRoute(liSrc, liDest, loItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
+          loRouter.gbRoute(liSrc, liDest, loItem.poPaths, DiagnosticData.poDiagMatrix.piLimitMaxCalcRoutes);
         }
         oPaths = loItem.poPaths;
       }
@@ -987,8 +985,8 @@ namespace ZWV
           loUnit = ddcDiagram.paoDiagDiagramUnits[fiPopUpRow][fiPopUpCol];
         // Rediscovery needs a mains-powered device or a slave. Measuring entry points applies only
         // to battery devices that are not slaves.
-        miRediscoverRoutingSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.mainsPowered || CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
-        miMeasureEntryPointsSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.batteryPowered && !CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
+        miRediscoverRoutingSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.ptAC || CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
+        miMeasureEntryPointsSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.ptDC && !CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
       }
 
       if (fiPopUpRow < 0 || fiPopUpCol < 0)

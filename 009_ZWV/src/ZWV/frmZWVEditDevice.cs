@@ -8,9 +8,6 @@ using System.Timers;
 using System.Management;
 using System.Windows.Forms;
 using Devices;
-using Quabemex.Lib;
-using Quabemex.Lib.Collections;
-using ManagedWrapper; 
 
 namespace ZWV
 {
@@ -746,13 +743,13 @@ namespace ZWV
 			// Security states other than these three leave the picture empty.
 			switch (oDev.prSecurity.peState)
 			{
-				case TypeDeviceSecurity.eState.Unsupported:
+				case TypeDeviceSecurity.eState.ssUnsupported:
 					securityModeIcon = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallUnsupported];
 					break;
-				case TypeDeviceSecurity.eState.Locked:
+				case TypeDeviceSecurity.eState.ssLocked:
 					securityModeIcon = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallLocked];
 					break;
-				case TypeDeviceSecurity.eState.Unlocked:
+				case TypeDeviceSecurity.eState.ssUnlocked:
 					securityModeIcon = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallUnlocked];
 					break;
 			}
@@ -765,12 +762,12 @@ namespace ZWV
 
 			switch (oDev.pePowerSource)
 			{
-				case PowerType.ptAlwaysOn:
+				case PowerType.ptAC:
 					imgPower.Image = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallPowerIconIndex];
 					edtPower.Text = Device.gsPowerToString(oDev.pePowerSource);
 					break;
 
-				case PowerType.ptBattery:
+				case PowerType.ptDC:
 					imgPower.Image = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallBatteryIconIndex];
 					edtPower.Text = Device.gsPowerToString(oDev.pePowerSource);
 					break;

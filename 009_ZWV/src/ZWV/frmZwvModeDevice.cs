@@ -294,7 +294,7 @@ namespace ZWV
 			mLoadDesktop();
 			
 			// The low priority runs this form's texts after higher-priority localizers.
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize),LocalizePriority.lpLow);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(this.mLocalize),LocalizePriority.lpDependOnDependent);
 			
 			tlpDevices=new System.Windows.Forms.ToolTip();
 			tlpDeviceParts=new System.Windows.Forms.ToolTip();
@@ -1056,17 +1056,17 @@ namespace ZWV
 			// moved.
 			switch (oPart.peKind)
 			{
-				case PartKinds.In:
+				case PartKinds.pkSensor:
 				{
-					return mbCheckActionAccess(EnumActionAccess.ActionPartChangeInPlace);
+					return mbCheckActionAccess(EnumActionAccess.aacDeviceSensorPlace);
 				}
-				case PartKinds.Out:
+				case PartKinds.pkAction:
 				{
-					return mbCheckActionAccess(EnumActionAccess.ActionPartChangeOutPlace); 
+					return mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorPlace); 
 				}
-				case PartKinds.Normally:
+				case PartKinds.pkModule:
 				{
-					return mbCheckActionAccess(EnumActionAccess.ActionPartChangeOtherPlace);
+					return mbCheckActionAccess(EnumActionAccess.aacDeviceModulePlace);
 				}
 				default:
 				{
@@ -1136,7 +1136,7 @@ namespace ZWV
 			Briritor.Data.CLocalizerEx loLoc=CZWVGlobals.poDeviceHandler.poLocalizerEx;
 			
 			//if clicked NO message, stop.
-			if(!Briritor.Data.Messages.gbMsgYN(loLoc.gsGetTextValue("lngMsg_View_RestoreIgnoreMsg")))
+			if(!Briritor.Data.Messages.MsgYN(loLoc.gsGetTextValue("lngMsg_View_RestoreIgnoreMsg")))
 				return;
 			
 			//else unignore device:
@@ -1153,14 +1153,14 @@ namespace ZWV
 			{
 				Briritor.Data.CLocalizerEx loLoc=CZWVGlobals.poDeviceHandler.poLocalizerEx;
 				//Sicherheitsabfrage, ob Tatsächlich Ignoriert werden soll 
-				if(!Briritor.Data.Messages.gbMsgYN(loLoc.gsGetTextValue("lngMsg_View_IgnoreMsg")))
+				if(!Briritor.Data.Messages.MsgYN(loLoc.gsGetTextValue("lngMsg_View_IgnoreMsg")))
 					//Wenn nicht, Abbruch
 					return;
 				// The user is asked first, and only then is a linked device refused with a
 				// warning. Answering no skips the link check.
 				if(CApplication.poApp.poLinkControler.gbDeviceIsLinked(oDev))
 				{
-					Briritor.Data.Messages.gMsgWarning(loLoc.gsGetTextValue("lngMsg_View_IgnoreLinked"));
+					Briritor.Data.Messages.MsgWarning(loLoc.gsGetTextValue("lngMsg_View_IgnoreLinked"));
 					return;
 				}
 			}
@@ -1251,7 +1251,7 @@ namespace ZWV
 		{
 			// Access is checked before the confirmation, so a user without the right never sees
 			// the question.
-			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.ActionPartDeleteFunctional))
+			if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDeviceModuleDelete))
 				return;
 			if (!Messages.MsgYN(CApplication.poApp.poDialogOwner,fsMsgDeleteSelectedFBlock))
 				return;
@@ -1272,7 +1272,7 @@ namespace ZWV
 				// The topology event is raised only while application events are being handled.
 				if (CApplication.pbAppEventBusy)
 				{
-					CAppEventTopologyChange loAppEvent=new CAppEventTopologyChange(EnumTopologyAction.ActionNodeChanged,null,loPart,loPart.psLogicalLocation);
+					CAppEventTopologyChange loAppEvent=new CAppEventTopologyChange(EnumTopologyAction.atcPartMove,null,loPart,loPart.psLogicalLocation);
 					CApplication.pevOnAppEvent(loAppEvent);
 				}
 				
@@ -1308,19 +1308,19 @@ namespace ZWV
 			// leaves it false, and the negated value is passed to the editor config.
 			switch (loDevPart.peKind)
 			{
-				case PartKinds.In:
+				case PartKinds.pkSensor:
 				{
-					lbAccess=mbCheckActionAccess(EnumActionAccess.ActionPartEditIn);
+					lbAccess=mbCheckActionAccess(EnumActionAccess.aacDeviceSensorUpdate);
 					break;
 				}
-				case PartKinds.Out:
+				case PartKinds.pkAction:
 				{
-					lbAccess=mbCheckActionAccess(EnumActionAccess.ActionPartEditOut);
+					lbAccess=mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorUpdate);
 					break;
 				}
-				case PartKinds.Normally:
+				case PartKinds.pkModule:
 				{
-					lbAccess=mbCheckActionAccess(EnumActionAccess.ActionPartEditOther);
+					lbAccess=mbCheckActionAccess(EnumActionAccess.aacDeviceModuleUpdate);
 					break;
 				}
 			}
@@ -1460,7 +1460,7 @@ namespace ZWV
 			if (loView.SelectedItems.Count==0)
 				return;
 			
-			bool lbAccess=mbCheckActionAccess(EnumActionAccess.ActionDeviceEdit);
+			bool lbAccess=mbCheckActionAccess(EnumActionAccess.aacDeviceUpdate);
 			
 			Device loDevice=loView.SelectedItems[0].Tag as Device;
 			
@@ -1672,7 +1672,7 @@ namespace ZWV
 			if (!frmListViewSearch.gbCanSearch(lvwDeviceParts))
 				miPartsSearching_Click(null,null);
 			else
-                frmListViewSearch.gbSearch("",lvwDeviceParts,null,SearchDirection.Down,false);
+                frmListViewSearch.gbSearch("",lvwDeviceParts,null,SearchDirection.sdForward,false);
 		}
 
 		private void miPartsSearchingPrevious_Click(object sender, System.EventArgs e)
@@ -1681,7 +1681,7 @@ namespace ZWV
 				miPartsSearching_Click(null,null);
 			else
 			{
-				frmListViewSearch.gbSearch("",lvwDeviceParts,null,SearchDirection.Up,false);
+				frmListViewSearch.gbSearch("",lvwDeviceParts,null,SearchDirection.sdBackward,false);
 			}
 		}
 		private void miDeviceSearching_Click(object sender, System.EventArgs e)
@@ -1698,7 +1698,7 @@ namespace ZWV
 			if (!frmListViewSearch.gbCanSearch(moActiveList()))
 				miDeviceSearching_Click(null,null);
 			else
-				Briritor.Common.frmListViewSearch.gbSearch("",moActiveList(),null,SearchDirection.Down,false);
+				Briritor.Common.frmListViewSearch.gbSearch("",moActiveList(),null,SearchDirection.sdForward,false);
 		}
 
 		private void miDeviceSearchingPrevious_Click(object sender, System.EventArgs e)
@@ -1707,7 +1707,7 @@ namespace ZWV
 				miDeviceSearching_Click(null,null);
 			else
 			{
-				Briritor.Common.frmListViewSearch.gbSearch("",moActiveList(),null,SearchDirection.Up,false);
+				Briritor.Common.frmListViewSearch.gbSearch("",moActiveList(),null,SearchDirection.sdBackward,false);
 			}
 		}
 		
