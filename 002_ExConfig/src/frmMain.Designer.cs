@@ -699,8 +699,7 @@ namespace ExConfig
 
 		private void mUpdateBatteryStatus()
 		{
-			PowerStatus oPower = SystemInformation.PowerStatus;
-			sbpMode.ToolTipText = oPower.PowerLineStatus == PowerLineStatus.Offline ? oPower.BatteryLifePercent.ToString("P0") : "";
+			sbpMode.ToolTipText = Battery.GetPowerLineStatus() == Battery.ACLineStatus.Battery ? Battery.GetBatteryLifePercentage() + " %" : "";
 		}
 
 		/// <summary>
