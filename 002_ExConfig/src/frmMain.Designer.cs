@@ -149,6 +149,7 @@ namespace ExConfig
 		private bool fbDisableAutosaveForThisProject = false;
 		private DateTime dtLastProjectSave = DateTime.Now;
 		private IWwwServer foWwwServer = null;
+		private DeviceList foDeletedDevices = new DeviceList(false);
 		private IWin32Window foDialogOwner = null;
 
 		private string fsErrorMessages = "";
@@ -1082,6 +1083,116 @@ namespace ExConfig
 			return oList;
 		}
 
+		public DeviceList goDevices()
+		{
+			return Globals.poDevices;
+		}
+
+		/// <summary>
+		/// The devices of one system; a null system gives all.
+		/// </summary>
+		public DeviceList goDevices(string sSystem)
+		{
+			if (sSystem == null)
+				return Globals.poDevices;
+			DeviceList oList = new DeviceList(false);
+			foreach (Device oDevice in Globals.poDevices)
+				if (oDevice.psDeviceSystem == sSystem)
+					oList.giAddDevice(oDevice);
+			return oList;
+		}
+
+		public bool gbProjectSave(object oCaller)
+		{
+			return mbProjectSave(false, oCaller);
+		}
+
+		public bool gbRemoveDevice(Device oDev, bool bKeepInProject)
+		{
+			if (bKeepInProject)
+				foDeletedDevices.giAddDevice(oDev);
+			return gbRemoveDevice(oDev);
+		}
+
+		public void gAddDevice(Device oDevice)
+		{
+			Globals.poDevices.giAddDevice(oDevice);
+			mDoOnDeviceAdded(oDevice);
+		}
+
+		public void gSetProjectToDemo()
+		{
+			Globals.poProject.pbDemoProject = Globals.poOptions.pbDemoModeBoot;
+		}
+
+		public void gUpdateAvailableModules()
+		{
+			fofrmDetailLink.gUpdateAvailableModules();
+		}
+
+		public void gUpdateSelectedNodeDetail()
+		{
+			mUpdateDetailOfSelectedNode();
+		}
+
+		public void gBindDeviceToTopologyTree(Device oDevice)
+		{
+			mDoOnDeviceAdded(oDevice);
+		}
+
+		public void gRemoveDeviceFromMainTree(Device oDevice)
+		{
+			TreeViewUtils.gRemoveDeviceWithParts(moGetRootLogicalNode(), oDevice);
+		}
+
+		public bool gbActivateMode(string sSystem, string sMode)
+		{
+			return sSystem == Globals.poDeviceHandler.psSystem && Globals.poDeviceHandler.gbActivateMode(sMode, true);
+		}
+
+		/// <summary>
+		/// The handler's connect and disconnect actions are the toolbar's and the Tools menu's.
+		/// </summary>
+		public void gSetHandlerActionEnabled(string sSystem, string sAction, bool bEnabled)
+		{
+			if (sAction == CZWaveCommonHandler.csActConnect)
+				mSwitchConnectedStatus(!bEnabled, null);
+			else if (sAction == CZWaveCommonHandler.csActDisconnect)
+				mSwitchConnectedStatus(bEnabled, null);
+		}
+
+		public StatusBarPanel goCreateStatusBarPanel(int iWidth)
+		{
+			StatusBarPanel oPanel = new StatusBarPanel();
+			oPanel.Width = iWidth;
+			sbMain.Panels.Add(oPanel);
+			return oPanel;
+		}
+
+		public void gAddNavigatorDragDrop(DragEventHandler pDragOver, DragEventHandler pDragDrop)
+		{
+			lvNavigator.AllowDrop = true;
+			lvNavigator.DragOver += pDragOver;
+			lvNavigator.DragDrop += pDragDrop;
+		}
+
+		public void gLog(string sText, EnumLogType eType)
+		{
+			fofrmDetailGlobalLog.gAppendText(sText, eType == EnumLogType.lgtError ? CDeviceHandler.HandlerInfoType.hitError : CDeviceHandler.HandlerInfoType.hitInfo);
+		}
+
+		public void gIdle()
+		{
+			Application.DoEvents();
+		}
+
+		public DeviceList poDeletedDevices { get { return foDeletedDevices; } }
+		public Control poControl { get { return pnlContainers; } }
+		public TreeView poTopologyTree { get { return treeData; } }
+		public bool pbTopologyVisible { get { return pnlTree.Visible; } set { pnlTree.Visible = value; splTreeTabControl.Visible = value; } }
+		public bool pbShowDeviceTooltip { get { return Globals.poOptions.pbShowDeviceTooltip; } }
+		public bool pbIsAdmin { get { return UserInformation.pbAdmin; } }
+		public bool pbAdvancedOptions { get { return Globals.poOptions.pbAdvancedOption; } }
 		public Topology poTopology { get { return Globals.poTopology; } }
 		public CDeviceHandler poDeviceHandler { get { return Globals.poDeviceHandler; } }
 		public DeviceList poDevices { get { return Globals.poDevices; } }
