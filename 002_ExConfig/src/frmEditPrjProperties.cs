@@ -55,6 +55,12 @@ namespace ExConfig
         private bool fbReadOnly;
 
         private CProject foProject;
+
+        public frmEditPrjProperties()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Must be called before the dialog is shown, because Load reads foProject. The creation,
         /// modification and mode fields stay read-only whatever bReadOnly says.

@@ -139,6 +139,11 @@ namespace ExConfig
 			this.Close();		
 		}
 
+		private void frmEditTreeHierarchy_Load(object sender, System.EventArgs e)
+		{
+			this.Text = this.fsFormCaption;
+		}
+
 		private void frmEditTreeHierarchy_Activated(object sender, System.EventArgs e)
 		{
 			if (this.fbActivated)
