@@ -73,6 +73,7 @@ namespace ExConfig
 			this.btnOK.Location = new System.Drawing.Point(252, 212);
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Size = new System.Drawing.Size(76, 23);
+			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			// 
 			// btnCancel
 			// 
