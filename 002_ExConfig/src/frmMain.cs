@@ -443,7 +443,7 @@ namespace ExConfig
 
                   // Nachste Projekt laden oder ein neuer Projekt erzaugen
                   bool bChanged = false;
-                  string sAutoSaveFilename = "";
+                  string sAutoSaveFilename = null;
 
                   // A blank project is set up without the dialog first, so a usable state exists
                   // even when every load below fails.
