@@ -99,6 +99,16 @@ namespace ExConfig
     }
 
 
+    /// <summary>
+    /// Mono's X11 driver can still deliver a mouse move to the splash after MainApp has closed
+    /// and disposed it; that message would recreate the handle and throw.
+    /// </summary>
+    protected override void WndProc(ref Message m)
+    {
+      if (!IsDisposed)
+        base.WndProc(ref m);
+    }
+
     public void gShowSplash()
     {
       this.Show();
