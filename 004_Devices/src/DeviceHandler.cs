@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Briritor.Data;
 using System.Xml;
@@ -81,6 +84,10 @@ namespace Devices {
 		protected System.DateTime fdtLastActivity = DateTime.MinValue;
 		protected string fsConfigurationFile;
     private bool fbBusy;
+		protected string fsSystem;
+		protected CLocalizerEx foLocalizerEx;
+		private XmlNode foLanguages;
+		private SortedList foActions = new SortedList();
 
 		//constructor
 		public CDeviceHandler() {
@@ -159,6 +166,82 @@ namespace Devices {
 		public virtual void gAbort() { }
 
 		public abstract Device goCreateDevice();
+
+		/// <summary>
+		/// The handler's key and the name of its section in a project's handlers element.
+		/// </summary>
+		public string psSystem { get { return fsSystem; } }
+
+		public CLocalizerEx poLocalizerEx { get { return foLocalizerEx; } }
+
+		public void gSetLocalizerEx(CLocalizerEx oLocalizerEx) { foLocalizerEx = oLocalizerEx; }
+
+		public virtual bool pbSimulatorSupport { get { return false; } }
+
+		public virtual CDeviceHandler goCreateSimulator() { return null; }
+
+		/// <summary>
+		/// Reads the handler element of a .hnr document: the system, the actions with the icons
+		/// that the handler's assembly holds, and the handler's own section through
+		/// mLoadHandlerSection.
+		/// </summary>
+		public virtual bool gbLoadFromXml(Assembly oAssembly, XmlDocument oDoc) {
+			XmlNode oHandler = oDoc.DocumentElement["handler"];
+			fsSystem = Quabemex.Lib.gsXmlNodeAttr(oHandler, "system", "value");
+			foLanguages = oDoc.DocumentElement["languages"];
+			XmlNode oActions = oHandler["actions"];
+			if (oActions != null) foreach (XmlNode oNode in oActions.SelectNodes("action")) {
+				CHandlerActionItem oAction = new CHandlerActionItem(fsSystem);
+				oAction.psId = Quabemex.Lib.gsXmlAttr(oNode, "id");
+				oAction.psLngId = Quabemex.Lib.gsXmlAttr(oNode, "lngid");
+				oAction.pbToolbar = Quabemex.Lib.gsXmlAttr(oNode, "toolbar") == "1";
+				string sIcon = Quabemex.Lib.gsXmlAttr(oNode, "icon");
+				if (sIcon != null) oAction.poIcon = new Icon(oAssembly.GetManifestResourceStream(sIcon));
+				foActions[oAction.psId] = oAction;
+			}
+			mLoadHandlerSection(oHandler);
+			return true;
+		}
+
+		protected virtual void mLoadHandlerSection(XmlNode oHandlerSection) { }
+
+		/// <summary>
+		/// The icon of an action that the .hnr lists, or null.
+		/// </summary>
+		public Icon goGetHandlerActionIcon(string sAction) {
+			CHandlerActionItem oAction = (CHandlerActionItem)foActions[sAction];
+			return (oAction == null) ? null : oAction.poIcon;
+		}
+
+		/// <summary>
+		/// Applies the .hnr's translations for the actual language, then the handler's own texts.
+		/// </summary>
+		public void gLocalize() {
+			if (foLocalizerEx != null) foLocalizerEx.gLocalize(foLanguages, Localizer.psActualLanguage);
+			mLocalize();
+		}
+
+		protected virtual void mLocalize() { }
+
+		public virtual bool gbAddOnProject(EnumAddOnOps eOps, object[] oParams) { return true; }
+
+		public virtual bool gbAddOnOption(EnumAddOnOps eOps, object[] oParams) { return true; }
+
+		public virtual bool gbCheckProjectOverwrite(XmlNode oDocumentElement, string sFile) { return true; }
+
+		public virtual void gGenerateDemo() { }
+
+		public virtual bool gbResetLayouts() { return true; }
+
+		public virtual bool gbUpdateSelection(string sMode, object oSelected) { return true; }
+
+		public virtual bool gbActivateMode(string sMode, bool bShow) { return true; }
+
+		public virtual bool gbDoAction(string sAction) { return true; }
+
+		public virtual void gLoadFromProject(XmlNode oProjectNode, XmlNode oHandlerNode, Version oVersion) { }
+
+		public virtual void gSaveIntoProject(XmlNode oHandlerNode) { }
 
     public void Dispose() {
     }

@@ -244,5 +244,74 @@ namespace Devices
     /// <param name="sGuid">Device GUID.</param>
     /// <returns>all parts of the project represented the device.</returns>
     System.Collections.ArrayList goGetTopologyParts(string sGuid);
+
+    /// <summary>
+    /// All devices of the project, or those of one system; a null system gives all.
+    /// </summary>
+    DeviceList goDevices();
+    DeviceList goDevices(string sSystem);
+
+    /// <summary>
+    /// Devices removed from the project but kept for the diagnostic snapshots that name them.
+    /// </summary>
+    DeviceList poDeletedDevices{get;}
+
+    /// <summary>
+    /// Save the current project; false when the user cancels or the save fails.
+    /// </summary>
+    bool gbProjectSave(Object oCaller);
+
+    /// <summary>
+    /// Remove a device; with bKeepInProject it goes to poDeletedDevices.
+    /// </summary>
+    bool gbRemoveDevice(Device oDev, bool bKeepInProject);
+
+    /// <summary>
+    /// Add a found device to the project.
+    /// </summary>
+    void gAddDevice(Device oDevice);
+
+    void gSetProjectToDemo();
+    void gUpdateAvailableModules();
+    void gUpdateSelectedNodeDetail();
+    void gBindDeviceToTopologyTree(Device oDevice);
+    void gRemoveDeviceFromMainTree(Device oDevice);
+
+    /// <summary>
+    /// Show a handler's mode (view) in the main window.
+    /// </summary>
+    bool gbActivateMode(string sSystem, string sMode);
+
+    /// <summary>
+    /// Enable or disable a handler's action in the main window.
+    /// </summary>
+    void gSetHandlerActionEnabled(string sSystem, string sAction, bool bEnabled);
+
+    /// <summary>
+    /// A new panel on the main status bar, iWidth pixels wide.
+    /// </summary>
+    System.Windows.Forms.StatusBarPanel goCreateStatusBarPanel(int iWidth);
+
+    /// <summary>
+    /// Drag handlers for the navigator of the handlers' modes.
+    /// </summary>
+    void gAddNavigatorDragDrop(DragEventHandler pDragOver, DragEventHandler pDragDrop);
+
+    void gLog(string sText, EnumLogType eType);
+
+    /// <summary>
+    /// Lets the main window process its pending messages during a long operation.
+    /// </summary>
+    void gIdle();
+
+    /// <summary>
+    /// The main window's area where a handler's mode shows its panel.
+    /// </summary>
+    Control poControl{get;}
+    TreeView poTopologyTree{get;}
+    bool pbTopologyVisible{get;set;}
+    bool pbShowDeviceTooltip{get;}
+    bool pbIsAdmin{get;}
+    bool pbAdvancedOptions{get;}
   }
 }

@@ -74,6 +74,11 @@ namespace Devices
         {
             get { return foDetailDiagnostic; }
         }
+        // the project's devices, in which a device name must be unique
+        public DeviceList poDvcs
+        {
+            get { return CApplication.poApp.poDevices; }
+        }
         // static Routing-Table
         public static void gSetRoutingTable (byte iRow, byte iColumn, bool bRoutingTable)
         {
@@ -291,12 +296,12 @@ namespace Devices
                 }
             }
         }
-        public virtual bool gbConnect ()
+        public override bool gbConnect ()
         {
             fdtLastActivity = DateTime.Now;
             return true;
         }
-        public virtual bool gbDisconnect ()
+        public override bool gbDisconnect ()
         {
             return true;
         }
@@ -384,9 +389,9 @@ namespace Devices
 
         // ---- virtual Functions
         // Scan
-        public virtual void gScan()
+        public override void gScan()
         {}
-        public virtual void gRediscovery()
+        public override void gRediscovery()
         {}
         public virtual void gRecreatePrimary()
         {}
@@ -407,12 +412,12 @@ namespace Devices
             return false;
         }
         // Measure
-        public virtual void gMeasure()
+        public override void gMeasure()
         {}
 
 
         // ---- Handler
-        public virtual void gMeasureDC (int iDCDevice, int[] aiACDevices, MeasureData rData,
+        public override void gMeasureDC (int iDCDevice, int[] aiACDevices, MeasureData rData,
                                         ref int[] aiSignals, ref int iProcessed)
         {}
         public virtual void gMeasureAC (int iSrcDevice, int iDstDevice, MeasureData rData, ref int iSignal)

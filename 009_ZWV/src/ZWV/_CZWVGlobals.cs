@@ -188,6 +188,21 @@ namespace ZWV
 		}
 		#endregion //Methods
 		#region gets
+		public static Desktop poActiveDesktop
+		{
+			get { return CApplication.poApp.poActiveDesktop; }
+		}
+
+		public static System.Windows.Forms.IWin32Window poDialogOwner
+		{
+			get { return CApplication.poApp.poDialogOwner; }
+		}
+
+		public static LinkControler poLinkControler
+		{
+			get { return CApplication.poApp.poLinkControler; }
+		}
+
 		public static DiagDevices poDiagDevices
 		{
 			get { return Devices.Diagnostic.DiagnosticData.poDiagDevices; }
