@@ -578,6 +578,23 @@ namespace Devices
             get { return fbDiagnostic; }
         }
 
+        /// <summary>
+        /// A mains powered device keeps its receiver on, so it can be reached at any time.
+        /// </summary>
+        public bool pbAlwaysListen
+        {
+            get { return pePowerSource == PowerType.ptAC; }
+        }
+
+        /// <summary>
+        /// When a device that a diagnostic view still names was taken out of the project.
+        /// </summary>
+        public DateTime pdtDeleted
+        {
+            get { return fdtDeleted; }
+            set { fdtDeleted = value; }
+        }
+
         public bool pbEnableInsideLink
         {
             get { return fbEnableInsideLink; }
@@ -1585,6 +1602,7 @@ namespace Devices
         protected string fsProducer;
         protected string fsProducerId;
         protected bool fbDiagnostic;
+        private DateTime fdtDeleted = DateTime.MinValue;
         protected bool fbEnableInsideLink;
 
         protected bool fbReplaceable;

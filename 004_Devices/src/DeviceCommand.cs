@@ -48,6 +48,10 @@ namespace Devices
 		public string					psToolVersion;
 		public object					poCaller;
 		public bool						pbCancel;
+		/// <summary>
+		/// Set on the close that ends the program.
+		/// </summary>
+		public bool						pbQuit;
 
 
 		/// <summary>

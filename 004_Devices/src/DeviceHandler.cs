@@ -258,6 +258,11 @@ namespace Devices {
 	}
 
 	public class CDeviceInfo {
+		/// <summary>
+		/// Name of the property that tells whether a battery device works as a slave.
+		/// </summary>
+		public const string csPropIsSlave = "IsSlave";
+
 		protected Device foDevice;
 		private System.Collections.ArrayList foProperties;
 		

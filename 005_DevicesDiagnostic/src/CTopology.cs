@@ -15,7 +15,7 @@ namespace Devices.Diagnostic
 	/// looked up by the diagnostic positions, so a cell keeps drawing from either the live matrix
 	/// or a saved view without being rebuilt.
 	/// </summary>
-	public class CDiagDiagramUnit
+	public class CDiagDiagramUnit : DiagDiagramUnit
 	{
 		private DiagnosticDiagramControl foControl;
 
@@ -55,21 +55,14 @@ namespace Devices.Diagnostic
 		}
 
 		public CDiagDiagramUnit( 
-				DiagnosticDiagramControl oControl )
+				DiagnosticDiagramControl oControl ) : base(oControl, oControl.poDiagOptions, oControl.poUnitFont)
 		{
 			foControl = oControl;
 		}
 
-		private Device	foDevice1 = null;
-		private Device	foDevice2 = null;
-		private int		fiRowPosition = 0;
-		private int		fiColPosition = 0;
-		/// <summary>
-		/// Diagnostic positions start at -1. Until they are set, every lookup returns null, and the
-		/// measurement properties report false or 0.
-		/// </summary>
-		private int		fiDiagRowPosition = -1;
-		private int		fiDiagColPosition = -1;
+		// The devices and positions are DiagDiagramUnit's fields. Diagnostic positions start at -1.
+		// Until they are set, every lookup returns null, and the measurement properties report
+		// false or 0.
 
 		public string psRowName { get { return foDevice1.psName; } }
 		public string psColName { get { return foDevice2.psName; } }
@@ -545,8 +538,15 @@ namespace Devices.Diagnostic
 
 		// draw the internal "face" of the matrix element
 
-		public void gDrawState(Graphics g, Rectangle oUnitRectangle)
+		public override void gDrawState(Graphics g, Rectangle oUnitRectangle)
 		{
+			// A sensor and actuator cell is drawn as DiagDiagramUnit draws it.
+			if (!pbDevDev)
+			{
+				base.gDrawState(g, oUnitRectangle);
+				return;
+			}
+
 			// A device paired with itself has no link and is hatched.
 			if (foDevice1 == foDevice2)
 				mDrawHatches(g, oUnitRectangle);

@@ -34,17 +34,17 @@ namespace Devices.Diagnostic
             g.FillRectangle(oHatchBrush, 0, 0, foHatchBitmap.Width, foHatchBitmap.Height);
         }
         
-		private Device foDevice1=null;
-		private Device foDevice2=null;
+		protected Device foDevice1=null;
+		protected Device foDevice2=null;
 		private DevicePart foSensor=null;
 		private DevicePart foActuator=null;
-        private int fiRowPosition =0;//column in matrix
-        private int fiColPosition =0;//row in matrix        
+        protected int fiRowPosition =0;//column in matrix
+        protected int fiColPosition =0;//row in matrix        
 
 		//variable for diagnostics
 
-		int	fiDiagRowPosition=-1;
-		int	fiDiagColPosition=-1;
+		protected int	fiDiagRowPosition=-1;
+		protected int	fiDiagColPosition=-1;
 		
 		//if true, the device 1 = device2, therefore this unit represtents a connection betwee two serialports/modems etc. within one deivce
 		//used for purpose of producing hatching diagonal on the matrix
@@ -199,7 +199,7 @@ namespace Devices.Diagnostic
         /// <summary>
         /// Base drawing method of the unit
         /// </summary>
-        public void gDrawState(Graphics g,Rectangle oUnitRectangle)
+        public virtual void gDrawState(Graphics g,Rectangle oUnitRectangle)
 		{			
             //if connection between modems/serilaports/..
             if (fbDevDev && foDevice1==foDevice2)

@@ -79,6 +79,17 @@ namespace Devices.Diagnostic
 		}
 
 		/// <summary>
+		/// Definitions from a handler's diagnose section, in the form of SYS\diagnose.sys.
+		/// </summary>
+		public DiagMatrix(XmlNode oDiagnose)
+		{
+			foRecounts		= new System.Collections.SortedList();
+			fiDimension		= 0;
+			foLinkTestItem	= new LinkTestItem();
+			mLoadDefinitions((XmlElement)oDiagnose);
+		}
+
+		/// <summary>
 		/// Keeps existing items where indexes survive. New rows and columns stay null until an item
 		/// is created.
 		/// </summary>
@@ -464,7 +475,11 @@ namespace Devices.Diagnostic
 			// No resolver, so external DTDs and entities in the file are not fetched.
 			oDocSource.XmlResolver		= null;
 			oDocSource.LoadXml(sXML);
-			XmlElement oElementParams	= oDocSource.DocumentElement;
+			mLoadDefinitions(oDocSource.DocumentElement);
+		}
+
+		private void mLoadDefinitions(XmlElement oElementParams)
+		{
 
 			mLoadRecounts(oElementParams[DiagMatrix.csXMLParamRecounts]);
 			mLoadLimits(oElementParams[DiagMatrix.csXmlLimitNode]);
@@ -479,6 +494,183 @@ namespace Devices.Diagnostic
 
 			XmlNode oWarningCountNode	= oElementParams[DiagMatrix.csXMLNodeWarningCount];
 			fiWarningCount				= Lib.giStrToIntDef(Lib.gsXmlAttr(oWarningCountNode, DiagMatrix.csXMLAttrValue), 20);
+		}
+
+		/// <summary>
+		/// The item of the pair, created when missing. It is routed through oRouter when it has no
+		/// paths yet and the router is enabled or bForceRoute is set.
+		/// </summary>
+		public DiagMatrixItem goCreateItem(int iSrc, int iDst, bool bForceRoute, bool bEnableRouter, Router oRouter)
+		{
+			DiagMatrixItem oItem = goGetItem(iSrc, iDst);
+			if (oItem == null)
+				oItem = goCreateItem(iSrc, iDst);
+			if (oItem.poPaths == null && (bEnableRouter || bForceRoute))
+			{
+				oItem.poPaths = new DiagPaths();
+				oRouter.gbRoute(iSrc, iDst, oItem.poPaths, fiLimitMaxCalcRoutes);
+			}
+			return oItem;
+		}
+
+		/// <summary>
+		/// A new device was added to DiagnosticData.poDiagDevices at iIndex, which is always the
+		/// end of that list; an ignored device gets no index (-1).
+		/// </summary>
+		public void gAddDevice(int iIndex)
+		{
+			if (iIndex >= fiDimension)
+				mResize(iIndex + 1);
+		}
+
+		/// <summary>
+		/// Takes out the row and the column of the device at iIndex; a device that is not diagnosed
+		/// has no index (-1). The paths of the other items hold indexes that have moved, so they are
+		/// dropped.
+		/// </summary>
+		public void gRemoveDevice(int iIndex)
+		{
+			if (iIndex < 0 || iIndex >= fiDimension)
+				return;
+			System.Collections.ArrayList oRows = new System.Collections.ArrayList(faoMatrix);
+			oRows.RemoveAt(iIndex);
+			faoMatrix = new DiagMatrixItem[fiDimension - 1][];
+			for (int i = 0; i < faoMatrix.Length; i++)
+			{
+				System.Collections.ArrayList oCols = new System.Collections.ArrayList((DiagMatrixItem[])oRows[i]);
+				oCols.RemoveAt(iIndex);
+				faoMatrix[i] = (DiagMatrixItem[])oCols.ToArray(typeof(DiagMatrixItem));
+				foreach (DiagMatrixItem oItem in faoMatrix[i])
+					if (oItem != null)
+						oItem.poPaths = null;
+			}
+			fiDimension--;
+		}
+
+		/// <summary>
+		/// Forgets the measurements of every link from or to the device at iIndex.
+		/// </summary>
+		public void gClearMeasuredSignal(int iIndex)
+		{
+			for (int i = 0; i < fiDimension; i++)
+				foreach (DiagMatrixItem oItem in new DiagMatrixItem[] { goGetItem(iIndex, i), goGetItem(i, iIndex) })
+					if (oItem != null)
+					{
+						oItem.pbMeasuredSignal = false;
+						oItem.pbMeasured = false;
+					}
+		}
+
+		public void gClearQualityRouting()
+		{
+			if (faoMatrix == null)
+				return;
+			foreach (DiagMatrixItem[] aoItems in faoMatrix)
+				foreach (DiagMatrixItem oItem in aoItems)
+					if (oItem != null)
+						oItem.pdQualityRouting = 0;
+		}
+
+		/// <summary>
+		/// The routing quality of each pair from the neighbours alone: the share of the
+		/// piLimitMaxQualRoutes routes that they allow, so 100 when all of them exist and 0 when
+		/// there is no route. Every item of the matrix must exist.
+		/// </summary>
+		public void gCalculateQualityRouting()
+		{
+			Router oRouter = new Router();
+			oRouter.gBuildMatrix();
+			for (int i = 0; i < fiDimension; i++)
+				for (int j = 0; j < fiDimension; j++)
+				{
+					DiagMatrixItem oItem = goGetItem(i, j);
+					if (i == j || oItem == null || fiLimitMaxQualRoutes == 0)
+						continue;
+					DiagPaths oPaths = new DiagPaths();
+					oRouter.gbRoute(i, j, oPaths, fiLimitMaxQualRoutes);
+					oItem.pdQualityRouting = 100.0 * oPaths.piPathCount / fiLimitMaxQualRoutes;
+				}
+		}
+
+		/// <summary>
+		/// Brings the whole matrix up to date: missing items are created, pairs are routed again
+		/// (all of them with bRoute, else those without paths), measured pairs get their quality
+		/// again (bUpdateMeasured marks them measured), and with bRoutingQuality the routing quality
+		/// too.
+		/// </summary>
+		public void gRecalculate(bool bRoute, bool bRoutingQuality, bool bUpdateMeasured)
+		{
+			for (int i = 0; i < fiDimension; i++)
+				for (int j = 0; j < fiDimension; j++)
+					if (goGetItem(i, j) == null)
+						goCreateItem(i, j);
+			Router oRouter = new Router();
+			oRouter.gBuildMatrix();
+			for (int i = 0; i < fiDimension; i++)
+				for (int j = 0; j < fiDimension; j++)
+				{
+					DiagMatrixItem oItem = goGetItem(i, j);
+					if (i == j)
+						continue;
+					if (bRoute || oItem.poPaths == null)
+					{
+						oItem.poPaths = new DiagPaths();
+						oRouter.gbRoute(i, j, oItem.poPaths, fiLimitMaxCalcRoutes);
+					}
+					if (oItem.pbMeasuredSignal)
+						gCalcQuality(i, j, bUpdateMeasured);
+				}
+			if (bRoutingQuality)
+				gCalculateQualityRouting();
+		}
+
+		/// <summary>
+		/// Quality of a link to a battery slave, which gCalcQuality leaves out: its routes, or its
+		/// measured strength when it has none; with bBothWays the weaker of both directions.
+		/// </summary>
+		public void gCalcQualityDCSlave(int iDevSrc, int iDevDst, bool bBothWays, bool bUpdateMeasured)
+		{
+			DiagMatrixItem oItem = goGetItem(iDevSrc, iDevDst);
+			double dQuality = (oItem.poPaths == null) ? oItem.pdSignalStrenght : mdCalcQuality(iDevSrc, iDevDst);
+			DiagMatrixItem oRev = goGetItem(iDevDst, iDevSrc);
+			if (bBothWays && oRev != null && oRev.pbMeasuredSignal)
+				dQuality = Math.Min(dQuality, oRev.pdSignalStrenght);
+			if (bUpdateMeasured)
+				oItem.pbMeasured = true;
+			oItem.pdQuality = dQuality;
+		}
+
+		private DiagMatrixItem moGetItem(int iRow, int iCol, CDiagnosticView oView)
+		{
+			return (oView == null) ? goGetItem(iRow, iCol) : oView.goItem(iRow, iCol);
+		}
+
+		/// <summary>
+		/// The link's strength in percent: the weaker direction where both are measured. A view
+		/// answers from its own items.
+		/// </summary>
+		public double gdGetSignalRevert(int iDev1, int iDev2, CDiagnosticView oView)
+		{
+			DiagMatrixItem oItem = moGetItem(iDev1, iDev2, oView);
+			DiagMatrixItem oRev = moGetItem(iDev2, iDev1, oView);
+			if (oItem == null)
+				return (oRev == null) ? 0 : oRev.pdSignalStrenght;
+			if (oRev == null || !oRev.pbMeasuredSignal)
+				return oItem.pdSignalStrenght;
+			return Math.Min(oItem.pdSignalStrenght, oRev.pdSignalStrenght);
+		}
+
+		/// <summary>
+		/// The measured signals of both directions, "-" where one was not measured.
+		/// </summary>
+		public string gsGetSignals(int iDev1, int iDev2, CDiagnosticView oView)
+		{
+			return msGetSignal(moGetItem(iDev1, iDev2, oView)) + " / " + msGetSignal(moGetItem(iDev2, iDev1, oView));
+		}
+
+		private string msGetSignal(DiagMatrixItem oItem)
+		{
+			return (oItem != null && oItem.pbMeasuredSignal) ? oItem.pdSignalStrenghtMeasured.ToString() : "-";
 		}
 
 		/// <summary>

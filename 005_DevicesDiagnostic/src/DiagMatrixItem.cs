@@ -3,12 +3,13 @@ namespace Devices.Diagnostic
 	/// <summary>
 	/// Provides the matrix type used in Diagnostic window
 	/// </summary>
-	public class DiagMatrixItem
+	public class DiagMatrixItem : System.ICloneable
 	{
 		private bool fbNeighbours;
 		private bool fbNeighboursOrigin;
 		private bool fbMeasure;
 		private double fdQuality;
+		private double fdQualityRouting;
 		private double fdSignalStrenght;
 		private double fdSignalStrenghtMeasured;
 		private bool fbMeasured;
@@ -34,8 +35,17 @@ namespace Devices.Diagnostic
 		public bool pbMeasuredSignal						{get{return fbMeasuredSignal;}set{fbMeasuredSignal = value;}		}
 
 		public double pdQuality								{get{return fdQuality;}set{fdQuality = value;}		}
+		/// <summary>
+		/// Quality from the routing table alone, before any measurement.
+		/// </summary>
+		public double pdQualityRouting						{get{return fdQualityRouting;}set{fdQualityRouting = value;}		}
 		public double pdSignalStrenght						{get{return fdSignalStrenght;}set{fdSignalStrenght = value;}		}
 		public double pdSignalStrenghtMeasured				{get{return fdSignalStrenghtMeasured;}set{fdSignalStrenghtMeasured = value;}		}
 		public bool pbLinked								{get{return fbLinked;}set{fbLinked = value;}		}
+
+		/// <summary>
+		/// A shallow copy: the copy shares poPaths with the original.
+		/// </summary>
+		public object Clone() { return MemberwiseClone(); }
 	}
 }

@@ -18,6 +18,15 @@ namespace Devices.Diagnostic
 		static public DiagDevices poDiagDevices{get{return foDiagDevices;}}
 		static public DiagMatrix  poDiagMatrix{get{return foDiagMatrix;}}
 
+		/// <summary>
+		/// A new matrix with the definitions of a handler's diagnose section; without one, those of
+		/// SYS\diagnose.sys.
+		/// </summary>
+		static public void gCreateDiagMatrix(System.Xml.XmlNode oDiagnose)
+		{
+			foDiagMatrix = (oDiagnose == null) ? new DiagMatrix() : new DiagMatrix(oDiagnose);
+		}
+
 		static public void gClear()
 		{
 			foDiagMatrix.gClear();

@@ -27,6 +27,7 @@ namespace Devices.Diagnostic
         protected const int ciDeviceIconHeight=32;
 
         protected DiagPaths foPaths;
+        protected CDiagnosticView foView;
         protected GraphDiagramItemList foItemList;
         protected DiagnosticLinkList foLinkList;
         protected Font foFont;
@@ -116,9 +117,10 @@ namespace Devices.Diagnostic
         {
             foreach(GraphDiagramItem gdi in foItemList)
             {
-                g.DrawString(gdi.poDevice.psName,foFont,Brushes.Black,gdi.oDrawPoint.X,gdi.oDrawPoint.Y-15);
+                Device oDevice = moGetDevice(gdi.piDevice);
+                g.DrawString(oDevice.psName,foFont,Brushes.Black,gdi.oDrawPoint.X,gdi.oDrawPoint.Y-15);
                 g.FillRectangle(Brushes.White,gdi.oDrawPoint.X, gdi.oDrawPoint.Y, ciDeviceIconWidth, ciDeviceIconHeight);
-                gdi.poDevice.gDrawDevice(g, gdi.oDrawPoint );
+                oDevice.gDrawDevice(g, gdi.oDrawPoint );
             }
         }
 
@@ -147,7 +149,7 @@ namespace Devices.Diagnostic
             {
                 // The colour uses only the measured signal strength. A missing matrix item or an
                 // unmeasured signal leaves the link black.
-                oItem=DiagnosticData.poDiagMatrix.goGetItem(oLink.piDevice1, oLink.piDevice2);
+                oItem=(foView == null) ? DiagnosticData.poDiagMatrix.goGetItem(oLink.piDevice1, oLink.piDevice2) : foView.goItem(oLink.piDevice1, oLink.piDevice2);
                 oPen=Pens.Black;
                 if (oItem!=null && oItem.pbMeasuredSignal)
                 {
@@ -286,6 +288,37 @@ namespace Devices.Diagnostic
                     gdi.piPositionInHop=iPos;
                     iPos++;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The view whose devices the paths' indexes name; null for the live diagnostic devices.
+        /// </summary>
+        public CDiagnosticView poView {get {return foView;} }
+
+        protected Device moGetDevice(int iDevice)
+        {
+            return (foView == null) ? DiagnosticData.poDiagDevices[iDevice] : foView.poDevices[iDevice];
+        }
+
+        public void gPassData(DiagPaths oPaths, CDiagnosticView oView)
+        {
+            foView=oView;
+            gPassData(oPaths);
+        }
+
+        /// <summary>
+        /// Places the devices: one column per hop from the left, the last one ciRightMargin from
+        /// the right edge; the devices of a hop one under another, centred in the height.
+        /// </summary>
+        protected void mCalcDevices(int iWidth, int iHeight)
+        {
+            fiHopSpace=(iWidth-ciRightMargin-ciLeftMargin)/(fiHops+1);
+            foreach (GraphDiagramItem gdi in foItemList)
+            {
+                int iTop=(iHeight-faiDevicesInHop[gdi.piHop]*ciVerticalSpace)/2;
+                gdi.oDrawPoint.X=ciLeftMargin+(gdi.piHop+1)*fiHopSpace;
+                gdi.oDrawPoint.Y=System.Math.Max(ciTopMargin+ciMinY, iTop)+gdi.piPositionInHop*ciVerticalSpace;
             }
         }
 

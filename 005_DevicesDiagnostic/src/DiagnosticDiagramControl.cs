@@ -36,7 +36,7 @@ namespace Devices.Diagnostic
 
         // private data
         //
-        private DiagDiagramUnit[][] faoDiagDiagramUnits;    // [row][column] grid elements array for displaying devices or sensors & actuators
+        private CDiagDiagramUnit[][] faoDiagDiagramUnits;    // [row][column] grid elements array for displaying devices or sensors & actuators
         private int fiTopGridSpacing = 0;       // top screen position of diagnostic diagram grid
         private int fiDevicesCount = 0;         // Number of devices to be displayed
         private int fiSensorsCount = 0;     // Number of sensors to be displayed
@@ -101,6 +101,19 @@ namespace Devices.Diagnostic
         private System.Drawing.Image foDCSupplyImage;
 
         private Brush foBrushCache_Black;
+
+        private CDeviceHandler foHandler = null;     // handler whose devices the view shows
+        private CDiagnosticView foSelectedView = null;  // saved view shown instead of the live matrix
+        private bool fbRoutingTableMode = false;    // neighbours instead of link quality
+
+        /// <summary>
+        /// A diagram of the devices of one handler, for the live matrix or a saved view.
+        /// </summary>
+        public DiagnosticDiagramControl(DiagnosticOptions oDiagOptions, LinkControler oLinkControler, CDeviceHandler oHandler)
+            : this(oDiagOptions, oLinkControler)
+        {
+            foHandler = oHandler;
+        }
 
         public DiagnosticDiagramControl(DiagnosticOptions oDiagOptions, LinkControler oLinkControler)
         {
@@ -174,9 +187,68 @@ namespace Devices.Diagnostic
             get { return this.foLinkControler; }
         }
 
-        public DiagDiagramUnit[][] paoDiagDiagramUnits
+        public CDiagDiagramUnit[][] paoDiagDiagramUnits
         {
             get { return this.faoDiagDiagramUnits; }
+        }
+
+        public CDiagnosticView poSelectedView
+        {
+            get { return foSelectedView; }
+            set { foSelectedView = value; }
+        }
+
+        public bool pbRoutingTableMode
+        {
+            get { return fbRoutingTableMode; }
+            set { fbRoutingTableMode = value; }
+        }
+
+        public DiagnosticOptions poDiagOptions
+        {
+            get { return foDiagOptions; }
+        }
+
+        public Font poUnitFont
+        {
+            get { return foDeviceNameFont; }
+        }
+
+        public DeviceList poDevices
+        {
+            get { return foDevices; }
+        }
+
+        /// <summary>
+        /// The grid is square, so its columns are its devices.
+        /// </summary>
+        public DeviceList poColumnDevices
+        {
+            get { return foDevices; }
+        }
+
+        /// <summary>
+        /// Shows the devices of the selected view, or without one the handler's diagnosed devices,
+        /// ordered by location and name.
+        /// </summary>
+        public void gInitView()
+        {
+            DeviceList oDevices = new DeviceList(false);
+            if (foSelectedView != null)
+                oDevices.AddRange(foSelectedView.poDevices);
+            else
+            {
+                foreach (Device oDev in CApplication.poApp.goDevices(foHandler.psSystem))
+                    if (DiagnosticData.poDiagDevices.giIndexOf(oDev) >= 0)
+                        oDevices.Add(oDev);
+                oDevices.Sort(new CDeviceTopoComparer());
+            }
+            gPassDevices(oDevices);
+        }
+
+        public void gClear()
+        {
+            gPassDevices(new DeviceList(false));
         }
 
         public Brush poBrushLevel1
@@ -223,9 +295,9 @@ namespace Devices.Diagnostic
         /// A jagged array indexed [row][column], with all rows the same length iColumns.
         /// </summary>
         private void mInitGraphMatrix(int iRows, int iColumns) {
-            faoDiagDiagramUnits = new DiagDiagramUnit[iRows][];
+            faoDiagDiagramUnits = new CDiagDiagramUnit[iRows][];
             for (int i = 0; i < faoDiagDiagramUnits.Length; i++) 
-                faoDiagDiagramUnits[i] = new DiagDiagramUnit[iColumns];
+                faoDiagDiagramUnits[i] = new CDiagDiagramUnit[iColumns];
 
         }
 
@@ -729,15 +801,15 @@ namespace Devices.Diagnostic
 
                 for (int i = 0; i < oDevices.Count; i++) 
                     for (int j = 0; j < oDevices.Count; j++) {
-                        DiagDiagramUnit oNewUnit = new DiagDiagramUnit(this, foDiagOptions, foDeviceNameFont);
+                        CDiagDiagramUnit oNewUnit = new CDiagDiagramUnit(this);
                         oNewUnit.poDevice1 = oDevices[i];
                         oNewUnit.poDevice2 = oDevices[j];
 
                         // piDiagRowPosition and piDiagColPosition are indices in
-                        // DiagnosticData.poDiagDevices, not in the shown list. mDrawUnitDetail
-                        // compares these two indices.
-                        oNewUnit.piDiagRowPosition = DiagnosticData.poDiagDevices.giIndexOf(oNewUnit.poDevice1);
-                        oNewUnit.piDiagColPosition = DiagnosticData.poDiagDevices.giIndexOf(oNewUnit.poDevice2);
+                        // DiagnosticData.poDiagDevices, or in the selected view's devices, not in
+                        // the shown list. mDrawUnitDetail compares these two indices.
+                        oNewUnit.piDiagRowPosition = miGetDiagIndex(oNewUnit.poDevice1);
+                        oNewUnit.piDiagColPosition = miGetDiagIndex(oNewUnit.poDevice2);
 
                         oNewUnit.piRowPosition = i;
                         oNewUnit.piColPosition = j;
@@ -773,7 +845,7 @@ namespace Devices.Diagnostic
 
                 for (int i = 0; i < oSensors.Count; i++) 
                     for (int j = 0; j < oActuators.Count; j++) {
-                        DiagDiagramUnit oNewUnit = new DiagDiagramUnit(this, foDiagOptions, foDeviceNameFont);
+                        CDiagDiagramUnit oNewUnit = new CDiagDiagramUnit(this);
                         oNewUnit.poSensor = oSensors[i];
                         oNewUnit.poActuator = oActuators[j];
                         
@@ -790,6 +862,32 @@ namespace Devices.Diagnostic
                 Invalidate();
             }
         }
+
+        private int miGetDiagIndex(Device oDevice) {
+            if (foSelectedView == null) return DiagnosticData.poDiagDevices.giIndexOf(oDevice);
+            return foSelectedView.poDevices.IndexOf(oDevice);
+        }
+
+		/// <summary>
+		/// The same texts from a handler's own texts.
+		/// </summary>
+		public void gLocalize(Briritor.Data.CLocalizerEx oLoc) {
+			fsLevelExplanation = oLoc.gsGetTextValue("lngMsg_Diag_LevelExplanation");
+			fsLevelText1 = oLoc.gsGetTextValue("lngMsg_Diag_LevelText1");
+			fsLevelText2 = oLoc.gsGetTextValue("lngMsg_Diag_LevelText2");
+			fsLevelText3 = oLoc.gsGetTextValue("lngMsg_Diag_LevelText3");
+			fsLevelText4 = oLoc.gsGetTextValue("lngMsg_Diag_LevelText4");
+			fsUnitDetail = oLoc.gsGetTextValue("lngMsg_Diag_DetailInfo");
+			fsNoUnitSelected = oLoc.gsGetTextValue("lngMsg_Diag_NoUnitSelected");
+			fsNotMeasured = oLoc.gsGetTextValue("lngMsg_Diag_NotMeasured");
+			fsSrcDevice = oLoc.gsGetTextValue("lngMsg_Diag_SourceDevice");
+			fsDstDevice = oLoc.gsGetTextValue("lngMsg_Diag_DestinationDevice");
+			fsConnected = oLoc.gsGetTextValue("lngMsg_Diag_Connected");
+			fsConnectedYes = oLoc.gsGetTextValue("lngMsg_Diag_ConnectedYes");
+			fsConnectedNo = oLoc.gsGetTextValue("lngMsg_Diag_ConnectedNo");
+			fsState = oLoc.gsGetTextValue("lngMsg_Diag_State");
+			this.Invalidate();
+		}
 
 		/// <summary>
 		/// Each text is looked up by a fixed pair of numeric keys, with the current text passed as

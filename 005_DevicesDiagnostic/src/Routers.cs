@@ -176,21 +176,56 @@ namespace Devices.Diagnostic
 		/// holds reachability in exactly k hops, and layer 0 becomes the transitive closure.
 		/// </summary>
 		private bool[,,] mabAccess;
+
+		/// <summary>
+		/// The view whose devices and items are routed; null for the live matrix.
+		/// </summary>
+		private CDiagnosticView foView;
+
+		public void gBuildMatrix(CDiagnosticView oView)
+		{
+			foView = oView;
+			gBuildMatrix();
+		}
+
+		private DiagMatrixItem moGetItem(int iRow, int iCol)
+		{
+			return (foView == null) ? DiagnosticData.poDiagMatrix.goGetItem(iRow, iCol) : foView.goItem(iRow, iCol);
+		}
+
+		private Device moGetDevice(int iIndex)
+		{
+			return (foView == null) ? DiagnosticData.poDiagDevices[iIndex] : foView.poDevices[iIndex];
+		}
+
+		private int miGetCount()
+		{
+			return (foView == null) ? DiagnosticData.poDiagDevices.piCount : foView.piDimension;
+		}
+
+		private int miGetACCount()
+		{
+			int iCount = 0;
+			for (int i = 0; i < miGetCount(); i++)
+				if (moGetDevice(i).pePowerSource == PowerType.ptAC)
+					iCount++;
+			return iCount;
+		}
 		
 		//builds access matrix
 		public void gBuildMatrix()
 		{
-			int iCount = DiagnosticData.poDiagDevices.piCount;
+			int iCount = miGetCount();
 			// Up to the AC device count plus one hops, plus layers 0 and 1, which are both seeded
 			// from the neighbour flags.
-			int iHops  = DiagnosticData.poDiagDevices.piACDevicesCount + 1 + 1; //(1+1) pivot elements
+			int iHops  = miGetACCount() + 1 + 1; //(1+1) pivot elements
 			mabAccess = new bool[iCount,iCount,iHops];
 			
 			for(int i = 0; i < iCount; i++)
 			{
 				for(int j = 0; j < iCount; j++)
 				{
-					DiagMatrixItem oDiagItem = DiagnosticData.poDiagMatrix.goGetItem(i,j);
+					DiagMatrixItem oDiagItem = moGetItem(i,j);
 					// A missing matrix item counts as no link.
 					bool bNeig = oDiagItem != null? oDiagItem.pbNeighbours : false;
 					mabAccess[i,j,0] = bNeig;
@@ -249,8 +284,8 @@ namespace Devices.Diagnostic
 		public bool gbRoute(int iDevSrc, int iDevDst, DiagPaths oPaths, int iMaxPaths)
 		{
 			// Longest route tried is one hop per AC device plus one final hop.
-			int iHopLimit	= 1 + DiagnosticData.poDiagDevices.piACDevicesCount;
-			Device oDevice = DiagnosticData.poDiagDevices[iDevDst];
+			int iHopLimit	= 1 + miGetACCount();
+			Device oDevice = moGetDevice(iDevDst);
 			
 			if(oPaths == null)
 				return false;
@@ -266,11 +301,11 @@ namespace Devices.Diagnostic
 				return true;
 			}
 
-			int[] aiCurrentPath	= new int[DiagnosticData.poDiagDevices.piCount];
+			int[] aiCurrentPath	= new int[miGetCount()];
 			for(int i = 0; i < aiCurrentPath.Length; i++)
 				aiCurrentPath[i] = -1;
 
-			DiagMatrixItem oDiagItem = DiagnosticData.poDiagMatrix.goGetItem(iDevSrc, iDevDst);
+			DiagMatrixItem oDiagItem = moGetItem(iDevSrc, iDevDst);
 			// The item is dereferenced without a null check, so the matrix must hold an item for
 			// this pair.
 			if(oDiagItem.pbNeighbours)
@@ -286,7 +321,7 @@ namespace Devices.Diagnostic
 					break;
 
 				//We're looking for AC powered devices
-				if(DiagnosticData.poDiagDevices[iDevDst].pePowerSource != PowerType.ptAC)
+				if(moGetDevice(iDevDst).pePowerSource != PowerType.ptAC)
 					continue;
 				
 				// Runs the depth-first search only if the hop layer says a route of exactly this
@@ -326,12 +361,12 @@ namespace Devices.Diagnostic
 			mStoreNewId(aiCurrentPath, iCurrentDev);
 			int iPathCount = miGetCount(aiCurrentPath);
 
-			for(int i = 0; i < DiagnosticData.poDiagDevices.piCount; i++)
+			for(int i = 0; i < miGetCount(); i++)
 			{
 				if(i == iCurrentDev)	//Self-ref
 					continue;
 
-				if(!DiagnosticData.poDiagMatrix.goGetItem(iCurrentDev, i).pbNeighbours)
+				if(!moGetItem(iCurrentDev, i).pbNeighbours)
 					continue;
 				
 				if(i == iTargetDev)
@@ -359,11 +394,11 @@ namespace Devices.Diagnostic
 					continue;
 				}
 
-				if(DiagnosticData.poDiagDevices[i] == null)
+				if(moGetDevice(i) == null)
 					continue;
 
 				// Only AC-powered devices may relay; the target itself may have any power source.
-				if(DiagnosticData.poDiagDevices[i].pePowerSource != PowerType.ptAC)
+				if(moGetDevice(i).pePowerSource != PowerType.ptAC)
 					continue;
 
 //Check loop				

@@ -52,7 +52,7 @@ namespace Devices
 			fiACDevicesCount=0;
 		}
 
-		public void gLoadFromDevices(DeviceList oList, bool bClear)
+		public void gLoadFromDevices(IEnumerable oList, bool bClear)
 		{
 			if(bClear)
 				gClear();
@@ -70,6 +70,17 @@ namespace Devices
             //kvuli zachovani permanentnich dat
             DiagnosticData.gUpdateLinks(CApplication.poApp.poLinkControler.poList);
 
+		}
+
+		/// <summary>
+		/// Takes out the device at iIndex; the devices after it move one index down, as the rows
+		/// and columns of DiagMatrix.gRemoveDevice do.
+		/// </summary>
+		public void gRemoveDevice(int iIndex)
+		{
+			ArrayList oRest = new ArrayList(foDevices.Values);
+			oRest.RemoveAt(iIndex);
+			gLoadFromDevices(oRest, true);
 		}
 
 		private SortedList foDevices;

@@ -353,7 +353,7 @@ namespace ZWV
 		private void foGraph_DoubleClick(object sender, System.EventArgs e)
 		{
 			if(foGraph.poSelectedItem == null) return;
-			foGraph.poSelectedItem.poDevice(foGraph.poView).gbEdit(new CDeviceEditorCfg(true, false));
+			moDevice(foGraph.poSelectedItem.piDevice).gbEdit(new CDeviceEditorCfg(true, false));
 		}
 
 		#region Provider & Dialog stuff

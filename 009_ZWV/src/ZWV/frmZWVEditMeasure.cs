@@ -32,8 +32,8 @@ namespace ZWV
 		{
 			// Both device lookups must return a device for this view; the name and icon reads
 			// below do not check for null.
-			Device		poDevSrc = oLink.poDevice1(oView);
-			Device		poDevDest = oLink.poDevice2(oView);
+			Device		poDevSrc = (oView == null) ? oLink.poDevice1 : oView.poDevices[oLink.piDevice1];
+			Device		poDevDest = (oView == null) ? oLink.poDevice2 : oView.poDevices[oLink.piDevice2];
 			edtDevice1.Text = poDevSrc.psName;
 			edtDevice2.Text = poDevDest.psName;
 			// The value is shown as it comes back, followed by a percent sign, so 87.5 displays as
