@@ -446,7 +446,7 @@ namespace Devices
 				Control oErrorField = null;
 				// Parameter errors are checked first; the Parameters tab is selected so the
 				// returned error field is visible before it is given focus.
-				if (!foPart.poUsedParams.gbCheckEnteredParams(ref oErrorField))
+				if (!foPart.poUsedParams.gbCheckEnteredParams(out oErrorField))
 				{
 					Methods.gSetSelectedTab(tabDeviceParts, null, tsParameters);
 					if (oErrorField != null)

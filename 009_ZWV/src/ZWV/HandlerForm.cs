@@ -418,7 +418,7 @@ namespace ZWV
             // "Dimmer1" and "Dimmer2" exist, the new device is named "Dimmer3".
             iIndex = 1;
             string sName = string.Format(sNamePrefix + "{0}", iIndex);
-            while (!CApplication.poApp.goDevices().gbIsDeviceNameUnique(sName))
+            while (!CApplication.poApp.goDevices().gbIsDeviceNameUnique(sName, null))
                 sName = string.Format(sNamePrefix + "{0}", ++iIndex);
             oDevice.psName = sName;
 
@@ -618,6 +618,12 @@ namespace ZWV
             CApplication.poApp.poActiveDesktop.gWritePosition(csDesktopSection, "formpos", new Position(Size, Location, 0));
         }
 
+        private void frmHandler_Load(object sender, System.EventArgs e)
+        {
+            Position oPosition = CApplication.poApp.poActiveDesktop.goReadPosition(csDesktopSection, "formpos", new Position(Size, Location, 0));
+            Location = oPosition.goLocation();
+            Size = oPosition.goSize();
+        }
         private void frmHandler_Resize(object sender, System.EventArgs e)
         {
             mCenterNotification();

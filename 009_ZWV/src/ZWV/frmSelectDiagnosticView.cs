@@ -139,6 +139,16 @@ namespace ZWV
 		#endregion
 
 
+		/// <summary>
+		/// Lists the stored views and selects the one shown now.
+		/// </summary>
+		private void mInitializeContainer(ArrayList oViews, CDiagnosticView oSelectedView)
+		{
+			foViews = oViews;
+			cmbSelectView.Items.AddRange(oViews.ToArray());
+			cmbSelectView.SelectedItem = oSelectedView;
+		}
+
 		private void frmEditDiagnosticDevices_Load(object sender, System.EventArgs e)
 		{
 	

@@ -480,7 +480,7 @@ namespace ZWV
 			}
 			
 			Control oFocusCtrl = null;
-			if (!foDevice.poUsedParams.gbCheckEnteredParams(ref oFocusCtrl))
+			if (!foDevice.poUsedParams.gbCheckEnteredParams(out oFocusCtrl))
 			{
 				Briritor.Common.Methods.gSetSelectedTab(tabDeviceParts, null, tsParameters);
 				if (oFocusCtrl != null && oFocusCtrl.CanFocus) oFocusCtrl.Focus();

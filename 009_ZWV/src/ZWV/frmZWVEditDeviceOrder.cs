@@ -211,7 +211,7 @@ namespace ZWV
 			if(lvwDevices.ListViewItemSorter == null)	
 				lvwDevices.ListViewItemSorter = new CColumnSorter();
 			// Address and scan order are passed as extra columns the sort dialog may offer.
-			IList coZusatzSorts = new ArrayList();
+			ArrayList coZusatzSorts = new ArrayList();
 			coZusatzSorts.Add(colAddress);
 			coZusatzSorts.Add(colScanOrder);
 			using(frmListViewSorter oDialog = new frmListViewSorter(lvwDevices,coZusatzSorts))
@@ -493,6 +493,11 @@ namespace ZWV
 				// and still take up a number.
 				loDevice.piProgramOrder = oItem.Index + 1;
 			}
+		}
+		private void mInitializeContainer()
+		{
+			mBuildMenu();
+			mLoadDesktop();
 		}
 		private void mBuildMenu()
 		{

@@ -151,6 +151,11 @@ namespace ZWV
 
 		}
 		#endregion
+		private void mInitializeContainer(ArrayList oViews, CDiagnosticView oView)
+		{
+			foViews = oViews;
+			foView = oView;
+		}
 		private void frmEditDiagnosticDevices_Load(object sender, System.EventArgs e)
 		{
 			// Load only fills the name from an existing view; the comment box always starts empty.
