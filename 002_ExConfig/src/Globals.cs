@@ -124,13 +124,31 @@ namespace ExConfig
 		// later has no effect unless the setter replaces the handler.
 		get {
 			if (foDeviceHandler == null)
+				{
 				if (poOptions.pbDemoMode)
 					foDeviceHandler = new Devices.CZWaveDemoHandler();
 				else
 					foDeviceHandler = new  Devices.CZWaveHandler();
+				mLoadHandler(foDeviceHandler);
+				}
 		return foDeviceHandler;
 		}
 		set {foDeviceHandler = value;}
+		}
+
+	/// <summary>
+	/// The handler's texts and its section come from SYS\zwv.hnr, the way CHandlerList.gLoadFromXml
+	/// loads a handler; frmMain.gInit then calls its gbInit.
+	/// </summary>
+	static void mLoadHandler(Devices.CDeviceHandler oHandler)
+		{
+		string sFile = CInstallationDir.psExePath + @"SYS\zwv.hnr";
+		XmlDocument oDoc = CXMLPreprocessor.goGetXml(sFile, CInstallationDir.psExePath + @"PRJ\", false);
+		CLocalizerEx oLocalizer = new CLocalizerEx();
+		oHandler.gSetLocalizerEx(oLocalizer);
+		oLocalizer.gScanXml(oDoc.DocumentElement, sFile);
+		oHandler.gbLoadFromXml(Assembly.GetAssembly(oHandler.GetType()), oDoc);
+		Localizer.gRegister(new Localizer.EventLocalizerMethod(oHandler.gLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 
 	static Image foSplashImage = null;

@@ -67,7 +67,14 @@ namespace Devices
         // Mode
         protected CHandlerAction feMode = CHandlerAction.hmNone;
         protected DateTime       fdtLastActivity = DateTime.MinValue;
-        protected CZWaveCommonHandler () : base () {}
+        // The devices and links of the project, handed in by gAddDevice and gAddLink
+        protected DeviceList   foHandled = new DeviceList (false);
+        protected ArrayList    foLinks   = new ArrayList ();  // string[]: src guid, src part, dst guid, dst part, function
+        protected bool         fbAbort;
+        protected CZWaveCommonHandler () : base ()
+        {
+            pevIdle = new EventHandlerIdle (Application.DoEvents);
+        }
 
         // ---- Diag Diagram
         public static frmDetailDiagnostic poDetailDiagnostic
@@ -255,6 +262,7 @@ namespace Devices
             foDeviceView = new frmZwvModeDevice ();
             foDetailDiagnostic = new frmDetailDiagnostic ();
             CApplication.pevOnAppEvent += new EventOnAppEvent (mDoOnAppEvent);
+            pevConnected += new EventHandlerConnected (mShowConnectionState);
             CApplication.poApp.gAddNavigatorDragDrop (mNavigatorDragOver, mNavigatorDragDrop);
             foBatteryPanel   = CApplication.poApp.goCreateStatusBarPanel (100);
             foBatteryPanel.Alignment = HorizontalAlignment.Center;
@@ -392,7 +400,114 @@ namespace Devices
         public override void gScan()
         {}
         public override void gRediscovery()
-        {}
+        {
+            mExecute (HandlerMode.hmRediscovery, "lngMsg_HRediscoveryDone", "lngMsg_HRediscoveryFailed");
+        }
+        public override void gUpdate()
+        {
+            mExecute (HandlerMode.hmUpdate, "lngMsg_HUpdateDone", "lngMsg_HUpdateFailed");
+        }
+        public override void gDelete()
+        {
+            mExecute (HandlerMode.hmDelete, "lngMsg_HRemoveDeviceDone", "lngMsg_HRemoveDeviceFailed");
+        }
+        public override void gSecurity (bool bLock)
+        {
+            mExecute (bLock ? HandlerMode.hmSecurityLock : HandlerMode.hmSecurityUnlock, "lngMsg_HSecureDeviceDone", "lngMsg_HSecureDeviceFailed");
+        }
+        public override void gClear()
+        {
+            foHandled.Clear();
+            foLinks.Clear();
+            fbAbort = false;
+        }
+        public override void gAddDevice (Device oDevice)
+        {
+            foHandled.Add (oDevice);
+        }
+        public override void gAddLink (string sSrcDevGuid, string sSrcPartId, string sDstDevGuid, string sDstPartId, string sFunctionId)
+        {
+            foLinks.Add (new string[] { sSrcDevGuid, sSrcPartId, sDstDevGuid, sDstPartId, sFunctionId });
+        }
+        public override void gAbort()
+        {
+            fbAbort = true;
+        }
+        /// <summary>
+        /// One operation on one device: the controller's command, or the simulator's answer.
+        /// </summary>
+        protected abstract bool mbExecute (HandlerMode eOperation, Device oDevice);
+        /// <summary>
+        /// The signal of the link from the device of diagnostic index iSrc to that of iDst, -1 when
+        /// the frames do not arrive.
+        /// </summary>
+        protected abstract int miMeasureLink (Device oSrc, Device oDst, MeasureData rData);
+        /// <summary>
+        /// Reads the neighbours of a device into the routing table.
+        /// </summary>
+        protected abstract bool mbReadRoutingTable (Device oDevice);
+        /// <summary>
+        /// Runs the operation on every device to perform and reports each outcome. A battery
+        /// device must be woken up by its user, which a notification asks for.
+        /// </summary>
+        private void mExecute (HandlerMode eOperation, string sDone, string sFailed)
+        {
+            int iDone = 0, iCount = 0;
+            foreach (Device oDevice in foHandled)
+                if (oDevice.pbHandlerPerform) iCount++;
+            foreach (Device oDevice in foHandled) {
+                if (!oDevice.pbHandlerPerform) continue;
+                if (fbAbort || pbFailed) return;
+                if (oDevice.pePowerSource == PowerType.ptDC)
+                    mNotify (HandlerNotificationType.hntShow, string.Format ("{0}: {1}", oDevice.psName, msGetMsg ("lngMsg_HUpdateWakeUp")));
+                oDevice.pbHandlerExecuted = mbExecute (eOperation, oDevice);
+                mNotify (HandlerNotificationType.hntHide, null);
+                mInformation (oDevice.psName + ": " + msGetMsg (oDevice.pbHandlerExecuted ? sDone : sFailed), !oDevice.pbHandlerExecuted);
+                if (pevPercentEstimation != null) pevPercentEstimation (++iDone * 100 / iCount);
+                if (!oDevice.pbHandlerExecuted) continue;
+                switch (eOperation) {
+                    case HandlerMode.hmUpdate:
+                        oDevice.piFlags = 0;
+                        break;
+                    case HandlerMode.hmDelete:
+                        gRemoveDevice (oDevice, false);
+                        break;
+                    case HandlerMode.hmSecurityLock:
+                        oDevice.prSecurity.peState = TypeDeviceSecurity.eState.ssLocked;
+                        break;
+                    case HandlerMode.hmSecurityUnlock:
+                        oDevice.prSecurity.peState = TypeDeviceSecurity.eState.ssUnlocked;
+                        break;
+                    case HandlerMode.hmRediscovery:
+                        oDevice.gClearFlags (512);
+                        mbReadRoutingTable (oDevice);
+                        break;
+                }
+            }
+        }
+        protected void mInformation (string sInformation, bool bError)
+        {
+            pevInformation (sInformation, bError ? HandlerInfoType.hitError : HandlerInfoType.hitInfo);
+        }
+        protected void mNotify (HandlerNotificationType eType, string sNotification)
+        {
+            if (pevNotification != null) pevNotification (eType, sNotification);
+        }
+        protected void mSetConnected (bool bConnected)
+        {
+            fbConnected = bConnected;
+            if (pevConnected != null) pevConnected (bConnected, bConnected ? fsConnected : fsDisconnected);
+        }
+        /// <summary>
+        /// The device of a diagnostic index: the measure forms set piDiagIndex before they hand
+        /// the devices in.
+        /// </summary>
+        private Device moGetDiagDevice (int iIndex)
+        {
+            foreach (Device oDevice in foHandled)
+                if (oDevice.piDiagIndex == iIndex) return oDevice;
+            return null;
+        }
         public virtual void gRecreatePrimary()
         {}
         /// <summary>
@@ -412,16 +527,52 @@ namespace Devices
             return false;
         }
         // Measure
+        /// <summary>
+        /// Measures the links that pevMeasureRequest asks for until it cancels.
+        /// </summary>
         public override void gMeasure()
-        {}
-
+        {
+            MeasureData rMeasure;
+            bool bCancel;
+            pevMeasureRequest (out rMeasure, out bCancel);
+            while (!bCancel && !fbAbort && !pbFailed) {
+                pevMeasureResult (rMeasure, miMeasureLink (moGetDiagDevice (rMeasure.iSectorFrom), moGetDiagDevice (rMeasure.iSectorInto), rMeasure));
+                pevMeasureRequest (out rMeasure, out bCancel);
+            }
+        }
+        /// <summary>
+        /// Reads the neighbours of every diagnosed device (with bRoutingTable, or when the project
+        /// holds none) and hands the table over by diagnostic index.
+        /// </summary>
+        public override void gMeasureRoutingTable (bool bRoutingTable)
+        {
+            int iCount = 0;
+            foreach (Device oDevice in foHandled)
+                iCount = Math.Max (iCount, oDevice.piDiagIndex + 1);
+            if (bRoutingTable || !fbRoutingInProject)
+                for (int i = 0; i < iCount && !fbAbort && !pbFailed; i++)
+                    if (!mbReadRoutingTable (moGetDiagDevice (i)))
+                        mInformation (moGetDiagDevice (i).psName + ": " + msGetMsg ("lngMsg_HReadRoutingTableFailed"), true);
+            bool[][] abRoutingTable = new bool[iCount][];
+            for (int i = 0; i < iCount; i++) {
+                abRoutingTable[i] = new bool[iCount];
+                for (int j = 0; j < iCount; j++)
+                    abRoutingTable[i][j] = (i != j) && gbGetRoutingTable (Lib.gbyStrToByte (moGetDiagDevice (i).psDeviceAddress), Lib.gbyStrToByte (moGetDiagDevice (j).psDeviceAddress));
+            }
+            if (pevRoutingTable != null) pevRoutingTable (abRoutingTable);
+        }
 
         // ---- Handler
         public override void gMeasureDC (int iDCDevice, int[] aiACDevices, MeasureData rData,
                                         ref int[] aiSignals, ref int iProcessed)
-        {}
+        {
+            for (iProcessed = 0; iProcessed < aiACDevices.Length && !fbAbort && !pbFailed; iProcessed++)
+                aiSignals[iProcessed] = miMeasureLink (moGetDiagDevice (iDCDevice), moGetDiagDevice (aiACDevices[iProcessed]), rData);
+        }
         public virtual void gMeasureAC (int iSrcDevice, int iDstDevice, MeasureData rData, ref int iSignal)
-        {}
+        {
+            iSignal = miMeasureLink (moGetDiagDevice (iSrcDevice), moGetDiagDevice (iDstDevice), rData);
+        }
 
         
         

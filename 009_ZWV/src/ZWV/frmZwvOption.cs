@@ -478,6 +478,43 @@ namespace ZWV {
 
 		//____________________________________________________________________________
 
+		/// <summary>
+		/// The program's options dialog: the handler hands in its pages through gbAddOnOption, and
+		/// a tree on the left selects them. True when the user saved the options with OK.
+		/// </summary>
+		public bool gbShowDialog() {
+			CDeviceHandler oHandler = CApplication.poApp.poDeviceHandler;
+			TreeView tvwGroups = new TreeView();
+			Panel pnlButtons = new Panel();
+			Button btnOK = new Button();
+			Button btnCancel = new Button();
+			tvwGroups.Dock = DockStyle.Left;
+			tvwGroups.HideSelection = false;
+			pnlButtons.Dock = DockStyle.Bottom;
+			pnlButtons.Height = 36;
+			btnOK.Text = Localizer.gsText(1, 101);
+			btnOK.Enabled = false;
+			btnOK.SetBounds(ClientSize.Width - 170, 6, 75, 23);
+			btnCancel.Text = Localizer.gsText(1, 102);
+			btnCancel.DialogResult = DialogResult.Cancel;
+			btnCancel.SetBounds(ClientSize.Width - 85, 6, 75, 23);
+			btnOK.Anchor = btnCancel.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+			pnlButtons.Controls.AddRange(new Control[] { btnOK, btnCancel });
+			Controls.AddRange(new Control[] { tvwGroups, pnlButtons });
+			CancelButton = btnCancel;
+			tbcOptions.TabPages.Clear();
+			object[] aoParams = new object[] { tvwGroups, tbcOptions, btnOK };
+			oHandler.gbAddOnOption(EnumAddOnOps.aooInit, aoParams);
+			tvwGroups.AfterSelect += delegate(object sender, TreeViewEventArgs e) { tbcOptions.SelectedTab = (TabPage)e.Node.Tag; };
+			btnOK.Click += delegate(object sender, EventArgs e) {
+				if (oHandler.gbAddOnOption(EnumAddOnOps.aooCheck, aoParams)) DialogResult = DialogResult.OK;
+			};
+			bool bSaved = ShowDialog(CApplication.poApp.poDialogOwner) == DialogResult.OK;
+			if (bSaved) oHandler.gbAddOnOption(EnumAddOnOps.aooSave, aoParams);
+			oHandler.gbAddOnOption(EnumAddOnOps.aooDone, aoParams);
+			return bSaved;
+		}
+
 		public void gSetButtonOK(Button btnOK) {
 			foBtnOK = btnOK;
 		}
