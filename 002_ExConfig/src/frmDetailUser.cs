@@ -129,9 +129,9 @@ namespace ExConfig
 		}
 		private void mInitializeContainer()
 		{
-			// The sorter must be set before loading so items are ordered by ColumnSorter as they
+			// The sorter must be set before loading so items are ordered by CColumnSorter as they
 			// are added.
-			lvwUsers.ListViewItemSorter = new ColumnSorter();
+			lvwUsers.ListViewItemSorter = new CColumnSorter();
 
 			mLoadUsers();
 			mBuildMenu();
@@ -139,7 +139,7 @@ namespace ExConfig
 			
 			// mLocalize runs later through the localizer, so the menu items it renames must
 			// already exist; mBuildMenu therefore runs first.
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpMedium);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 		private void mArrangeButtons()
 		{
@@ -205,7 +205,7 @@ namespace ExConfig
 		}
 		private void mDeleteUser()
 		{
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementDelete) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserDelete) )
 				return;
 
 			if (lvwUsers.SelectedItems.Count==0)
@@ -272,7 +272,7 @@ namespace ExConfig
 			if (lvwUsers.SelectedItems.Count==0)
 				return;
 
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementProperties) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserUpdate) )
 				return;
 
 			XmlDocument XmlUsers=new XmlDocument();
@@ -349,7 +349,7 @@ namespace ExConfig
 		}
 		public void gAddUser()
 		{
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementAdd) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserInsert) )
 				return;
 
 			using (frmEditUser oDlg = new frmEditUser(UserEditorState.add,""))
@@ -402,7 +402,7 @@ namespace ExConfig
 		}
 		private void mResetPassword()
 		{
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementReset) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserPassword) )
 				return;
 
 			if (lvwUsers.SelectedItems.Count==0)
@@ -581,11 +581,11 @@ namespace ExConfig
 		private void lvwUsers_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
 		{
 			// columns --> ColumnClick
-			if (((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Count > 0
-				&& (((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns[0] as ColumnData).piIndex == e.Column)
+			if (((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Count > 0
+				&& (((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns[0] as ColumnData).piIndex == e.Column)
 			{
 				// We sorted with this column already, and the sort will be reverse with reverse this column's ordering //
-				(((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns[0] as ColumnData).gReverseSorting();
+				(((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns[0] as ColumnData).gReverseSorting();
 				lvwUsers.Sort();
 			}
 			else
@@ -593,8 +593,8 @@ namespace ExConfig
 				// sorting happens the first time //
 				ColumnData oCol = new ColumnData((string)lvwUsers.Columns[e.Column].Text, e.Column, true);
  
-				((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Clear();
-				((ColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Add(oCol);
+				((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Clear();
+				((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Add(oCol);
  				
 				lvwUsers.Sort();
 			}
@@ -607,7 +607,7 @@ namespace ExConfig
 
 		private void miChangePassword_Click(object sender, System.EventArgs e)
 		{
-			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.eaAccessUsersManagementReset) )
+			if( !CApplication.poApp.gbActionAccess(EnumActionAccess.aacUserPassword) )
 				return;
 
 			// The change-password dialog always targets the logged-in user, not the selected row.
@@ -641,17 +641,17 @@ namespace ExConfig
 		}
 		private void miSearchingNext_Click(object sender, System.EventArgs e)
 		{
-			if (!frmListViewSearch.pbCanSearch(lvwUsers))
+			if (!frmListViewSearch.gbCanSearch(lvwUsers))
 				miSearching_Click(null, null);	/* no Item was searched before */
 			else
-				frmListViewSearch.pbSearch("", lvwUsers, null, SearchDirection.sdForward, false);
+				frmListViewSearch.gbSearch("", lvwUsers, null, SearchDirection.sdForward, false);
 		}
 		private void miSearchingPrevious_Click(object sender, System.EventArgs e)
 		{
-			if (!frmListViewSearch.pbCanSearch(lvwUsers))
+			if (!frmListViewSearch.gbCanSearch(lvwUsers))
 				miSearching_Click(null, null);	/* no Item was searched before */
 			else
-				frmListViewSearch.pbSearch("", lvwUsers, null, SearchDirection.sdBackward, false);
+				frmListViewSearch.gbSearch("", lvwUsers, null, SearchDirection.sdBackward, false);
 		}
 
 

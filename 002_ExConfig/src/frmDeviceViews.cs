@@ -381,8 +381,8 @@ namespace ExConfig
       #region Initialisation
       private void mInitializeContainer()
       {
-         lvwDeviceParts.ListViewItemSorter = new ColumnSorter();
-         lvwDevices.ListViewItemSorter = new ColumnSorter();
+         lvwDeviceParts.ListViewItemSorter = new CColumnSorter();
+         lvwDevices.ListViewItemSorter = new CColumnSorter();
 
          // The icon index chosen by miDevicePartIconIndex assumes LargeImageList in icon view and
          // SmallImageList in every other view.
@@ -406,7 +406,7 @@ namespace ExConfig
          Localizer.gRegister(
                              new Briritor.Data.Localizer.EventLocalizerMethod(
                                                     mLocalize),
-                                                    LocalizePriority.DefLocalize);
+                                                    LocalizePriority.lpDependOnIndependent);
 
          tlpDevices = new ToolTip();
          tlpDeviceParts = new ToolTip();
@@ -1322,7 +1322,7 @@ namespace ExConfig
          if (lvwDevices.SelectedItems.Count == 0) return;
 
          Device oDev = lvwDevices.SelectedItems[0].Tag as Device;
-         bool bViewMode = !mbCheckActionAccess(EnumActionAccess.psProjTopEditDeviceProp);
+         bool bViewMode = !mbCheckActionAccess(EnumActionAccess.aacDeviceUpdate);
 
          // With several devices selected the focused one is edited, otherwise the first selected.
          // Without the edit right the editor opens read-only.
@@ -1348,13 +1348,13 @@ namespace ExConfig
          // Clicking the column that is already the first sort column reverses it. Any other column
          // replaces all sort columns, including several set in the sort dialog, with that single
          // column.
-         if (((lvwDevices.ListViewItemSorter as ColumnSorter)
+         if (((lvwDevices.ListViewItemSorter as CColumnSorter)
                                             .poColumns.Count > 0) &&
-             (((lvwDevices.ListViewItemSorter as ColumnSorter)
+             (((lvwDevices.ListViewItemSorter as CColumnSorter)
                                             .poColumns[0] as ColumnData)
                                             .piIndex == e.Column))
          {
-            ((lvwDevices.ListViewItemSorter as ColumnSorter)
+            ((lvwDevices.ListViewItemSorter as CColumnSorter)
                .poColumns[0] as ColumnData).gReverseSorting();
             lvwDevices.Sort();
          }
@@ -1371,11 +1371,11 @@ namespace ExConfig
                // Address, scan order and program order compare as numbers, so 9 sorts before 10.
                // The same three columns are passed as non-text to the sort dialog in
                // miDeviceSort_Click.
-               oColData.pbSortAsNumber = true;
+               oColData.gSortAsNumber();
             }
             
-            (lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Clear();
-            (lvwDevices.ListViewItemSorter as ColumnSorter).poColumns.Add(oColData);
+            (lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Clear();
+            (lvwDevices.ListViewItemSorter as CColumnSorter).poColumns.Add(oColData);
             lvwDevices.Sort();
          }
       }
@@ -1533,13 +1533,13 @@ namespace ExConfig
       #region ColumnClick - DevicePart
       private void lvwDeviceParts_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
       {
-         if (((lvwDeviceParts.ListViewItemSorter as ColumnSorter)
+         if (((lvwDeviceParts.ListViewItemSorter as CColumnSorter)
                                           .poColumns.Count > 0) &&
-               (((lvwDeviceParts.ListViewItemSorter as ColumnSorter)
+               (((lvwDeviceParts.ListViewItemSorter as CColumnSorter)
                                  .poColumns[0] as ColumnData)
                                  .piIndex == e.Column))
          {
-            ((lvwDeviceParts.ListViewItemSorter as ColumnSorter)
+            ((lvwDeviceParts.ListViewItemSorter as CColumnSorter)
                .poColumns[0] as ColumnData).gReverseSorting();
             lvwDeviceParts.Sort();
          }
@@ -1550,8 +1550,8 @@ namespace ExConfig
                                           lvwDeviceParts.Columns[e.Column].Text,
                                           e.Column, true);
 
-            (lvwDeviceParts.ListViewItemSorter as ColumnSorter).poColumns.Clear();
-            (lvwDeviceParts.ListViewItemSorter as ColumnSorter).poColumns.Add(oColData);
+            (lvwDeviceParts.ListViewItemSorter as CColumnSorter).poColumns.Clear();
+            (lvwDeviceParts.ListViewItemSorter as CColumnSorter).poColumns.Add(oColData);
             lvwDeviceParts.Sort();
          }
       }
@@ -1566,7 +1566,7 @@ namespace ExConfig
          // Access is checked before the question is asked, so users without the right never see
          // the confirmation.
          if (!CApplication.poApp.gbActionAccess(
-                                                EnumActionAccess.psProjTopRemoveFBlock))
+                                                EnumActionAccess.aacDeviceModuleDelete))
             return;
 
          if (!Briritor.Data.Messages.MsgYN(fsMsgDeleteSelectedFBlock)) return;
@@ -1590,7 +1590,7 @@ namespace ExConfig
                // location, so receivers can still find where the module was. The location is
                // cleared a few lines below.
                CAppEventTopologyChange oChange =
-                  new CAppEventTopologyChange(EnumTopologyAction.raParameterRemove,
+                  new CAppEventTopologyChange(EnumTopologyAction.atcPartMove,
                                               null, oModule, oModule.psLogicalLocation);
                CApplication.pevOnAppEvent(oChange);
             }
@@ -1637,19 +1637,19 @@ namespace ExConfig
          // three leaves bAccess false, so its editor always opens read-only.
          switch (oPart.peKind)
          {
-            case (PartKinds.paFunctionBlock):
+            case (PartKinds.pkModule):
                {
-                  bAccess = mbCheckActionAccess(EnumActionAccess.psProjTopEditIRProp);
+                  bAccess = mbCheckActionAccess(EnumActionAccess.aacDeviceModuleUpdate);
                   break;
                }
-            case (PartKinds.paTimeoutButton):
+            case (PartKinds.pkSensor):
                {
-                  bAccess = mbCheckActionAccess(EnumActionAccess.psProjTopEditBIProp);
+                  bAccess = mbCheckActionAccess(EnumActionAccess.aacDeviceSensorUpdate);
                   break;
                }
-            case (PartKinds.paDimmingController):
+            case (PartKinds.pkAction):
                {
-                  bAccess = mbCheckActionAccess(EnumActionAccess.psProjTopEditResIOProp);
+                  bAccess = mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorUpdate);
                   break;
                }
          }
@@ -1908,17 +1908,17 @@ namespace ExConfig
          // miPartsProperties_Click. Parts of any kind not listed can always be moved.
          switch (oPart.peKind)
          {
-            case (PartKinds.paFunctionBlock):
+            case (PartKinds.pkModule):
                {
-                  return mbCheckActionAccess(EnumActionAccess.psProjTopEditFBlockProp);
+                  return mbCheckActionAccess(EnumActionAccess.aacDeviceModulePlace);
                }
-            case (PartKinds.paTimeoutButton):
+            case (PartKinds.pkSensor):
                {
-                  return mbCheckActionAccess(EnumActionAccess.psProjTopEditADPane);
+                  return mbCheckActionAccess(EnumActionAccess.aacDeviceSensorPlace);
                }
-            case (PartKinds.paDimmingController):
+            case (PartKinds.pkAction):
                {
-                  return mbCheckActionAccess(EnumActionAccess.psProjTopEditChProp);
+                  return mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorPlace);
                }
             default: return true;
          }
@@ -2033,25 +2033,25 @@ namespace ExConfig
       private void miPartsSearchingNext_Click(object sender, System.EventArgs e)
       {
          // When this list has no search that can be repeated, the search dialog opens instead.
-         if (!frmListViewSearch.pbCanSearch(lvwDeviceParts))
+         if (!frmListViewSearch.gbCanSearch(lvwDeviceParts))
          {
             miPartsSearching_Click(null, null);
             return;
          }
 
-         frmListViewSearch.pbSearch("", lvwDeviceParts, null,
+         frmListViewSearch.gbSearch("", lvwDeviceParts, null,
                                     SearchDirection.sdForward, false);
       }
 
       private void miPartsSearchingPrevious_Click(object sender, System.EventArgs e)
       {
-         if (!frmListViewSearch.pbCanSearch(lvwDeviceParts))
+         if (!frmListViewSearch.gbCanSearch(lvwDeviceParts))
          {
             miPartsSearching_Click(null, null);
             return;
          }
 
-         frmListViewSearch.pbSearch("", lvwDeviceParts, null,
+         frmListViewSearch.gbSearch("", lvwDeviceParts, null,
                                     SearchDirection.sdBackward, false);
       }
 
@@ -2066,25 +2066,25 @@ namespace ExConfig
 
       private void miDeviceSearchingNext_Click(object sender, System.EventArgs e)
       {
-         if (!frmListViewSearch.pbCanSearch(lvwDevices))
+         if (!frmListViewSearch.gbCanSearch(lvwDevices))
          {
             miDeviceSearching_Click(null, null);
             return;
          }
 
-         frmListViewSearch.pbSearch("", lvwDevices, null,
+         frmListViewSearch.gbSearch("", lvwDevices, null,
                                     SearchDirection.sdForward, false);
       }
 
       private void miDeviceSearchingPrevious_Click(object sender, System.EventArgs e)
       {
-         if (!frmListViewSearch.pbCanSearch(lvwDevices))
+         if (!frmListViewSearch.gbCanSearch(lvwDevices))
          {
             miDeviceSearching_Click(null, null);
             return;
          }
 
-         frmListViewSearch.pbSearch("", lvwDevices, null,
+         frmListViewSearch.gbSearch("", lvwDevices, null,
                                     SearchDirection.sdBackward, false);
       }
       #endregion

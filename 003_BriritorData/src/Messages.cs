@@ -34,6 +34,14 @@ namespace Briritor.Data
 
 		}
 
+		/// <summary>
+		/// The owner of the message boxes that take none: the form that is active now.
+		/// </summary>
+		public static IWin32Window poMsgOwner
+		{
+			get { return Form.ActiveForm; }
+		}
+
 		//Pripravi Title pro zpravy
 		static private string msGetDialogTitle()
 		{

@@ -8,11 +8,7 @@ using System.IO;
 using System.Xml;
 using Briritor;
 using Briritor.Data;
-using Briritor.Devices;
-using Briritor.Devices.Drivers;
-using Briritor.Drawing;
 using Quabemex;
-using Quabemex.LIB.Structs;
 
 #endregion
 
@@ -1581,7 +1577,7 @@ namespace Devices
         /// </summary>
         static Device()
         {
-            Localizer.gRegister(mLocalize, LocalizePriority.Highest);
+            Localizer.gRegister(mLocalize, LocalizePriority.lpIndependent);
         }
 
         protected string fsHtmlFileDir = null; // html soubor

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Briritor.Data;
-using Briritor.Data.Html;
 using Quabemex;
 
 namespace Devices
@@ -312,7 +311,7 @@ namespace Devices
 
 		public override void gRegisterLocalization()
 		{
-			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.ParamDialog);
+			Localizer.gRegister(new Localizer.EventLocalizerMethod(mLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 
 		private void mLocalize()
