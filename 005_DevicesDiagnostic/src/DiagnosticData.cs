@@ -19,12 +19,13 @@ namespace Devices.Diagnostic
 		static public DiagMatrix  poDiagMatrix{get{return foDiagMatrix;}}
 
 		/// <summary>
-		/// A new matrix with the definitions of a handler's diagnose section; without one, those of
-		/// SYS\diagnose.sys.
+		/// A new matrix with the definitions of a handler's diagnose section; without one, the
+		/// matrix keeps those of SYS\diagnose.sys.
 		/// </summary>
 		static public void gCreateDiagMatrix(System.Xml.XmlNode oDiagnose)
 		{
-			foDiagMatrix = (oDiagnose == null) ? new DiagMatrix() : new DiagMatrix(oDiagnose);
+			if (oDiagnose != null)
+				foDiagMatrix = new DiagMatrix(oDiagnose);
 		}
 
 		static public void gClear()
