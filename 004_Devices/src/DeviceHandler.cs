@@ -87,7 +87,7 @@ namespace Devices {
 		protected string fsSystem;
 		protected CLocalizerEx foLocalizerEx;
 		private XmlNode foLanguages;
-		private SortedList foActions = new SortedList();
+		private SortedList foActionIcons = new SortedList();
 
 		//constructor
 		public CDeviceHandler() {
@@ -181,24 +181,15 @@ namespace Devices {
 		public virtual CDeviceHandler goCreateSimulator() { return null; }
 
 		/// <summary>
-		/// Reads the handler element of a .hnr document: the system, the actions with the icons
-		/// that the handler's assembly holds, and the handler's own section through
-		/// mLoadHandlerSection.
+		/// Reads the handler element of a .hnr document: the system, the icons of the actions (from
+		/// the handler's assembly), and the handler's own section through mLoadHandlerSection.
 		/// </summary>
 		public virtual bool gbLoadFromXml(Assembly oAssembly, XmlDocument oDoc) {
 			XmlNode oHandler = oDoc.DocumentElement["handler"];
 			fsSystem = Quabemex.Lib.gsXmlNodeAttr(oHandler, "system", "value");
 			foLanguages = oDoc.DocumentElement["languages"];
-			XmlNode oActions = oHandler["actions"];
-			if (oActions != null) foreach (XmlNode oNode in oActions.SelectNodes("action")) {
-				CHandlerActionItem oAction = new CHandlerActionItem(fsSystem);
-				oAction.psId = Quabemex.Lib.gsXmlAttr(oNode, "id");
-				oAction.psLngId = Quabemex.Lib.gsXmlAttr(oNode, "lngid");
-				oAction.pbToolbar = Quabemex.Lib.gsXmlAttr(oNode, "toolbar") == "1";
-				string sIcon = Quabemex.Lib.gsXmlAttr(oNode, "icon");
-				if (sIcon != null) oAction.poIcon = new Icon(oAssembly.GetManifestResourceStream(sIcon));
-				foActions[oAction.psId] = oAction;
-			}
+			foreach (XmlNode oNode in oHandler.SelectNodes("actions/action"))
+				foActionIcons[Quabemex.Lib.gsXmlAttr(oNode, "id")] = new Icon(oAssembly.GetManifestResourceStream(Quabemex.Lib.gsXmlAttr(oNode, "icon")));
 			mLoadHandlerSection(oHandler);
 			return true;
 		}
@@ -208,10 +199,7 @@ namespace Devices {
 		/// <summary>
 		/// The icon of an action that the .hnr lists, or null.
 		/// </summary>
-		public Icon goGetHandlerActionIcon(string sAction) {
-			CHandlerActionItem oAction = (CHandlerActionItem)foActions[sAction];
-			return (oAction == null) ? null : oAction.poIcon;
-		}
+		public Icon goGetHandlerActionIcon(string sAction) { return (Icon)foActionIcons[sAction]; }
 
 		/// <summary>
 		/// Applies the .hnr's translations for the actual language, then the handler's own texts.
