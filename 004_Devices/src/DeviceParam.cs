@@ -684,6 +684,18 @@ namespace Devices
 		}
 
 		/// <summary>
+		/// Value as a list shows it
+		/// </summary>
+		public string psDisplayValue
+		{
+			get { return this.msGetDisplayValue(); }
+		}
+		protected virtual string msGetDisplayValue()
+		{
+			return this.ToString();
+		}
+
+		/// <summary>
 		/// If parameter was changed and dvcscript has not been applied...
 		/// </summary>
 		public bool pbChanged
@@ -1470,6 +1482,21 @@ namespace Devices
 		public virtual bool gbSetValueToControl(Control oControl, object oValue)
 		{
 			return false;
+		}
+
+		/// <summary>
+		/// Reads the value back from the control that goCreateControl made
+		/// </summary>
+		public virtual void gSetValue(Control oControl)
+		{
+			mStringToValue(oControl.Text);
+		}
+
+		/// <summary>
+		/// Called once the control has been placed on its owner
+		/// </summary>
+		public virtual void gParamRendered(Control oControl)
+		{
 		}
 
 		/// <summary>

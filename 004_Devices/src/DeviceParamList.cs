@@ -1240,6 +1240,50 @@ namespace Devices
             finally { oOwner.ResumeLayout(true); }
         }
 
+		/// <summary>
+		/// Renders one parameter into oOwner: its help button and label (when it needs one), then its
+		/// control tagged with the parameter, in the order gArrangeControls expects. Hidden
+		/// parameters, parameters of another tree group or of another in/out function pair, and
+		/// link-dependent parameters of an unlinked device are left out. sText replaces the label text.
+		/// </summary>
+		public void gRenderParamToControl(DeviceParam oParam, System.Windows.Forms.Control oOwner, DeviceParamGroup oCurrentGroup, EventHandler eChanged, bool bForceReadOnly, bool bLinked, ref System.Drawing.Point p, ref System.Drawing.Point pLastLabel, string sInFunction, string sOutFunction, string sText)
+		{
+			if (oParam.pbHidden || (foTree != null && oParam.poParamGroup != oCurrentGroup)) return;
+			if (oParam.psInFunction != sInFunction || oParam.psOutFunction != sOutFunction) return;
+			if (oParam.pbLinkDependent && !bLinked) return;
+
+			oParam.gCheckInvokeBeforeCreateControl();
+			System.Windows.Forms.Control oControl = oParam.goCreateControl(eChanged, bForceReadOnly || oParam.pbForceReadOnly);
+			if (oControl == null) return;
+
+			pLastLabel = p;
+			if (oParam.gbNeedLabel())
+			{
+				if (oParam.pbHintAvailable)
+				{
+					System.Windows.Forms.Button oBtn = new System.Windows.Forms.Button();
+					oBtn.Name = csHelpButtonPrefix + oParam.psId;
+					oBtn.Tag = oParam;
+					oBtn.Text = "?";
+					oBtn.Size = new System.Drawing.Size(ciHintButtonSize, ciHintButtonSize);
+					oBtn.Click += new EventHandler(mBtnHelp_Click);
+					oOwner.Controls.Add(oBtn);
+				}
+				System.Windows.Forms.Label oLabel = new System.Windows.Forms.Label();
+				oLabel.AutoSize = true;
+				oLabel.Text = sText != null ? sText : oParam.psName;
+				oLabel.Location = p;
+				oOwner.Controls.Add(oLabel);
+				p.Offset(0, 16);
+			}
+			oControl.Tag = oParam;
+			oControl.Location = p;
+			oParam.poControl = oControl;
+			oOwner.Controls.Add(oControl);
+			oParam.gParamRendered(oControl);
+			p.Offset(0, oControl.Height + 8);
+		}
+
         /// <summary>
         /// Stores the rendering context used later by tree callbacks. In tree mode, selecting the
         /// first node renders through AfterSelect; without a tree, everything renders directly.

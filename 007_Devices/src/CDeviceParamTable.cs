@@ -603,6 +603,28 @@ namespace Devices
 		}
 
 		/// <summary>
+		/// Checks the edited row of oData (a CValidateData) against the other rows of the table in
+		/// each unique column; piRowIndex -1 is a new row, not in the table yet.
+		/// </summary>
+		private bool mbParameterValidate( object oData )
+		{
+			CValidateData oValidateData = (CValidateData)oData;
+			for( int i = 0; i < foTable.poHeader.piFieldsCount; i++ )
+			{
+				if( !foTable.poHeader[ i ].pbUnique )
+					continue;
+
+				for( int r = 0; r < foTable.piRowsCount; r++ )
+					if( r != oValidateData.piRowIndex && foTable[ r ][ i ].poParameter.giCompare( oValidateData.poRow[ i ].poParameter ) == 0 )
+					{
+						Messages.MsgWarning(String.Format( psMsgDuplicatedValues, foTable.poHeader[ i ].psHeaderText, psName ));
+						return false;
+					}
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// Checks each unique column by comparing every pair of rows, which takes O(n²) per column.
 		/// It warns and stops at the first duplicate it finds. Tables with fewer than two rows
 		/// always pass.

@@ -76,6 +76,12 @@ namespace Devices
             return adAllowedValues;
         }
 
+        /// <summary>Name of the extra element in DVC; subclasses read their own</summary>
+        protected virtual string msGetDVCExtra()
+        {
+            return csDVCParamExtraFloatSlider;
+        }
+
         #region implementation DeviceParam
         /// <summary>
         /// Nacitanie parametru zo suboru
@@ -94,7 +100,7 @@ namespace Devices
 
             base.gLoadFromDvcXml(oPartNode, bLocalizeOnly);
 
-            XmlNode oExtraNode = oPartNode[csDVCParamExtraFloatSlider];
+            XmlNode oExtraNode = oPartNode[msGetDVCExtra()];
             if (oExtraNode == null)
                 return;
             mLoadDefault(oExtraNode, bLocalizeOnly);

@@ -119,6 +119,18 @@ namespace Devices
 		{
 			mParameterControlChanged(oControl, oValue);
 		}
+		/// <summary>
+		/// Keeps the value in step with the rendered panel: oValue is the chosen detail, null after a
+		/// master change. Selections made while goCreateControl fills the panel are not taken, as the
+		/// panel is not poControl yet.
+		/// </summary>
+		private void mParameterControlChanged(Control oControl, object oValue)
+		{
+			if(oControl != foControl)
+				return;
+			gSetValue(oControl);
+			poParamMasterDetailItem.sDetailId = oValue == null ? "" : ((ParamItemEx2)oValue).sId;
+		}
 		public override void gSetValue(Control oControl)
 		{
 			DeviceParamMasterDetailPanel oCombo = (DeviceParamMasterDetailPanel)oControl;
