@@ -668,6 +668,7 @@ namespace Devices
 
 				return this.msGetValue();
 			}
+			set { this.mStringToValue(value); }
 		}
 		/// <summary>
 		/// Hodnota parametru v metode Value

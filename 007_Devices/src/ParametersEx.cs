@@ -190,7 +190,7 @@ namespace Devices
 
 				if ( oParameter != null && oParameter.pbRequired && oParameter.gbEmptyControl( oControl, ref oFocusedControl ) )
 				{
-					Briritor.Data.Messages.gMsgEmptyField( oParameter.psName );
+					Briritor.Data.Messages.MsgEmptyField( oParameter.psName );
 					if (oControl.CanFocus) oControl.Focus();
 					return false ;
 				}

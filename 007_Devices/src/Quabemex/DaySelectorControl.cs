@@ -298,6 +298,20 @@ namespace Quabemex
 		}
 
 		/// <summary>
+		/// Takes the date from the ToString form "d.m.", in the current year as the control does.
+		/// </summary>
+		/// <returns>false if sDate is not convertible</returns>
+		public bool gbFromString (string sDate)
+		{
+			int iDay = 0;
+			int iMonth = 0;
+			if (!gbConvertString(sDate, ref iDay, ref iMonth))
+				return false;
+			foDate = new System.DateTime(System.DateTime.Now.Year, iMonth, iDay);
+			return true;
+		}
+
+		/// <summary>
 		/// Expects the ToString form "d.m.". Both outputs are reset to 0 first, so they are 0 after
 		/// an early false.
 		/// </summary>
