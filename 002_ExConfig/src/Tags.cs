@@ -5,15 +5,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
-using Quabemex.WinControls.DataGrid;
 
 using Quabemex;
 
-using Briritor.GUI;
 using Briritor.Data;
 using Devices;
-using ZWaveLib;
-using Devices.ModbusMaster;
 using Devices.Diagnostic;
 
 namespace ExConfig
@@ -31,16 +27,16 @@ namespace ExConfig
         static private Quabemex.TagPreprocessor.eProcessTagResult gePreprocesRepeaterTag(string sTag, string sParam, int iIndex, ref object o)
         {
             // Each repeated part tag picks element iIndex of the list. Running past the end
-            // returns orMissing, which marks the end of the repetition.
+            // returns ptEOF, which marks the end of the repetition.
             if (sParam==csRepeatedParts)
             {
                 if ((o is DeviceList)
                     && (iIndex < ((DeviceList)o).Count))
                 {
                     o = ((DeviceList)o)[iIndex];
-                    return Quabemex.TagPreprocessor.eProcessTagResult.nlRecognised;
+                    return Quabemex.TagPreprocessor.eProcessTagResult.ptOK;
                 }
-                else return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+                else return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
             }
             else if (sParam == csRepeatedDevices)
             {
@@ -56,16 +52,16 @@ namespace ExConfig
                     oDev.Add(dev);
                 }
                 o = oDev;
-                return Quabemex.TagPreprocessor.eProcessTagResult.nlRecognised;
+                return Quabemex.TagPreprocessor.eProcessTagResult.ptOK;
             }
             else if (sParam == csRepeatedLinks)
             {
                 // Links are repeated straight from the global controller. Element tags are then
                 // indexed against giCount().
                 o = Globals.poLinkControler;
-                return Quabemex.TagPreprocessor.eProcessTagResult.nlRecognised;
+                return Quabemex.TagPreprocessor.eProcessTagResult.ptOK;
             }
-            else return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+            else return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
         } //gePreprocessRepeaterTag
 
         //******************************************************************
@@ -170,7 +166,7 @@ namespace ExConfig
                     rindex = 0;
                     oDevicePart = null;
                     if (oDevice == null)
-                        return Quabemex.TagPreprocessor.eProcessTagResult.nlNotRecognised;
+                        return Quabemex.TagPreprocessor.eProcessTagResult.ptUnknown;
 
                     // iIndex counts only the parts that pass both filters, so hidden parts do not
                     // leave gaps in the numbering.
@@ -193,10 +189,10 @@ namespace ExConfig
                         }
                         rindex++;
                     } //in
-                    // An index past the last visible part returns orMissing, which ends the
+                    // An index past the last visible part returns ptEOF, which ends the
                     // repetition.
                     if (oDevicePart == null)
-                        return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+                        return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
 
                 }
                 else if (sTag.StartsWith("[%device."))
@@ -204,7 +200,7 @@ namespace ExConfig
                     if ((oDevList != null) && (iIndex < oDevList.Count))
                         oDevice = oDevList[iIndex]; //в списке приборов
                     else
-                        return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+                        return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
 
                 }
                 else if (sTag.StartsWith("[%link."))
@@ -212,11 +208,11 @@ namespace ExConfig
                     if ((oLinkControler != null) && (iIndex < oLinkControler.giCount()))
                         oLink = oLinkControler[iIndex]; //в списке связей
                     else
-                        return Quabemex.TagPreprocessor.eProcessTagResult.orMissing;
+                        return Quabemex.TagPreprocessor.eProcessTagResult.ptEOF;
                 }
 
                 else
-                    return Quabemex.TagPreprocessor.eProcessTagResult.nlNotRecognised;
+                    return Quabemex.TagPreprocessor.eProcessTagResult.ptUnknown;
             } //если индекс
 
 
@@ -385,11 +381,11 @@ namespace ExConfig
                     break;
                 
                 default:
-                    return Quabemex.TagPreprocessor.eProcessTagResult.nlNotRecognised;
+                    return Quabemex.TagPreprocessor.eProcessTagResult.ptUnknown;
                     
             } //switch
 
-            return Quabemex.TagPreprocessor.eProcessTagResult.nlRecognised;
+            return Quabemex.TagPreprocessor.eProcessTagResult.ptOK;
         } //gePreprocessTag
 
         //********************************************************************
@@ -491,7 +487,7 @@ namespace ExConfig
                 string sValue;
                 // In dBm mode the measured value is shown; otherwise the strength is shown as a
                 // percentage.
-                if (Globals.poOptions.poDiagnosticOptions.peSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.dsmDbm)
+                if (Globals.poOptions.poDiagnosticOptions.peSignalDisplayMode == DiagnosticOptions.SignalDisplayMode.ssDecibel)
                 {
                     sValue = oItem.pdSignalStrenghtMeasured.ToString();
                 }
@@ -598,7 +594,7 @@ namespace ExConfig
                 string sIconFile = sDev;
                 
                 Device oDevChild = (bDevView) ? (Device)o : ((DevicePart)o).poOwner;                
-                if (oDevChild.pePowerSource == PowerType.Battery)
+                if (oDevChild.pePowerSource == PowerType.ptDC)
                     sIconFile = sBat;
 
                 // The link numbers are 1-based absolute column positions, so page two of a
@@ -654,7 +650,7 @@ namespace ExConfig
 
                 Device oDevChild = (bDevView) ? (Device)o : ((DevicePart)o).poOwner;
          
-                if (oDevChild.pePowerSource == PowerType.Battery)
+                if (oDevChild.pePowerSource == PowerType.ptDC)
                     sIconFile = sBat;
 
                 string sDevName = (bDevView) ? ((Device)o).psName : ((DevicePart)o).poOwner.psName;

@@ -11,12 +11,8 @@ using AxSHDocVw;
 using Briritor.Data;
 using Quabemex;
 using Quabemex.Components;
-using Quabemex.Components.LinkConfigComponents;
 using Devices;
 using Devices.Diagnostic;
-using Devices.Views;
-using ZWave.DeviceClasses.ControllerSetup;
-using Message = ZWave.Xml.Application.Message;
 
 namespace ExConfig
 {
@@ -37,7 +33,7 @@ namespace ExConfig
         /// <returns>bool</returns>
         private bool mbDoSecurityAction(bool bLock)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.Lock))
+            if (!mbCheckActionAccess(EnumActionAccess.aacNetLockUnlock))
                 return false;
 
             // Get the selected devices
@@ -60,7 +56,7 @@ namespace ExConfig
 
                 // A single device without security support aborts the whole action, before the
                 // user is even asked to confirm.
-                if (oDevice.prSecurity.peState == TypeDeviceSecurity.eState.NotSupported)
+                if (oDevice.prSecurity.peState == TypeDeviceSecurity.eState.ssUnsupported)
                 {
                     mMsgWarning(fsMsgDeviceDoesntSupportSecurity);
                     return false;
@@ -84,11 +80,11 @@ namespace ExConfig
                 // Devices that report NotSupported are rejected by the check above, so in practice
                 // every selected device gets flagged. Ignored devices are not filtered out here,
                 // unlike in the check loop.
-                if (oDevice.prSecurity.peState != TypeDeviceSecurity.eState.NotSupported)
+                if (oDevice.prSecurity.peState != TypeDeviceSecurity.eState.ssUnsupported)
                     oDevice.pbHandlerPerform = true;
             }
 
-            using (frmHandler oFrmHandler = new frmHandler(bLock ? HandlerMode.SecurityLock : HandlerMode.SecurityUnlock))
+            using (frmHandler oFrmHandler = new frmHandler(bLock ? HandlerMode.hmSecurityLock : HandlerMode.hmSecurityUnlock))
             {
                 oFrmHandler.gbShowDialog();
             }
@@ -135,7 +131,7 @@ namespace ExConfig
 
         private void miToolsDeleteDevice_Click(object sender, EventArgs e)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.DeviceRemove))
+            if (!mbCheckActionAccess(EnumActionAccess.aacNetDelete))
                 return;
 
             // Get the selected devices
@@ -157,14 +153,14 @@ namespace ExConfig
             {
                 // Every selected device is checked before any deletion, so one device that cannot
                 // be deleted cancels the whole batch.
-                if (oDevice.peDeleteTerm == DeleteTerm.No)
+                if (oDevice.peDeleteTerm == DeleteTerm.dtNever)
                 {
                     mMsgWarning(string.Format(fsMsgDeviceCantBeDeleted, oDevice.psName));
                     return;
                 }
-                // A LastOfDevice device may only be removed when it is the last non-ignored device
+                // A dtLast device may only be removed when it is the last non-ignored device
                 // left in the project.
-                if (oDevice.peDeleteTerm == DeleteTerm.LastOfDevice && !mbIsLastDevice(oDevice))
+                if (oDevice.peDeleteTerm == DeleteTerm.dtLast && !mbIsLastDevice(oDevice))
                 {
                     mMsgWarning(string.Format(fsMsgDeviceDeletedLast, oDevice.psName));
                     return;
@@ -201,7 +197,7 @@ namespace ExConfig
                 oDevice.pbHandlerPerform = true;
             }
 
-            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.DeviceDelete))
+            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.hmDelete))
             {
                 oFrmHandler.pevOnDeviceAdded += mDoOnDeviceAdded;
                 oFrmHandler.gbShowDialog();
@@ -222,7 +218,7 @@ namespace ExConfig
 
         private void mDoProgramDevices(DeviceList oDeviceList)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.DeviceProgram))
+            if (!mbCheckActionAccess(EnumActionAccess.aacNetProgram))
                 return;
 
             // Prepare program all Devices attempt			
@@ -233,7 +229,7 @@ namespace ExConfig
             // program every device whose pbUpdateNeeded is set. The same flag selects the event
             // for both the before and after notifications.
             bool advanceMode = oDeviceList != null;
-            mInvokeEvent(advanceMode ? DeviceEvent.goAdvance : DeviceEvent.goParameterDownload, DeviceEventType.BeforeAction);
+            mInvokeEvent(advanceMode ? DeviceEvent.dePrototypeNetProgramSelected : DeviceEvent.dePrototypeNetProgram, DeviceEventType.detBefore);
 
             // Every device in the project is assigned here, so stale pbHandlerPerform values from
             // a previous run cannot leak into this programming pass.
@@ -246,7 +242,7 @@ namespace ExConfig
             }
             Globals.poDeviceHandler.poHandlerData.pbCraved =  oDeviceList != null;
 
-            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.DeviceProgram))
+            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.hmUpdate))
             {
                 oFrmHandler.gbShowDialog();
             }
@@ -254,7 +250,7 @@ namespace ExConfig
             gRefreshDeviceList();
             // The after-action event must use the same DeviceEvent as the before-action event so
             // listeners see a matching pair.
-            mInvokeEvent(advanceMode ? DeviceEvent.goAdvance : DeviceEvent.goParameterDownload, DeviceEventType.AfterAction); 
+            mInvokeEvent(advanceMode ? DeviceEvent.dePrototypeNetProgramSelected : DeviceEvent.dePrototypeNetProgram, DeviceEventType.detAfter); 
 
             mbProjectSave(false, null);			
         }
@@ -346,7 +342,7 @@ namespace ExConfig
         private void mDoOpenReport(object sender, EventArgs e)
         {
             // Check if the access rights are correct
-            if (!mbCheckActionAccess(EnumActionAccess.OpenReport))
+            if (!mbCheckActionAccess(EnumActionAccess.aacReportOpen))
                 return;
 
             string sFilePath = null;
@@ -389,12 +385,12 @@ namespace ExConfig
 
         private void mDoRediscoveryDevices(DeviceList oDeviceList)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.DiscoverDevices))
+            if (!mbCheckActionAccess(EnumActionAccess.aacNetRouting))
                 return;
 
             int iBatteryCount = 0;
             foreach (Device oDevice in Globals.poDevices)
-                if (!oDevice.pbIgnore  && oDevice.pePowerSource == PowerType.Battery)
+                if (!oDevice.pbIgnore  && oDevice.pePowerSource == PowerType.ptDC)
                     iBatteryCount++;
             // Rediscovery only runs when more than one non-ignored battery-powered device exists;
             // with zero or one such device the method returns before saving or touching any device
@@ -418,7 +414,7 @@ namespace ExConfig
                 // The else pairs with the inner if: a selected device that is ignored or not on
                 // battery power is switched back off instead of being flagged for discovery.
                 if (oDevice.pbHandlerPerform)
-                    if (!oDevice.pbIgnore && oDevice.pePowerSource == PowerType.Battery)
+                    if (!oDevice.pbIgnore && oDevice.pePowerSource == PowerType.ptDC)
                         oDevice.gSetFlags((int)DeviceModeFlags.DiscoverDevice);
                     else
                         oDevice.pbHandlerPerform = false;
@@ -427,7 +423,7 @@ namespace ExConfig
             // this is a targeted run rather than a run over the whole project.
             Globals.poDeviceHandler.poHandlerData.pbCraved = oDeviceList != null;
 
-            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.DeviceRediscovery))
+            using (frmHandler oFrmHandler = new frmHandler(HandlerMode.hmRediscovery))
             {
                 oFrmHandler.gbShowDialog();
             }
@@ -442,7 +438,7 @@ namespace ExConfig
         private void mDoCreateReport(object sender, EventArgs e)
         {
             // Check if the access rights are correct.
-            if (!mbCheckActionAccess(EnumActionAccess.PrintReport))
+            if (!mbCheckActionAccess(EnumActionAccess.aacReportNew))
                 return;
 
             // With no report template configured for the current language, the command does
@@ -533,7 +529,7 @@ namespace ExConfig
             oPart.psLogicalLocation = null;
 
             treeData.Nodes.Remove(treeData.SelectedNode);
-            mCheckInvokeTopologyChanged(EnumTopologyAction.ClearLocationInPart, null, oPart, sLocation);
+            mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, null, oPart, sLocation);
             fofrmDeviceViews.gRefreshParts();
             mUpdateDetailOfSelectedNode();
             mProjectChanged();
@@ -550,7 +546,7 @@ namespace ExConfig
                 return;
             DevicePart oPart = treeData.SelectedNode.Tag as DevicePart;
 
-            if (!mbCheckActionAccess(EnumActionAccess.ModuleRemove))
+            if (!mbCheckActionAccess(EnumActionAccess.aacDeviceModuleDelete))
                 return;
 
             if (!Messages.MsgDelete(treeData.SelectedNode.Text))
@@ -579,7 +575,7 @@ namespace ExConfig
             oPart.poUsedParams.gClearValues();
 
             treeData.Nodes.Remove(treeData.SelectedNode);
-            mCheckInvokeTopologyChanged(EnumTopologyAction.ClearLocationInPart, null, oPart, sLocation);
+            mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, null, oPart, sLocation);
             fofrmDeviceViews.gRefreshParts();
             mUpdateDetailOfSelectedNode();
             mProjectChanged();
@@ -615,7 +611,7 @@ namespace ExConfig
 
         private void mDoRemoveTreeItem(TreeNode oNode)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.TopologyDeleteContainer))
+            if (!mbCheckActionAccess(EnumActionAccess.aacTopologyDelete))
                 return;
 
             // A Delete key press only acts while the tree has focus, so Delete typed in another
@@ -659,7 +655,7 @@ namespace ExConfig
                 fofrmDeviceViews.gRefreshDeviceList();
                 mProjectChanged();
 
-                mCheckInvokeTopologyChanged(EnumTopologyAction.DeleteTopologyItem, sRemoved, null, null);
+                mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyDelete, sRemoved, null, null);
             }
             // The node is removed even when its Tag is not a TopologyItem, for example a folder
             // node.
@@ -890,10 +886,10 @@ namespace ExConfig
 
         private bool mbProjectClose(bool bShowDisconnectDlg, bool bAskIfDisconnectFailed)
         {
-            if (!mbCheckActionAccess(EnumActionAccess.ProjectClose))
+            if (!mbCheckActionAccess(EnumActionAccess.aacProjectClose))
                 return false;
 
-            if (!mbCheckInvokeProjectAction(EnumProjectAction.Close, Globals.poProject.psName, Globals.poProject.psFileName, Globals.poProject.psVersion, Globals.poProject.psToolVersion, null))
+            if (!mbCheckInvokeProjectAction(EnumProjectAction.apjProjectBeforeClose, Globals.poProject.psName, Globals.poProject.psFileName, Globals.poProject.psVersion, Globals.poProject.psToolVersion, null))
                 return false;
 
             if (mbAbortDueChangedProject())
@@ -921,7 +917,7 @@ namespace ExConfig
             // psFileName is cleared below.
             oDesk.gWriteString(csDSKProject, csDSKProjectLast, Globals.poProject.psFileName);
 
-            mbCheckInvokeProjectAction(EnumProjectAction.AfterClose, sOldProjectName, Globals.poProject.psFileName, Globals.poProject.psVersion, Globals.poProject.psToolVersion, null);
+            mbCheckInvokeProjectAction(EnumProjectAction.apjProjectAfterClose, sOldProjectName, Globals.poProject.psFileName, Globals.poProject.psVersion, Globals.poProject.psToolVersion, null);
 
             Globals.poProject.psFileName = null;
             mResetChanges();

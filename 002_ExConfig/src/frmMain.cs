@@ -9,7 +9,6 @@ namespace ExConfig
 
       using Devices;
       using Quabemex;
-      using Quabemex.Data.XmlTopologies;
 
       using Devices.Diagnostic;
 
@@ -48,7 +47,7 @@ namespace ExConfig
                         // index computed above.
                         Globals.poTopology.gChangePositionInLevel(siNewPosition, oNode.Tag as TopologyItem);
                         oDropNode.Parent.Nodes.Insert(siNewPosition, oNode);
-                        mCheckInvokeTopologyChanged(EnumTopologyAction.iSiblingNodePositionChanged, (oDropNode.Parent.Tag as TopologyItem).psGuid, null, null);
+                        mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyPosition, (oDropNode.Parent.Tag as TopologyItem).psGuid, null, null);
                   }
                   else
                         oDropNode.Parent.Nodes.Insert(siNewPosition, oNode);
@@ -67,9 +66,9 @@ namespace ExConfig
                         string sNewLocation = (oDropNode.Parent.Tag as TopologyItem).psGuid;
 
                         if (sOldLocation == sNewLocation)
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iSiblingPartPositionChanged, sOldLocation, null, null);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartPosition, sOldLocation, null, null);
                         else
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iPartMovedInTopology, sNewLocation, oPart, sOldLocation);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, sNewLocation, oPart, sOldLocation);
                   }
 
 
@@ -107,7 +106,7 @@ namespace ExConfig
                         {
                               // An access check that fails returns before anything is removed, so
                               // the tree stays unchanged.
-                              if (!mbCheckActionAccess(EnumActionAccess.iChangeAdministratedNodePosition)) return;
+                              if (!mbCheckActionAccess(EnumActionAccess.aacTopologyPlace)) return;
 
                               // The node is removed first, so oDropTarget.Index below is the index
                               // after removal and the dragged node takes the target's place,
@@ -119,7 +118,7 @@ namespace ExConfig
                               // here.
                               oDropTarget.Parent.Nodes.Insert(oDropTarget.Index, oDraggedNode);
 
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iSiblingNodePositionChanged, (oDropTarget.Parent.Tag as TopologyItem).psGuid, null, null);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyPosition, (oDropTarget.Parent.Tag as TopologyItem).psGuid, null, null);
                               mProjectChanged();
                         }
                         #endregion
@@ -128,7 +127,7 @@ namespace ExConfig
                         {
                               // Devices and parts are checked separately; any other tag kind
                               // passes without an access check.
-                              if (oDraggedNode.Tag is Device && !mbCheckActionAccess(EnumActionAccess.iChangeNodeOfDevice)) return;
+                              if (oDraggedNode.Tag is Device && !mbCheckActionAccess(EnumActionAccess.aacDevicePlace)) return;
 
                               if (oDraggedNode.Tag is DevicePart && !mbCheckPartAccessPlace(oDraggedNode.Tag as DevicePart)) return;
                               // remove node from one parent and adds it to the selected one
@@ -167,10 +166,10 @@ namespace ExConfig
                                           // the event can name both the old and new location.
                                           oPart.psLogicalLocationText = oDraggedNode.Parent.Text;
                                           oPart.psLogicalLocation = sNewLogicalLocation;
-                                          mCheckInvokeTopologyChanged(EnumTopologyAction.iPartMovedInTopology, sNewLogicalLocation, oPart, sOldLocation);
+                                          mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, sNewLogicalLocation, oPart, sOldLocation);
                                     }
                                     else
-                                          mCheckInvokeTopologyChanged(EnumTopologyAction.iSiblingPartPositionChanged, sNewLogicalLocation, oPart, null);
+                                          mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartPosition, sNewLogicalLocation, oPart, null);
                               }
 
 
@@ -190,7 +189,7 @@ namespace ExConfig
                         ListViewItem oSelected = (ListViewItem)e.Data.GetData(typeof(ListViewItem));
                         if (oSelected.Tag is Device)
                         {
-                              if (!mbCheckActionAccess(EnumActionAccess.iChangeNodeOfDevice)) return;
+                              if (!mbCheckActionAccess(EnumActionAccess.aacDevicePlace)) return;
                               // A device from the list passes the access check but creates no tree
                               // node; only the detail update and change flag follow.
                               Device oDevice = (Device)oSelected.Tag;
@@ -211,7 +210,7 @@ namespace ExConfig
                               string sLocation = (oNewNode.Parent.Tag as TopologyItem).psGuid;
                               // There is no previous location to report, so null is passed as the
                               // old location.
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iPartMovedInTopology, sLocation, oPart, null);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, sLocation, oPart, null);
                         }
                         mUpdateDetailOfSelectedNode();
                         mProjectChanged();
@@ -261,7 +260,7 @@ namespace ExConfig
                               // no event.
                               if (sOldLocationGuid == sNewLocationGuid) continue;
                               TreeNode oNewNode = TreeViewUtils.goMovePartInTreeTargetNode(treeData, oDevPart.psLogicalLocation, oDropTarget, oDevPart);
-                              mCheckInvokeTopologyChanged(EnumTopologyAction.iPartMovedInTopology, sNewLocationGuid, oDevPart, sOldLocationGuid);
+                              mCheckInvokeTopologyChanged(EnumTopologyAction.atcPartMove, sNewLocationGuid, oDevPart, sOldLocationGuid);
                         }
 
                         treeData.SelectedNode = oDropTarget;
@@ -311,12 +310,12 @@ namespace ExConfig
             {
                   switch (oPart.peKind)
                   {
-                        case PartKinds.iModule:
-                              return mbCheckActionAccess(EnumActionAccess.iChangeNodeOfModule);
-                        case PartKinds.iDevice:
-                              return mbCheckActionAccess(EnumActionAccess.iChangeNodeOfPart);
-                        case PartKinds.iRedundancy:
-                              return mbCheckActionAccess(EnumActionAccess.iRedundancyChangeParentNode);
+                        case PartKinds.pkModule:
+                              return mbCheckActionAccess(EnumActionAccess.aacDeviceModulePlace);
+                        case PartKinds.pkAction:
+                              return mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorPlace);
+                        case PartKinds.pkRedundancy:
+                              return mbCheckActionAccess(EnumActionAccess.aacRedundancyPlace);
                         default:
                               return true;
                   }
@@ -458,7 +457,7 @@ namespace ExConfig
                   }
 
                   //  Only if Project was not defined or was not possible to open
-                  if ((!bOpenOK) && mbCheckActionAccess(EnumActionAccess.iProjectOpen))
+                  if ((!bOpenOK) && mbCheckActionAccess(EnumActionAccess.aacProjectOpen))
                   {
                         // The autosave file lives in the PRJ folder under the executable path.
                         sAutoSaveFilename = Briritor.Data.CInstallationDir.psExePath + @"PRJ\autosave.prj";
@@ -482,7 +481,7 @@ namespace ExConfig
                   }
 
                   // Pokud se nepodarilo otevrit zadny projekt, zalozit novy
-                  if ((!bOpenOK) && mbCheckActionAccess(EnumActionAccess.iProjectNew))
+                  if ((!bOpenOK) && mbCheckActionAccess(EnumActionAccess.aacProjectNew))
                         bChanged = mbProjectNew(true);
 
                   if (bChanged)
@@ -523,7 +522,7 @@ namespace ExConfig
             /// </summary>
             private void miTreeAddItem_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iOrganizationStructureChange)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacTopologyInsert)) return;
                   TreeNode oNode = null;
                   if (treeData.SelectedNode != null)
                   {
@@ -557,7 +556,7 @@ namespace ExConfig
                   mClearDeviceLocations();
                   Globals.poGraphPos.Clear();
                   mCreateTopologyTree();
-                  mCheckInvokeTopologyChanged(EnumTopologyAction.iJSLoaded, null, null, null);
+                  mCheckInvokeTopologyChanged(EnumTopologyAction.atcTopologyTemplate, null, null, null);
 
                   if (Globals.poOptions.pbExpandTopologyAfterOpen) treeData.ExpandAll();
                   fofrmDeviceViews.gDisplayDeviceFromList(fofrmDeviceViews.lvwDevices, Globals.poDevices);
@@ -591,7 +590,7 @@ namespace ExConfig
 
             private void miTreeOpenTpl_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iTplOpen)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacTopologyTemplateOpen)) return;
 
 
 
@@ -627,7 +626,7 @@ namespace ExConfig
 
             private void miTreeSaveTpl_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iTplSave)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacTopologyTemplateNew)) return;
                   using (SaveFileDialog oDialog = new SaveFileDialog())
                   {
                         oDialog.InitialDirectory = Briritor.Data.CInstallationDir.psExePath + @"TPL\";
@@ -790,7 +789,7 @@ namespace ExConfig
                   // only if dialog should be shown
                   if (bDialog)
                   {
-                        bCanChangeProperty = mbCheckActionAccess(EnumActionAccess.iProjectNew);
+                        bCanChangeProperty = mbCheckActionAccess(EnumActionAccess.aacProjectNew);
                         oNewProject = new CProject();
                         oNewProject.psFileName = null;
                         oNewProject.pdtCreatedDateTime = DateTime.Now;
@@ -865,7 +864,7 @@ namespace ExConfig
 
             private void miProjectNew_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iProjectNew)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacProjectNew)) return;
       
                   if (Globals.poDeviceHandler.pbConnected)
                         mMsgWarning(fsMsgNewProjectConnect);
@@ -875,7 +874,7 @@ namespace ExConfig
 
             private void miProjectOpen_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iProjectOpen)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacProjectOpen)) return;
                   if (Globals.poDeviceHandler.pbConnected)
                         mMsgWarning(fsMsgNewProjectConnect);
                   else
@@ -911,7 +910,7 @@ namespace ExConfig
             /// </summary>
             private bool mbProjectSave(bool bAutoSave, object oCaller)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iProjectSave)) return false;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacProjectSave)) return false;
                   if ( !bAutoSave && (Globals.poProject.psFileName == null))
                         return mbProjectSaveAs(oCaller);
                   else
@@ -920,13 +919,13 @@ namespace ExConfig
 
             private void miProjectSaveAs_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iProjectSave)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacProjectSave)) return;
                   mbProjectSaveAs(null);
             }
 
             private void miProjectProperites_Click(object sender, EventArgs e)
             {
-                  bool bCanChangeProperty = mbCheckActionAccess(EnumActionAccess.iProjectPropertiesEdit);
+                  bool bCanChangeProperty = mbCheckActionAccess(EnumActionAccess.aacProjectProperties);
                   mbShowPrjProperties(false, Globals.poProject,!bCanChangeProperty);
             }
 
@@ -939,7 +938,7 @@ namespace ExConfig
             #region Tools
             private void miToolsOption_Click(object sender, EventArgs e)
             {
-                  using (frmOption oFrmOption = new frmOption())
+                  using (ZWV.frmZwvOption oFrmOption = new ZWV.frmZwvOption())
                   {
                         if (!oFrmOption.gbShowDialog()) return;
                         fofrmDetailLink.gRefreshDiagram(false);
@@ -953,7 +952,7 @@ namespace ExConfig
 
             private void miToolsScanDevices_Click(object sender, EventArgs e)
             {
-                  if (!mbCheckActionAccess(EnumActionAccess.iDeviceRediscovery)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacNetScan)) return;
 
                   // The devices can be placed only in device tab
                   if (fiSelectedPage != 101)
@@ -977,7 +976,7 @@ namespace ExConfig
                         if (!mbProjectSave(false, null)) return;
 
                         // Start scanning
-                        using (frmHandler oFrm = new frmHandler(HandlerMode.iScan))
+                        using (frmHandler oFrm = new frmHandler(HandlerMode.hmScan))
                         {
                               oFrm.pevOnDeviceAdded +=
                                     new frmHandler.EventDeviceAdded(mDoOnDeviceAdded);
@@ -995,13 +994,13 @@ namespace ExConfig
 
             private void mMsgWarning(string sMsg)
             {
-                  CApplication.poApp.geMessageBox(EnumMessageBox.iMsgOK,sMsg);
+                  CApplication.poApp.geMessageBox(EnumMessageBox.mgbWarning,sMsg);
             }
 
             private bool mbMsgYN(string sMsg)
             {
-                  EnumMessageResult eResult = CApplication.poApp.geMessageBox(EnumMessageBox.iMsgOKCancel, sMsg);
-                  return (eResult == EnumMessageResult.iOK);
+                  EnumMessageResult eResult = CApplication.poApp.geMessageBox(EnumMessageBox.mgbQuestionYesNo, sMsg);
+                  return (eResult == EnumMessageResult.mgrYes);
             }
 
             #endregion
@@ -1010,7 +1009,7 @@ namespace ExConfig
             private void mDoConnect()
             {
 
-                  if (!mbCheckActionAccess(EnumActionAccess.iConnectTopology)) return;
+                  if (!mbCheckActionAccess(EnumActionAccess.aacNetConnect)) return;
 
                   ArrayList oList = new ArrayList();
                   Globals.poTopology.gGetDeviceContainersTopology(oList);
@@ -1025,7 +1024,7 @@ namespace ExConfig
                         if (!mbProjectSave(false, null)) return;
 
                         // Start process
-                        using (frmHandler oFrm = new frmHandler(HandlerMode.iConnect))
+                        using (frmHandler oFrm = new frmHandler(HandlerMode.hmConnect))
                         {
                               oFrm.pevOnDeviceAdded +=
                                     new frmHandler.EventDeviceAdded(mDoOnDeviceAdded);
@@ -1053,7 +1052,7 @@ namespace ExConfig
                         if (!Globals.poDeviceHandler.pbConnected) return true;
 
                         // Test access rights
-                        if (!mbCheckActionAccess(EnumActionAccess.iDisconnectTopology)) return false;
+                        if (!mbCheckActionAccess(EnumActionAccess.aacNetDisconnect)) return false;
 
                         // Confirm 
                         if (!mbMsgYN(fsMsgDisconnectApplication)) return false;
@@ -1071,7 +1070,7 @@ namespace ExConfig
                         if (!mbProjectSave(false, null)) return false;
 
                         // Start process
-                        using (frmHandler oFrm = new frmHandler(HandlerMode.iDisconnect))
+                        using (frmHandler oFrm = new frmHandler(HandlerMode.hmDisconnect))
                               oFrm.gbShowDialog();
 
                         // Save project to have a backup of the current status

@@ -47,7 +47,7 @@ namespace ExConfig
 		private bool fbForceMeasure = false;
 		private bool fbForceRoutingTable = false;
 		private frmDeviceViews foDeviceViews;
-		private frmNotification ffrmNotification;
+		private ZWV.frmNotification ffrmNotification;
 		private PictureBox imgProgress;
 		private RichTextBox rtbInformation;
 		private Thread foThread;
@@ -62,7 +62,7 @@ namespace ExConfig
 			Icon = Globals.poIcons.poIconDeviceScan;
 			foDeviceViews = ofrmDeviceViews;
 			foThread = Thread.CurrentThread;
-			ffrmNotification = new frmNotification();
+			ffrmNotification = new ZWV.frmNotification();
 			mInitializeContainer();
 			System.Reflection.Assembly oAssembly = System.Reflection.Assembly.GetExecutingAssembly();
 		}
@@ -103,9 +103,9 @@ namespace ExConfig
 				DiagPaths oPaths = oItem.poPaths;
 				if (oPaths != null)
 				{
-					using (frmDiagnosticDlg oDialog = new frmDiagnosticDlg())
+					using (ZWV.frmDiagnosticDlg oDialog = new ZWV.frmDiagnosticDlg())
 					{
-						oDialog.gPassData(oPaths);
+						oDialog.gPassData(oPaths, faiSrcDevs[0], faiDstDevs[0], foDiagram);
 						oDialog.ShowDialog(CApplication.poApp.poDialogOwner);
 					}
 				}
@@ -150,7 +150,7 @@ namespace ExConfig
 			CDeviceHandler oHandler = Globals.poDeviceHandler;
 			oHandler.pevInformation += new CDeviceHandler.EventHandlerInformation(this.mDoInformation);
 			int iRetResult;
-			frmHandler.gPrepareHandler(oHandler, HandlerMode.SuperInfo, out iRetResult);
+			frmHandler.gPrepareHandler(oHandler, HandlerMode.hmMeasure, out iRetResult);
 			// Reset after handler preparation so Cancel aborts the run instead of closing the
 			// dialog.
 			fbMeasureCompleted = false;
@@ -296,7 +296,7 @@ namespace ExConfig
 			int iDCDevicesCount = 0;
 			for (int i = 0; i < DiagnosticData.poDiagDevices.piCount; i ++)
 			{
-				if (DiagnosticData.poDiagDevices[i].pePowerSource != PowerType.AC)
+				if (DiagnosticData.poDiagDevices[i].pePowerSource != PowerType.ptAC)
 					continue;
 				aiDstIndex[iDCDevicesCount] = i;
 				iDCDevicesCount ++;
@@ -310,7 +310,7 @@ namespace ExConfig
 			foreach (int iSourceIndex in faiSrcDevs)
 			{
 				Device oDevice = DiagnosticData.poDiagDevices[iSourceIndex];
-				if (oDevice.pePowerSource != PowerType.DC) continue;
+				if (oDevice.pePowerSource != PowerType.ptDC) continue;
 
 				int iSignalsCount = 0;
 				imgDevSrc.Image = IconManagers.oDeviceLarge[oDevice.piIconLargeIndex];
@@ -361,12 +361,12 @@ namespace ExConfig
 			foreach (int iSourceIndex in faiSrcDevs)
 			{
 				Device oSrcDevice = DiagnosticData.poDiagDevices[iSourceIndex];
-				if (oSrcDevice.pePowerSource != PowerType.DC) continue;
+				if (oSrcDevice.pePowerSource != PowerType.ptDC) continue;
 				for (int i = 0; i < DiagnosticData.poDiagDevices.piCount; i ++)
 				{
 					if (iSourceIndex == i) continue;
 					Device oDstDevice = DiagnosticData.poDiagDevices[i];
-					if (oDstDevice.pePowerSource != PowerType.AC) continue;
+					if (oDstDevice.pePowerSource != PowerType.ptAC) continue;
 
 					DiagMatrixItem oItem = DiagnosticData.poDiagMatrix.goGetItem(iSourceIndex, i);
 					oItem.poPaths = new DiagPaths();
@@ -446,7 +446,7 @@ namespace ExConfig
 					iDst = faiDstDevs[fiCurrentDstIndex];
 					// Pairs with the same device on both ends, or with a target that is not AC
 					// powered, are skipped without a request.
-					if (iSrc != iDst && DiagnosticData.poDiagDevices[iDst].pePowerSource == PowerType.AC)
+					if (iSrc != iDst && DiagnosticData.poDiagDevices[iDst].pePowerSource == PowerType.ptAC)
 						break; 
 					fiCurrentDstIndex ++; 
 					foPaths = null;
@@ -552,7 +552,7 @@ namespace ExConfig
 			if (!fbMeasuredSrcDest)
 			{
 				Device oSrcDevice = DiagnosticData.poDiagDevices[frMeasureData.iSectorFrom];
-				if (oSrcDevice.pePowerSource == PowerType.AC)
+				if (oSrcDevice.pePowerSource == PowerType.ptAC)
 				{
 					// MeasureData is handed back by value and then reversed, so frMeasureData
 					// keeps the forward direction for the next toggle.
@@ -583,9 +583,9 @@ namespace ExConfig
 			else
 			{
 				// Results are only expected for hops between AC devices.
-				if (DiagnosticData.poDiagDevices[frMeasureData.iSectorInto].pePowerSource == PowerType.DC)
+				if (DiagnosticData.poDiagDevices[frMeasureData.iSectorInto].pePowerSource == PowerType.ptDC)
 					throw new Exception("Targed device is DC powered");
-				if (DiagnosticData.poDiagDevices[frMeasureData.iSectorFrom].pePowerSource == PowerType.DC)
+				if (DiagnosticData.poDiagDevices[frMeasureData.iSectorFrom].pePowerSource == PowerType.ptDC)
 					throw new Exception("Source device is DC powered");
 			
 				mUpdateStatus(false);
@@ -631,7 +631,7 @@ namespace ExConfig
 			if (fbAborted) return;
 			if (!foThread.Equals(Thread.CurrentThread)) 
 				Invoke(new EventNotification(mDoNotification), new object[]{eType, sNotification});
-			else if (eType == CDeviceHandler.HandlerNotificationType.Sure)
+			else if (eType == CDeviceHandler.HandlerNotificationType.hntShow)
 			{
 				ffrmNotification.gSetNotification(sNotification);
 				Lib.SetParent(ffrmNotification.Handle.ToInt32(), this.Handle.ToInt32());
@@ -828,7 +828,7 @@ namespace ExConfig
 
 		private void mInitializeContainer()
 		{
-			Localizer.gRegister (new Localizer.EventLocalizerMethod (this.mLocalize), LocalizePriority.Normal);
+			Localizer.gRegister (new Localizer.EventLocalizerMethod (this.mLocalize), LocalizePriority.lpDependOnIndependent);
 		}
 
 		private void mLocalize ()
