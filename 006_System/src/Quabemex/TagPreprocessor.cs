@@ -260,9 +260,8 @@ namespace Quabemex
 
 
 		/// <summary>
-		/// The whole text is lowercased first, so the returned HTML is entirely lower case. Each
-		/// quoted value after "src" that starts with "#" is treated as a file path and rewritten to
-		/// sSubDirName plus the file name.
+		/// Each quoted value after "src" (in any case) that starts with "#" is treated as a file
+		/// path and rewritten to sSubDirName plus the file name.
 		/// </summary>
 		private static string msCopyReferencedFiles(string sHtmlText, string sSubDirName, string sOriginDirName, string sDestDirName)
 		{
@@ -273,11 +272,10 @@ namespace Quabemex
 			int iIndex = 0;
 			string sRet = "";
 			
-			sHtmlText = sHtmlText.ToLower();
 			while (iIndex < sHtmlText.Length)
 			{
 				// Buscamos la siguiente etiqueta con los dob sacs
-				int iSearchIndex = sHtmlText.IndexOf("src",iIndex);
+				int iSearchIndex = sHtmlText.IndexOf("src",iIndex, StringComparison.OrdinalIgnoreCase);
 				
 				if(iSearchIndex<0)
 				{
@@ -339,7 +337,7 @@ namespace Quabemex
 									string sSubdirnameFileName = sFileNameWithoutPath;
 
 									// Las imágenes que están en el directorio total, no creamos el subdirectorio
-									if(sLine.StartsWith(sImageDir))
+									if(sLine.StartsWith(sImageDir, StringComparison.OrdinalIgnoreCase))
 										sSubdirnameFileName = sLine.Substring(sImageDir.Length);
 
 									// Nombre del archivo en el directorio destino
