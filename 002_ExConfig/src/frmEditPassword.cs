@@ -190,6 +190,11 @@ namespace ExConfig
     protected override int miGetCatalog()     { return 104; }
     protected override void mInitRights(){}
 
+    private void frmEditPassword_Load(object sender, System.EventArgs e)
+    {
+      mLocalize();
+    }
+
     private void frmEditPassword_Activated(object sender, System.EventArgs e)
     {
       if (edtNewPassword.CanFocus)

@@ -386,6 +386,11 @@ namespace ExConfig
 			this.Close();
 		}
 
+		private void frmEditUser_Load(object sender, System.EventArgs e)
+		{
+			this.Text = this.fsFormCaption;
+		}
+
 		private void frmEditUser_Activated(object sender, System.EventArgs e)
 		{
 			if (this.mEditorState == UserEditorState.add)
