@@ -84,12 +84,9 @@ namespace ExConfig
 			XmlAttribute firstname; 
 			XmlAttribute login;
 			ListViewItem oItem;
-			string[] asItems=new string[lvwUsers.Columns.Count];
 			for (int i=0;i < docRoot.ChildNodes.Count;i++)
 			{
-				// asItems is reused across entries and only overwritten when an attribute exists,
-				// so an account missing surname or firstname shows the value from the previous
-				// account instead of an empty cell.
+				string[] asItems=new string[lvwUsers.Columns.Count];
 				surname=docRoot.ChildNodes[i].Attributes["surname"];
 				if (surname!=null)
 					asItems[lvwUsers.Columns.IndexOf(colLastName)]=surname.Value;
