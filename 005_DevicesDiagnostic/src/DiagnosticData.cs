@@ -18,6 +18,16 @@ namespace Devices.Diagnostic
 		static public DiagDevices poDiagDevices{get{return foDiagDevices;}}
 		static public DiagMatrix  poDiagMatrix{get{return foDiagMatrix;}}
 
+		/// <summary>
+		/// A new matrix with the definitions of a handler's diagnose section; without one, the
+		/// matrix keeps those of SYS\diagnose.sys.
+		/// </summary>
+		static public void gCreateDiagMatrix(System.Xml.XmlNode oDiagnose)
+		{
+			if (oDiagnose != null)
+				foDiagMatrix = new DiagMatrix(oDiagnose);
+		}
+
 		static public void gClear()
 		{
 			foDiagMatrix.gClear();
