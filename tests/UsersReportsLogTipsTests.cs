@@ -9,10 +9,6 @@ using Devices;
 using Quabemex;
 using Xunit;
 
-// The program keeps its install root, catalogue, desktops and logged-in user in statics, so the
-// tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace ExConfig.Tests
 {
 	/// <summary>
