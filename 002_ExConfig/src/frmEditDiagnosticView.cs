@@ -296,6 +296,22 @@ namespace ExConfig
 		}
 
 
+		/// <summary>
+		/// oView null means a new view, which starts as devices x devices; the lists filled on OK
+		/// are new, so a cancelled edit leaves oView as it was.
+		/// </summary>
+		private void mInitializeContainer(ArrayList oViews, DiagnosticView oView)
+		{
+			foViews = oViews;
+			foView = oView;
+			foDevices = new DeviceList(false);
+			foSensors = new DevicePartList();
+			foActuators = new DevicePartList();
+			lvwDevicesView.ListViewItemSorter = new CColumnSorter();
+			mBuildMenu();
+			mFillTypesCombo(oView == null ? DiagnosticViewType.dvtDevDev : oView.peType);
+		}
+
 		private void frmEditDiagnosticDevices_Load(object sender, System.EventArgs e)
 		{
 			lvwDevicesView.LargeImageList=IconManagers.oDeviceLarge.poImageList;

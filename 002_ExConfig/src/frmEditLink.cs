@@ -338,6 +338,22 @@ namespace ExConfig
         #endregion
 
         #region Public methods
+        /// <summary>
+        /// Shows both ends of oLink and offers the functions they allow; the selected one renders
+        /// its parameters.
+        /// </summary>
+        public void gPassData(DeviceLink oLink)
+        {
+            foLink = oLink;
+            foSrc = oLink.poSrcPart;
+            foDst = oLink.poDstPart;
+            edtSrcName.Text = String.Format("{0} - {1}", oLink.poSrc.psName, foSrc.psName);
+            edtDstName.Text = String.Format("{0} - {1}", oLink.poDst.psName, foDst.psName);
+            imgSrc.Image = IconManagers.oLarge[foSrc.piIconLargeIndex];
+            imgDst.Image = IconManagers.oLarge[foDst.piIconLargeIndex];
+            mFillComboWithFunctions(foSrc, foDst);
+        }
+
         public int giFunctionsCount()
         {
             return (cmbFunction.Items.Count);

@@ -23,6 +23,11 @@ namespace ExConfig
 	private System.Windows.Forms.PictureBox imgDevDest;
 	private System.ComponentModel.Container components = null;
 
+	public frmEditMeasure()
+	{
+      InitializeComponent();
+	}
+
 	public void gPassData(DiagnosticLink oLink)
     {
       edtDevice1.Text = oLink.poDevice1.psName;

@@ -50,6 +50,26 @@ namespace ZWV
 		string		fsDstDevice;
 		DiagnosticDiagramControl	foddcDiagram;
 
+		/// <summary>
+		/// The graph sits in the graph page with the context menu; a click on a link opens its
+		/// measure detail, and hovering shows the link's signal.
+		/// </summary>
+		public frmDiagnosticDlg()
+		{
+			InitializeComponent();
+			components = new Container();
+			foToolTip = new ToolTip(components);
+			foGraph = new GraphDiagramControl(CZWVGlobals.poInstance.poDiagnosticOptions);
+			foGraph.Dock = DockStyle.Fill;
+			foGraph.BackColor = Color.White;
+			foGraph.ContextMenu = popGraph;
+			foGraph.MouseUp += new MouseEventHandler(foGraph_MouseUp);
+			foGraph.MouseMove += new MouseEventHandler(foGraph_MouseMove);
+			foGraph.DoubleClick += new EventHandler(foGraph_DoubleClick);
+			pnlGraph.Controls.Add(foGraph);
+			mBuildMenu();
+		}
+
 		#region Context menu stuff
 
 		ContextMenu popGraph;

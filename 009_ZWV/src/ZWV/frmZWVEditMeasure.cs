@@ -25,6 +25,10 @@ namespace ZWV
 		/// Required designer variable.
 		/// </summary>
 		private System.ComponentModel.Container components = null;// Required designer variable.
+		public frmZWVEditMeasure()
+		{
+			InitializeComponent();
+		}
 		//
 		// gPassData
 		//

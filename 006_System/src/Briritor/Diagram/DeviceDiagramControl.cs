@@ -843,6 +843,17 @@ namespace Briritor.Diagram
 			}//:if
 		}
 
+		/// <summary>
+		/// Keeps the offset from the pointer to the dragged part's corner, so OnMouseMove moves the
+		/// part with the pointer instead of jumping its corner onto it.
+		/// </summary>
+		private void mUpdateRelativeMousePos()
+		{
+			DevicePart oPart = moGetSelectedPart();
+			if (oPart == null) return;
+			fpRelativeDrag = new Point(oPart.pDiaPos.X - (fpMousePos.X - AutoScrollPosition.X), oPart.pDiaPos.Y - (fpMousePos.Y - AutoScrollPosition.Y));
+		}
+
 		private DevicePart moGetSelectedPart()
 		{
 			if (foSelectedAction != null) return foSelectedAction;
