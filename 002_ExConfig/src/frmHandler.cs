@@ -617,6 +617,16 @@ namespace ExConfig
 			Globals.poDeviceHandler.pevAbortControl = null;
 		}
 
+		/// <summary>
+		/// Puts the dialog where frmHandler_Closed stored it.
+		/// </summary>
+		private void frmHandler_Load(object sender, System.EventArgs e)
+		{
+			Position oPosition = Globals.goDesktops.poActive.goReadPosition(csDesktopSection, "formpos", new Position(Size, Location, 0));
+			Location = oPosition.goLocation();
+			Size = oPosition.goSize();
+		}
+
 		private void frmHandler_Closed(object sender, System.EventArgs e)
 		{
 			// Frees the shared handler for the next dialog before its events are detached.
