@@ -577,9 +577,9 @@ namespace ExConfig {
 					iRowDev = DiagnosticData.poDiagDevices.giIndexOf(oUnit.poSensor.poOwner);
 					iColDev = DiagnosticData.poDiagDevices.giIndexOf(oUnit.poActuator.poOwner);
 				}
-				// Only pairs whose column device has a DC power source are measured. Other cells
-				// are ignored silently.
-				if (DiagnosticData.poDiagDevices[iColDev].pePowerSource != PowerType.ptDC) return;
+				// A battery-powered column device is not measured: frmMeasureProgress measures
+				// only links into mains-powered devices. Such cells are ignored silently.
+				if (DiagnosticData.poDiagDevices[iColDev].pePowerSource == PowerType.ptDC) return;
 				// A device paired with itself is the matrix diagonal and has nothing to measure.
 				if (iColDev == iRowDev) return;
 
