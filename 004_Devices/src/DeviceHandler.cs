@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Briritor.Data;
 using System.Xml;
@@ -81,6 +84,10 @@ namespace Devices {
 		protected System.DateTime fdtLastActivity = DateTime.MinValue;
 		protected string fsConfigurationFile;
     private bool fbBusy;
+		protected string fsSystem;
+		protected CLocalizerEx foLocalizerEx;
+		private XmlNode foLanguages;
+		private SortedList foActionIcons = new SortedList();
 
 		//constructor
 		public CDeviceHandler() {
@@ -160,6 +167,70 @@ namespace Devices {
 
 		public abstract Device goCreateDevice();
 
+		/// <summary>
+		/// The handler's key and the name of its section in a project's handlers element.
+		/// </summary>
+		public string psSystem { get { return fsSystem; } }
+
+		public CLocalizerEx poLocalizerEx { get { return foLocalizerEx; } }
+
+		public void gSetLocalizerEx(CLocalizerEx oLocalizerEx) { foLocalizerEx = oLocalizerEx; }
+
+		public virtual bool pbSimulatorSupport { get { return false; } }
+
+		public virtual CDeviceHandler goCreateSimulator() { return null; }
+
+		/// <summary>
+		/// Reads the handler element of a .hnr document: the system, the icons of the actions (from
+		/// the handler's assembly), and the handler's own section through mLoadHandlerSection.
+		/// </summary>
+		public virtual bool gbLoadFromXml(Assembly oAssembly, XmlDocument oDoc) {
+			XmlNode oHandler = oDoc.DocumentElement["handler"];
+			fsSystem = Quabemex.Lib.gsXmlNodeAttr(oHandler, "system", "value");
+			foLanguages = oDoc.DocumentElement["languages"];
+			foreach (XmlNode oNode in oHandler.SelectNodes("actions/action"))
+				foActionIcons[Quabemex.Lib.gsXmlAttr(oNode, "id")] = new Icon(oAssembly.GetManifestResourceStream(Quabemex.Lib.gsXmlAttr(oNode, "icon")));
+			mLoadHandlerSection(oHandler);
+			return true;
+		}
+
+		protected virtual void mLoadHandlerSection(XmlNode oHandlerSection) { }
+
+		/// <summary>
+		/// The icon of an action that the .hnr lists, or null.
+		/// </summary>
+		public Icon goGetHandlerActionIcon(string sAction) { return (Icon)foActionIcons[sAction]; }
+
+		/// <summary>
+		/// Applies the .hnr's translations for the actual language, then the handler's own texts.
+		/// </summary>
+		public void gLocalize() {
+			if (foLocalizerEx != null) foLocalizerEx.gLocalize(foLanguages, Localizer.psActualLanguage);
+			mLocalize();
+		}
+
+		protected virtual void mLocalize() { }
+
+		public virtual bool gbAddOnProject(EnumAddOnOps eOps, object[] oParams) { return true; }
+
+		public virtual bool gbAddOnOption(EnumAddOnOps eOps, object[] oParams) { return true; }
+
+		public virtual bool gbCheckProjectOverwrite(XmlNode oDocumentElement, string sFile) { return true; }
+
+		public virtual void gGenerateDemo() { }
+
+		public virtual bool gbResetLayouts() { return true; }
+
+		public virtual bool gbUpdateSelection(string sMode, object oSelected) { return true; }
+
+		public virtual bool gbActivateMode(string sMode, bool bShow) { return true; }
+
+		public virtual bool gbDoAction(string sAction) { return true; }
+
+		public virtual void gLoadFromProject(XmlNode oProjectNode, XmlNode oHandlerNode, Version oVersion) { }
+
+		public virtual void gSaveIntoProject(XmlNode oHandlerNode) { }
+
     public void Dispose() {
     }
 
@@ -175,6 +246,11 @@ namespace Devices {
 	}
 
 	public class CDeviceInfo {
+		/// <summary>
+		/// Name of the property that tells whether a battery device works as a slave.
+		/// </summary>
+		public const string csPropIsSlave = "IsSlave";
+
 		protected Device foDevice;
 		private System.Collections.ArrayList foProperties;
 		

@@ -668,6 +668,7 @@ namespace Devices
 
 				return this.msGetValue();
 			}
+			set { this.mStringToValue(value); }
 		}
 		/// <summary>
 		/// Hodnota parametru v metode Value
@@ -681,6 +682,18 @@ namespace Devices
 
 				return this.msGetBackupValue();
 			}
+		}
+
+		/// <summary>
+		/// Value as a list shows it
+		/// </summary>
+		public string psDisplayValue
+		{
+			get { return this.msGetDisplayValue(); }
+		}
+		protected virtual string msGetDisplayValue()
+		{
+			return this.ToString();
 		}
 
 		/// <summary>
@@ -1470,6 +1483,21 @@ namespace Devices
 		public virtual bool gbSetValueToControl(Control oControl, object oValue)
 		{
 			return false;
+		}
+
+		/// <summary>
+		/// Reads the value back from the control that goCreateControl made
+		/// </summary>
+		public virtual void gSetValue(Control oControl)
+		{
+			mStringToValue(oControl.Text);
+		}
+
+		/// <summary>
+		/// Called once the control has been placed on its owner
+		/// </summary>
+		public virtual void gParamRendered(Control oControl)
+		{
 		}
 
 		/// <summary>
