@@ -962,6 +962,15 @@ namespace Devices
 		#endregion Internal
 		//
 		#region Public
+		/// <summary>
+		/// The texts are localized here already, because gPassData fills the lists before the
+		/// form loads.
+		/// </summary>
+		public frmZWVEditPart()
+		{
+			InitializeComponent();
+			mLocalize();
+		}
 		#endregion Public
 		//
 		#region Protected

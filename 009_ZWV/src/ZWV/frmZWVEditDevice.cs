@@ -80,6 +80,11 @@ namespace ZWV
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 
+		public frmZWVEditDevice()
+		{
+			InitializeComponent();
+		}
+
 		/// <summary>
 		/// Required method for Designer support - do not modify
 		/// the contents of this method with the code editor.
