@@ -592,6 +592,14 @@ namespace ExConfig
 			}
 		}
 
+		/// <summary>
+		/// Builds the context menu; the layout is restored on the first activation.
+		/// </summary>
+		private void mInitializeContainer()
+		{
+			mBuildMenu();
+		}
+
 		private void mBuildMenu()
 		{
 			this.miSorting = new IconMenuItem("Sort", new EventHandler(miSorting_Click), Globals.poIcons.poIconSort);
