@@ -22,7 +22,7 @@ namespace Devices
 
         public override Device goCreateDevice ()
         {
-            return new Device ();
+            return new CZWaveDevice ();
         }
 
         public override bool gbConnect ()

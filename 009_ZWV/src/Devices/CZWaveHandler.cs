@@ -42,7 +42,7 @@ namespace Devices
 
         public override Device goCreateDevice ()
         {
-            return new Device ();
+            return new CZWaveDevice ();
         }
 
         /// <summary>

@@ -1,0 +1,421 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using Briritor.Data;
+using Devices;
+using Xunit;
+
+namespace ExConfig.Tests
+{
+	/// <summary>
+	/// The program started as MainApp starts it, without its login and message loop: the install
+	/// data copied to a new folder, the system file, the user admin in demo mode, frmMain and its
+	/// gInit. The demo network of PRJ\demo.xml answers at once.
+	/// </summary>
+	public class ProgramFixture
+	{
+		public string psRoot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "/";
+		public frmMain poMain;
+
+		private const string csProject = "<project version=\"1.3\"><properties><network><id value=\"\"/></network>" +
+			"<projectproperties><name value=\"Test\" demoproject=\"1\"/><description/>" +
+			"<created datetime=\"05.03.2009 14:07:30\" login=\"admin\"/><modified datetime=\"05.03.2009 14:07:30\" login=\"admin\"/></projectproperties></properties>" +
+			"<topology><building name=\"House\" guid=\"b0000000-0000-0000-0000-000000000001\"><room name=\"Kitchen\" guid=\"b0000000-0000-0000-0000-000000000002\"/></building></topology>" +
+			"<devices/><links/><positions/><diagnostic/><handlers><zwv version=\"1.0\"><diagnostic/><zwvdata network=\"\"/><routetable/></zwv></handlers></project>";
+
+		public ProgramFixture()
+		{
+			string sBin = AppDomain.CurrentDomain.BaseDirectory;
+			foreach (string sDir in new string[] { "SYS", "LNG", "DSK", "DVC", "PAR", "HTM", "PRJ", "TPL", "RPT" })
+				mCopy(Path.Combine(sBin, sDir), psRoot + sDir);
+			XmlDocument oDemo = new XmlDocument();
+			oDemo.Load(psRoot + "PRJ/demo.xml");
+			Quabemex.Lib.gSetNodeAttr(oDemo.DocumentElement["delay"], "value", "0");
+			oDemo.Save(psRoot + "PRJ/demo.xml");
+			typeof(CInstallationDir).GetField("fsExePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, psRoot);
+			typeof(CInstallationDir).GetField("fsBinPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Path.GetDirectoryName(typeof(frmMain).Assembly.Location) + "/");
+			Assert.True(Localizer.gbInit());
+			Assert.True(Globals.gbInit());
+			Assert.True(Login.gbCheckLogin("admin", "admin"));
+			Globals.poOptions.pbDemoMode = true;
+			Globals.poOptions.pbStepByStepScan = false;
+			MainApp.oMain = poMain = new frmMain();
+			using (frmSplash oSplash = new frmSplash())
+			{
+				oSplash.gShowSplash();
+				poMain.gInit(oSplash);
+			}
+		}
+
+		private static void mCopy(string sFrom, string sTo)
+		{
+			Directory.CreateDirectory(sTo);
+			foreach (string sFile in Directory.GetFiles(sFrom))
+				File.Copy(sFile, Path.Combine(sTo, Path.GetFileName(sFile)));
+			foreach (string sDir in Directory.GetDirectories(sFrom))
+				mCopy(sDir, Path.Combine(sTo, Path.GetFileName(sDir)));
+		}
+
+		/// <summary>
+		/// A new project with one room, saved in its own file, and the demo network scanned into it.
+		/// </summary>
+		public void gNewScannedProject()
+		{
+			string sFile = psRoot + "PRJ/" + Guid.NewGuid() + ".prj";
+			File.WriteAllText(sFile, csProject);
+			using (new ModalAnswer(ModalAnswer.geDisconnect))
+			{
+				gInvoke(poMain, "miToolsDisconnect_Click");
+				Assert.True(poMain.gbProjectOpen(sFile, null));
+				gInvoke(poMain, "miToolsScanDevices_Click");
+			}
+		}
+
+		public frmDeviceViews poDeviceViews
+		{
+			get { return (frmDeviceViews)typeof(frmMain).GetField("fofrmDeviceViews", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(poMain); }
+		}
+
+		/// <summary>
+		/// Selects the device in the device list, as a click does.
+		/// </summary>
+		public void gSelect(Device oDevice)
+		{
+			foreach (ListViewItem oItem in poDeviceViews.lvwDevices.Items)
+				oItem.Selected = oItem.Tag == oDevice;
+		}
+
+		public static void gInvoke(object oForm, string sHandler)
+		{
+			oForm.GetType().GetMethod(sHandler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oForm, new object[] { null, EventArgs.Empty });
+		}
+	}
+
+	/// <summary>
+	/// Answers the modal windows that a job opens, as a user would: each one open at a tick of the
+	/// timer is activated (Xvfb has no window manager to do it) and passed to the answer, which
+	/// returns the result to close it with, or None to leave it open. The texts of the message boxes
+	/// are kept.
+	/// </summary>
+	public class ModalAnswer : IDisposable
+	{
+		public ArrayList poMessages = new ArrayList();
+		private ArrayList foActivated = new ArrayList();
+		private Timer foTimer = new Timer();
+		private Func<Form, DialogResult> fAnswer;
+
+		public ModalAnswer(Func<Form, DialogResult> pAnswer)
+		{
+			fAnswer = pAnswer;
+			foTimer.Interval = 200;
+			foTimer.Tick += mTick;
+			foTimer.Start();
+		}
+
+		private void mTick(object sender, EventArgs e)
+		{
+			foreach (Form oForm in new ArrayList(Application.OpenForms))
+			{
+				if (!oForm.Modal || !oForm.Visible) continue;
+				if (!foActivated.Contains(oForm))
+				{
+					foActivated.Add(oForm);
+					typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oForm, new object[] { EventArgs.Empty });
+					FieldInfo oText = oForm.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+					if (oText != null) poMessages.Add(oText.GetValue(oForm));
+				}
+				DialogResult eResult = fAnswer(oForm);
+				if (eResult != DialogResult.None) oForm.DialogResult = eResult;
+			}
+		}
+
+		public void Dispose()
+		{
+			foTimer.Dispose();
+		}
+
+		public static bool gbIsMessage(Form oForm)
+		{
+			return oForm.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance) != null;
+		}
+
+		/// <summary>
+		/// Disconnects and leaves the project unsaved when a new one is opened.
+		/// </summary>
+		public static DialogResult geDisconnect(Form oForm)
+		{
+			if (!gbIsMessage(oForm)) return oForm is frmHandler ? DialogResult.None : DialogResult.Cancel;
+			string sText = (string)oForm.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oForm);
+			return sText.Contains("disconnect") ? DialogResult.Yes : DialogResult.No;
+		}
+
+		/// <summary>
+		/// The control that shows a parameter of the device in an editor.
+		/// </summary>
+		public static Control goParamControl(Control oParent, string sParamId)
+		{
+			foreach (Control oControl in oParent.Controls)
+			{
+				if (oControl.Tag is DeviceParam && ((DeviceParam)oControl.Tag).psId == sParamId && !(oControl is Button)) return oControl;
+				Control oFound = goParamControl(oControl, sParamId);
+				if (oFound != null) return oFound;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Clicks the button after the timer's tick, so that a window which the click opens is
+		/// answered at the next tick.
+		/// </summary>
+		public static void gClick(Form oForm, string sButton)
+		{
+			Button oButton = (Button)oForm.Controls.Find(sButton, true)[0];
+			oForm.BeginInvoke((MethodInvoker)oButton.PerformClick);
+		}
+	}
+
+	[CollectionDefinition("Program", DisableParallelization = true)]
+	public class ProgramCollection : ICollectionFixture<ProgramFixture>
+	{
+	}
+
+	/// <summary>
+	/// The device jobs run as the program's menus run them, each on a new project into which the
+	/// demo network was scanned: Switch1 (address 2), Dimmer1 (3), Motion sensor1 (4) and Remote
+	/// control1 (5).
+	/// </summary>
+	[Collection("Program")]
+	public class DeviceJobsTests
+	{
+		private ProgramFixture foProgram;
+
+		public DeviceJobsTests(ProgramFixture oProgram)
+		{
+			foProgram = oProgram;
+			foProgram.gNewScannedProject();
+		}
+
+		private static Device moDevice(string sAddress)
+		{
+			return Globals.poDevices.goDeviceByAddress("zwv", sAddress);
+		}
+
+		[Fact]
+		public void ScanInDemoModeAddsTheFoundDevices()
+		{
+			Assert.Equal(4, Globals.poDevices.Count);
+			Assert.Equal(4, foProgram.poDeviceViews.lvwDevices.Items.Count);
+			Assert.Equal("Switch1", moDevice("2").psName);
+			Assert.IsType<CZWaveDevice>(moDevice("5"));
+			Assert.IsType<CZWaveDevicePart>(moDevice("5").poDeviceParts["scene1"]);
+			Assert.True(moDevice("4").pbUpdateNeeded);
+		}
+
+		[Fact]
+		public void EditedParameterIsKeptAfterSaveAndOpen()
+		{
+			using (new ModalAnswer(delegate(Form oForm)
+			{
+				((ComboBox)oForm.Controls.Find("cmbLocation", true)[0]).SelectedIndex = 0;
+				ModalAnswer.goParamControl(oForm, "minlevel").Text = "20";
+				ModalAnswer.gClick(oForm, "btnOK");
+				return DialogResult.None;
+			}))
+				Assert.True(moDevice("3").gbEdit(new CDeviceEditorCfg(false, false)));
+			Assert.True(foProgram.poMain.gbProjectSave(null));
+			using (new ModalAnswer(ModalAnswer.geDisconnect))
+			{
+				ProgramFixture.gInvoke(foProgram.poMain, "miToolsDisconnect_Click");
+				Assert.True(foProgram.poMain.gbProjectOpen(Globals.poProject.psFileName, null));
+			}
+			Assert.Equal("20", moDevice("3").poUsedParams["minlevel"].psValue);
+		}
+
+		[Fact]
+		public void ProgrammingOrderIsSetInItsDialog()
+		{
+			Device oRemote = moDevice("5");
+			int iOrder = oRemote.piProgramOrder;
+			bool bDone = false;
+			using (new ModalAnswer(delegate(Form oForm)
+			{
+				if (bDone) return DialogResult.None;
+				bDone = true;
+				foreach (ListViewItem oItem in ((ListView)oForm.Controls.Find("lvwDevices", true)[0]).Items)
+					oItem.Selected = oItem.Tag == oRemote;
+				ModalAnswer.gClick(oForm, "btnUp");
+				ModalAnswer.gClick(oForm, "btnOK");
+				return DialogResult.None;
+			}))
+				ProgramFixture.gInvoke(foProgram.poDeviceViews, "miDeviceSetOrder_Click");
+			Assert.Equal(iOrder - 1, oRemote.piProgramOrder);
+			Assert.Equal(iOrder, moDevice("4").piProgramOrder);
+		}
+
+		[Fact]
+		public void ProgramSelectedProgramsThoseDevicesOnly()
+		{
+			foProgram.gSelect(moDevice("3"));
+			using (new ModalAnswer(delegate(Form oForm) { return oForm is frmHandler ? DialogResult.None : DialogResult.Yes; }))
+				ProgramFixture.gInvoke(foProgram.poDeviceViews, "miDeviceProgramSelected_Click");
+			Assert.False(moDevice("3").pbUpdateNeeded);
+			Assert.True(moDevice("2").pbUpdateNeeded);
+		}
+
+		[Fact]
+		public void DeleteRemovesTheDeviceFromNetworkAndProject()
+		{
+			foProgram.gSelect(moDevice("4"));
+			using (new ModalAnswer(delegate(Form oForm) { return oForm is frmHandler ? DialogResult.None : DialogResult.Yes; }))
+				ProgramFixture.gInvoke(foProgram.poMain, "miToolsDeleteDevice_Click");
+			Assert.Null(moDevice("4"));
+			Assert.Equal(3, Globals.poDevices.Count);
+		}
+
+		[Fact]
+		public void DeviceThatMustStayIsNotDeleted()
+		{
+			moDevice("2").peDeleteTerm = DeleteTerm.dtNever;
+			foProgram.gSelect(moDevice("2"));
+			ModalAnswer oAnswer;
+			using (oAnswer = new ModalAnswer(delegate(Form oForm) { return oForm is frmHandler ? DialogResult.None : DialogResult.Yes; }))
+				ProgramFixture.gInvoke(foProgram.poMain, "miToolsDeleteDevice_Click");
+			Assert.Equal(2, oAnswer.poMessages.Count);
+			Assert.Contains("Switch1", (string)oAnswer.poMessages[1]);
+			Assert.Equal(4, Globals.poDevices.Count);
+		}
+
+		[Fact]
+		public void LockAndUnlock()
+		{
+			Device oSwitch = moDevice("2");
+			foProgram.gSelect(oSwitch);
+			using (new ModalAnswer(delegate(Form oForm) { return oForm is frmHandler ? DialogResult.None : DialogResult.Yes; }))
+			{
+				ProgramFixture.gInvoke(foProgram.poMain, "miToolsSecurityLock_Click");
+				Assert.Equal(TypeDeviceSecurity.eState.ssLocked, oSwitch.prSecurity.peState);
+				ProgramFixture.gInvoke(foProgram.poMain, "miToolsSecurityUnlock_Click");
+			}
+			Assert.Equal(TypeDeviceSecurity.eState.ssUnlocked, oSwitch.prSecurity.peState);
+		}
+
+		[Fact]
+		public void DeviceMenuCommandRestoresTheDefaults()
+		{
+			Device oDimmer = moDevice("3");
+			oDimmer.poUsedParams["minlevel"].psValue = "50";
+			oDimmer.piFlags = 0;
+			foProgram.gSelect(oDimmer);
+			// The menu opens with the pointer over the list's items.
+			Cursor.Position = foProgram.poDeviceViews.lvwDevices.PointToScreen(new System.Drawing.Point(10, 40));
+			ProgramFixture.gInvoke(foProgram.poDeviceViews, "popDevices_Popup");
+			ContextMenu oMenu = (ContextMenu)typeof(frmDeviceViews).GetField("popDevices", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(foProgram.poDeviceViews);
+			foreach (Quabemex.Components.IconMenuItem oItem in oMenu.MenuItems)
+				if (oItem.Tag is DeviceMenuItem && ((DeviceMenuItem)oItem.Tag).sId == CZWaveDevice.csMenuDefaults)
+					oItem.PerformClick();
+			Assert.Equal("1", oDimmer.poUsedParams["minlevel"].psValue);
+			Assert.True(oDimmer.pbUpdateNeeded);
+		}
+
+		[Fact]
+		public void DeviceFoundAtAnAddressInUseIsRefused()
+		{
+			Device oSwitch = moDevice("2");
+			ArrayList oInformation = new ArrayList();
+			CDeviceHandler.EventHandlerInformation pInformation = delegate(string sText, CDeviceHandler.HandlerInfoType eType) { oInformation.Add(sText); };
+			Globals.poDeviceHandler.pevInformation += pInformation;
+			object[] aoArgs = new object[] { "<device><type value=\"ZW_DIMMER\"/><system value=\"zwv\"/><address value=\"2\"/></device>", false, null };
+			using (frmHandler oHandler = new frmHandler(HandlerMode.hmScan))
+				typeof(frmHandler).GetMethod("mDoFound", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oHandler, aoArgs);
+			Globals.poDeviceHandler.pevInformation -= pInformation;
+			Assert.Null(aoArgs[2]);
+			Assert.Same(oSwitch, moDevice("2"));
+			Assert.Equal("Device address [2] is not unique in [zwv] system.", Assert.Single(oInformation));
+		}
+
+		[Fact]
+		public void DevicePageShowsTheDeviceAndItsParts()
+		{
+			foProgram.poDeviceViews.tbcPages.SelectedTab = (TabPage)typeof(frmDeviceViews).GetField("tabDeviceInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(foProgram.poDeviceViews);
+			foProgram.gSelect(moDevice("5"));
+			ProgramFixture.gInvoke(foProgram.poDeviceViews, "tmrDisplayParts_Tick");
+			Assert.Equal(2, foProgram.poDeviceViews.lvwDeviceParts.Items.Count);
+			Control oBrowser = (Control)typeof(frmDeviceViews).GetField("WebBrowser", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(foProgram.poDeviceViews);
+			Assert.StartsWith("Remote control\nA battery powered remote control", oBrowser.Controls[0].Text);
+		}
+
+		[Fact]
+		public void PartEditorKeepsTheEnteredValue()
+		{
+			DevicePart oButton = moDevice("5").poDeviceParts["b1"];
+			using (new ModalAnswer(delegate(Form oForm)
+			{
+				ModalAnswer.goParamControl(oForm, "label").Text = "Door";
+				ModalAnswer.gClick(oForm, "btnOK");
+				return DialogResult.None;
+			}))
+				Assert.True(oButton.gbEdit(new CDevicePartEditorCfg(false, false)));
+			Assert.Equal("Door", oButton.poUsedParams["label"].psValue);
+		}
+
+		[Fact]
+		public void ValueOutsideItsRangeIsRefused()
+		{
+			ModalAnswer oAnswer;
+			using (oAnswer = new ModalAnswer(delegate(Form oForm)
+			{
+				if (ModalAnswer.gbIsMessage(oForm)) return DialogResult.OK;
+				if (ModalAnswer.goParamControl(oForm, "minlevel").Text == "200") return DialogResult.Cancel;
+				((ComboBox)oForm.Controls.Find("cmbLocation", true)[0]).SelectedIndex = 0;
+				ModalAnswer.goParamControl(oForm, "minlevel").Text = "200";
+				ModalAnswer.gClick(oForm, "btnOK");
+				return DialogResult.None;
+			}))
+				Assert.False(moDevice("3").gbEdit(new CDeviceEditorCfg(false, false)));
+			Assert.Equal("Value in field [Lowest level (%)] is out of parameter range [1-99]!", Assert.Single(oAnswer.poMessages));
+			Assert.Equal("1", moDevice("3").poUsedParams["minlevel"].psValue);
+		}
+	}
+
+	/// <summary>
+	/// The rules that a device definition must keep, checked as gInit loads the DVC folder.
+	/// </summary>
+	[Collection("Program")]
+	public class DeviceDefinitionTests : IUpdateStartupInfo
+	{
+		public DeviceDefinitionTests(ProgramFixture oProgram)
+		{
+		}
+
+		public void gUpdateStartUpInfo(string sText)
+		{
+		}
+
+		private string msLoad(string sType, string sMajor, string sParameterType)
+		{
+			string sDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "/";
+			Directory.CreateDirectory(sDir);
+			File.WriteAllText(sDir + "test.dvc", "<dvc version=\"1.0\"><appchecks><appcheck compare=\"&gt;=\" major=\"" + sMajor + "\" minor=\"0\"/></appchecks>" +
+				"<parameters><parameter id=\"p\" type=\"" + sParameterType + "\"><name value=\"P\"/></parameter></parameters><device><type value=\"" + sType + "\"/></device></dvc>");
+			string sErrors = "";
+			DeviceDefs.gLoad("", this, sDir, ref sErrors);
+			Assert.Null(DeviceDefs.goDeviceByTypeString(sType));
+			return sErrors;
+		}
+
+		[Fact]
+		public void DvcForALaterProgramIsRefused()
+		{
+			Assert.Contains("The DVC file is not designed for this application version!", msLoad("ZW_LATER", "99", "Int"));
+		}
+
+		[Fact]
+		public void DvcWithAnUnknownParameterTypeIsRefused()
+		{
+			Assert.Contains("Unknown parameter type [Nope]!", msLoad("ZW_NOPE", "0", "Nope"));
+		}
+	}
+}
