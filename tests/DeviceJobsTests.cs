@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -256,6 +257,45 @@ namespace ExConfig.Tests
 		}
 
 		[Fact]
+		public void PartIsPlacedInTheTopologyByMenu()
+		{
+			Device oSwitch = moDevice("2");
+			foProgram.poDeviceViews.gDisplayParts(foProgram.poDeviceViews.lvwDeviceParts, oSwitch);
+			foProgram.poDeviceViews.lvwDeviceParts.Items[0].Selected = true;
+			using (new ModalAnswer(delegate(Form oForm)
+			{
+				TreeView oTree = (TreeView)oForm.Controls.Find("treeTopology", true)[0];
+				oTree.SelectedNode = oTree.Nodes[0].Nodes[0];
+				ModalAnswer.gClick(oForm, "btnOK");
+				return DialogResult.None;
+			}))
+				ProgramFixture.gInvoke(foProgram.poDeviceViews, "miPartsPosition_Click");
+			Assert.Equal("b0000000-0000-0000-0000-000000000002", oSwitch.poDeviceParts["out"].psLogicalLocation);
+		}
+
+		[Fact]
+		public void StepByStepScanOpensTheEditorOfEachFoundDevice()
+		{
+			ArrayList oEdited = new ArrayList();
+			Globals.poOptions.pbStepByStepScan = true;
+			using (new ModalAnswer(delegate(Form oForm)
+			{
+				if (oForm is frmHandler || oEdited.Contains(oForm.Text)) return DialogResult.None;
+				oEdited.Add(oForm.Text);
+				((ComboBox)oForm.Controls.Find("cmbLocation", true)[0]).SelectedIndex = 1;
+				ModalAnswer.gClick(oForm, "btnOK");
+				return DialogResult.None;
+			}))
+			{
+				foProgram.poMain.gbRemoveDevice(moDevice("4"));
+				ProgramFixture.gInvoke(foProgram.poMain, "miToolsScanDevices_Click");
+			}
+			Globals.poOptions.pbStepByStepScan = false;
+			Assert.Equal("Device Properties [Motion sensor1]", Assert.Single(oEdited));
+			Assert.Equal("b0000000-0000-0000-0000-000000000002", moDevice("4").psLocation);
+		}
+
+		[Fact]
 		public void ProgramSelectedProgramsThoseDevicesOnly()
 		{
 			foProgram.gSelect(moDevice("3"));
@@ -345,6 +385,45 @@ namespace ExConfig.Tests
 			Assert.Equal(2, foProgram.poDeviceViews.lvwDeviceParts.Items.Count);
 			Control oBrowser = (Control)typeof(frmDeviceViews).GetField("WebBrowser", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(foProgram.poDeviceViews);
 			Assert.StartsWith("Remote control\nA battery powered remote control", oBrowser.Controls[0].Text);
+		}
+
+		[Fact]
+		public void DeviceListIsSortedAndSearched()
+		{
+			ListView oList = foProgram.poDeviceViews.lvwDevices;
+			ColumnClickEventArgs oAddress = new ColumnClickEventArgs(oList.Columns.IndexOf((ColumnHeader)typeof(frmDeviceViews).GetField("colAddress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(foProgram.poDeviceViews)));
+			MethodInfo oColumnClick = typeof(frmDeviceViews).GetMethod("lvwDevices_ColumnClick", BindingFlags.NonPublic | BindingFlags.Instance);
+			oColumnClick.Invoke(foProgram.poDeviceViews, new object[] { oList, oAddress });
+			oColumnClick.Invoke(foProgram.poDeviceViews, new object[] { oList, oAddress });
+			Assert.Same(moDevice("5"), oList.Items[0].Tag);
+			using (new ModalAnswer(delegate(Form oForm)
+			{
+				oForm.Controls.Find("cmbSearchText", true)[0].Text = "Dimmer";
+				ModalAnswer.gClick(oForm, "btnOK");
+				return DialogResult.None;
+			}))
+				ProgramFixture.gInvoke(foProgram.poDeviceViews, "miDeviceSearching_Click");
+			Assert.Same(moDevice("3"), Assert.Single(oList.SelectedItems.Cast<ListViewItem>()).Tag);
+		}
+
+		[Fact]
+		public void ModuleIsInsertedAndRemoved()
+		{
+			DevicePart oScene = moDevice("5").poDeviceParts["scene1"];
+			using (new ModalAnswer(delegate(Form oForm)
+			{
+				oForm.Controls.Find("edtPartName", true)[0].Text = "Evening";
+				ModalAnswer.gClick(oForm, "btnOK");
+				return DialogResult.None;
+			}))
+				Assert.True(oScene.gbEdit(new CDevicePartEditorCfg(false, true)));
+			Assert.Equal("Evening", oScene.psName);
+			foProgram.poDeviceViews.gDisplayParts(foProgram.poDeviceViews.lvwDeviceParts, moDevice("5"));
+			foreach (ListViewItem oItem in foProgram.poDeviceViews.lvwDeviceParts.Items)
+				oItem.Selected = oItem.Tag == oScene;
+			using (new ModalAnswer(delegate(Form oForm) { return DialogResult.Yes; }))
+				ProgramFixture.gInvoke(foProgram.poDeviceViews, "miFBlockRemove_Click");
+			Assert.False(oScene.gbIsAliveModule());
 		}
 
 		[Fact]
