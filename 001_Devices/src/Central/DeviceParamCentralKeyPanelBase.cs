@@ -480,10 +480,10 @@ namespace Devices.Central
         foDefaultKeyItem = oDefaultItem;
 
         cmbTemplates.Items.Clear();
-        foreach( DeviceParamCentralKeyListItem oListItem in oTemplates.Values)
-          if( (foDefaultKeyItem.psActionGroupId == null) || (oListItem.oKeyItem.psActionGroupId == oKeyItem.psActionGroupId))
-            if( !oListItem.pbHidden)
-              cmbTemplates.Items.Add( oListItem);
+        foreach( DeviceParamCentralKeyListItem oTemplateItem in oTemplates.Values)
+          if( (foDefaultKeyItem.psActionGroupId == null) || (oTemplateItem.oKeyItem.psActionGroupId == oKeyItem.psActionGroupId))
+            if( !oTemplateItem.pbHidden)
+              cmbTemplates.Items.Add( oTemplateItem);
 
         if( !foKeyItem.pbBasicMode)
         {
