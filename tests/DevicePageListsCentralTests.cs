@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using Briritor.Common;
+using Devices.Central;
+using Xunit;
+
+namespace ExConfig.Tests
+{
+	public class DevicePageTests
+	{
+		[Fact]
+		public void DevicePageShowsThePageAndHooksTheForm()
+		{
+			Install.gsPrepare();
+			using (frmDeviceViews oForm = new frmDeviceViews())
+			{
+				oForm.tbcPages.SelectedIndex = 1;
+				oForm.gDisplayHtml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HTM", "devices", "switch.html"));
+				AxSHDocVw.AxWebBrowser oBrowser = (AxSHDocVw.AxWebBrowser)Install.goGet(oForm, "WebBrowser");
+				Assert.StartsWith("Switch\nA mains powered on/off switch.", oBrowser.Controls[0].Text);
+				Assert.Same(oForm, Install.goGet(oBrowser.Document, "foUIHandler"));
+			}
+		}
+	}
+
+	/// <summary>
+	/// A list as frmZWVEditDeviceOrder has it: a CColumnSorter, and an address column sorted as
+	/// numbers.
+	/// </summary>
+	public class ListSortSearchTests
+	{
+		private static ListView moList()
+		{
+			ListView oList = new ListView();
+			oList.Columns.Add("Name", 80, HorizontalAlignment.Left);
+			oList.Columns.Add("Address", 40, HorizontalAlignment.Left);
+			oList.Items.Add(new ListViewItem(new string[] { "Lamp", "12" }));
+			oList.Items.Add(new ListViewItem(new string[] { "Switch", "9" }));
+			oList.Items.Add(new ListViewItem(new string[] { "Lamp hall", "30" }));
+			oList.ListViewItemSorter = new CColumnSorter();
+			oList.CreateControl();
+			return oList;
+		}
+
+		[Fact]
+		public void SortingByANumberColumnOrdersTheItems()
+		{
+			Install.gsPrepare();
+			ListView oList = moList();
+			using (frmListViewSorter oForm = new frmListViewSorter(oList, new ArrayList(new object[] { oList.Columns[1] })))
+			{
+				oForm.Show();
+				((ListBox)Install.goGet(oForm, "lsbAvailableColumns")).SelectedIndex = 1;
+				Install.goCall(oForm, "btnToSelected_Click", null, EventArgs.Empty);
+				Install.goCall(oForm, "btnOK_Click", null, EventArgs.Empty);
+			}
+			Assert.Equal(new string[] { "9", "12", "30" }, new string[] { oList.Items[0].SubItems[1].Text, oList.Items[1].SubItems[1].Text, oList.Items[2].SubItems[1].Text });
+		}
+
+		[Fact]
+		public void SearchFindsTheItemAndRepeatsForwardAndBackward()
+		{
+			Install.gsPrepare();
+			ListView oList = moList();
+			using (frmListViewSearch oForm = new frmListViewSearch(oList))
+			{
+				oForm.Show();
+				((ComboBox)Install.goGet(oForm, "cmbSearchText")).Text = "LAMP";
+				Install.goCall(oForm, "btnOK_Click", null, EventArgs.Empty);
+			}
+			Assert.True(oList.Items[0].Selected);
+			Assert.True(frmListViewSearch.gbSearch("", oList, null, SearchDirection.sdForward, false));
+			Assert.True(oList.Items[2].Selected && !oList.Items[0].Selected);
+			Assert.True(frmListViewSearch.gbSearch("", oList, null, SearchDirection.sdBackward, false));
+			Assert.True(oList.Items[0].Selected && !oList.Items[2].Selected);
+		}
+	}
+
+	public class CentralParamTests
+	{
+		/// <summary>
+		/// Only the packs whose file lies in the central unit's folder can be chosen; a saved
+		/// language whose pack is missing is dropped.
+		/// </summary>
+		[Fact]
+		public void LocaleLoadsFromTheDvcAndKeepsOnlyInstalledPacks()
+		{
+			string sRoot = Install.gsPrepare();
+			Directory.CreateDirectory(sRoot + "m@h");
+			File.WriteAllText(sRoot + "m@h/de.clf", "");
+			XmlDocument oDoc = new XmlDocument();
+			oDoc.LoadXml("<parameter id='locale' type='CentralLocale'><name value='Language'/><extracentrallocale><items>"
+				+ "<item id='en' name='English' data='file={en.clf}'/><item id='de' name='Deutsch' data='file={de.clf} codepage={1252}'/>"
+				+ "</items><default id='de'/></extracentrallocale><value value='de'/><saved value='en'/></parameter>");
+			DeviceParamCentralLocale oParam = new DeviceParamCentralLocale();
+			oParam.gLoadFromDvcXml(oDoc.DocumentElement, false);
+			Assert.False(oParam.goFindItem("en").bSelected);
+			Assert.True(oParam.goFindItem("de").bSelected);
+
+			oParam.gValueFromXml(oDoc.DocumentElement["value"], false);
+			XmlElement oOut = oDoc.CreateElement("out");
+			oParam.gValueToXml(oOut);
+			Assert.Equal("de", oOut.GetAttribute("value"));
+			oParam.gValueFromXml(oDoc.DocumentElement["saved"], false);
+			Assert.Null(oParam.poValue);
+		}
+	}
+}
