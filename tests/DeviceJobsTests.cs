@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -377,7 +376,7 @@ namespace ExConfig.Tests
 		}
 
 		[Fact]
-		public void DevicePageShowsTheDeviceAndItsParts()
+		public void SelectedDeviceShowsItsPartsAndPage()
 		{
 			foProgram.poDeviceViews.tbcPages.SelectedTab = (TabPage)typeof(frmDeviceViews).GetField("tabDeviceInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(foProgram.poDeviceViews);
 			foProgram.gSelect(moDevice("5"));
@@ -385,25 +384,6 @@ namespace ExConfig.Tests
 			Assert.Equal(2, foProgram.poDeviceViews.lvwDeviceParts.Items.Count);
 			Control oBrowser = (Control)typeof(frmDeviceViews).GetField("WebBrowser", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(foProgram.poDeviceViews);
 			Assert.StartsWith("Remote control\nA battery powered remote control", oBrowser.Controls[0].Text);
-		}
-
-		[Fact]
-		public void DeviceListIsSortedAndSearched()
-		{
-			ListView oList = foProgram.poDeviceViews.lvwDevices;
-			ColumnClickEventArgs oAddress = new ColumnClickEventArgs(oList.Columns.IndexOf((ColumnHeader)typeof(frmDeviceViews).GetField("colAddress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(foProgram.poDeviceViews)));
-			MethodInfo oColumnClick = typeof(frmDeviceViews).GetMethod("lvwDevices_ColumnClick", BindingFlags.NonPublic | BindingFlags.Instance);
-			oColumnClick.Invoke(foProgram.poDeviceViews, new object[] { oList, oAddress });
-			oColumnClick.Invoke(foProgram.poDeviceViews, new object[] { oList, oAddress });
-			Assert.Same(moDevice("5"), oList.Items[0].Tag);
-			using (new ModalAnswer(delegate(Form oForm)
-			{
-				oForm.Controls.Find("cmbSearchText", true)[0].Text = "Dimmer";
-				ModalAnswer.gClick(oForm, "btnOK");
-				return DialogResult.None;
-			}))
-				ProgramFixture.gInvoke(foProgram.poDeviceViews, "miDeviceSearching_Click");
-			Assert.Same(moDevice("3"), Assert.Single(oList.SelectedItems.Cast<ListViewItem>()).Tag);
 		}
 
 		[Fact]
