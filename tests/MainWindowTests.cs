@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Briritor.Data;
 using Devices;
@@ -10,7 +11,7 @@ namespace ExConfig.Tests
 {
 	/// <summary>
 	/// The main window's own jobs run from its menus, each on a new project with the building
-	/// House and its room Kitchen.
+	/// House and its rooms Kitchen and Bath, on the devices page.
 	/// </summary>
 	[Collection("Program")]
 	public class MainWindowTests
@@ -23,6 +24,7 @@ namespace ExConfig.Tests
 			foProgram = oProgram;
 			foMain = oProgram.poMain;
 			foProgram.gNewProject();
+			mInvoke("miViewActualModeDevice_Click");
 		}
 
 		private void mInvoke(string sHandler)
@@ -38,6 +40,28 @@ namespace ExConfig.Tests
 		private TreeNode moRoot()
 		{
 			return foMain.treeData.Nodes[0];
+		}
+
+		private TreeNode moHouse()
+		{
+			return moRoot().Nodes[0];
+		}
+
+		private static TopologyItem moItem(TreeNode oNode)
+		{
+			return (TopologyItem)oNode.Tag;
+		}
+
+		/// <summary>
+		/// Types sName into the topology item's dialog and presses OK, once.
+		/// </summary>
+		private static DialogResult meTopologyName(Form oForm, string sName)
+		{
+			if (ModalAnswer.gbIsMessage(oForm)) return DialogResult.OK;
+			if (oForm.Controls.Find("edtName", true)[0].Text == sName) return DialogResult.None;
+			oForm.Controls.Find("edtName", true)[0].Text = sName;
+			ModalAnswer.gClick(oForm, "btnOK");
+			return DialogResult.None;
 		}
 
 		/// <summary>
@@ -139,10 +163,14 @@ namespace ExConfig.Tests
 			string sFile = foProgram.psRoot + "PRJ/" + Guid.NewGuid() + ".prj";
 			using (new ModalAnswer(mAnswer(DialogResult.Yes, sFile)))
 				mInvoke("miProjectSaveAs_Click");
+			using (new ModalAnswer(ModalAnswer.geDisconnect))
+				mInvoke("miToolsDisconnect_Click");
 			Globals.poProject.psDescription = "Second";
 			mInvoke("miProjectSave_Click");
 			string sTopology = Globals.poTopology.gsGetXml();
-			using (new ModalAnswer(mAnswer(DialogResult.Yes, sFile)))
+			Globals.poProject.psDescription = "Unsaved";
+			foMain.gbRemoveDevice(oSwitch);
+			using (new ModalAnswer(delegate(Form oForm) { return ModalAnswer.gbFileDialog(oForm, sFile) ? DialogResult.None : ModalAnswer.geDisconnect(oForm); }))
 				mInvoke("miProjectOpen_Click");
 
 			Assert.Equal(sFile, Globals.poProject.psFileName);
@@ -186,6 +214,227 @@ namespace ExConfig.Tests
 				mInvoke("miProjectExit_Click");
 			Assert.False(foMain.IsDisposed);
 			Assert.Equal("The project has changed. Do you want to save it?", Assert.Single(oAnswer.poMessages));
+		}
+
+		[Fact]
+		public void TopologyItemIsInsertedAtTheTop()
+		{
+			foMain.treeData.SelectedNode = moRoot();
+			using (new ModalAnswer(delegate(Form oForm) { return meTopologyName(oForm, "Garage"); }))
+				mInvoke("miTreeAddItem_Click");
+			Assert.Equal("Garage", moRoot().Nodes[0].Text);
+			Assert.Equal("building", moItem(moRoot().Nodes[0]).psTopologyDef);
+			Assert.Same(moItem(moRoot().Nodes[0]), Globals.poTopology.poRootItems[0]);
+		}
+
+		[Fact]
+		public void TopologyItemIsRenamed()
+		{
+			foMain.treeData.SelectedNode = moHouse().Nodes[0];
+			using (new ModalAnswer(delegate(Form oForm) { return meTopologyName(oForm, "Dining room"); }))
+				mInvoke("miTreeEditItem_Click");
+			Assert.Equal("Dining room", moHouse().Nodes[0].Text);
+			Assert.Equal("Dining room", Globals.poTopology.goGetTopologyByGuid("b0000000-0000-0000-0000-000000000002").psText);
+		}
+
+		[Fact]
+		public void TopologyItemIsDeleted()
+		{
+			foMain.treeData.SelectedNode = moHouse().Nodes[0];
+			using (new ModalAnswer(mAnswer(DialogResult.Yes, null)))
+				mInvoke("miTreeDeleteItemMainMenu_Click");
+			Assert.Equal("Bath", Assert.Single(moHouse().Nodes.Cast<TreeNode>()).Text);
+			Assert.Null(Globals.poTopology.goGetTopologyByGuid("b0000000-0000-0000-0000-000000000002"));
+		}
+
+		[Fact]
+		public void TreeExpandsAndCollapsesAll()
+		{
+			mInvoke("miTreeExpand_Click");
+			Assert.True(moHouse().IsExpanded);
+			mInvoke("miTreeCollapse_Click");
+			Assert.False(moHouse().IsExpanded);
+			Assert.Same(moRoot(), foMain.treeData.SelectedNode);
+		}
+
+		[Fact]
+		public void TopologyItemMovesUpAndDownByKeys()
+		{
+			foMain.treeData.ExpandAll();
+			foMain.treeData.SelectedNode = moHouse().Nodes[1];
+			foMain.treeData.Focus();
+			ProgramFixture.goCall(foMain, "treeData_KeyDown", foMain.treeData, new KeyEventArgs(Keys.Control | Keys.Up));
+			Assert.Equal("Bath", moHouse().Nodes[0].Text);
+			Assert.Equal("Bath", moItem(moHouse()).poItems[0].ToString());
+			ProgramFixture.goCall(foMain, "treeData_KeyDown", foMain.treeData, new KeyEventArgs(Keys.Control | Keys.Down));
+			Assert.Equal("Kitchen", moHouse().Nodes[0].Text);
+			Assert.Equal("Kitchen", moItem(moHouse()).poItems[0].ToString());
+		}
+
+		[Fact]
+		public void TopologyItemDroppedOnItsSiblingTakesItsPlace()
+		{
+			foMain.treeData.ExpandAll();
+			TreeNode oBath = moHouse().Nodes[1];
+			System.Drawing.Point oDrop = foMain.treeData.PointToScreen(moHouse().Nodes[0].Bounds.Location + new System.Drawing.Size(2, 2));
+			ProgramFixture.goCall(foMain, "treeData_DragDrop", foMain.treeData, new DragEventArgs(new DataObject(oBath), 0, oDrop.X, oDrop.Y, DragDropEffects.Move, DragDropEffects.Move));
+			Assert.Same(oBath, moHouse().Nodes[0]);
+			Assert.Equal("Bath", moItem(moHouse()).poItems[0].ToString());
+		}
+
+		[Fact]
+		public void TopologySavedAsTemplateIsLoadedWithNewGuids()
+		{
+			string sFile = foProgram.psRoot + "TPL/" + Guid.NewGuid() + ".tpl";
+			using (new ModalAnswer(mAnswer(DialogResult.Yes, sFile)))
+				mInvoke("miTreeSaveTpl_Click");
+			moHouse().Nodes[0].Text = moItem(moHouse().Nodes[0]).psText = "Changed";
+			using (new ModalAnswer(mAnswer(DialogResult.Yes, sFile)))
+				mInvoke("miTreeOpenTpl_Click");
+			Assert.Equal("Kitchen", moHouse().Nodes[0].Text);
+			Assert.Equal("Kitchen", moItem(moHouse()).poItems[0].ToString());
+			Assert.NotEqual("b0000000-0000-0000-0000-000000000002", moItem(moHouse().Nodes[0]).psGuid);
+		}
+
+		[Fact]
+		public void TemplateOverATypesMaximumCountIsRefused()
+		{
+			string sFile = foProgram.psRoot + "TPL/" + Guid.NewGuid() + ".tpl";
+			File.WriteAllText(sFile, "<topology_template>" + string.Concat(Enumerable.Repeat("<building name=\"B\"/>", 11)) + "</topology_template>");
+			ModalAnswer oAnswer;
+			using (oAnswer = new ModalAnswer(mAnswer(DialogResult.Yes, sFile)))
+				mInvoke("miTreeOpenTpl_Click");
+			Assert.Equal("Topology type [building] exceeds its maximum count [10]!", (string)oAnswer.poMessages[1]);
+			Assert.Equal("House", Assert.Single(Globals.poTopology.poRootItems).ToString());
+			Assert.Equal("House", Assert.Single(moRoot().Nodes.Cast<TreeNode>()).Text);
+		}
+
+		[Fact]
+		public void PagesAreSwitchedByMenuAndNavigator()
+		{
+			string[] asPages = { "Device", "Links", "Users", "Diagnostic", "GlobalLog" };
+			string[] asDetails = { "fofrmDeviceViews", "fofrmDetailLink", "fofrmDetailUser", "fofrmDetailDiagnostic", "fofrmDetailGlobalLog" };
+			for (int i = 0; i < asPages.Length; i++)
+			{
+				using (new ModalAnswer(mAnswer(DialogResult.Yes, null)))
+					mInvoke("miViewActualMode" + asPages[i] + "_Click");
+				for (int j = 0; j < asPages.Length; j++)
+					Assert.Equal(i == j || i == 1 && j == 0, ((Control)ProgramFixture.goField(moField(asDetails[j]), "pnlContainer")).Visible);
+				Assert.Equal(i < 2, foMain.treeData.Visible);
+			}
+			ListView oNavigator = (ListView)moField("lvNavigator");
+			oNavigator.Items[0].Selected = true;
+			Assert.True(foProgram.poDeviceViews.pnlContainer.Visible);
+			Assert.False(((Control)ProgramFixture.goField(moField("fofrmDetailGlobalLog"), "pnlContainer")).Visible);
+		}
+
+		[Fact]
+		public void TreeAndNavigatorAreHiddenAndShownAgain()
+		{
+			Control oNavigator = (Control)moField("lvNavigator");
+			mInvoke("miViewShowTopologyTree_Click");
+			mInvoke("miViewShowModeList_Click");
+			Assert.False(foMain.treeData.Visible);
+			Assert.False(oNavigator.Visible);
+			Assert.False(Globals.goDesktops.poActive.gbReadBoolean("mainview", "showtree", true));
+			mInvoke("miViewShowTopologyTree_Click");
+			mInvoke("miViewShowModeList_Click");
+			Assert.True(foMain.treeData.Visible);
+			Assert.True(oNavigator.Visible);
+			Assert.True(Globals.goDesktops.poActive.gbReadBoolean("mainview", "showmodelist", false));
+		}
+
+		[Fact]
+		public void ResetLayoutsGivesTheDeviceListItsColumns()
+		{
+			ListView oDevices = foProgram.poDeviceViews.lvwDevices;
+			oDevices.Columns[0].Width = 10;
+			oDevices.View = View.List;
+			mInvoke("miToolsResetLayouts_Click");
+			Assert.Equal(117, oDevices.Columns[0].Width);
+			Assert.Equal(View.Details, oDevices.View);
+		}
+
+		[Fact]
+		public void OptionsAreSavedWithOK()
+		{
+			bool bLegend = ZWV.CZWVGlobals.poInstance.poDiagnosticOptions.pbDisplayNrInLegend;
+			using (new ModalAnswer(delegate(Form oForm)
+			{
+				CheckBox oLegend = (CheckBox)oForm.Controls.Find("cbDiagDisplayQualityNrLegend", true)[0];
+				if (oLegend.Checked != bLegend) return DialogResult.None;
+				oLegend.Checked = !bLegend;
+				foreach (Control oPanel in oForm.Controls)
+					foreach (Control oButton in oPanel.Controls)
+						if (oButton.Text == "OK") oForm.BeginInvoke((MethodInvoker)((Button)oButton).PerformClick);
+				return DialogResult.None;
+			}))
+				mInvoke("miToolsOption_Click");
+			Assert.Equal(!bLegend, ZWV.CZWVGlobals.poInstance.poDiagnosticOptions.pbDisplayNrInLegend);
+		}
+
+		[Fact]
+		public void HelpMenuShowsTipsAndAboutAndNamesAMissingHelpFile()
+		{
+			ArrayList oShown = new ArrayList();
+			ModalAnswer oAnswer;
+			using (oAnswer = new ModalAnswer(delegate(Form oForm)
+			{
+				oShown.Add(oForm is frmAbout ? oForm.Controls.Find("lblVersion", true)[0].Text : oForm.GetType().Name);
+				return DialogResult.OK;
+			}))
+			{
+				mInvoke("miHelpHelp_Click");
+				mInvoke("miHelpTips_Click");
+				mInvoke("miHelpAbout_Click");
+			}
+			Assert.Equal(new object[] { "MessageBoxForm", "frmTips", Globals.psViewAppVersion }, oShown.ToArray());
+			Assert.Equal("File doesn't exist [" + foProgram.psRoot + "HLP\\ExConfig.chm].", Assert.Single(oAnswer.poMessages));
+		}
+
+		[Fact]
+		public void DemoProjectIsRefusedInRealMode()
+		{
+			string sFile = Globals.poProject.psFileName;
+			string sErrors = null;
+			Globals.poOptions.pbDemoModeBoot = false;
+			try
+			{
+				using (new ModalAnswer(delegate(Form oForm)
+				{
+					if (oForm is Quabemex.frmMessage) sErrors = oForm.Controls.Find("memText", true)[0].Text;
+					return DialogResult.OK;
+				}))
+					Assert.False(foMain.gbProjectOpen(sFile, null));
+			}
+			finally
+			{
+				Globals.poOptions.pbDemoModeBoot = true;
+			}
+			Assert.Equal("[" + sFile + "]\r\nA demo project cannot be opened in real mode.\r\n\r\n", sErrors);
+			Assert.Null(Globals.poProject.psFileName);
+			Assert.Empty(Globals.poTopology.poRootItems);
+		}
+
+		[Fact]
+		public void CorruptAccessFileStopsTheLogin()
+		{
+			string sAccess = foProgram.psRoot + "SYS/access.sys";
+			string sContent = File.ReadAllText(sAccess);
+			File.WriteAllText(sAccess, "<users><user login=\"admin\"");
+			string[] asLogin = null;
+			ModalAnswer oAnswer;
+			try
+			{
+				using (oAnswer = new ModalAnswer(mAnswer(DialogResult.OK, null)))
+					Login.gGetLoginList(out asLogin);
+			}
+			finally
+			{
+				File.WriteAllText(sAccess, sContent);
+			}
+			Assert.Null(asLogin);
+			Assert.StartsWith("XML file [" + foProgram.psRoot + "SYS\\access.sys] is corrupted.", (string)Assert.Single(oAnswer.poMessages));
 		}
 	}
 }

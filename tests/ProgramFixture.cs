@@ -23,7 +23,7 @@ namespace ExConfig.Tests
 		private const string csProject = "<project version=\"1.3\"><properties><network><id value=\"\"/></network>" +
 			"<projectproperties><name value=\"Test\" demoproject=\"1\"/><description/>" +
 			"<created datetime=\"05.03.2009 14:07:30\" login=\"admin\"/><modified datetime=\"05.03.2009 14:07:30\" login=\"admin\"/></projectproperties></properties>" +
-			"<topology><building name=\"House\" guid=\"b0000000-0000-0000-0000-000000000001\"><room name=\"Kitchen\" guid=\"b0000000-0000-0000-0000-000000000002\"/></building></topology>" +
+			"<topology><building name=\"House\" guid=\"b0000000-0000-0000-0000-000000000001\"><room name=\"Kitchen\" guid=\"b0000000-0000-0000-0000-000000000002\"/><room name=\"Bath\" guid=\"b0000000-0000-0000-0000-000000000003\"/></building></topology>" +
 			"<devices/><links/><positions/><diagnostic/><handlers><zwv version=\"1.0\"><diagnostic/><zwvdata network=\"\"/><routetable/></zwv></handlers></project>";
 
 		public ProgramFixture()
@@ -63,7 +63,7 @@ namespace ExConfig.Tests
 		}
 
 		/// <summary>
-		/// A new project with one room, saved in its own file, and the demo network scanned into it.
+		/// A new project with two rooms, saved in its own file, and the demo network scanned into it.
 		/// </summary>
 		public void gNewScannedProject()
 		{
@@ -78,7 +78,7 @@ namespace ExConfig.Tests
 		}
 
 		/// <summary>
-		/// A new project with one room, saved in its own file and opened.
+		/// A new project, the building House with the rooms Kitchen and Bath, saved in its own file and opened.
 		/// </summary>
 		public void gNewProject()
 		{
@@ -107,7 +107,12 @@ namespace ExConfig.Tests
 
 		public static object goField(object oObject, string sField)
 		{
-			return oObject.GetType().GetField(sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oObject);
+			return oObject.GetType().GetField(sField, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oObject);
+		}
+
+		public static object goCall(object oObject, string sMethod, params object[] aoArgs)
+		{
+			return oObject.GetType().GetMethod(sMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oObject, aoArgs);
 		}
 
 		public static void gInvoke(object oForm, string sHandler)

@@ -518,6 +518,7 @@ namespace Devices
 
 			// The current structure is cleared only after the template has been read and its root
 			// checked.
+			TopologyItem[] aoOld = (TopologyItem[])foRootItems.ToArray(typeof(TopologyItem));
 			gClear();
 			// Templates carry no version, so a fixed 1.0 is passed to the loaders.
 			Version oVersion = new Version(1,0);
@@ -525,7 +526,12 @@ namespace Devices
 			// Template names may clash with each other, so duplicates get a number added after
 			// loading.
 			gRenameNonUniqueNames();
-			return true;
+			// A template over a type's maximum count is refused, and the structure before it stays.
+			if (gbCheckAllLimits())
+				return true;
+			gClear();
+			foRootItems.AddRange(aoOld);
+			return false;
 		}
 
 		//**********************************************************************
