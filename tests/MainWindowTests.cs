@@ -424,9 +424,12 @@ namespace ExConfig.Tests
 			File.WriteAllText(sAccess, "<users><user login=\"admin\"");
 			string[] asLogin = null;
 			ModalAnswer oAnswer;
+			// The list's Application.Exit asks the open main window too, which stays when its
+			// changed project is not given up.
+			foMain.gProjectChanged();
 			try
 			{
-				using (oAnswer = new ModalAnswer(mAnswer(DialogResult.OK, null)))
+				using (oAnswer = new ModalAnswer(mAnswer(DialogResult.Cancel, null)))
 					Login.gGetLoginList(out asLogin);
 			}
 			finally
@@ -434,7 +437,8 @@ namespace ExConfig.Tests
 				File.WriteAllText(sAccess, sContent);
 			}
 			Assert.Null(asLogin);
-			Assert.StartsWith("XML file [" + foProgram.psRoot + "SYS\\access.sys] is corrupted.", (string)Assert.Single(oAnswer.poMessages));
+			Assert.StartsWith("XML file [" + foProgram.psRoot + "SYS\\access.sys] is corrupted.", (string)oAnswer.poMessages[0]);
+			Assert.False(foMain.IsDisposed);
 		}
 	}
 }
