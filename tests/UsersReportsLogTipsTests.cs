@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -13,7 +12,7 @@ namespace ExConfig.Tests
 {
 	/// <summary>
 	/// A fresh copy of the install data beside the tests (SYS, LNG, HTM) as the program's root,
-	/// with the catalogue loaded; and an answer to every message box that the code opens.
+	/// with the catalogue loaded, for tests that need no started program.
 	/// </summary>
 	static class Install
 	{
@@ -35,38 +34,6 @@ namespace ExConfig.Tests
 			return sRoot;
 		}
 
-		/// <summary>
-		/// Runs oAction; each message box it opens is answered Yes (or OK) and its text kept, and
-		/// a file dialog gets sFileName.
-		/// </summary>
-		public static List<string> goAnswered(Action oAction, string sFileName = null)
-		{
-			List<string> oTexts = new List<string>();
-			using (Timer oTimer = new Timer())
-			{
-				oTimer.Interval = 50;
-				oTimer.Tick += (s, e) =>
-				{
-					foreach (Form oForm in new ArrayList(Application.OpenForms))
-						if (oForm.Modal && oForm.Visible && oForm.GetType().Name == "MessageBoxForm")
-						{
-							oTexts.Add((string)goGet(oForm, "msgbox_text"));
-							oForm.DialogResult = DialogResult.Yes;
-						}
-						else if (oForm.Modal && oForm.Visible && oForm.GetType().Name == "DialogForm")
-						{
-							foreach (Control oControl in oForm.Controls)
-								if (oControl.GetType() == typeof(ComboBox) && ((ComboBox)oControl).DropDownStyle == ComboBoxStyle.DropDown)
-									oControl.Text = sFileName;
-							oForm.AcceptButton.PerformClick();
-						}
-				};
-				oTimer.Start();
-				oAction();
-			}
-			return oTexts;
-		}
-
 		public static object goGet(object o, string sField)
 		{
 			return o.GetType().GetField(sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -78,12 +45,33 @@ namespace ExConfig.Tests
 		}
 	}
 
+	/// <summary>
+	/// The users page's forms driven as a user fills them, on the program's SYS\access.sys; logins
+	/// through Login.gbCheckLogin, as frmLogin checks them. Each test ends logged in as admin.
+	/// </summary>
+	[Collection("Program")]
 	public class UserTests
 	{
-		private string fsAccess = Install.gsPrepare() + "SYS/access.sys";
+		private ProgramFixture foProgram;
+		private string fsAccess;
 
-		/// <summary>Fills the add-user form as a user would and presses OK.</summary>
-		private List<string> moAddUser(string sLogin, string sPassword, string sRetype)
+		public UserTests(ProgramFixture oProgram)
+		{
+			foProgram = oProgram;
+			fsAccess = oProgram.psRoot + "SYS/access.sys";
+		}
+
+		/// <summary>Runs oAction; message boxes are answered Yes and their texts returned.</summary>
+		private static ArrayList moMessages(Action oAction)
+		{
+			using (ModalAnswer oAnswer = new ModalAnswer(delegate(Form oForm) { return DialogResult.Yes; }))
+			{
+				oAction();
+				return oAnswer.poMessages;
+			}
+		}
+
+		private static ArrayList moAddUser(string sLogin, string sPassword)
 		{
 			using (frmEditUser oDlg = new frmEditUser(UserEditorState.add, ""))
 			{
@@ -91,20 +79,20 @@ namespace ExConfig.Tests
 				oDlg.edtFirstName.Text = "Jan";
 				oDlg.edtLastName.Text = "Novak";
 				oDlg.edtPassword.Text = sPassword;
-				oDlg.edtPasswordRetype.Text = sRetype;
-				return Install.goAnswered(() => Install.goCall(oDlg, "btnOK_Click", null, EventArgs.Empty));
+				oDlg.edtPasswordRetype.Text = sPassword;
+				return moMessages(delegate { ProgramFixture.gInvoke(oDlg, "btnOK_Click"); });
 			}
 		}
 
-		private bool mbChangePassword(string sLogin, string sOld, string sNew, out List<string> oTexts)
+		private static bool mbChangePassword(string sLogin, string sOld, string sNew, out ArrayList oMessages)
 		{
 			using (frmEditChangePassword oDlg = new frmEditChangePassword(sLogin))
 			{
-				((TextBox)Install.goGet(oDlg, "edtOldPassword")).Text = sOld;
-				((TextBox)Install.goGet(oDlg, "edtNewPassword")).Text = sNew;
-				((TextBox)Install.goGet(oDlg, "edtNewPasswordRetype")).Text = sNew;
+				((TextBox)ProgramFixture.goField(oDlg, "edtOldPassword")).Text = sOld;
+				((TextBox)ProgramFixture.goField(oDlg, "edtNewPassword")).Text = sNew;
+				((TextBox)ProgramFixture.goField(oDlg, "edtNewPasswordRetype")).Text = sNew;
 				bool bOK = false;
-				oTexts = Install.goAnswered(() => bOK = (bool)Install.goCall(oDlg, "mbCheckPassword"));
+				oMessages = moMessages(delegate { bOK = (bool)Install.goCall(oDlg, "mbCheckPassword"); });
 				return bOK;
 			}
 		}
@@ -112,36 +100,36 @@ namespace ExConfig.Tests
 		[Fact]
 		public void AddedUserLogsInChangesPasswordAndIsDeleted()
 		{
-			Assert.Empty(moAddUser("jan", "pw1", "pw1"));
+			Assert.Empty(moAddUser("jan", "pw1"));
 			Assert.True(Login.gbCheckLogin("jan", "pw1"));
 			Assert.Equal("Jan Novak [jan]", UserInformation.gsGetFullName());
 
-			List<string> oTexts;
-			Assert.True(mbChangePassword("jan", "pw1", "pw2", out oTexts));
-			Assert.Single(oTexts);
+			ArrayList oMessages;
+			Assert.True(mbChangePassword("jan", "pw1", "pw2", out oMessages));
+			Assert.Single(oMessages);
 			Assert.True(Login.gbCheckLogin("jan", "pw2"));
 			Assert.False(Login.gbCheckLogin("jan", "pw1"));
 
-			// The administrator resets the password and deletes the user on the Users page.
+			// The administrator resets the password and deletes the user on the users page.
 			Assert.True(Login.gbCheckLogin("admin", "admin"));
 			using (frmEditPassword oDlg = new frmEditPassword("jan"))
 			{
-				((TextBox)Install.goGet(oDlg, "edtNewPassword")).Text = "pw3";
-				((TextBox)Install.goGet(oDlg, "edtNewPasswordRetype")).Text = "pw3";
-				Install.goAnswered(() => Install.goCall(oDlg, "mbCheckPassword"));
+				((TextBox)ProgramFixture.goField(oDlg, "edtNewPassword")).Text = "pw3";
+				((TextBox)ProgramFixture.goField(oDlg, "edtNewPasswordRetype")).Text = "pw3";
+				moMessages(delegate { Install.goCall(oDlg, "mbCheckPassword"); });
 			}
 			Assert.True(Login.gbCheckLogin("jan", "pw3"));
 			Assert.True(Login.gbCheckLogin("admin", "admin"));
-			using (frmDetailUser oPage = new frmDetailUser((frmMain)CApplication.poApp))
+			using (frmDetailUser oPage = new frmDetailUser(foProgram.poMain))
 			{
-				ListView oList = (ListView)Install.goGet(oPage, "lvwUsers");
-				Assert.Equal(2, oList.Items.Count);
+				ListView oList = (ListView)ProgramFixture.goField(oPage, "lvwUsers");
 				// Mono keeps a selection only in a list that has its window.
 				Assert.NotEqual(IntPtr.Zero, oList.Handle);
+				int iCount = oList.Items.Count;
 				foreach (ListViewItem oItem in oList.Items)
 					oItem.Selected = oItem.Text == "jan";
-				Assert.Single(Install.goAnswered(() => Install.goCall(oPage, "mDeleteUser")));
-				Assert.Single(oList.Items);
+				Assert.Single(moMessages(delegate { Install.goCall(oPage, "mDeleteUser"); }));
+				Assert.Equal(iCount - 1, oList.Items.Count);
 			}
 			Assert.False(Login.gbCheckLogin("jan", "pw3"));
 		}
@@ -149,53 +137,57 @@ namespace ExConfig.Tests
 		[Fact]
 		public void WrongOldPasswordIsRefused()
 		{
-			moAddUser("jan", "pw1", "pw1");
+			moAddUser("eva", "pw1");
 			string sBefore = File.ReadAllText(fsAccess);
-			List<string> oTexts;
-			Assert.False(mbChangePassword("jan", "wrong", "pw2", out oTexts));
-			Assert.Single(oTexts);
+			ArrayList oMessages;
+			Assert.False(mbChangePassword("eva", "wrong", "pw2", out oMessages));
+			Assert.Single(oMessages);
 			Assert.Equal(sBefore, File.ReadAllText(fsAccess));
-			Assert.True(Login.gbCheckLogin("jan", "pw1"));
+			Assert.True(Login.gbCheckLogin("eva", "pw1"));
+			Assert.True(Login.gbCheckLogin("admin", "admin"));
 		}
 
 		[Fact]
 		public void LoginEqualToTheGlobalDesktopsNameIsRefused()
 		{
 			string sBefore = File.ReadAllText(fsAccess);
-			Assert.Single(moAddUser(Globals.goDesktops.psGlobalDesktopName, "pw1", "pw1"));
+			Assert.Single(moAddUser(Globals.goDesktops.psGlobalDesktopName, "pw1"));
 			Assert.Equal(sBefore, File.ReadAllText(fsAccess));
 		}
 	}
 
+	/// <summary>
+	/// Reports preprocessed as mDoCreateReport preprocesses HTM\&lt;report&gt;, from a small
+	/// template in HTM\report.
+	/// </summary>
+	[Collection("Program")]
 	public class ReportTests
 	{
-		private string fsRoot = Install.gsPrepare();
+		private ProgramFixture foProgram;
 
-		/// <summary>Preprocesses sTemplate as mDoCreateReport does and returns the report.</summary>
+		public ReportTests(ProgramFixture oProgram)
+		{
+			foProgram = oProgram;
+		}
+
 		private string msReport(string sTemplate)
 		{
-			Directory.CreateDirectory(fsRoot + "HTM/report");
-			File.WriteAllText(fsRoot + "HTM/report/report.htm", sTemplate);
-			new TagPreprocessor().gPreprocess(fsRoot + "HTM/report/report.htm", "r.htm", "r/", fsRoot + "HTM/report/", fsRoot + "RPT/",
+			string sDir = foProgram.psRoot + "HTM/report/";
+			File.WriteAllText(sDir + "small.htm", sTemplate);
+			new TagPreprocessor().gPreprocess(sDir + "small.htm", "small.htm", "small/", sDir, foProgram.psRoot + "RPT/",
 				new TagPreprocessor.EventProcessTagHandler(Tags.gePreprocesTag));
-			return File.ReadAllText(fsRoot + "RPT/r.htm");
+			return File.ReadAllText(foProgram.psRoot + "RPT/small.htm");
 		}
 
 		[Fact]
-		public void ReportCarriesProjectInstallerAndDevices()
+		public void ReportCarriesProjectInstallerDevicesAndTopology()
 		{
-			Globals.poProject.psName = "Villa Novak";
-			CApplication.poApp.poInstaller.psName = "Elektro Jan";
-			Globals.poDevices.Clear();
-			foreach (string sName in new string[] { "Switch Hall", "Dimmer Kitchen" })
-			{
-				Device oDevice = new Device();
-				oDevice.psName = sName;
-				Globals.poDevices.Add(oDevice);
-			}
+			foProgram.gNewScannedProject();
+			CApplication.poApp.poInstaller.psName = "Elektro Novak";
 			string sReport = msReport("<h1>[%project.name%]</h1><p>[%installer.name%]</p>" +
-				"<ul>[%repeater:device%]<li>[%device.name%]</li>\r\n[/%repeater:device%]</ul>");
-			Assert.Equal("<h1>Villa Novak</h1><p>Elektro Jan</p><ul><li>Switch Hall</li>\r\n<li>Dimmer Kitchen</li>\r\n</ul>", sReport);
+				"<ul>[%repeater:device%]<li>[%device.name%]</li>[/%repeater:device%]</ul>[%topology.tree%]");
+			Assert.Equal("<h1>Test</h1><p>Elektro Novak</p><ul><li>Switch1</li><li>Dimmer1</li><li>Motion sensor1</li><li>Remote control1</li></ul>" +
+				"<pre>\r\nTest\r\n└House\r\n   └Kitchen\r\n</pre>", sReport);
 		}
 
 		[Fact]
@@ -205,42 +197,52 @@ namespace ExConfig.Tests
 		}
 	}
 
+	[Collection("Program")]
 	public class GlobalLogTests
 	{
+		private ProgramFixture foProgram;
+
+		public GlobalLogTests(ProgramFixture oProgram)
+		{
+			foProgram = oProgram;
+		}
+
 		[Fact]
 		public void HandlerReportsAreLoggedAndSavedAsRtf()
 		{
-			string sFile = Install.gsPrepare() + "log";
-			using (frmDetailGlobalLog oLog = new frmDetailGlobalLog())
-			{
-				CDeviceHandler.EventHandlerInformation oReport = new CDeviceHandler.EventHandlerInformation(oLog.gAppendText);
-				oReport("Device [Switch Hall] found.", CDeviceHandler.HandlerInfoType.hitInfo);
-				oReport("Device [Dimmer Kitchen] does not answer.", CDeviceHandler.HandlerInfoType.hitError);
-				Assert.Empty(Install.goAnswered(() => Install.goCall(oLog, "miSaveLog_Click", null, EventArgs.Empty), sFile));
-			}
+			string sFile = foProgram.psRoot + "PRJ/log";
+			CApplication.poApp.gLog("ZWV - Device [Switch1] found.", EnumLogType.lgtInfo);
+			CApplication.poApp.gLog("ZWV - Device [Dimmer1] does not answer.", EnumLogType.lgtError);
+			object oLog = ProgramFixture.goField(foProgram.poMain, "fofrmDetailGlobalLog");
+			using (new ModalAnswer(delegate(Form oForm) { ModalAnswer.gbFileDialog(oForm, sFile); return DialogResult.None; }))
+				ProgramFixture.gInvoke(oLog, "miSaveLog_Click");
 			string sRtf = File.ReadAllText(sFile + ".rtf");
 			Assert.StartsWith(@"{\rtf", sRtf);
-			Assert.Contains("Device [Switch Hall] found.", sRtf);
-			Assert.Contains("Device [Dimmer Kitchen] does not answer.", sRtf);
+			Assert.Contains("ZWV - Device [Switch1] found.", sRtf);
+			Assert.Contains("ZWV - Device [Dimmer1] does not answer.", sRtf);
 		}
 	}
 
+	[Collection("Program")]
 	public class TipTests
 	{
+		public TipTests(ProgramFixture oProgram)
+		{
+		}
+
 		[Fact]
 		public void NextAndPreviousTipWrapAround()
 		{
-			Install.gsPrepare();
 			using (frmTips oTips = new frmTips())
 			{
 				Assert.Equal(4, oTips.giLoadDoc());
-				RichTextBox oText = (RichTextBox)Install.goGet(oTips, "rtfEdit");
-				Install.goCall(oTips, "btnNextTip_Click", null, EventArgs.Empty);
+				RichTextBox oText = (RichTextBox)ProgramFixture.goField(oTips, "rtfEdit");
+				ProgramFixture.gInvoke(oTips, "btnNextTip_Click");
 				Assert.StartsWith("Templates", oText.Text);
-				Install.goCall(oTips, "btnPrev_Click", null, EventArgs.Empty);
-				Install.goCall(oTips, "btnPrev_Click", null, EventArgs.Empty);
+				ProgramFixture.gInvoke(oTips, "btnPrev_Click");
+				ProgramFixture.gInvoke(oTips, "btnPrev_Click");
 				Assert.StartsWith("Users", oText.Text);
-				Install.goCall(oTips, "btnNextTip_Click", null, EventArgs.Empty);
+				ProgramFixture.gInvoke(oTips, "btnNextTip_Click");
 				Assert.StartsWith("Topology", oText.Text);
 			}
 		}
