@@ -495,6 +495,7 @@ namespace ExConfig
 		protected void mDoInformation(string sInformation, CDeviceHandler.HandlerInfoType hit)		
 		{
 			Lib.gAppendFormatedTextToRichText(edtProgressInfo, sInformation);
+			CApplication.poApp.gLog(sInformation, (hit == CDeviceHandler.HandlerInfoType.hitError) ? EnumLogType.lgtError : EnumLogType.lgtInfo);
 			// do event to update screen
 			Application.DoEvents();
 		} 
