@@ -23,7 +23,7 @@ namespace ExConfig.Tests
 		{
 			foProgram = oProgram;
 			foMain = oProgram.poMain;
-			foProgram.gNewProject();
+			foProgram.gNewProject(ProgramFixture.csHouse.Replace("</building>", "<room name=\"Bath\"/></building>"));
 			mInvoke("miViewActualModeDevice_Click");
 		}
 

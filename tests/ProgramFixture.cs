@@ -20,10 +20,11 @@ namespace ExConfig.Tests
 		public string psRoot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "/";
 		public frmMain poMain;
 
+		public const string csHouse = "<building name=\"House\" guid=\"b0000000-0000-0000-0000-000000000001\"><room name=\"Kitchen\" guid=\"b0000000-0000-0000-0000-000000000002\"/></building>";
 		private const string csProject = "<project version=\"1.3\"><properties><network><id value=\"\"/></network>" +
 			"<projectproperties><name value=\"Test\" demoproject=\"1\"/><description/>" +
 			"<created datetime=\"05.03.2009 14:07:30\" login=\"admin\"/><modified datetime=\"05.03.2009 14:07:30\" login=\"admin\"/></projectproperties></properties>" +
-			"<topology><building name=\"House\" guid=\"b0000000-0000-0000-0000-000000000001\"><room name=\"Kitchen\" guid=\"b0000000-0000-0000-0000-000000000002\"/><room name=\"Bath\" guid=\"b0000000-0000-0000-0000-000000000003\"/></building></topology>" +
+			"<topology>{0}</topology>" +
 			"<devices/><links/><positions/><diagnostic/><handlers><zwv version=\"1.0\"><diagnostic/><zwvdata network=\"\"/><routetable/></zwv></handlers></project>";
 
 		public ProgramFixture()
@@ -63,7 +64,7 @@ namespace ExConfig.Tests
 		}
 
 		/// <summary>
-		/// A new project with two rooms, saved in its own file, and the demo network scanned into it.
+		/// A new project with one room, saved in its own file, and the demo network scanned into it.
 		/// </summary>
 		public void gNewScannedProject()
 		{
@@ -78,12 +79,13 @@ namespace ExConfig.Tests
 		}
 
 		/// <summary>
-		/// A new project, the building House with the rooms Kitchen and Bath, saved in its own file and opened.
+		/// A new project with the topology (by default the building House with the room Kitchen),
+		/// saved in its own file and opened.
 		/// </summary>
-		public void gNewProject()
+		public void gNewProject(string sTopology = csHouse)
 		{
 			string sFile = psRoot + "PRJ/" + Guid.NewGuid() + ".prj";
-			File.WriteAllText(sFile, csProject);
+			File.WriteAllText(sFile, string.Format(csProject, sTopology));
 			using (new ModalAnswer(ModalAnswer.geDisconnect))
 			{
 				gInvoke(poMain, "miToolsDisconnect_Click");
