@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using System.Xml;
 using Briritor.Data;
 using Devices;
 using Xunit;

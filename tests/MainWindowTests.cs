@@ -1,5 +1,5 @@
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -65,7 +65,21 @@ namespace ExConfig.Tests
 		}
 
 		/// <summary>
-		/// Messages are answered with sAnswer, a file dialog gets sFileName and every other window
+		/// Types the name Villa, a description and an installer into the project's properties and
+		/// presses OK, once.
+		/// </summary>
+		private static DialogResult meProperties(Form oForm)
+		{
+			if (oForm.Controls.Find("edtName", true)[0].Text == "Villa") return DialogResult.None;
+			oForm.Controls.Find("edtName", true)[0].Text = "Villa";
+			oForm.Controls.Find("edtDescription", true)[0].Text = "Two floors";
+			oForm.Controls.Find("edtManufacturer", true)[0].Text = "Smart Homes Ltd";
+			ModalAnswer.gClick(oForm, "btnOK");
+			return DialogResult.None;
+		}
+
+		/// <summary>
+		/// Messages are answered with eAnswer, a file dialog gets sFileName and every other window
 		/// is cancelled.
 		/// </summary>
 		private static Func<Form, DialogResult> mAnswer(DialogResult eAnswer, string sFileName)
@@ -107,7 +121,7 @@ namespace ExConfig.Tests
 		{
 			string sFile = Globals.poProject.psFileName;
 			Globals.poProject.psName = "Other";
-			System.Collections.Generic.List<string> oShown = new System.Collections.Generic.List<string>();
+			List<string> oShown = new List<string>();
 			using (new ModalAnswer(delegate(Form oForm)
 			{
 				oShown.Add(oForm.GetType().Name);
@@ -125,17 +139,7 @@ namespace ExConfig.Tests
 		{
 			string sFile = foProgram.psRoot + "PRJ/" + Guid.NewGuid() + ".prj";
 			Globals.goDesktops.poActive.gWriteString("project", "last", foProgram.psRoot + "PRJ/missing.prj");
-			ModalAnswer oAnswer;
-			using (oAnswer = new ModalAnswer(delegate(Form oForm)
-			{
-				if (!(oForm is frmEditPrjProperties)) return mAnswer(DialogResult.No, sFile)(oForm);
-				if (oForm.Controls.Find("edtName", true)[0].Text == "Villa") return DialogResult.None;
-				oForm.Controls.Find("edtName", true)[0].Text = "Villa";
-				oForm.Controls.Find("edtDescription", true)[0].Text = "Two floors";
-				oForm.Controls.Find("edtManufacturer", true)[0].Text = "Smart Homes Ltd";
-				ModalAnswer.gClick(oForm, "btnOK");
-				return DialogResult.None;
-			}))
+			using (new ModalAnswer(delegate(Form oForm) { return oForm is frmEditPrjProperties ? meProperties(oForm) : mAnswer(DialogResult.No, sFile)(oForm); }))
 				mInvoke("frmMain_Load");
 			Assert.Equal(sFile, Globals.poProject.psFileName);
 			Assert.Equal("Villa", moRoot().Text);
@@ -188,19 +192,11 @@ namespace ExConfig.Tests
 		[Fact]
 		public void PropertiesRenameTheProject()
 		{
-			using (new ModalAnswer(delegate(Form oForm)
-			{
-				if (oForm.Controls.Find("edtName", true)[0].Text == "Villa") return DialogResult.None;
-				oForm.Controls.Find("edtName", true)[0].Text = "Villa";
-				oForm.Controls.Find("edtDescription", true)[0].Text = "Two floors";
-				oForm.Controls.Find("edtCity", true)[0].Text = "Brno";
-				ModalAnswer.gClick(oForm, "btnOK");
-				return DialogResult.None;
-			}))
+			using (new ModalAnswer(meProperties))
 				mInvoke("miProjectProperites_Click");
 			Assert.Equal("Villa", Globals.poProject.psName);
 			Assert.Equal("Two floors", Globals.poProject.psDescription);
-			Assert.Equal("Brno", Globals.poProject.poInstaller.psCity);
+			Assert.Equal("Smart Homes Ltd", Globals.poProject.poInstaller.psName);
 			Assert.Equal("Villa", moRoot().Text);
 			Assert.EndsWith(" - Villa", foMain.Text);
 		}
@@ -376,7 +372,7 @@ namespace ExConfig.Tests
 		[Fact]
 		public void HelpMenuShowsTipsAndAboutAndNamesAMissingHelpFile()
 		{
-			ArrayList oShown = new ArrayList();
+			List<string> oShown = new List<string>();
 			ModalAnswer oAnswer;
 			using (oAnswer = new ModalAnswer(delegate(Form oForm)
 			{
@@ -388,7 +384,7 @@ namespace ExConfig.Tests
 				mInvoke("miHelpTips_Click");
 				mInvoke("miHelpAbout_Click");
 			}
-			Assert.Equal(new object[] { "MessageBoxForm", "frmTips", Globals.psViewAppVersion }, oShown.ToArray());
+			Assert.Equal(new string[] { "MessageBoxForm", "frmTips", Globals.psViewAppVersion }, oShown);
 			Assert.Equal("File doesn't exist [" + foProgram.psRoot + "HLP\\ExConfig.chm].", Assert.Single(oAnswer.poMessages));
 		}
 
