@@ -24,12 +24,12 @@ namespace ExConfig.Tests
 			foProgram = oProgram;
 			foMain = oProgram.poMain;
 			foProgram.gNewProject(ProgramFixture.csHouse.Replace("</building>", "<room name=\"Bath\"/></building>"));
-			mInvoke("miViewActualModeDevice_Click");
+			mClick("miViewActualModeDevice");
 		}
 
-		private void mInvoke(string sHandler)
+		private void mClick(string sMenuItem)
 		{
-			ProgramFixture.gInvoke(foMain, sHandler);
+			((MenuItem)moField(sMenuItem)).PerformClick();
 		}
 
 		private object moField(string sField)
@@ -127,7 +127,7 @@ namespace ExConfig.Tests
 				oShown.Add(oForm.GetType().Name);
 				return ModalAnswer.gbIsMessage(oForm) ? DialogResult.OK : DialogResult.Cancel;
 			}))
-				mInvoke("frmMain_Load");
+				ProgramFixture.goCall(foMain, "OnLoad", EventArgs.Empty);
 			Assert.Equal(sFile, Globals.poProject.psFileName);
 			Assert.Equal("Test", moRoot().Text);
 			Assert.Equal("House", moRoot().Nodes[0].Text);
@@ -140,7 +140,7 @@ namespace ExConfig.Tests
 			string sFile = foProgram.psRoot + "PRJ/" + Guid.NewGuid() + ".prj";
 			Globals.goDesktops.poActive.gWriteString("project", "last", foProgram.psRoot + "PRJ/missing.prj");
 			using (new ModalAnswer(delegate(Form oForm) { return oForm is frmEditPrjProperties ? meProperties(oForm) : mAnswer(DialogResult.No, sFile)(oForm); }))
-				mInvoke("frmMain_Load");
+				ProgramFixture.goCall(foMain, "OnLoad", EventArgs.Empty);
 			Assert.Equal(sFile, Globals.poProject.psFileName);
 			Assert.Equal("Villa", moRoot().Text);
 			Assert.Equal(0, moRoot().Nodes.Count);
@@ -166,16 +166,16 @@ namespace ExConfig.Tests
 			Globals.poProject.poInstaller.psName = "Smart Homes Ltd";
 			string sFile = foProgram.psRoot + "PRJ/" + Guid.NewGuid() + ".prj";
 			using (new ModalAnswer(mAnswer(DialogResult.Yes, sFile)))
-				mInvoke("miProjectSaveAs_Click");
+				mClick("miProjectSaveAs");
 			using (new ModalAnswer(ModalAnswer.geDisconnect))
-				mInvoke("miToolsDisconnect_Click");
+				mClick("miToolsDisconnect");
 			Globals.poProject.psDescription = "Second";
-			mInvoke("miProjectSave_Click");
+			mClick("miProjectSave");
 			string sTopology = Globals.poTopology.gsGetXml();
 			Globals.poProject.psDescription = "Unsaved";
 			foMain.gbRemoveDevice(oSwitch);
 			using (new ModalAnswer(delegate(Form oForm) { return ModalAnswer.gbFileDialog(oForm, sFile) ? DialogResult.None : ModalAnswer.geDisconnect(oForm); }))
-				mInvoke("miProjectOpen_Click");
+				mClick("miProjectOpen");
 
 			Assert.Equal(sFile, Globals.poProject.psFileName);
 			Assert.Equal("Test", Globals.poProject.psName);
@@ -193,7 +193,7 @@ namespace ExConfig.Tests
 		public void PropertiesRenameTheProject()
 		{
 			using (new ModalAnswer(meProperties))
-				mInvoke("miProjectProperites_Click");
+				mClick("miProjectProperties");
 			Assert.Equal("Villa", Globals.poProject.psName);
 			Assert.Equal("Two floors", Globals.poProject.psDescription);
 			Assert.Equal("Smart Homes Ltd", Globals.poProject.poInstaller.psName);
@@ -207,7 +207,7 @@ namespace ExConfig.Tests
 			foMain.gProjectChanged();
 			ModalAnswer oAnswer;
 			using (oAnswer = new ModalAnswer(mAnswer(DialogResult.Cancel, null)))
-				mInvoke("miProjectExit_Click");
+				mClick("miProjectExit");
 			Assert.False(foMain.IsDisposed);
 			Assert.Equal("The project has changed. Do you want to save it?", Assert.Single(oAnswer.poMessages));
 		}
@@ -217,7 +217,7 @@ namespace ExConfig.Tests
 		{
 			foMain.treeData.SelectedNode = moRoot();
 			using (new ModalAnswer(delegate(Form oForm) { return meTopologyName(oForm, "Garage"); }))
-				mInvoke("miTreeAddItem_Click");
+				mClick("miTopologyInsertItem");
 			Assert.Equal("Garage", moRoot().Nodes[0].Text);
 			Assert.Equal("building", moItem(moRoot().Nodes[0]).psTopologyDef);
 			Assert.Same(moItem(moRoot().Nodes[0]), Globals.poTopology.poRootItems[0]);
@@ -228,7 +228,7 @@ namespace ExConfig.Tests
 		{
 			foMain.treeData.SelectedNode = moHouse().Nodes[0];
 			using (new ModalAnswer(delegate(Form oForm) { return meTopologyName(oForm, "Dining room"); }))
-				mInvoke("miTreeEditItem_Click");
+				mClick("miTopologyEditItem");
 			Assert.Equal("Dining room", moHouse().Nodes[0].Text);
 			Assert.Equal("Dining room", Globals.poTopology.goGetTopologyByGuid("b0000000-0000-0000-0000-000000000002").psText);
 		}
@@ -238,7 +238,7 @@ namespace ExConfig.Tests
 		{
 			foMain.treeData.SelectedNode = moHouse().Nodes[0];
 			using (new ModalAnswer(mAnswer(DialogResult.Yes, null)))
-				mInvoke("miTreeDeleteItemMainMenu_Click");
+				mClick("miTopologyDeleteItem");
 			Assert.Equal("Bath", Assert.Single(moHouse().Nodes.Cast<TreeNode>()).Text);
 			Assert.Null(Globals.poTopology.goGetTopologyByGuid("b0000000-0000-0000-0000-000000000002"));
 		}
@@ -246,9 +246,9 @@ namespace ExConfig.Tests
 		[Fact]
 		public void TreeExpandsAndCollapsesAll()
 		{
-			mInvoke("miTreeExpand_Click");
+			mClick("miTopologyExpandAllItem");
 			Assert.True(moHouse().IsExpanded);
-			mInvoke("miTreeCollapse_Click");
+			mClick("miTopologyCollapseAllItem");
 			Assert.False(moHouse().IsExpanded);
 			Assert.Same(moRoot(), foMain.treeData.SelectedNode);
 		}
@@ -259,10 +259,11 @@ namespace ExConfig.Tests
 			foMain.treeData.ExpandAll();
 			foMain.treeData.SelectedNode = moHouse().Nodes[1];
 			foMain.treeData.Focus();
-			ProgramFixture.goCall(foMain, "treeData_KeyDown", foMain.treeData, new KeyEventArgs(Keys.Control | Keys.Up));
+			// The form previews the keys of its controls.
+			ProgramFixture.goCall(foMain, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Up));
 			Assert.Equal("Bath", moHouse().Nodes[0].Text);
 			Assert.Equal("Bath", moItem(moHouse()).poItems[0].ToString());
-			ProgramFixture.goCall(foMain, "treeData_KeyDown", foMain.treeData, new KeyEventArgs(Keys.Control | Keys.Down));
+			ProgramFixture.goCall(foMain, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Down));
 			Assert.Equal("Kitchen", moHouse().Nodes[0].Text);
 			Assert.Equal("Kitchen", moItem(moHouse()).poItems[0].ToString());
 		}
@@ -273,7 +274,7 @@ namespace ExConfig.Tests
 			foMain.treeData.ExpandAll();
 			TreeNode oBath = moHouse().Nodes[1];
 			System.Drawing.Point oDrop = foMain.treeData.PointToScreen(moHouse().Nodes[0].Bounds.Location + new System.Drawing.Size(2, 2));
-			ProgramFixture.goCall(foMain, "treeData_DragDrop", foMain.treeData, new DragEventArgs(new DataObject(oBath), 0, oDrop.X, oDrop.Y, DragDropEffects.Move, DragDropEffects.Move));
+			ProgramFixture.goCall(foMain.treeData, "OnDragDrop", new DragEventArgs(new DataObject(oBath), 0, oDrop.X, oDrop.Y, DragDropEffects.Move, DragDropEffects.Move));
 			Assert.Same(oBath, moHouse().Nodes[0]);
 			Assert.Equal("Bath", moItem(moHouse()).poItems[0].ToString());
 		}
@@ -283,10 +284,10 @@ namespace ExConfig.Tests
 		{
 			string sFile = foProgram.psRoot + "TPL/" + Guid.NewGuid() + ".tpl";
 			using (new ModalAnswer(mAnswer(DialogResult.Yes, sFile)))
-				mInvoke("miTreeSaveTpl_Click");
+				mClick("miTopologySaveAsTopologyTplItem");
 			moHouse().Nodes[0].Text = moItem(moHouse().Nodes[0]).psText = "Changed";
 			using (new ModalAnswer(mAnswer(DialogResult.Yes, sFile)))
-				mInvoke("miTreeOpenTpl_Click");
+				mClick("miTopologyOpenTopologyTplItem");
 			Assert.Equal("Kitchen", moHouse().Nodes[0].Text);
 			Assert.Equal("Kitchen", moItem(moHouse()).poItems[0].ToString());
 			Assert.NotEqual("b0000000-0000-0000-0000-000000000002", moItem(moHouse().Nodes[0]).psGuid);
@@ -299,7 +300,7 @@ namespace ExConfig.Tests
 			File.WriteAllText(sFile, "<topology_template>" + string.Concat(Enumerable.Repeat("<building name=\"B\"/>", 11)) + "</topology_template>");
 			ModalAnswer oAnswer;
 			using (oAnswer = new ModalAnswer(mAnswer(DialogResult.Yes, sFile)))
-				mInvoke("miTreeOpenTpl_Click");
+				mClick("miTopologyOpenTopologyTplItem");
 			Assert.Equal("Topology type [building] exceeds its maximum count [10]!", (string)oAnswer.poMessages[1]);
 			Assert.Equal("House", Assert.Single(Globals.poTopology.poRootItems).ToString());
 			Assert.Equal("House", Assert.Single(moRoot().Nodes.Cast<TreeNode>()).Text);
@@ -313,7 +314,7 @@ namespace ExConfig.Tests
 			for (int i = 0; i < asPages.Length; i++)
 			{
 				using (new ModalAnswer(mAnswer(DialogResult.Yes, null)))
-					mInvoke("miViewActualMode" + asPages[i] + "_Click");
+					mClick("miViewActualMode" + asPages[i]);
 				for (int j = 0; j < asPages.Length; j++)
 					Assert.Equal(i == j || i == 1 && j == 0, ((Control)ProgramFixture.goField(moField(asDetails[j]), "pnlContainer")).Visible);
 				Assert.Equal(i < 2, foMain.treeData.Visible);
@@ -328,13 +329,13 @@ namespace ExConfig.Tests
 		public void TreeAndNavigatorAreHiddenAndShownAgain()
 		{
 			Control oNavigator = (Control)moField("lvNavigator");
-			mInvoke("miViewShowTopologyTree_Click");
-			mInvoke("miViewShowModeList_Click");
+			mClick("miViewShowTopologyTree");
+			mClick("miViewShowModeList");
 			Assert.False(foMain.treeData.Visible);
 			Assert.False(oNavigator.Visible);
 			Assert.False(Globals.goDesktops.poActive.gbReadBoolean("mainview", "showtree", true));
-			mInvoke("miViewShowTopologyTree_Click");
-			mInvoke("miViewShowModeList_Click");
+			mClick("miViewShowTopologyTree");
+			mClick("miViewShowModeList");
 			Assert.True(foMain.treeData.Visible);
 			Assert.True(oNavigator.Visible);
 			Assert.True(Globals.goDesktops.poActive.gbReadBoolean("mainview", "showmodelist", false));
@@ -346,7 +347,7 @@ namespace ExConfig.Tests
 			ListView oDevices = foProgram.poDeviceViews.lvwDevices;
 			oDevices.Columns[0].Width = 10;
 			oDevices.View = View.List;
-			mInvoke("miToolsResetLayouts_Click");
+			mClick("miViewResetLayouts");
 			Assert.Equal(117, oDevices.Columns[0].Width);
 			Assert.Equal(View.Details, oDevices.View);
 		}
@@ -365,7 +366,7 @@ namespace ExConfig.Tests
 						if (oButton.Text == "OK") oForm.BeginInvoke((MethodInvoker)((Button)oButton).PerformClick);
 				return DialogResult.None;
 			}))
-				mInvoke("miToolsOption_Click");
+				mClick("miToolsOption");
 			Assert.Equal(!bLegend, ZWV.CZWVGlobals.poInstance.poDiagnosticOptions.pbDisplayNrInLegend);
 		}
 
@@ -380,9 +381,9 @@ namespace ExConfig.Tests
 				return DialogResult.OK;
 			}))
 			{
-				mInvoke("miHelpHelp_Click");
-				mInvoke("miHelpTips_Click");
-				mInvoke("miHelpAbout_Click");
+				mClick("miHelpHelp");
+				mClick("miHelpTips");
+				mClick("miHelpAbout");
 			}
 			Assert.Equal(new string[] { "MessageBoxForm", "frmTips", Globals.psViewAppVersion }, oShown);
 			Assert.Equal("File doesn't exist [" + foProgram.psRoot + "HLP\\ExConfig.chm].", Assert.Single(oAnswer.poMessages));

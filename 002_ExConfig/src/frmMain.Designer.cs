@@ -415,7 +415,6 @@ namespace ExConfig
 			this.treeData.ItemDrag += new ItemDragEventHandler(this.treeData_ItemDrag);
 			this.treeData.DragOver += new DragEventHandler(this.treeData_DragOver);
 			this.treeData.DragDrop += new DragEventHandler(this.treeData_DragDrop);
-			this.treeData.KeyDown += new KeyEventHandler(this.treeData_KeyDown);
 			this.treeData.DoubleClick += new EventHandler(this.treeData_DoubleClick);
 			// 
 			// pnlTree
@@ -457,7 +456,10 @@ namespace ExConfig
 			this.ClientSize = new Size(900, 600);
 			this.Controls.AddRange(new Control[] {
 				this.pnlContainers, this.splTreeTabControl, this.pnlTree, this.pnlNavigator, this.pnlLogo, this.sbMain });
+			// The tree's keys are taken in the form's preview, before Mono's TreeView moves the
+			// selection on Up and Down; treeData_KeyDown acts only while the tree has the focus.
 			this.KeyPreview = true;
+			this.KeyDown += new KeyEventHandler(this.treeData_KeyDown);
 			this.Menu = this.mnuMain;
 			this.Name = "frmMain";
 			this.StartPosition = FormStartPosition.CenterScreen;
