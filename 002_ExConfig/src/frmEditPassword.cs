@@ -59,7 +59,7 @@ namespace ExConfig
         if (aUser.Value == fsUser)
         {
           XmlAttribute aPassword = root.ChildNodes[i].Attributes["password"];
-          aPassword.Value = Lib.StringToMD5Hash(fsUser.ToLower() + "<PASSWORD_SALT>" + sPassword);
+          aPassword.Value = Lib.StringToMD5Hash(fsUser.ToLower() + Login.csPasswordAddition + sPassword);
 
           try
           {
@@ -189,6 +189,11 @@ namespace ExConfig
 
     protected override int miGetCatalog()     { return 104; }
     protected override void mInitRights(){}
+
+    private void frmEditPassword_Load(object sender, System.EventArgs e)
+    {
+      mLocalize();
+    }
 
     private void frmEditPassword_Activated(object sender, System.EventArgs e)
     {

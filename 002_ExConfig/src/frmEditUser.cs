@@ -91,7 +91,7 @@ namespace ExConfig
 			XmlAttribute oAtt3= oXmlWriteDoc.CreateAttribute("surname");
 			oAtt3.Value = this.edtLastName.Text.Trim();
 			XmlAttribute oAtt4 = oXmlWriteDoc.CreateAttribute("password");
-			oAtt4.Value = Lib.StringToMD5Hash(sLogin.ToLower() + "YOUR_PEPPER_HERE" + this.edtPassword.Text.Trim());
+			oAtt4.Value = Lib.StringToMD5Hash(sLogin.ToLower() + Login.csPasswordAddition + this.edtPassword.Text.Trim());
 			oChild.Attributes.Append(oAtt);
 			oChild.Attributes.Append(oAtt2);
 			oChild.Attributes.Append(oAtt3);
@@ -384,6 +384,11 @@ namespace ExConfig
 		{
 			this.DialogResult = DialogResult.Cancel;
 			this.Close();
+		}
+
+		private void frmEditUser_Load(object sender, System.EventArgs e)
+		{
+			this.Text = this.fsFormCaption;
 		}
 
 		private void frmEditUser_Activated(object sender, System.EventArgs e)
