@@ -20,10 +20,11 @@ namespace ExConfig.Tests
 		public string psRoot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "/";
 		public frmMain poMain;
 
+		public const string csHouse = "<building name=\"House\" guid=\"b0000000-0000-0000-0000-000000000001\"><room name=\"Kitchen\" guid=\"b0000000-0000-0000-0000-000000000002\"/></building>";
 		private const string csProject = "<project version=\"1.3\"><properties><network><id value=\"\"/></network>" +
 			"<projectproperties><name value=\"Test\" demoproject=\"1\"/><description/>" +
 			"<created datetime=\"05.03.2009 14:07:30\" login=\"admin\"/><modified datetime=\"05.03.2009 14:07:30\" login=\"admin\"/></projectproperties></properties>" +
-			"<topology><building name=\"House\" guid=\"b0000000-0000-0000-0000-000000000001\"><room name=\"Kitchen\" guid=\"b0000000-0000-0000-0000-000000000002\"/></building></topology>" +
+			"<topology>{0}</topology>" +
 			"<devices/><links/><positions/><diagnostic/><handlers><zwv version=\"1.0\"><diagnostic/><zwvdata network=\"\"/><routetable/></zwv></handlers></project>";
 
 		public ProgramFixture()
@@ -78,12 +79,13 @@ namespace ExConfig.Tests
 		}
 
 		/// <summary>
-		/// A new project with one room, saved in its own file and opened.
+		/// A new project with the topology (by default the building House with the room Kitchen),
+		/// saved in its own file and opened.
 		/// </summary>
-		public void gNewProject()
+		public void gNewProject(string sTopology = csHouse)
 		{
 			string sFile = psRoot + "PRJ/" + Guid.NewGuid() + ".prj";
-			File.WriteAllText(sFile, csProject);
+			File.WriteAllText(sFile, string.Format(csProject, sTopology));
 			using (new ModalAnswer(ModalAnswer.geDisconnect))
 			{
 				gInvoke(poMain, "miToolsDisconnect_Click");
@@ -107,7 +109,12 @@ namespace ExConfig.Tests
 
 		public static object goField(object oObject, string sField)
 		{
-			return oObject.GetType().GetField(sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oObject);
+			return oObject.GetType().GetField(sField, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oObject);
+		}
+
+		public static object goCall(object oObject, string sMethod, params object[] aoArgs)
+		{
+			return oObject.GetType().GetMethod(sMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oObject, aoArgs);
 		}
 
 		public static void gInvoke(object oForm, string sHandler)
