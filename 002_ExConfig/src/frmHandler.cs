@@ -149,7 +149,7 @@ namespace ExConfig
 			oHandler.gClear();
 			oHandler.peMode			= eMode;
 			oHandler.poHandlerData.psNetwork = Globals.poProject.psNetworkId;
-			oHandler.poHandlerData.pbAutoLock = Globals.poOptions.pbAutoLockDevice;
+			oHandler.poHandlerData.pbAutoLock = ZWV.CZWVGlobals.poInstance.pbAutoLockDevice;
 
 			iMaxScanOrder = 0;
 
