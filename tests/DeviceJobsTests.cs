@@ -39,6 +39,8 @@ namespace ExConfig.Tests
 			Assert.IsType<CZWaveDevice>(moDevice("5"));
 			Assert.IsType<CZWaveDevicePart>(moDevice("5").poDeviceParts["scene1"]);
 			Assert.True(moDevice("4").pbUpdateNeeded);
+			// The mains devices join the diagnostic matrix that links are counted in.
+			Assert.True(Devices.Diagnostic.DiagnosticData.poDiagDevices.giIndexOf(moDevice("2")) >= 0);
 		}
 
 		[Fact]

@@ -917,6 +917,11 @@ namespace ExConfig
 			if (oNode != null)
 				mAddDeviceToTopology(oNode, oDevice, false);
 			TreeViewUtils.gResyncTreeWithDevice(oRoot, oDevice);
+			// As the Z-Wave handler's own form does: the device joins the diagnostic matrix, which
+			// links are counted in, and the module toolbar.
+			if (oDevice.psDeviceSystem == Globals.poDeviceHandler.psSystem)
+				CZWaveCommonHandler.gAddDeviceToDiagnostic(oDevice);
+			gUpdateAvailableModules();
 			mProjectChanged();
 		}
 
