@@ -250,6 +250,50 @@ namespace ExConfig.Tests
 		}
 
 		[Fact]
+		public void RediscoveryRunsOnTheBatteryDevices()
+		{
+			using (new ModalAnswer(delegate(Form oForm) { return oForm is frmHandler ? DialogResult.None : DialogResult.Yes; }))
+				ProgramFixture.gInvoke(foProgram.poMain, "mDoRediscovery");
+			Assert.True(moDevice("4").pbHandlerExecuted);
+			Assert.False(moDevice("4").gbCheckFlags((int)DeviceModeFlags.DiscoverDevice));
+			Assert.True(CZWaveCommonHandler.gbGetRoutingTable(5, 3));
+			Assert.False(moDevice("2").pbHandlerPerform);
+		}
+
+		[Fact]
+		public void DeviceMovedToTheWastebasketIsRestored()
+		{
+			Device oSensor = moDevice("4");
+			ZWV.frmZwvModeDevice oView = (ZWV.frmZwvModeDevice)typeof(CZWaveCommonHandler).GetField("foDeviceView", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			using (new ModalAnswer(delegate(Form oForm) { return oForm is ZWV.frmZWVHandler ? DialogResult.None : DialogResult.Yes; }))
+			{
+				oView.gIgnoreDevice(oSensor);
+				Assert.True(oSensor.pbIgnore);
+				Assert.True(Devices.Diagnostic.DiagnosticData.poDiagDevices.giIndexOf(oSensor) < 0);
+				oView.gBasketVisible(true);
+				foreach (ListViewItem oItem in oView.lvwBasketDevices.Items)
+					oItem.Selected = oItem.Tag == oSensor;
+				ProgramFixture.gInvoke(oView, "miDeviceRestoreIgnore_Click");
+			}
+			oView.gBasketVisible(false);
+			Assert.False(oSensor.pbIgnore);
+			Assert.True(Devices.Diagnostic.DiagnosticData.poDiagDevices.giIndexOf(oSensor) >= 0);
+		}
+
+		[Fact]
+		public void PartsOfDraggedDevicesArePlacedInTheTopology()
+		{
+			TreeView oTree = foProgram.poMain.treeData;
+			oTree.ExpandAll();
+			DeviceList oDevices = new DeviceList(false);
+			oDevices.Add(moDevice("2"));
+			System.Drawing.Point oDrop = oTree.PointToScreen(oTree.Nodes[0].Nodes[0].Nodes[0].Bounds.Location + new System.Drawing.Size(2, 2));
+			using (new ModalAnswer(delegate(Form oForm) { return DialogResult.Yes; }))
+				ProgramFixture.goCall(oTree, "OnDragDrop", new DragEventArgs(new DataObject(oDevices), 0, oDrop.X, oDrop.Y, DragDropEffects.Move, DragDropEffects.Move));
+			Assert.Equal("b0000000-0000-0000-0000-000000000002", moDevice("2").poDeviceParts["out"].psLogicalLocation);
+		}
+
+		[Fact]
 		public void ValueOutsideItsRangeIsRefused()
 		{
 			ModalAnswer oAnswer;
