@@ -252,6 +252,8 @@ namespace ExConfig.Tests
 		[Fact]
 		public void RediscoveryRunsOnTheBatteryDevices()
 		{
+			CZWaveCommonHandler.gSetRoutingTable(5, 3, false);
+			moDevice("4").pbHandlerExecuted = false;
 			using (new ModalAnswer(delegate(Form oForm) { return oForm is frmHandler ? DialogResult.None : DialogResult.Yes; }))
 				ProgramFixture.gInvoke(foProgram.poMain, "mDoRediscovery");
 			Assert.True(moDevice("4").pbHandlerExecuted);
@@ -287,6 +289,7 @@ namespace ExConfig.Tests
 			oTree.ExpandAll();
 			DeviceList oDevices = new DeviceList(false);
 			oDevices.Add(moDevice("2"));
+			Assert.NotEqual("b0000000-0000-0000-0000-000000000002", moDevice("2").poDeviceParts["out"].psLogicalLocation);
 			System.Drawing.Point oDrop = oTree.PointToScreen(oTree.Nodes[0].Nodes[0].Nodes[0].Bounds.Location + new System.Drawing.Size(2, 2));
 			using (new ModalAnswer(delegate(Form oForm) { return DialogResult.Yes; }))
 				ProgramFixture.goCall(oTree, "OnDragDrop", new DragEventArgs(new DataObject(oDevices), 0, oDrop.X, oDrop.Y, DragDropEffects.Move, DragDropEffects.Move));
