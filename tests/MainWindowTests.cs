@@ -190,6 +190,33 @@ namespace ExConfig.Tests
 		}
 
 		[Fact]
+		public void DemoScanMakesADemoProjectAndANewRealProjectIsNone()
+		{
+			Globals.poProject.pbDemoProject = false;
+			foProgram.gScan();
+			using (new ModalAnswer(ModalAnswer.geDisconnect))
+				mClick("miToolsDisconnect");
+			mClick("miProjectSave");
+			Globals.poProject.pbDemoProject = false;
+			using (new ModalAnswer(ModalAnswer.geDisconnect))
+				Assert.True(foMain.gbProjectOpen(Globals.poProject.psFileName, null));
+			Assert.True(Globals.poProject.pbDemoProject);
+			Globals.poOptions.pbDemoModeBoot = false;
+			try
+			{
+				using (new ModalAnswer(delegate(Form oForm) { return oForm is frmEditPrjProperties ? meProperties(oForm) : mAnswer(DialogResult.No, null)(oForm); }))
+					mClick("miProjectNew");
+			}
+			finally
+			{
+				Globals.poOptions.pbDemoModeBoot = true;
+			}
+			Assert.Equal("Villa", moRoot().Text);
+			Assert.False(Globals.poProject.pbDemoProject);
+			Assert.Equal("ExConfig - Villa", foMain.Text);
+		}
+
+		[Fact]
 		public void PropertiesRenameTheProject()
 		{
 			using (new ModalAnswer(meProperties))
@@ -326,6 +353,23 @@ namespace ExConfig.Tests
 		}
 
 		[Fact]
+		public void LinksPageLooksTheSameFromEveryPage()
+		{
+			Control oDiagram = (Control)ProgramFixture.goField(moField("fofrmDetailLink"), "ddcLink");
+			Control oLists = (Control)moField("pnlDeviceViews");
+			List<string> oSeen = new List<string>();
+			foreach (string sFrom in new string[] { "Device", "Users", "Diagnostic", "GlobalLog" })
+			{
+				mClick("miViewActualMode" + sFrom);
+				using (new ModalAnswer(mAnswer(DialogResult.Yes, null)))
+					mClick("miViewActualModeLinks");
+				Assert.True(oDiagram.Height > 100, sFrom);
+				oSeen.Add(oLists.Bounds.ToString() + oDiagram.Bounds);
+			}
+			Assert.Single(oSeen.Distinct());
+		}
+
+		[Fact]
 		public void TreeAndNavigatorAreHiddenAndShownAgain()
 		{
 			Control oNavigator = (Control)moField("lvNavigator");
@@ -352,22 +396,59 @@ namespace ExConfig.Tests
 			Assert.Equal(View.Details, oDevices.View);
 		}
 
+		/// <summary>
+		/// Options of the program's page and of the handler's set in the dialog, OK pressed: read back
+		/// from the desktop after the Tips window, which saves the program's options, has closed.
+		/// </summary>
 		[Fact]
-		public void OptionsAreSavedWithOK()
+		public void OptionsAreSavedWithOKAndKept()
 		{
-			bool bLegend = ZWV.CZWVGlobals.poInstance.poDiagnosticOptions.pbDisplayNrInLegend;
-			using (new ModalAnswer(delegate(Form oForm)
+			ZWV.CZWVGlobals oGlobals = ZWV.CZWVGlobals.poInstance;
+			bool bLegend = oGlobals.poDiagnosticOptions.pbDisplayNrInLegend, bLock = oGlobals.pbAutoLockDevice, bInside = true;
+			try
 			{
-				CheckBox oLegend = (CheckBox)oForm.Controls.Find("cbDiagDisplayQualityNrLegend", true)[0];
-				if (oLegend.Checked != bLegend) return DialogResult.None;
-				oLegend.Checked = !bLegend;
-				foreach (Control oPanel in oForm.Controls)
-					foreach (Control oButton in oPanel.Controls)
-						if (oButton.Text == "OK") oForm.BeginInvoke((MethodInvoker)((Button)oButton).PerformClick);
-				return DialogResult.None;
-			}))
-				mClick("miToolsOption");
-			Assert.Equal(!bLegend, ZWV.CZWVGlobals.poInstance.poDiagnosticOptions.pbDisplayNrInLegend);
+				using (new ModalAnswer(delegate(Form oForm)
+				{
+					CheckBox oLegend = (CheckBox)oForm.Controls.Find("cbDiagDisplayQualityNrLegend", true)[0];
+					if (oLegend.Checked != bLegend) return DialogResult.None;
+					oLegend.Checked = !bLegend;
+					((CheckBox)oForm.Controls.Find("cbAutoLock", true)[0]).Checked = !bLock;
+					((CheckBox)oForm.Controls.Find("cbDemoMode", true)[0]).Checked = false;
+					((ComboBox)oForm.Controls.Find("cmbLinkWidth", true)[0]).SelectedIndex = 1;
+					((CheckBox)oForm.Controls.Find("cbShowFunctionNameAboveLink", true)[0]).Checked = false;
+					((NumericUpDown)oForm.Controls.Find("nudPartWrapPixelText", true)[0]).Value = 300;
+					foreach (Control oPanel in oForm.Controls)
+						foreach (Control oButton in oPanel.Controls)
+							if (oButton is Button)
+							{
+								bInside &= oButton.Right <= oPanel.ClientSize.Width && oPanel.Right <= oForm.ClientSize.Width;
+								if (oButton.Text == "OK") oForm.BeginInvoke((MethodInvoker)((Button)oButton).PerformClick);
+							}
+					return DialogResult.None;
+				}))
+					mClick("miToolsOption");
+				using (new ModalAnswer(mAnswer(DialogResult.OK, null)))
+					mClick("miHelpTips");
+				Desktop oDesktop = Globals.goDesktops.poActive;
+				Options oOptions = new Options();
+				oOptions.gLoadDesktop(oDesktop);
+				ZWV.CZWVGlobals oRead = new ZWV.CZWVGlobals();
+				oRead.gLoadDesktop(oDesktop);
+				Assert.True(bInside);
+				Assert.Equal(new object[] { !bLegend, !bLock, false, 300, "elwThin", false },
+					new object[] { oRead.poDiagnosticOptions.pbDisplayNrInLegend, oRead.pbAutoLockDevice, oOptions.pbDemoMode, oOptions.piPartWrapTextPixels,
+					oDesktop.gsReadString("diagramlinkstyle", "linkwidth", null), oDesktop.gbReadBoolean("diagramlinkstyle", "showfunctionnameabovelink", true) });
+				Assert.Equal(1f, ProgramFixture.goField(ProgramFixture.goField(moField("fofrmDetailLink"), "ddcLink"), "ffLinkWidth"));
+			}
+			finally
+			{
+				oGlobals.poDiagnosticOptions.pbDisplayNrInLegend = bLegend;
+				oGlobals.pbAutoLockDevice = bLock;
+				Globals.poOptions.pbDemoMode = true;
+				Globals.poOptions.piPartWrapTextPixels = Options.ciPartWrapTextPixel;
+				DiagramOptions.peLinkWidth = DiagramOptions.ceLinkWidth;
+				DiagramOptions.pbShowFunctionNameAboveLink = DiagramOptions.cbShowFunctionNameAboveLink;
+			}
 		}
 
 		[Fact]

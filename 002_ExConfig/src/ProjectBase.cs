@@ -80,7 +80,6 @@ namespace ExConfig
       #region Private Variables
       string fsSelectedPage;
       string fsSelectedPageLink;
-      Devices.Diagnostic.DiagnosticOptions foDiagnosticOptions = null;
 
       bool fbStepByStepScan = true;
       bool fbCreateParamLog = false;
@@ -239,20 +238,11 @@ namespace ExConfig
          set { fbExpandTopologyAfterOpen = value; }
       }
       /// <summary>
-      /// Created on first access and loaded from the desktop that is active at that moment. Later
-      /// desktop switches do not reload it.
+      /// The diagnostic options are the ones the options dialog sets and saves, CZWVGlobals'.
       /// </summary>
       public Devices.Diagnostic.DiagnosticOptions poDiagnosticOptions
       {
-         get
-         {
-            if (foDiagnosticOptions == null)
-            {
-               foDiagnosticOptions = new Devices.Diagnostic.DiagnosticOptions();
-               foDiagnosticOptions.gLoadDesktop(Globals.goDesktops.poActive);
-            }
-            return foDiagnosticOptions;
-         }
+         get { return ZWV.CZWVGlobals.poInstance.poDiagnosticOptions; }
       }
       public int piDisconnectTime
       {
@@ -346,8 +336,8 @@ namespace ExConfig
 
       }
       /// <summary>
-      /// Writes the everyday options but not the advanced scan keys, so saving here leaves their
-      /// stored values untouched.
+      /// Writes the everyday options but not the advanced scan keys, nor the auto-lock flag and the
+      /// diagnostic options that CZWVGlobals saves, so saving here leaves their stored values untouched.
       /// </summary>
       public void gSaveDesktop(Desktop oDesktop)
       {
@@ -358,9 +348,6 @@ namespace ExConfig
          oDesktop.gWriteString(csSectionOptions, csSelectedPage, fsSelectedPage);
          oDesktop.gWriteString(csSectionOptions, csSelectedPageLink, fsSelectedPageLink);
          oDesktop.gWriteBoolean(csSectionOptions, csDemoMode, fbDemoMode);
-         // Diagnostic options are saved only if something has read poDiagnosticOptions since
-         // start-up. Until then their stored values are left unchanged.
-         if (foDiagnosticOptions != null) foDiagnosticOptions.gSaveDesktop(oDesktop);
          oDesktop.gWriteInteger(csSectionOptions, csDisconnectTime, fiDisconnectTime);
          oDesktop.gWriteBoolean(csSectionOptions, csDisconnectAutomatically, fbDisconnectAutomatically);
          oDesktop.gWriteInteger(csSectionOptions, csRepeatDisconnectTime, fiRepeatDisconnectTime);
@@ -369,7 +356,6 @@ namespace ExConfig
          oDesktop.gWriteBoolean(csSectionOptions, csRepeatDisconnectByPercent, fbRepeatDisconnectByPercent);
          oDesktop.gWriteInteger(csSectionOptions, csAutoSaveProjectTime, fiAutoSaveProjectTime);
          oDesktop.gWriteBoolean(csSectionOptions, csAutoSaveProject, fbAutoSaveProject);
-         oDesktop.gWriteBoolean(csSectionOptions, csAutoLockDevice, fbAutoLockDevice);
 
          //Background colors
          oDesktop.gWriteInteger(csSectionOptions, csBackgroundAction, fiBackgroundActor);

@@ -224,7 +224,11 @@ namespace ExConfig
             if (bRefill)
                 mFillGraphFromList();
             else
-                ddcLink.Refresh();
+            {
+                // After the options dialog: the link style it set is kept and drawn.
+                mSaveDesktop();
+                mLoadDesktop();
+            }
         }
 
         /// <summary>

@@ -637,6 +637,9 @@ namespace ExConfig
 			bool bLinks = fiSelectedPage == 102;
 			pnlDeviceViews.Dock = bLinks ? DockStyle.Bottom : DockStyle.Fill;
 			pnlDeviceViews.Visible = bLinks || fiSelectedPage == 101;
+			// Below the diagram the lists take the lower half, not the height the last page left them.
+			if (bLinks)
+				pnlDeviceViews.Height = pnlContainers.ClientSize.Height / 2;
 			if (bLinks)
 				fofrmDeviceViews.gUndockFromTabControl();
 			else
@@ -922,6 +925,8 @@ namespace ExConfig
 			if (oDevice.psDeviceSystem == Globals.poDeviceHandler.psSystem)
 				CZWaveCommonHandler.gAddDeviceToDiagnostic(oDevice);
 			gUpdateAvailableModules();
+			if (Globals.poOptions.pbDemoModeBoot)
+				gSetProjectToDemo();
 			mProjectChanged();
 		}
 

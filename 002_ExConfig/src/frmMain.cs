@@ -802,6 +802,7 @@ namespace ExConfig
                         oNewProject.psModifiedLogin =      UserInformation.psLogin;
                         oNewProject.psModifiedSurname =    UserInformation.psSurname;
                         oNewProject.psModifiedFirstname =  UserInformation.psFirstName;
+                        oNewProject.pbDemoProject = Globals.poOptions.pbDemoModeBoot;
                         if (!mbShowPrjProperties(true, oNewProject, !bCanChangeProperty))
                               return false;
                         // if the dialog wasn't canceled, now the old project can be closed
@@ -811,6 +812,7 @@ namespace ExConfig
                   
                   // The global project object is reused and refilled instead of being replaced.
                   mClearProject();
+                  gSetProjectToDemo();
 
                   CProject oProject = Globals.poProject;
                   oProject.psFileName = null;
@@ -833,6 +835,7 @@ namespace ExConfig
                   }
 
                   treeData.SelectedNode = moCreateRootLogicalNode();
+                  mUpdateProjectInfo();
 
                   // Forces collection of the cleared project's objects before work continues.
                   System.GC.Collect();

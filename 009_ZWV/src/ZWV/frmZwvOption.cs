@@ -44,6 +44,13 @@ namespace ZWV {
 		private CheckBox cbDiagDisplayQuality;
 		private Button btnHide;
 		private GroupBox grpRF;
+		public System.Windows.Forms.TabPage tabGeneral;
+		private System.Windows.Forms.CheckBox cbDemoMode;
+		private System.Windows.Forms.Label lblLinkWidth;
+		private System.Windows.Forms.ComboBox cmbLinkWidth;
+		private System.Windows.Forms.CheckBox cbShowFunctionNameAboveLink;
+		private System.Windows.Forms.Label lblPartWrapPixelText;
+		private System.Windows.Forms.NumericUpDown nudPartWrapPixelText;
 		/// <summary> 
 		/// Required designer variable.
 		/// </summary>
@@ -103,7 +110,15 @@ namespace ZWV {
 			this.cbDiagDisplayQuality = new System.Windows.Forms.CheckBox();
 			this.btnHide = new System.Windows.Forms.Button();
 			this.cldSelectColor = new System.Windows.Forms.ColorDialog();
+			this.tabGeneral = new System.Windows.Forms.TabPage();
+			this.cbDemoMode = new System.Windows.Forms.CheckBox();
+			this.lblLinkWidth = new System.Windows.Forms.Label();
+			this.cmbLinkWidth = new System.Windows.Forms.ComboBox();
+			this.cbShowFunctionNameAboveLink = new System.Windows.Forms.CheckBox();
+			this.lblPartWrapPixelText = new System.Windows.Forms.Label();
+			this.nudPartWrapPixelText = new System.Windows.Forms.NumericUpDown();
 			this.tbcOptions.SuspendLayout();
+			this.tabGeneral.SuspendLayout();
 			this.tabRF.SuspendLayout();
 			this.grpRF.SuspendLayout();
 			this.tabDiagnostic.SuspendLayout();
@@ -121,6 +136,7 @@ namespace ZWV {
 			this.tbcOptions.Controls.Add(this.tabRF);
 			this.tbcOptions.Controls.Add(this.tabDiagnostic);
 			this.tbcOptions.Controls.Add(this.tabAdvanced);
+			this.tbcOptions.Controls.Add(this.tabGeneral);
 			this.tbcOptions.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tbcOptions.HotTrack = true;
 			this.tbcOptions.Location = new System.Drawing.Point(0, 0);
@@ -435,6 +451,76 @@ namespace ZWV {
 			this.btnHide.TabIndex = 14;
 			this.btnHide.Text = "Hide";
 			// 
+			// tabGeneral
+			// 
+			this.tabGeneral.Controls.Add(this.cbDemoMode);
+			this.tabGeneral.Controls.Add(this.lblLinkWidth);
+			this.tabGeneral.Controls.Add(this.cmbLinkWidth);
+			this.tabGeneral.Controls.Add(this.cbShowFunctionNameAboveLink);
+			this.tabGeneral.Controls.Add(this.lblPartWrapPixelText);
+			this.tabGeneral.Controls.Add(this.nudPartWrapPixelText);
+			this.tabGeneral.Location = new System.Drawing.Point(4, 25);
+			this.tabGeneral.Name = "tabGeneral";
+			this.tabGeneral.Size = new System.Drawing.Size(514, 459);
+			this.tabGeneral.TabIndex = 6;
+			this.tabGeneral.Text = "General";
+			// 
+			// cbDemoMode
+			// 
+			this.cbDemoMode.FlatStyle = System.Windows.Forms.FlatStyle.System;
+			this.cbDemoMode.Location = new System.Drawing.Point(8, 8);
+			this.cbDemoMode.Name = "cbDemoMode";
+			this.cbDemoMode.Size = new System.Drawing.Size(312, 16);
+			this.cbDemoMode.TabIndex = 0;
+			this.cbDemoMode.Text = "Demo mode (from the next start)";
+			this.cbDemoMode.CheckedChanged += new System.EventHandler(this.cbDemoMode_CheckedChanged);
+			// 
+			// lblLinkWidth
+			// 
+			this.lblLinkWidth.Location = new System.Drawing.Point(8, 36);
+			this.lblLinkWidth.Name = "lblLinkWidth";
+			this.lblLinkWidth.Size = new System.Drawing.Size(150, 16);
+			this.lblLinkWidth.TabIndex = 1;
+			this.lblLinkWidth.Text = "Link width:";
+			// 
+			// cmbLinkWidth
+			// 
+			this.cmbLinkWidth.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.cmbLinkWidth.Location = new System.Drawing.Point(160, 32);
+			this.cmbLinkWidth.Name = "cmbLinkWidth";
+			this.cmbLinkWidth.Size = new System.Drawing.Size(160, 21);
+			this.cmbLinkWidth.TabIndex = 2;
+			this.cmbLinkWidth.SelectedIndexChanged += new System.EventHandler(this.cmbLinkWidth_SelectedIndexChanged);
+			// 
+			// cbShowFunctionNameAboveLink
+			// 
+			this.cbShowFunctionNameAboveLink.FlatStyle = System.Windows.Forms.FlatStyle.System;
+			this.cbShowFunctionNameAboveLink.Location = new System.Drawing.Point(8, 60);
+			this.cbShowFunctionNameAboveLink.Name = "cbShowFunctionNameAboveLink";
+			this.cbShowFunctionNameAboveLink.Size = new System.Drawing.Size(312, 16);
+			this.cbShowFunctionNameAboveLink.TabIndex = 3;
+			this.cbShowFunctionNameAboveLink.Text = "Show the function name above the link";
+			this.cbShowFunctionNameAboveLink.CheckedChanged += new System.EventHandler(this.cbShowFunctionNameAboveLink_CheckedChanged);
+			// 
+			// lblPartWrapPixelText
+			// 
+			this.lblPartWrapPixelText.Location = new System.Drawing.Point(8, 88);
+			this.lblPartWrapPixelText.Name = "lblPartWrapPixelText";
+			this.lblPartWrapPixelText.Size = new System.Drawing.Size(150, 16);
+			this.lblPartWrapPixelText.TabIndex = 4;
+			this.lblPartWrapPixelText.Text = "Wrap part texts at (pixels):";
+			// 
+			// nudPartWrapPixelText
+			// 
+			this.nudPartWrapPixelText.Location = new System.Drawing.Point(160, 84);
+			this.nudPartWrapPixelText.Maximum = new decimal(1000);
+			this.nudPartWrapPixelText.Minimum = new decimal(50);
+			this.nudPartWrapPixelText.Name = "nudPartWrapPixelText";
+			this.nudPartWrapPixelText.Size = new System.Drawing.Size(80, 20);
+			this.nudPartWrapPixelText.TabIndex = 5;
+			this.nudPartWrapPixelText.Value = new decimal(250);
+			this.nudPartWrapPixelText.ValueChanged += new System.EventHandler(this.nudPartWrapPixelText_ValueChanged);
+			// 
 			// cldSelectColor
 			// 
 			this.cldSelectColor.FullOpen = true;
@@ -458,6 +544,7 @@ namespace ZWV {
 			this.grbBehaviorA.ResumeLayout(false);
 			this.grbDiagApearanceA.ResumeLayout(false);
 			this.pnlSignalStrength.ResumeLayout(false);
+			this.tabGeneral.ResumeLayout(false);
 			this.ResumeLayout(false);
 		}
 		#endregion
@@ -491,7 +578,7 @@ namespace ZWV {
 			tvwGroups.Dock = DockStyle.Left;
 			tvwGroups.HideSelection = false;
 			pnlButtons.Dock = DockStyle.Bottom;
-			pnlButtons.Height = 36;
+			pnlButtons.Size = new Size(ClientSize.Width, 36);
 			btnOK.Text = Localizer.gsText(1, 101);
 			btnOK.Enabled = false;
 			btnOK.SetBounds(ClientSize.Width - 170, 6, 75, 23);
@@ -503,6 +590,10 @@ namespace ZWV {
 			Controls.AddRange(new Control[] { tvwGroups, pnlButtons });
 			CancelButton = btnCancel;
 			tbcOptions.TabPages.Clear();
+			tbcOptions.TabPages.Add(tabGeneral);
+			tvwGroups.Nodes.Add(tabGeneral.Text).Tag = tabGeneral;
+			gSetButtonOK(btnOK);
+			mLoadGeneral();
 			object[] aoParams = new object[] { tvwGroups, tbcOptions, btnOK };
 			oHandler.gbAddOnOption(EnumAddOnOps.aooInit, aoParams);
 			tvwGroups.AfterSelect += delegate(object sender, TreeViewEventArgs e) { tbcOptions.SelectedTab = (TabPage)e.Node.Tag; };
@@ -510,9 +601,35 @@ namespace ZWV {
 				if (oHandler.gbAddOnOption(EnumAddOnOps.aooCheck, aoParams)) DialogResult = DialogResult.OK;
 			};
 			bool bSaved = ShowDialog(CApplication.poApp.poDialogOwner) == DialogResult.OK;
-			if (bSaved) oHandler.gbAddOnOption(EnumAddOnOps.aooSave, aoParams);
+			if (bSaved) {
+				oHandler.gbAddOnOption(EnumAddOnOps.aooSave, aoParams);
+				mSaveGeneral();
+			}
 			oHandler.gbAddOnOption(EnumAddOnOps.aooDone, aoParams);
 			return bSaved;
+		}
+
+		/// <summary>
+		/// The program's own page: demo mode (taken at the next start), the links' width and
+		/// function name in the diagram, and the width at which part texts wrap.
+		/// </summary>
+		private void mLoadGeneral() {
+			ExConfig.Options oOptions = ExConfig.Globals.poOptions;
+			cbDemoMode.Checked = oOptions.pbDemoMode;
+			cmbLinkWidth.Items.Add(new CLinkWidthItem(Localizer.gsText(116, 107, "Standard"), EnumLinkWidth.elwStandard));
+			cmbLinkWidth.Items.Add(new CLinkWidthItem(Localizer.gsText(116, 108, "Thin"), EnumLinkWidth.elwThin));
+			cmbLinkWidth.SelectedIndex = (int)ExConfig.DiagramOptions.peLinkWidth;
+			cbShowFunctionNameAboveLink.Checked = ExConfig.DiagramOptions.pbShowFunctionNameAboveLink;
+			nudPartWrapPixelText.Value = oOptions.piPartWrapTextPixels;
+		}
+
+		private void mSaveGeneral() {
+			ExConfig.Options oOptions = ExConfig.Globals.poOptions;
+			oOptions.pbDemoMode = cbDemoMode.Checked;
+			oOptions.piPartWrapTextPixels = (int)nudPartWrapPixelText.Value;
+			ExConfig.DiagramOptions.peLinkWidth = ((CLinkWidthItem)cmbLinkWidth.SelectedItem).peWidth;
+			ExConfig.DiagramOptions.pbShowFunctionNameAboveLink = cbShowFunctionNameAboveLink.Checked;
+			oOptions.gSaveDesktop(ExConfig.Globals.goDesktops.poActive);
 		}
 
 		public void gSetButtonOK(Button btnOK) {
@@ -690,6 +807,11 @@ namespace ZWV {
 			this.grbDiagApearance.Text = oLocEx.gsGetTextValue("lngMsg_GroupDiagramAppearance");
 			this.cbDiagDisplayQualityNrLegend.Text = oLocEx.gsGetTextValue("lngMsg_DisplayRange");
 			this.grpRF.Text = oLocEx.gsGetTextValue("lngMsg_TabRF");
+			Localizer.gLocalize(116, 102, tabGeneral);
+			Localizer.gLocalize(116, 103, cbDemoMode);
+			Localizer.gLocalize(116, 104, lblLinkWidth);
+			Localizer.gLocalize(116, 105, cbShowFunctionNameAboveLink);
+			Localizer.gLocalize(116, 106, lblPartWrapPixelText);
 		}
 
 		//__________________________________________________________________________
