@@ -637,11 +637,12 @@ namespace ExConfig
 			bool bLinks = fiSelectedPage == 102;
 			pnlDeviceViews.Dock = bLinks ? DockStyle.Bottom : DockStyle.Fill;
 			pnlDeviceViews.Visible = bLinks || fiSelectedPage == 101;
-			// Below the diagram the lists take the lower half, not the height the last page left them.
 			if (bLinks)
-				pnlDeviceViews.Height = pnlContainers.ClientSize.Height / 2;
-			if (bLinks)
+			{
 				fofrmDeviceViews.gUndockFromTabControl();
+				// Below the diagram the lists take the lower half, not the height the last page left them.
+				pnlDeviceViews.Height = pnlContainers.ClientSize.Height / 2;
+			}
 			else
 				fofrmDeviceViews.gDockToTabControl();
 			fofrmDetailLink.pnlContainer.Visible = bLinks;
