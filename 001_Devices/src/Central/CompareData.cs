@@ -1253,26 +1253,15 @@ namespace Devices.Central
 			fiTimer2ID = progDP.GetTimer2();
 			feProgramType = progDP.GetProgramType();
 
-			// A timer is created only when its id resolves to a timer data point; otherwise the
-			// field keeps its earlier value.
+			// A timer whose id does not resolve to a timer data point stays empty.
 			FWrapperLib.WIseObject oObj = FWrapperLib.WIseObject.GetObjectFromID(fiTimer1ID);
-			if ( oObj != null )
-			{
-				if (oObj is FWrapperLib.WIseTimerDP)
-				{
-					foTimer1 = new TimerDPData();
-					mSetTimerData((FWrapperLib.WIseTimerDP)oObj, foTimer1);
-				}
-			}
+			foTimer1 = new TimerDPData();
+			if (oObj is FWrapperLib.WIseTimerDP)
+				mSetTimerData((FWrapperLib.WIseTimerDP)oObj, foTimer1);
 			oObj = FWrapperLib.WIseObject.GetObjectFromID(fiTimer2ID);
-			if ( oObj != null )
-			{
-				if (oObj is FWrapperLib.WIseTimerDP)
-				{
-					foTimer2 = new TimerDPData();
-					mSetTimerData((FWrapperLib.WIseTimerDP)oObj, foTimer2);
-				}
-			}
+			foTimer2 = new TimerDPData();
+			if (oObj is FWrapperLib.WIseTimerDP)
+				mSetTimerData((FWrapperLib.WIseTimerDP)oObj, foTimer2);
 			// Normal programs keep the first timer's weekdays as text; the other types read days
 			// for all 12 months instead.
 			if (feProgramType == ProgramTypes.ptDefault)
