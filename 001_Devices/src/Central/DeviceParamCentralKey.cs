@@ -277,10 +277,10 @@ namespace Devices.Central {
           return;
         poItem.gCopyTemplate(poCentralKeyListItem.oKeyItem);
       }
-      // Needs a known action group id: with an unknown id the lookup gives no item and reading
-      // oActions fails.
-      DeviceParamCentralKeyListItem poActionGroupItem = (DeviceParamCentralKeyListItem)foActionGroups[poItem.psActionGroupId];
-      CKeyList oActions = poActionGroupItem.oActions;
+      // Without a known action group id there is no action list, so the action data resolves to
+      // nothing.
+      DeviceParamCentralKeyListItem poActionGroupItem = poItem.psActionGroupId == null ? null : (DeviceParamCentralKeyListItem)foActionGroups[poItem.psActionGroupId];
+      CKeyList oActions = poActionGroupItem == null ? new CKeyList() : poActionGroupItem.oActions;
       poItem.psExtraKeyShortPress = msGetDataInternal(oActions, poItem.psExtraKeyShortPressId);
       poItem.psExtraKeyLongPress = msGetDataInternal(oActions, poItem.psExtraKeyLongPressId);
       poItem.psExtraKeyShortRelease = msGetDataInternal(oActions, poItem.psExtraKeyShortReleaseId);
