@@ -249,7 +249,8 @@ namespace Devices
 
         public override bool gbEmptyControl(Control oControl, 
             ref Control oFocusedControl)
-        { return ((ComboBox)oControl).SelectedIndex == -1; }
+        { return ((ComboBox)oControl).SelectedIndex == -1 ||
+            ((DeviceParamMHPartItem)((ComboBox)oControl).SelectedItem).oPart == null; }
         
         // ************************************
         //  backup
