@@ -349,6 +349,7 @@ namespace Devices
 		/// </summary>
 		private string msGetSelectedCommand(string sDeviceId, int iValue, string sDirectCommand)
 		{
+			if (sDeviceId == null) return "";
 			MediaCmdDeviceItem oDevice = (MediaCmdDeviceItem)foMMDevices[sDeviceId];
 			// SortedList returns null for a missing key, so an unknown device id gives empty text
 			// rather than an error.
