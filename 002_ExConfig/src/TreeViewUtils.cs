@@ -43,15 +43,15 @@ namespace ExConfig
 		/// <summary>
 		/// Counts leading children whose order is at or below iOrder and stops at the first higher
 		/// one. With orders 1, 3, 5 and iOrder 3 it returns 2, so equal orders keep insertion
-		/// order. Every child Tag must be a DevicePart.
+		/// order. Children that are not parts are counted as lower.
 		/// </summary>
 		private static int miGetDeviceNodePosition(TreeNode oParentNode, int iOrder)
 		{
 			int iRes = 0;
 			foreach (TreeNode oNode in oParentNode.Nodes)
 			{
-				DevicePart oPart = (DevicePart)oNode.Tag;
-				if (oPart.piLocationOrder <= iOrder)
+				DevicePart oPart = oNode.Tag as DevicePart;
+				if (oPart == null || oPart.piLocationOrder <= iOrder)
 					iRes++;
 				else
 					break;
