@@ -1173,9 +1173,9 @@ namespace ExConfig
       /// </summary>
       public void gUpdateDeviceInfo(Device oDev)
       {
-         // With no device and no browser there is nothing to clear. Returning here keeps
-         // gDisplayHtml(null) from creating the browser just to show a blank page.
-         if ((oDev == null) && (WebBrowser == null)) { return; }
+         // With no device and no browser only the pending page name is dropped. Returning here
+         // keeps gDisplayHtml(null) from creating the browser just to show a blank page.
+         if ((oDev == null) && (WebBrowser == null)) { fsHtmlCache = null; return; }
 
          if (oDev == null) gDisplayHtml(null);
          else           gDisplayHtml(oDev.psHtmlFileName);
@@ -1633,7 +1633,13 @@ namespace ExConfig
          DevicePart oPart = lvwDeviceParts.SelectedItems[0].Tag as DevicePart;
          bool bAccess = false;
 
-         // Access is looked up for the kind of the first selected part. Any kind other than these
+         // With several parts selected, the focused part is edited.
+         if (lvwDeviceParts.SelectedItems.Count > 1 && lvwDeviceParts.FocusedItem != null)
+         {
+            oPart = lvwDeviceParts.FocusedItem.Tag as DevicePart;
+         }
+
+         // Access is looked up for the kind of the part to be edited. Any kind other than these
          // three leaves bAccess false, so its editor always opens read-only.
          switch (oPart.peKind)
          {
@@ -1652,12 +1658,6 @@ namespace ExConfig
                   bAccess = mbCheckActionAccess(EnumActionAccess.aacDeviceActuatorUpdate);
                   break;
                }
-         }
-
-         // With several parts selected, the focused part is edited.
-         if (lvwDeviceParts.SelectedItems.Count > 1 && lvwDeviceParts.FocusedItem != null)
-         {
-            oPart = lvwDeviceParts.FocusedItem.Tag as DevicePart;
          }
 
          if (oPart.gbEdit(new CDevicePartEditorCfg(!bAccess, false)))
