@@ -551,6 +551,7 @@ namespace ExConfig
                 // 1.2 zapis hodnot ----------------------------------------------------------------------------
                 bool lbFirstCreateLink = foLink.poFunction == null;
                 bool lbNewFunct = foNewFunc != null;
+                DeviceFunction oOldFunc = foLink.poFunction;
                 if (lbNewFunct) foLink.poFunction = foNewFunc;
 
                 // kontrola jestli jsou vsechny obligatnorni parametry linku a funkce zadany
@@ -566,7 +567,7 @@ namespace ExConfig
                     }
                         
                     if (lbFirstCreateLink) foLink.poFunction = null;
-                    else foLink.poFunction = oLinkFunc;
+                    else foLink.poFunction = oOldFunc;
                     return; // zadany parametr neni definovany, takze hlasim chybu
                 }
 
@@ -581,7 +582,7 @@ namespace ExConfig
                         {
                         
                             DeviceFunction oNewFunc = oFunction.gDeepClone(link);
-                            oNewFunc.gAppendRelocateParams(foSrc, foDst);
+                            oNewFunc.gAppendRelocateParams(foSrc, link.poDstPart);
                              link.poFunction = oNewFunc;
                             
                         }
