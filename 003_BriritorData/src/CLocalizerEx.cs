@@ -128,7 +128,8 @@ namespace Briritor.Data {
 		private void mParseNode(XmlNode oRootNode) {
 			// Skips a languages element directly under the root so translations are not scanned as
 			// default texts.
-			if (oRootNode.ParentNode == oRootNode.OwnerDocument.DocumentElement
+			if (oRootNode.OwnerDocument != null
+				&& oRootNode.ParentNode == oRootNode.OwnerDocument.DocumentElement
 				&& oRootNode.Name == "languages") return;
 			
 			foreach (XmlNode oNode in oRootNode.ChildNodes) {
