@@ -214,11 +214,13 @@ namespace Briritor.Data
 					if ( sEntry.Name != sFileName )
 						continue;
 
-					// Trusts the entry header size; a single Read may return fewer bytes than
-					// asked, leaving the rest zero.
-					Byte[] abBytes = new Byte[sEntry.Size];
-					sZipStream.Read(abBytes, 0, (int)sEntry.Size);
-					oMemStream = new MemoryStream(abBytes);
+					// Reads until the entry ends, since a single Read may return fewer bytes than
+					// asked.
+					oMemStream = new MemoryStream();
+					Byte[] abBytes = new Byte[512];
+					int iRead;
+					while ( (iRead = sZipStream.Read(abBytes, 0, abBytes.Length)) > 0 )
+						oMemStream.Write(abBytes, 0, iRead);
 					break;
 				}
 			}
@@ -253,9 +255,11 @@ namespace Briritor.Data
 					{
 						return false;
 					}
-					Byte[] abBytes = new Byte[sEntry.Size];
-					sZipStream.Read(abBytes, 0, (int)sEntry.Size);
-					oMemStream = new MemoryStream(abBytes);
+					oMemStream = new MemoryStream();
+					Byte[] abBytes = new Byte[512];
+					int iRead;
+					while ( (iRead = sZipStream.Read(abBytes, 0, abBytes.Length)) > 0 )
+						oMemStream.Write(abBytes, 0, iRead);
 				}
 				else
 				{
