@@ -59,9 +59,9 @@ namespace Devices
 
       		// The count covers the leading siblings whose order is less than or equal to iOrder,
       		// so a part with an equal order goes after them. Example: sibling orders 1, 3, 3, 5
-      		// with iOrder 3 give index 3, just before the 5. Every child must hold a DevicePart
-      		// here, or the cast yields null.
-      		if( oPart.piLocationOrder <= iOrder )
+      		// with iOrder 3 give index 3, just before the 5. Children that hold no DevicePart
+      		// are counted as leading siblings.
+      		if( oPart == null || oPart.piLocationOrder <= iOrder )
       			++iInsert;
       		else
       			break;
