@@ -1244,8 +1244,8 @@ namespace Devices
                 }
 
                 // A directory with no file name falls back to index.html, so psHtmlFileName gives
-                // <exe>HTM\<dir>\index.html.html because ".html" is appended again.
-                if (fsHtmlFileDir != null && fsHtmlFile == null) fsHtmlFile = csDefaultHtmlFile;
+                // <exe>HTM\<dir>\index.html once ".html" is appended.
+                if (fsHtmlFileDir != null && fsHtmlFile == null) fsHtmlFile = Path.GetFileNameWithoutExtension(csDefaultHtmlFile);
 
                 string sDevName = Lib.gsXmlNodeAttr(oDevNode, "name", csGenericValue);
                 if (sDevName != null)
