@@ -60,7 +60,6 @@ namespace Devices {
 					System.Xml.XmlDocument oTargetObj = null;
 
 					Device oDevice = null;
-					bool bCacheFailed = false;
 					try {						
 							
 						oOutput.gUpdateStartUpInfo(sLoadText + ".");
@@ -77,34 +76,35 @@ namespace Devices {
 						oDevice = foList.goCreateByDVC(oTargetObj, sFile, ref sErrors);
 					}
 					catch {
-						// A broken cache skips this file for this run without an error message;
-						// the cache is not rewritten, so the same failure repeats until the .dvc
-						// file is touched. A failed parse of the real file is rethrown and
+						// A broken cache falls back to parsing the .dvc file, which then rewrites
+						// the cache. A failed parse of the real file is rethrown and
 						// reported below.
-						if(bUseCache) { bUseCache = false; bCacheFailed = true; }
+						if(bUseCache) {
+							bUseCache = false;
+							oTargetObj = CXMLPreprocessor.goGetXml(sFile, CInstallationDir.psExePath + "PRJ\\", false);
+							oDevice = foList.goCreateByDVC(oTargetObj, sFile, ref sErrors);
+						}
 						else throw;
 					}
 
-					if(!bCacheFailed) {
-						oOutput.gUpdateStartUpInfo(sLoadText + "...");
+					oOutput.gUpdateStartUpInfo(sLoadText + "...");
 
-						if(oDevice!=null) {
-							foList.giAddDevice(oDevice);
-							oDevice.gDevicePrototypeRegistered();
+					if(oDevice!=null) {
+						foList.giAddDevice(oDevice);
+						oDevice.gDevicePrototypeRegistered();
 
-							// Only a freshly parsed definition is written to the cache; a failed
-							// cache save is ignored because the next start simply parses again.
-							if(!bUseCache) {
-								try {
-									Briritor.Data.ZipHandler.gSave(oTargetObj.DocumentElement.OuterXml, sCacheFile);
+						// Only a freshly parsed definition is written to the cache; a failed
+						// cache save is ignored because the next start simply parses again.
+						if(!bUseCache) {
+							try {
+								Briritor.Data.ZipHandler.gSave(oTargetObj.DocumentElement.OuterXml, sCacheFile);
 
-								}
-								catch {
-								}
+							}
+							catch {
 							}
 						}
-						else if(bUseCache) bUseCache = false;
 					}
+					else if(bUseCache) bUseCache = false;
 				}
 				catch(Exception e) {
 					sErrors += string.Format(DeviceList.gsMsgErrorLoading , sFile, e.Message+e.InnerException);
