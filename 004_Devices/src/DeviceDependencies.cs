@@ -318,9 +318,9 @@ namespace Devices
 				oItemDetail.psPart			= sPart;
 				oItemDetail.psDeviceInfo	= sDeviceInfo;
 			
-				// A value of 0 means a flat list of items; any other value groups items in a
-				// DependencyDetail keyed by that value.
-				if ( iValue == 0 ) Add( oItemDetail );
+				// A value of 0 outside a detail node means a flat list of items; any other case
+				// groups items in a DependencyDetail keyed by that value.
+				if ( ( iValue == 0 ) && ( oRootNode.Name != csDvcDetail ) ) Add( oItemDetail );
 					else
 					{
 						DependencyDetail oDetail = null;
@@ -510,6 +510,7 @@ namespace Devices
 			{
 				foreach ( DependencyItem oItem in oDetail.poDependencyItems ) 
 				{
+					if ( oItem.psParam == null ) continue;
 					DeviceParam oParam = moGetParam( oItem.psParam, oItem.psPart, oDevice );
 					bool bConditionMet = false;
 					foreach ( object oValueItem in oItem.poValues ) if ( oParam.gbCheckValue( oValueItem ) ) {bConditionMet = true; break;}
