@@ -389,6 +389,7 @@ namespace Devices
 						string sIgnored = Quabemex.Lib.gsXmlAttr(oChildNode,"ignore");
 						if (sIgnored != "1")
 							sErrors+=gsGetUnknownDeviceMsg(sDeviceType, sName);
+						oDeviceProto = null;
 					}
 				}
 				#endregion
