@@ -1558,11 +1558,12 @@ namespace Devices
 		/// <param name="oNode"></param>
 		public virtual void gValueToXml(System.Xml.XmlNode oNode)
 		{
-			Quabemex.Lib.gSetNodeAttr(oNode,"value",msValueToString(this.foValue));
+			if (this.foValue != null)
+				Quabemex.Lib.gSetNodeAttr(oNode,"value",msValueToString(this.foValue));
 		}
 		protected virtual string msValueToString(object oValue)
 		{
-			// Throws for a null value; gValueToXml passes foValue unchecked.
+			// Throws for a null value; gValueToXml checks foValue for null before calling here.
 			return oValue.ToString();
 		}
 		protected virtual void mStringToValue(string s)
