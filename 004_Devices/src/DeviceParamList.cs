@@ -718,21 +718,25 @@ namespace Devices
                     // param hidden => read value
                     DeviceParam oParamFailed;
 					// A hidden parameter can fail through another parameter it checks. The failing
-					// parameter is focused in the current view if it is there; otherwise its group
-					// is selected in the tree, which re-renders the panel before the control is
-					// searched again.
+					// parameter is focused in the current view if it is there; otherwise the entered
+					// values are stored and its group is selected in the tree and rendered, before
+					// the control is searched again.
 					if (!oParam.gbCheckHidden(out oParamFailed))
 					{
                         // check if failed param is on the current group
                         oFocusControl = moGetControl(oOwner, oParamFailed);
                         if (oFocusControl != null)
                             return false;
-						if (mbIsTree())
+						if (mbIsTree() && foTree != null)
 						{
                             foreach (System.Windows.Forms.TreeNode oNode in foTree.Nodes)
                                 if (oNode.Tag == oParamFailed.poParamGroup)
                                 {
-                                    foTree.SelectedNode = oNode;
+                                    mStoreEnteredParams(oOwner, true, foRenderObject);
+                                    fbDisableTreeEvents = true;
+                                    try { foTree.SelectedNode = oNode; }
+                                    finally { fbDisableTreeEvents = false; }
+                                    mRenderGroupFromTree(oParamFailed.poParamGroup);
                                     break;
                                 }
 						}
