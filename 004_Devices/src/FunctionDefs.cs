@@ -175,6 +175,8 @@ namespace Devices
 		}
 		private static void mLocalizeFunctions(XmlNode oRootNode, Version oVersion)
 		{
+			if (oRootNode == null)
+				return;
 			foreach (XmlNode oNode in oRootNode)
 				if (oNode.Name == csLanguage)
 				{
