@@ -177,12 +177,11 @@ namespace Devices.Diagnostic
 				if(oItem == null)
 					continue;
 
-				if(DiagnosticData.poDiagDevices[iDev] == null)
+				if(DiagnosticData.poDiagDevices[i] == null)
 					continue;
 
-				// The power check is on iDev itself, not on neighbour i, so the result is either 0
-				// or the full neighbour count.
-				if(oItem.pbNeighbours && DiagnosticData.poDiagDevices[iDev].pePowerSource == PowerType.ptAC)
+				// The power check is on neighbour i.
+				if(oItem.pbNeighbours && DiagnosticData.poDiagDevices[i].pePowerSource == PowerType.ptAC)
 					iResult++;
 			}
 
