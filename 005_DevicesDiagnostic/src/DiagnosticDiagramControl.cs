@@ -314,7 +314,10 @@ namespace Devices.Diagnostic
         }
 
         protected void mPrintPage(Object sender, PrintPageEventArgs ev) {
+            Point oScroll = AutoScrollPosition;
+            AutoScrollPosition = Point.Empty;
             mDraw(ev.Graphics, true);
+            AutoScrollPosition = new Point(-oScroll.X, -oScroll.Y);
         }
 	
 
