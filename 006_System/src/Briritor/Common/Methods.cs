@@ -162,6 +162,8 @@ namespace Briritor.Common
 						if (oDevice.piProgramOrder == iPos)
 						{
 							ListViewItem oItem = goAddDeviceToListView(oListView, oDevice);
+							if (oCheckedDevices != null && oListView.CheckBoxes && oCheckedDevices.IndexOf(oDevice)>-1) oItem.Checked = true;
+							if (oSelectedDevs != null) oItem.Selected = oSelectedDevs.IndexOf(oDevice)>=0;
 						}
 					}
 				}
@@ -176,6 +178,8 @@ namespace Briritor.Common
 					if (oDevice.piProgramOrder == 0)
 					{
 						ListViewItem oItem = goAddDeviceToListView(oListView, oDevice);
+						if (oCheckedDevices != null && oListView.CheckBoxes && oCheckedDevices.IndexOf(oDevice)>-1) oItem.Checked = true;
+						if (oSelectedDevs != null) oItem.Selected = oSelectedDevs.IndexOf(oDevice)>=0;
 					}
 				}
 			}
