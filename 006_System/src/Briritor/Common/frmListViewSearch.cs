@@ -299,7 +299,7 @@ namespace Briritor.Common
 		#region Public methods
 
 		public static bool gbSearch(string sText, ListView oListView, ColumnData oColumnData, SearchDirection eDirection, bool bFromDialog) {
-			int		iStartIndex = 0;
+			int		iStartIndex = (eDirection == SearchDirection.sdBackward) ? oListView.Items.Count - 1 : 0;
 			int		iColBeg;
 			int		iColEnd;
 			bool	bFound = false;
@@ -307,7 +307,7 @@ namespace Briritor.Common
 			// Repeating a search outside the dialog starts one row past the first selected row, or
 			// at the first row (forward) or last row (backward) when nothing is selected, and
 			// reuses the stored text and column. Direct calls with bFromDialog set start at row 0
-			// for both directions, so a backward search from the dialog scans only row 0.
+			// (forward) or at the last row (backward).
 			if( !bFromDialog ) {
 				if( eDirection == SearchDirection.sdForward ) {
 					if( oListView.SelectedItems.Count == 0 )	iStartIndex = 0;
@@ -409,7 +409,7 @@ namespace Briritor.Common
 		}
 
 		public static bool gbSearch(string sText, TreeListViewEx oView, ColumnData oColumnData, SearchDirection eDirection, bool bFromDialog) {
-			int		iStartIndex = 0;
+			int		iStartIndex = (eDirection == SearchDirection.sdBackward) ? oView.Nodes.Count - 1 : 0;
 			int		iColBeg;
 			int		iColEnd;
 			bool	bFound = false;
@@ -535,8 +535,9 @@ namespace Briritor.Common
 			// it uses the text already localized by mLocalize.
 			cmbSearchArea.Items.Insert(0, new ColumnData(fsAllColumns, ciAllColumnsIndex, false));
 			// Restores the column chosen in the last successful search by matching its index; when
-			// nothing matches, no entry is selected.
+			// nothing matches, the "All columns" entry is selected.
 			if( foColumnData != null ) {
+				cmbSearchArea.SelectedIndex = 0;
 				for( int a = 0; a < cmbSearchArea.Items.Count; a++ ) {
 					ColumnData	oColumn = cmbSearchArea.Items[a] as ColumnData;
 					if( oColumn.piIndex == foColumnData.piIndex ) {
