@@ -323,6 +323,7 @@ namespace Briritor.Diagram
 		protected bool fbDragging = false;
 		protected Point fpMousePos;
 		protected Point fpRelativeDrag;
+		private Point fpPaintScroll;
 		#endregion
 		#region menuitem vars
 		public Quabemex.Components.IconMenuItem miRemoveLink;
@@ -655,6 +656,7 @@ namespace Briritor.Diagram
 			if (this.foLinkControler == null) return;
 		
 			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+			fpPaintScroll = pScroll;
 
 			this.mPaintTitle(g,pScroll);
 			// Link lines are drawn in a first pass and function labels in a second, so the labels
@@ -735,7 +737,7 @@ namespace Briritor.Diagram
 			foreach(DevicePart d in oList)
 			{
 				if (!d.pbVisible) continue;
-				p = this.mPoint(d.pDiaPos);
+				p = new Point(d.pDiaPos.X + fpPaintScroll.X, d.pDiaPos.Y + fpPaintScroll.Y);
 				if (d.pbGreyed || ((fbDrawingWire && d == oSelectedPart) || (fbDragging && d == oStoredPart)))
 					g.FillRectangle(SystemBrushes.Window , p.X , p.Y , ciPartSize , ciPartSize);
 
