@@ -138,6 +138,7 @@ namespace Quabemex
 							// unknown repeater: we skip its start
 							if (er == eProcessTagResult.ptUnknown)
 							{
+								s += sTemplate.Substring(iCurPos, iPos - iCurPos);
 								iCurPos = iStartTagEndPos;
 								continue;
 							}
@@ -375,6 +376,8 @@ namespace Quabemex
 												}
 											}
 										}
+										else if(!File.Exists(sFileDestName))
+											File.Copy(sLine, sFileDestName);
 
 									}
 
