@@ -255,7 +255,7 @@ namespace Devices
 		}
 		public override bool gbEmptyControl(Control oControl, ref Control oFocusedControl)
 		{
-			return (oControl as ListView).SelectedItems.Count==0;
+			return (oControl as ListView).CheckedItems.Count==0;
 		}
 		protected void meItemCheckEventHandler(object sender, ItemCheckEventArgs e)
 		{
