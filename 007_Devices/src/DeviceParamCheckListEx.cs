@@ -166,9 +166,9 @@ namespace Devices
 		}
 		public override bool gbEmptyControl(Control oControl, ref Control oFocusedControl)
 		{
-			// Points focus at the inner list so a caller can focus it when nothing is selected.
+			// Points focus at the inner list so a caller can focus it when nothing is checked.
 			oFocusedControl= (oControl as ParamCheckListExControl).oListView;
-			return (oControl as ParamCheckListExControl).oListView.SelectedItems.Count==0;
+			return (oControl as ParamCheckListExControl).oListView.CheckedItems.Count==0;
 		}
 		protected void meItemCheckEventHandler(object sender, ItemCheckEventArgs e)
 		{
