@@ -326,8 +326,8 @@ namespace Devices {
 			if (poLng==null) return;
 			DeviceParamDimmerPanel.psOn = Lib.gsXmlNodeAttrList(poLng,"id","DimmerOn",csXmlValue, "On");
 			DeviceParamDimmerPanel.psOff = Lib.gsXmlNodeAttrList(poLng, "id", "DimmerOff", csXmlValue, "Off");
-			DeviceParamDimmerPanel.psAbsolute = Lib.gsXmlNodeAttrList(poLng,"id","DimmerRelative",csXmlValue, "Absolute");
-			DeviceParamDimmerPanel.psRelative = Lib.gsXmlNodeAttrList(poLng,"id","DimmerAbsolute",csXmlValue, "Relative");
+			DeviceParamDimmerPanel.psAbsolute = Lib.gsXmlNodeAttrList(poLng,"id","DimmerAbsolute",csXmlValue, "Absolute");
+			DeviceParamDimmerPanel.psRelative = Lib.gsXmlNodeAttrList(poLng,"id","DimmerRelative",csXmlValue, "Relative");
 		}
 		#endregion
 	}
