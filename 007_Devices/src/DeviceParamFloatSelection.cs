@@ -272,8 +272,8 @@ namespace Devices
             {
                 int i = 0;
                 // Decimal steps avoid drift: 0 to 1 by 0.1 gives exactly 11 entries. With the
-                // default range of the whole Int32 this loop runs billions of times.
-                for (decimal d = fdMin; d <= fdMax; d += fdStep)
+                // default range of the whole Int32 or a step that is not positive no entries are generated.
+                for (decimal d = fdMin; fdStep > 0 && fdMin != Int32.MinValue && fdMax != Int32.MaxValue && d <= fdMax; d += fdStep)
                 {
                     ParamItemEx oItem = new ParamItemEx();
 
