@@ -173,9 +173,11 @@ namespace Devices
                     // For localization
                     if (sId == null || sName == null)
                         continue;
-                    // moGetItem returns null for an id not loaded earlier, so a localization file
-                    // must use only ids present in the device description.
+                    // moGetItem returns null for an id not loaded earlier; such entries are
+                    // skipped.
                     ParamItemEx oItem = moGetItem(sId, oList);
+                    if (oItem == null)
+                        continue;
                     oItem.sText = sName;
                 }
             }
