@@ -36,8 +36,8 @@ namespace Devices
 
 		}
 		/// <summary>
-		/// Each field is used directly as a combo index. A value without exactly three parts
-		/// selects the first entry of each list.
+		/// Each field is matched against the ids of its combo's entries. A value without exactly
+		/// three parts selects the first entry of each list.
 		/// </summary>
 		public void gSetData(string sText)
 		{
@@ -50,10 +50,18 @@ namespace Devices
 			}
 			else
 			{
-				this.cmbMonth.SelectedIndex = Lib.giStrToIntDef(items[0],0);
-				this.cmbWeek.SelectedIndex = Lib.giStrToIntDef(items[1],0);
-				this.cmbDay.SelectedIndex = Lib.giStrToIntDef(items[2],0);
+				mSelectById(this.cmbMonth, Lib.giStrToIntDef(items[0],0));
+				mSelectById(this.cmbWeek, Lib.giStrToIntDef(items[1],0));
+				mSelectById(this.cmbDay, Lib.giStrToIntDef(items[2],0));
 			}
+		}
+		private void mSelectById(ComboBox oCombo, int iId)
+		{
+			int iIndex = -1;
+			for(int i=0;i<oCombo.Items.Count;i++)
+				if(((CMonthWeekDayItem)oCombo.Items[i]).piId == iId)
+					iIndex = i;
+			oCombo.SelectedIndex = iIndex;
 		}
 		private void Changed(object sender, System.EventArgs e)
 		{
