@@ -50,11 +50,11 @@ namespace Devices
 		{
 			string sRV=null;
 			DateTime oTime;
-			// Going through DateTime means hours wrap past 24: 90000 seconds shows as "01:00:00".
+			// Hours are counted in full, not wrapped at 24: 90000 seconds shows as "25:00:00".
 			// A negative count throws.
 			oTime=new DateTime();
 			oTime=oTime.AddSeconds(iNumber);
-			int iHour=oTime.Hour;
+			int iHour=(int)(oTime.Ticks/TimeSpan.TicksPerHour);
 			int iMin=oTime.Minute;
 			int iSec=oTime.Second;
 
