@@ -51,7 +51,7 @@ namespace Devices
 			string sRV=string.Format("x{0}{1}",
 				pasOperators[this.iOperator1],
 				this.dValue1,
-				pasOperators[this.iOperator2],
+				(this.iOperator2>=0 && this.iOperator2<pasOperators.Length) ? pasOperators[this.iOperator2] : "",
 				this.dValue2);
 			return sRV;
 		}
