@@ -553,7 +553,7 @@ namespace Devices
         {
             if (foValue == null) return false;
             if (oValue is bool)
-                return oValue == foValue;
+                return (bool)oValue == (bool)foValue;
             if (oValue is string)
             {
                 // Only "1" counts as true; any other string is false.
