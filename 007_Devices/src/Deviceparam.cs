@@ -236,8 +236,9 @@ namespace Devices
       try
       {
         // Adds one entry per step from min to max, e.g. min 0, max 10, step 5 gives 0, 5, 10; the
-        // item count grows with the range size.
-        for (int iVal = fiMin; iVal <= fiMax; iVal += fiStep)
+        // item count grows with the range size. With the default range of the whole Int32 or a
+        // step that is not positive no entries are generated.
+        for (long iVal = fiMin; fiStep > 0 && fiMin != Int32.MinValue && fiMax != Int32.MaxValue && iVal <= fiMax; iVal += fiStep)
         {
           ParamItemEx oItem = new ParamItemEx();
           oItem.sId = iVal.ToString();
