@@ -181,8 +181,7 @@ namespace Devices
 		{
 			if( !Briritor.Data.Messages.MsgYN(CApplication.poApp.poDialogOwner, psMsgSetDefault) ) return;
 
-			// Copies the defaults instead of sharing them, so later edits leave foDefault intact;
-			// this path does not raise feChanged.
+			// Copies the defaults instead of sharing them, so later edits leave foDefault intact.
 			foItems.Clear();
 			foreach(ParamItem oItem in foDefault.Values)
 			{
@@ -192,6 +191,8 @@ namespace Devices
 				foItems.Add(oParamItem.iValue, oParamItem);
 			}
 			mFillList(foItems, true, 0);
+
+			feChanged(this, new System.EventArgs());
 		}
 		#endregion
 
