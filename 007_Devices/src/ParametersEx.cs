@@ -165,7 +165,8 @@ namespace Devices
 
 		/// <summary>
 		/// Stops at the first required parameter whose control is empty, reports it by name,
-		/// focuses that control and returns false. Optional parameters are never checked here.
+		/// focuses that control and returns false. Each parameter's own value check also runs,
+		/// and its first failure focuses the control it reports and returns false.
 		/// </summary>
 		private	  bool mbCheckValues()
 		{
@@ -182,6 +183,13 @@ namespace Devices
 				{
 					Briritor.Data.Messages.MsgEmptyField( oParameter.psName );
 					if (oControl.CanFocus) oControl.Focus();
+					return false ;
+				}
+
+				if ( oParameter != null && ! oParameter.gbCheckValue( oControl, ref oFocusedControl ) )
+				{
+					if ( oFocusedControl != null && oFocusedControl.CanFocus ) oFocusedControl.Focus();
+					else if (oControl.CanFocus) oControl.Focus();
 					return false ;
 				}
 			}
