@@ -84,6 +84,7 @@ namespace Quabemex
 				i++;
 			}
 			if (oListItem != null) foListView.Items.Add(oListItem);
+			fiCount += i;
 			mDoChanged();
 		}
 
@@ -93,6 +94,7 @@ namespace Quabemex
 		public void gClear()
 		{
 			foListView.Items.Clear();
+			fiCount = 0;
 			mDoChanged();
 		}
 
@@ -135,6 +137,7 @@ namespace Quabemex
 			try
 			{
 				foListView.Items.Clear();
+				fiCount = 0;
 				gAddItems(oItems);
 			}
 			finally
@@ -167,7 +170,7 @@ namespace Quabemex
 					int iMonth = 0;
 					if (oItem.gbConvertString(sData, ref iDay, ref iMonth))
 					{
-						oItem.poDate = new System.DateTime(System.DateTime.Now.Year, iMonth, iDay);
+						oItem.poDate = new System.DateTime(DaySelectorItem.giYearFor(iDay, iMonth), iMonth, iDay);
 						oSelected.Add(oItem);
 					}
 				}				
@@ -298,7 +301,8 @@ namespace Quabemex
 		}
 
 		/// <summary>
-		/// Takes the date from the ToString form "d.m.", in the current year as the control does.
+		/// Takes the date from the ToString form "d.m.", in the current year as the control does,
+		/// or for 29 February in a common year the next leap year.
 		/// </summary>
 		/// <returns>false if sDate is not convertible</returns>
 		public bool gbFromString (string sDate)
@@ -307,8 +311,18 @@ namespace Quabemex
 			int iMonth = 0;
 			if (!gbConvertString(sDate, ref iDay, ref iMonth))
 				return false;
-			foDate = new System.DateTime(System.DateTime.Now.Year, iMonth, iDay);
+			foDate = new System.DateTime(giYearFor(iDay, iMonth), iMonth, iDay);
 			return true;
+		}
+
+		/// <summary>
+		/// The current year, or for 29 February in a common year the next leap year.
+		/// </summary>
+		public static int giYearFor(int iDay, int iMonth)
+		{
+			int iYear = System.DateTime.Now.Year;
+			while (iDay > System.DateTime.DaysInMonth(iYear, iMonth)) iYear++;
+			return iYear;
 		}
 
 		/// <summary>
@@ -334,6 +348,8 @@ namespace Quabemex
 
 			// Drops the final character, taken as the trailing dot. For example, "29.2." gives
 			// Substring(3, 1), which is "2".
+			if (sDate.Length - iIndex - 2 < 0)
+				return false;
 			string sMonth = sDate.Substring(iIndex + 1, sDate.Length - iIndex - 2);
 			if (sMonth == "")
 				return false;
