@@ -155,14 +155,14 @@ namespace Quabemex
 		#region Methods
 
 		/// <summary>
-		/// Bolds each item's day and month in the current year. poItems is not filled here; OK
+		/// Bolds each item's day and month in every year. poItems is not filled here; OK
 		/// rebuilds it from the bolded dates.
 		/// </summary>
 		public void gPassData(ArrayList poItems) 
 		{
 			// add bolded dates
 			foreach(DaySelectorItem oItem in poItems)
-				mcCalendar.AddAnnuallyBoldedDate(new System.DateTime(DateTime.Now.Year, oItem.poDate.Month, oItem.poDate.Day));
+				mcCalendar.AddAnnuallyBoldedDate(oItem.poDate);
 		}
 			
 		/// <summary>
@@ -186,8 +186,9 @@ namespace Quabemex
 
 		/// <summary>
 		/// Builds poItems from the calendar's annually bolded dates. Each date is moved to the
-		/// current year, and day-and-month duplicates are skipped. Sorting works because every item
-		/// then shares one year.
+		/// current year, except 29 February when the current year has none, which keeps its own
+		/// year. Day-and-month duplicates are skipped. Sorting works because the other items
+		/// then share one year.
 		/// </summary>
 		private void mBoldedToDSI() 
 		{
@@ -198,7 +199,7 @@ namespace Quabemex
 
 				// if this date is not in the list, add it
 				DaySelectorItem oItem = new DaySelectorItem();
-				System.DateTime oTmp = new System.DateTime(System.DateTime.Now.Year, oDate.Month, oDate.Day);
+				System.DateTime oTmp = new System.DateTime(oDate.Day <= System.DateTime.DaysInMonth(System.DateTime.Now.Year, oDate.Month) ? System.DateTime.Now.Year : oDate.Year, oDate.Month, oDate.Day);
 				oItem.poDate = oTmp;
 				foItems.Add(oItem);	
 				
@@ -207,12 +208,12 @@ namespace Quabemex
 		}
 
 		/// <summary>
-		/// Exact DateTime match, so year and time of day both count, not only day and month.
+		/// Matches day and month only, so year and time of day do not count.
 		/// </summary>
 		private bool mbBoldedDate(System.DateTime[] aoDates, System.DateTime oDate)
 		{
 			foreach(DateTime oItem in aoDates)
-				if (oItem.CompareTo(oDate) == 0)
+				if (oItem.Month == oDate.Month && oItem.Day == oDate.Day)
 					return true;
 			
 			return false;
