@@ -211,10 +211,11 @@ namespace ZWrapperLib
 		{
 			// A command is only processed when a process handler exists and the command asked for
 			// it.
-			if (mpAppCmdProcess != null && moAppCmdData.pbInProcessCall) 
+			AppCmdData oAppCmdData = moAppCmdData;
+			if (mpAppCmdProcess != null && oAppCmdData != null && oAppCmdData.pbInProcessCall) 
 			{
-				mpAppCmdProcess(moAppCmdData);
-				if (!moAppCmdData.pbInProcessResult) 
+				mpAppCmdProcess(oAppCmdData);
+				if (!oAppCmdData.pbInProcessResult) 
 				{
 					// The native operation is aborted before the failed result is sent, so the
 					// result handler sees the command already stopped.
@@ -231,14 +232,15 @@ namespace ZWrapperLib
 		{
 			// Guards against a second result for a command that has already been reported or
 			// aborted.
-			if (moAppCmdData == null) 
+			AppCmdData oAppCmdData = moAppCmdData;
+			if (oAppCmdData == null) 
 			{
 				return;
 			}
 			if (mpAppCmdResult != null) 
 			{
-				moAppCmdData.pbResult = bResult;
-				mpAppCmdResult(moAppCmdData);
+				oAppCmdData.pbResult = bResult;
+				mpAppCmdResult(oAppCmdData);
 			}
 			// Clearing the command whether or not a handler listened lets the main loop request
 			// the next command.
