@@ -149,18 +149,26 @@ namespace ZWV
 						}// if
 
 						if (oDevice.piProgramOrder == i) 
-							goAddDeviceToListView(oListView, oDevice);
+						{
+							ListViewItem oItem = goAddDeviceToListView(oListView, oDevice);
+							if (oSelectedDevs != null) oItem.Selected = oSelectedDevs.IndexOf(oDevice) >= 0;
+						}
 					}// foreach
 				}// for 
 
-				// Devices with program order 0 are listed last. Unlike the loop above, this pass
-				// does not filter by system. Devices added in this method are not reselected.
+				// Devices with program order 0 are listed last. Like the loop above, this pass
+				// filters by system. Devices in oSelectedDevs are reselected.
 				foreach (Device oDevice in oDeviceList)
 				{
 					if(oDevice.pbIgnore && !bOnlyWithIgnore || !oDevice.pbIgnore && bOnlyWithIgnore) continue;
 
+					if (oDevice.psDeviceSystem  != CZWVGlobals.poDeviceHandler.psSystem) continue;
+
 					if (oDevice.piProgramOrder == 0) 
-						goAddDeviceToListView(oListView, oDevice);
+					{
+						ListViewItem oItem = goAddDeviceToListView(oListView, oDevice);
+						if (oSelectedDevs != null) oItem.Selected = oSelectedDevs.IndexOf(oDevice) >= 0;
+					}
 				}// foreach
 			}
 			finally 
