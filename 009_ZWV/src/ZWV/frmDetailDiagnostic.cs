@@ -272,7 +272,7 @@ namespace ZWV
 
     private void miOnCheckRoutingData(object sender, System.EventArgs e)
     {
-      mDoMeasureItem(true, false, true);
+      mDoMeasureItem(true, true, true);
     }
 
     /// <summary>
