@@ -934,9 +934,11 @@ namespace ZWV
 					e.Cancel = true;
 					return;
 				}
-				// From here the close is reported as Abort, like the cancel-scan button. Because
-				// only OK skips the restore, the parameters are still rolled back below.
+				// From here the close is reported as Abort, like the cancel-scan button, so the
+				// position is saved and the stored parameters are kept.
 				this.DialogResult = DialogResult.Abort;
+				mSaveDesktop();
+				return;
 			}
 			 
 			// Every result except OK returns the parameters to the values backed up in gPassData.
