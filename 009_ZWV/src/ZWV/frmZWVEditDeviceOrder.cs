@@ -287,7 +287,7 @@ namespace ZWV
 		}
 		private void lvwDevices_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			e.Effect = DragDropEffects.Move;
+			e.Effect = e.Data.GetDataPresent(typeof(ListViewItem)) ? DragDropEffects.Move : DragDropEffects.None;
 		}
 
 		private void lvwDevices_DragOver(object sender, System.Windows.Forms.DragEventArgs e)
@@ -310,7 +310,7 @@ namespace ZWV
 		{
 			Point oPoint		= lvwDevices.PointToClient(new Point(e.X,e.Y));
 			ListViewItem oItem	= lvwDevices.GetItemAt(oPoint.X,oPoint.Y);
-			if(oItem == null)return;
+			if(oItem == null || !e.Data.GetDataPresent(typeof(ListViewItem)))return;
 			int liInsert = oItem.Index;
 			// Items dropped below their own position land one slot further down, because the
 			// originals above them are removed after the copies are inserted. Only the first
