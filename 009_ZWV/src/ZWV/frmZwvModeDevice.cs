@@ -1303,8 +1303,12 @@ namespace ZWV
 			
 			DevicePart loDevPart=lvwDeviceParts.SelectedItems[0].Tag as DevicePart;
 			
+			// With several channels selected the focused one is edited, if there is one.
+			if (lvwDeviceParts.SelectedItems.Count>1 && lvwDeviceParts.FocusedItem!=null)
+				loDevPart=lvwDeviceParts.FocusedItem.Tag as DevicePart;
+			
 			bool lbAccess=false;
-			// The edit right depends on the kind of the first selected channel. Any other kind
+			// The edit right depends on the kind of the channel to be edited. Any other kind
 			// leaves it false, and the negated value is passed to the editor config.
 			switch (loDevPart.peKind)
 			{
@@ -1324,10 +1328,6 @@ namespace ZWV
 					break;
 				}
 			}
-			
-			// With several channels selected the focused one is edited, if there is one.
-			if (lvwDeviceParts.SelectedItems.Count>1 && lvwDeviceParts.FocusedItem!=null)
-				loDevPart=lvwDeviceParts.FocusedItem.Tag as DevicePart;
 			
 			if (loDevPart.gbEdit(new CDevicePartEditorCfg(!lbAccess,false)))
 			{
