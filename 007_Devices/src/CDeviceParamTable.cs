@@ -1162,7 +1162,7 @@ namespace Devices
 				{
 					XmlNode loNode = Lib.goAppendNewElement(oNode, csXmlNodeField);
 					Lib.gSetNodeAttr(loNode, csXmlAttrId, sField);
-					poParameter.gValueToXml(loNode);
+					if (poParameter.poValue != null) poParameter.gValueToXml(loNode);
 				}
 
 				/// <summary>
