@@ -11,13 +11,16 @@ namespace ZWrapperLib
 		/// </summary>
 		internal void mDoAppCmd()
 		{
-			if (moAppCmdData.peAppCmd == TypeApplicationCommand.ZW_APPCMD_NETWORK_COMPARE) 
+			// The tool thread may abort the command at any time, so it is read once.
+			AppCmdData oAppCmdData = moAppCmdData;
+			if (oAppCmdData == null) return;
+			if (oAppCmdData.peAppCmd == TypeApplicationCommand.ZW_APPCMD_NETWORK_COMPARE) 
 			{
 				mAppCmdNetworkCompare();
 			} 
 			else 
 			{
-				Module.InstMgm_Start(moAppCmdData);
+				Module.InstMgm_Start(oAppCmdData);
 			}
 		}
 	}	// END class ZWrapper
