@@ -324,7 +324,7 @@ namespace ExConfig
 
 		private void lvwDevices_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			e.Effect = DragDropEffects.Copy;
+			e.Effect = e.Data.GetDataPresent(typeof(ListViewItem)) ? DragDropEffects.Copy : DragDropEffects.None;
 		}
 
 		private void lvwDevices_DragOver(object sender, System.Windows.Forms.DragEventArgs e)
@@ -358,7 +358,7 @@ namespace ExConfig
 			ListViewItem	 loItem   = this.lvwDevices.GetItemAt(loPoint.X, loPoint.Y);
 			int			 liPos    = 0;
 
-			if(loItem == null)
+			if(loItem == null || !e.Data.GetDataPresent(typeof(ListViewItem)))
 				return;
 
 			liPos = loItem.Index;
