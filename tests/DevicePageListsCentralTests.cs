@@ -76,6 +76,16 @@ namespace ExConfig.Tests
 			Assert.True(oList.Items[2].Selected && !oList.Items[0].Selected);
 			Assert.True(frmListViewSearch.gbSearch("", oList, null, SearchDirection.sdBackward, false));
 			Assert.True(oList.Items[0].Selected && !oList.Items[2].Selected);
+			// A backward search from the dialog starts at the last row.
+			using (new ModalAnswer(oMessage => DialogResult.OK))
+			using (frmListViewSearch oForm = new frmListViewSearch(oList))
+			{
+				oForm.Show();
+				((ComboBox)Install.goGet(oForm, "cmbSearchText")).Text = "switch";
+				((RadioButton)Install.goGet(oForm, "rbtBackward")).Checked = true;
+				Install.goCall(oForm, "btnOK_Click", null, EventArgs.Empty);
+			}
+			Assert.True(oList.Items[1].Selected);
 		}
 	}
 
