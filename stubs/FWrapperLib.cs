@@ -1,5 +1,5 @@
 // Stands in for FWrapperLib, the central unit's object-model wrapper (the WIse DOM): an in-memory tree of objects with
-// ids, names, metadata and datapoint values, built by its owner; only the members 001_Devices/src/Central calls.
+// ids, names, metadata and datapoint values, built by its owner; only the members Devices/Central calls.
 using System;
 using System.Collections;
 using Devices.Central;

@@ -1,5 +1,5 @@
 // Stands in for the TreeListView control (namespace System.Windows.Forms) whose enums and delegates are in
-// 006_System/src/System/Windows/Forms: a ListView with the event argument types and Items.Sort(bool).
+// System/Windows/Forms: a ListView with the event argument types and Items.Sort(bool).
 using System;
 using System.ComponentModel;
 
