@@ -129,8 +129,8 @@ namespace Devices
 		#region Deep Clone
 
 		/// <summary>
-		/// psSize is not copied. The parameter list is filled by gAssign with bCreateNew false, so
-		/// the clone shares the parameter objects of this function.
+		/// psSize is not copied. The parameter list is filled by gAssign with bLocalizeOnly false, so
+		/// the clone gets new parameter objects copied from those of this function.
 		/// </summary>
 		public DeviceFunction gDeepClone(IParamList oOwner) {
 			DeviceFunction oCloneFunc = new DeviceFunction(oOwner);

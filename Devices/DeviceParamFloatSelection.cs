@@ -196,8 +196,8 @@ namespace Devices
         /// Metoda porovna hodnoty dvoch parametrov
         /// </summary>
         /// <param name="oParam">parameter s ktorym sa bude porovnavat</param>
-        /// <returns>  1 - this je vacsi
-        ///           -1 - oParam je vacsi
+        /// <returns>  1 - oParam je vacsi
+        ///           -1 - this je vacsi
         ///            0 - su rovnake</returns>
         public override int giCompare(DeviceParam oParam)
         {
