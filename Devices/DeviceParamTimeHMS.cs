@@ -57,29 +57,28 @@ namespace Devices
 					{
 						// Positions assume the full mask layout "##:##,#": minutes at 0, seconds
 						// at 3, tenth at 6. Shorter text throws from Substring.
-						int iH = Lib.giStrToIntDef(sTime.Substring(0, 2), -1);
-						if (iH > 59 || iH == -1)
-							return false;
-						int iM = Lib.giStrToIntDef(sTime.Substring(3, 2), -1);
+						int iM = Lib.giStrToIntDef(sTime.Substring(0, 2), -1);
 						if (iM > 59 || iM == -1)
 							return false;
-						int iS = Lib.giStrToIntDef(sTime.Substring(6, 1), -1);
-						if (iS == -1)
+						int iS = Lib.giStrToIntDef(sTime.Substring(3, 2), -1);
+						if (iS > 59 || iS == -1)
 							return false;
-						// Despite their names, iH holds minutes and iM seconds here; 60*10
-						// converts minutes to tenths.
-						iNumber = iH*60*10 + iM*10 + iS;
+						int iF = Lib.giStrToIntDef(sTime.Substring(6, 1), -1);
+						if (iF == -1)
+							return false;
+						// 60*10 converts minutes to tenths.
+						iNumber = iM*60*10 + iS*10 + iF;
 						break;
 					}
 				case csMask2:
 					{
-						int iH = Lib.giStrToIntDef(sTime.Substring(0, 2), -1);
-						if (iH > 59 || iH == -1)
-							return false;
-						int iM = Lib.giStrToIntDef(sTime.Substring(3, 2), -1);
+						int iM = Lib.giStrToIntDef(sTime.Substring(0, 2), -1);
 						if (iM > 59 || iM == -1)
 							return false;
-						iNumber = iH*60*10 + iM*10;
+						int iS = Lib.giStrToIntDef(sTime.Substring(3, 2), -1);
+						if (iS > 59 || iS == -1)
+							return false;
+						iNumber = iM*60*10 + iS*10;
 						break;
 					}
 				case csMask3:

@@ -344,12 +344,12 @@ namespace Devices.Diagnostic
 			if(DiagnosticData.poDiagDevices[iDevDst].pePowerSource == PowerType.ptDC)
 				return;
 
-			double	dcalDstSrc  = mdCalcQuality(iDevSrc, iDevDst);
-			double	dCalSrcDst	= int.MaxValue;
+			double	dCalSrcDst  = mdCalcQuality(iDevSrc, iDevDst);
+			double	dCalDstSrc	= int.MaxValue;
 			bool	bBat		= DiagnosticData.poDiagDevices[iDevSrc].pePowerSource == PowerType.ptDC;
 			
 			if(!bBat)
-				dCalSrcDst	= mdCalcQuality(iDevDst, iDevSrc);
+				dCalDstSrc	= mdCalcQuality(iDevDst, iDevSrc);
 
 			DiagMatrixItem oItem = goGetItem(iDevSrc, iDevDst);
 
@@ -358,10 +358,10 @@ namespace Devices.Diagnostic
 
 			// The worse-performing direction is not used: the lower of the two values wins. The
 			// reverse direction is skipped when the source runs on battery.
-			if(bBat || dcalDstSrc < dCalSrcDst)
-				oItem.pdQuality = dcalDstSrc;
-			else
+			if(bBat || dCalSrcDst < dCalDstSrc)
 				oItem.pdQuality = dCalSrcDst;
+			else
+				oItem.pdQuality = dCalDstSrc;
 		}
 		
 		private void mLoadLimits(XmlNode oNodeLimits)
