@@ -169,11 +169,11 @@ namespace Devices
 			bool bAttributeExists = true;
 			// Filled from the 'attributes' node but not used later; a missing column on an item
 			// comes back from Lib.gsXmlAttr.
-			string sDofaultValue = "";
+			string sDefaultValue = "";
 			if (oAttributes != null)
 			{
 				if (oAttributes.Attributes[e.psName] != null)
-					sDofaultValue = oAttributes.Attributes[e.psName].Value;
+					sDefaultValue = oAttributes.Attributes[e.psName].Value;
 				else
 					if (e.psName != "value")
 					bAttributeExists = false;

@@ -49,7 +49,7 @@ namespace Devices
 		/// Sets form elemenst
 		/// </summary>
 		public void gFillForm (string sFormCaption, 
-			string sCmbLabel, ICollection oCmbItems, ICollection foEnabledItems, string sCmbSelectedId, 
+			string sCmbLabel, ICollection oCmbItems, ICollection oEnabledItems, string sCmbSelectedId, 
 			string sValueLabel, string sValueDef, bool bEnableValue)
 		{
 			Text								= sFormCaption;
@@ -67,13 +67,13 @@ namespace Devices
 			foreach(ParamItemEx oItem in oCmbItems)
 			{
 				/// ... list of enabled items was submitted
-				if (foEnabledItems != null)
+				if (oEnabledItems != null)
 				{
 					/// ... check whether found item is on the list of enabled items
 					bool bPresent = false;
-					foreach(ParamItemEx oDisItem in foEnabledItems)
+					foreach(ParamItemEx oEnabledItem in oEnabledItems)
 					{
-						if (oDisItem.sId == oItem.sId)
+						if (oEnabledItem.sId == oItem.sId)
 						{
 							bPresent = true;
 							break;
@@ -231,7 +231,7 @@ namespace Devices
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "frmEditKeyConfigItem";
-			this.Activated += new System.EventHandler(this.frmEditSelectorEx_Activated);
+			this.Activated += new System.EventHandler(this.frmEditKeyConfigItem_Activated);
 			this.ResumeLayout(false);
 
 		}
@@ -248,7 +248,7 @@ namespace Devices
 			DialogResult = DialogResult.OK;
 		}
 
-		private void frmEditSelectorEx_Activated(object sender, System.EventArgs e)
+		private void frmEditKeyConfigItem_Activated(object sender, System.EventArgs e)
 		{
 			// Focus moves to the combo box only on the first activation, not on each return to the
 			// form.

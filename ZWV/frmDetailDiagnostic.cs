@@ -809,12 +809,12 @@ namespace ZWV
       if (liRow < 0 || liCol < 0)
         return;
 
-      bool lbView = ddcDiagram.poSelectedView == null;
+      bool lbLiveGrid = ddcDiagram.poSelectedView == null;
 
       CDiagDiagramUnit loDiagUnit = ddcDiagram.paoDiagDiagramUnits[liRow][liCol];
       if (loDiagUnit == null)
         return;
-      if (lbView)
+      if (lbLiveGrid)
       {
         if (loDiagUnit.poPaths == null && !CZWVGlobals.poDeviceHandler.pbConnected)
           return;
@@ -922,7 +922,7 @@ namespace ZWV
     }
     private void popDiagDiagram_Popup(object sender, System.EventArgs e)
     {
-      bool lbIsView = ddcDiagram.poSelectedView == null;
+      bool lbLiveGrid = ddcDiagram.poSelectedView == null;
 
       miShowGraph.Visible = !ddcDiagram.pbRoutingTableMode;
       miShowGraph.DefaultItem = !ddcDiagram.pbRoutingTableMode;
@@ -977,7 +977,7 @@ namespace ZWV
       {
         // Row measuring is only enabled from the row header here. The cell branch further down
         // enables it for cells as well.
-        miMeasureSelectedRow.Enabled = lbIsView && fiPopUpCol == -1;
+        miMeasureSelectedRow.Enabled = lbLiveGrid && fiPopUpCol == -1;
         CDiagDiagramUnit loUnit;
         if (fiPopUpCol == -1)
           loUnit = ddcDiagram.paoDiagDiagramUnits[fiPopUpRow][0];
@@ -985,20 +985,20 @@ namespace ZWV
           loUnit = ddcDiagram.paoDiagDiagramUnits[fiPopUpRow][fiPopUpCol];
         // Rediscovery needs a mains-powered device or a slave. Measuring entry points applies only
         // to battery devices that are not slaves.
-        miRediscoverRoutingSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.ptAC || CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
-        miMeasureEntryPointsSelected.Enabled = lbIsView && (loUnit.poDevice1.pePowerSource == PowerType.ptDC && !CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
+        miRediscoverRoutingSelected.Enabled = lbLiveGrid && (loUnit.poDevice1.pePowerSource == PowerType.ptAC || CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
+        miMeasureEntryPointsSelected.Enabled = lbLiveGrid && (loUnit.poDevice1.pePowerSource == PowerType.ptDC && !CDiagDiagramUnit.gbIsSlave(loUnit.poDevice1));
       }
 
       if (fiPopUpRow < 0 || fiPopUpCol < 0)
       {
         miMeasureSelectedCell.Enabled = false;
         miShowGraph.Enabled = false;
-        miMeasureAll.Enabled = lbIsView;
-        miMeasureMissing.Enabled = lbIsView;
+        miMeasureAll.Enabled = lbLiveGrid;
+        miMeasureMissing.Enabled = lbLiveGrid;
         miCheckRoutingDataSelected.Enabled = false;
-        miMeasureEntryPointsAll.Enabled = lbIsView;
+        miMeasureEntryPointsAll.Enabled = lbLiveGrid;
         if (fiPopUpCol == -1)
-          miCheckRoutingDataAll.Enabled = lbIsView && moGetRoutedDevices(fiPopUpRow).Count > 0;
+          miCheckRoutingDataAll.Enabled = lbLiveGrid && moGetRoutedDevices(fiPopUpRow).Count > 0;
       }
       else
       {
@@ -1007,13 +1007,13 @@ namespace ZWV
         int liCol = loDiagUnit.piDiagColPosition;
         // The diagonal is tested by the cell's stored diagram position rather than by the grid
         // indices.
-        miMeasureSelectedCell.Enabled = liCol == liRow ? false : lbIsView;
-        miMeasureSelectedRow.Enabled = lbIsView;
-        miCheckRoutingDataAll.Enabled = lbIsView && (moGetRoutedDevices(fiPopUpRow).Count > 0 || CDiagDiagramUnit.gbIsSlave(loDiagUnit.poDevice1));
-        miMeasureAll.Enabled = lbIsView;
-        miMeasureMissing.Enabled = lbIsView;
-        miCheckRoutingDataSelected.Enabled = liCol != liRow && lbIsView != false && (loDiagUnit.pbNeighboursOrigin || CDiagDiagramUnit.gbIsSlave(loDiagUnit.poDevice1));
-        miMeasureEntryPointsAll.Enabled = lbIsView;
+        miMeasureSelectedCell.Enabled = liCol == liRow ? false : lbLiveGrid;
+        miMeasureSelectedRow.Enabled = lbLiveGrid;
+        miCheckRoutingDataAll.Enabled = lbLiveGrid && (moGetRoutedDevices(fiPopUpRow).Count > 0 || CDiagDiagramUnit.gbIsSlave(loDiagUnit.poDevice1));
+        miMeasureAll.Enabled = lbLiveGrid;
+        miMeasureMissing.Enabled = lbLiveGrid;
+        miCheckRoutingDataSelected.Enabled = liCol != liRow && lbLiveGrid != false && (loDiagUnit.pbNeighboursOrigin || CDiagDiagramUnit.gbIsSlave(loDiagUnit.poDevice1));
+        miMeasureEntryPointsAll.Enabled = lbLiveGrid;
         miShowGraph.Enabled = loDiagUnit != null && !ddcDiagram.pbRoutingTableMode && !(liCol == liRow);
       }
     }

@@ -128,8 +128,8 @@ namespace ZWV
 			if(foGraph.poSelectedLink == null) return;
 			int iSrcDev = foGraph.poSelectedLink.piDevice1;
 			int iDstDev = foGraph.poSelectedLink.piDevice2;
-			Device srcDevice = DiagnosticData.poDiagDevices[iDstDev];
-			if(srcDevice.pePowerSource == PowerType.ptDC && CDiagDiagramUnit.gbIsSlaveListen(srcDevice) == false) return;
+			Device dstDevice = DiagnosticData.poDiagDevices[iDstDev];
+			if(dstDevice.pePowerSource == PowerType.ptDC && CDiagDiagramUnit.gbIsSlaveListen(dstDevice) == false) return;
 			if(iDstDev == iSrcDev) return;
 			DiagMatrixItem oDMI = DiagnosticData.poDiagMatrix.goGetItem(iSrcDev, iDstDev);
 			if(mbCheckConnected() == false) return;

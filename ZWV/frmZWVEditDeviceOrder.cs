@@ -211,10 +211,10 @@ namespace ZWV
 			if(lvwDevices.ListViewItemSorter == null)	
 				lvwDevices.ListViewItemSorter = new CColumnSorter();
 			// Address and scan order are passed as extra columns the sort dialog may offer.
-			ArrayList coZusatzSorts = new ArrayList();
-			coZusatzSorts.Add(colAddress);
-			coZusatzSorts.Add(colScanOrder);
-			using(frmListViewSorter oDialog = new frmListViewSorter(lvwDevices,coZusatzSorts))
+			ArrayList oNumberColumns = new ArrayList();
+			oNumberColumns.Add(colAddress);
+			oNumberColumns.Add(colScanOrder);
+			using(frmListViewSorter oDialog = new frmListViewSorter(lvwDevices,oNumberColumns))
 			{
 				oDialog.Icon = CIcons.poInstance.poIconSort;
 				if(!oDialog.gbShowDialog(this))return;
@@ -404,8 +404,8 @@ namespace ZWV
 					// This relies on btnDown being disabled while the last row is selected;
 					// otherwise the index would run past the end.
 					int liNewPos = oTest.Index+1;
-					ListViewItem oUpper	= lvwDevices.Items[liNewPos];
-					lvwDevices.Items[oTest.Index]	= (ListViewItem)oUpper.Clone();
+					ListViewItem oLower	= lvwDevices.Items[liNewPos];
+					lvwDevices.Items[oTest.Index]	= (ListViewItem)oLower.Clone();
 					lvwDevices.Items[liNewPos]		= oTest;
 					loTemp.Add(oTest);
 				}

@@ -213,15 +213,15 @@ namespace ZWV
 				if (edtViewName.CanFocus) edtViewName.Focus();
 				return false;
 			}
-			string				 gsPopLogName	= edtViewName.Text.Trim();
+			string				 sViewName	= edtViewName.Text.Trim();
 			// Names are compared exactly after trimming, so a case-only difference passes. foViews
 			// must not be null here. An edited view that is still in the list matches its own
 			// unchanged name and is rejected.
 			foreach(CDiagnosticView oView in foViews)
 			{
-				if (oView.psName == gsPopLogName)
+				if (oView.psName == sViewName)
 				{
-					mMsgWarning(String.Format(fsMsgDuplicatedName, gsPopLogName));
+					mMsgWarning(String.Format(fsMsgDuplicatedName, sViewName));
 					return false;
 				}
 			}

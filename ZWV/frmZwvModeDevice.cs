@@ -1086,24 +1086,24 @@ namespace ZWV
         }
 		private void miDeviceSort_Click(object sender, System.EventArgs e)
 		{
-            System.Collections.ArrayList arrExceptColums = new System.Collections.ArrayList();
+            System.Collections.ArrayList oNumberColumns = new System.Collections.ArrayList();
 
 			if (moActiveList()==lvwDevices)
 			{
 				// Address, program order and scan order are left out of the sort dialog for the
 				// active list.
-				arrExceptColums.Add(colAddress);
-				arrExceptColums.Add(colProgramOrder);
-				arrExceptColums.Add(colScanOrder);
+				oNumberColumns.Add(colAddress);
+				oNumberColumns.Add(colProgramOrder);
+				oNumberColumns.Add(colScanOrder);
 			}
 			else
 			{
-				arrExceptColums.Add(colBasketAddress);
-				arrExceptColums.Add(colBasketProgramOrder);
-				arrExceptColums.Add(colBasketScanOrder);
+				oNumberColumns.Add(colBasketAddress);
+				oNumberColumns.Add(colBasketProgramOrder);
+				oNumberColumns.Add(colBasketScanOrder);
 			}
 							
-            using (frmListViewSorter form = new frmListViewSorter(moActiveList(),arrExceptColums))
+            using (frmListViewSorter form = new frmListViewSorter(moActiveList(),oNumberColumns))
             {
                 form.Icon=Briritor.Data.CIcons.poInstance.poIconSort;
                 form.gbShowDialog();

@@ -307,7 +307,7 @@ namespace ZWrapperLib
 
 		#region Initialisation functions
 
-		private int mbDLLInitialize() 
+		private int miDLLInitialize() 
 		{
 			int iResult=1;
 			Exception oException=null;
@@ -325,7 +325,7 @@ namespace ZWrapperLib
 			return iResult;
 		}
 
-		private int mbDLLTerminate() 
+		private int miDLLTerminate() 
 		{
 			int iResult=1;
 			Exception oException=null;
@@ -355,7 +355,7 @@ namespace ZWrapperLib
 			if (!mbFirstCall) 
 			{
 				mbFirstCall = true;
-				mbDLLInitialize();
+				miDLLInitialize();
 			}
 		}
 		#endregion Constructors / Destructor

@@ -461,8 +461,8 @@ namespace Briritor.Diagram
 		private void mBuildFurtherSubmenu(IconMenuItem miFurtherMenu)
 		{
 			// Both templates take the generic type name as {0}.
-			string fsFurtherMarkedTemplate = Localizer.gsText( 110, 612, "Mark all {0}" );
-			string fsFurtherUnMarkedTemplate = Localizer.gsText( 110, 613, "Unmark all {0}" );
+			string sFurtherMarkedTemplate = Localizer.gsText( 110, 612, "Mark all {0}" );
+			string sFurtherUnMarkedTemplate = Localizer.gsText( 110, 613, "Unmark all {0}" );
 			
 			miFurtherMenu.MenuItems.Clear();
 			IconMenuItem oItem;
@@ -471,11 +471,11 @@ namespace Briritor.Diagram
 			{
 				if (!e.pbFixedMenu) continue;
 
-				oItem = new IconMenuItem(String.Format(fsFurtherMarkedTemplate,e.psName), new System.EventHandler(miOnGenericTypeMark));
+				oItem = new IconMenuItem(String.Format(sFurtherMarkedTemplate,e.psName), new System.EventHandler(miOnGenericTypeMark));
 				oItem.Tag = e.psId;
 				miFurtherMenu.MenuItems.Add(oItem);
 
-				oItem = new IconMenuItem(String.Format(fsFurtherUnMarkedTemplate,e.psName), new System.EventHandler(miOnGenericTypeUnMark));
+				oItem = new IconMenuItem(String.Format(sFurtherUnMarkedTemplate,e.psName), new System.EventHandler(miOnGenericTypeUnMark));
 				oItem.Tag = e.psId;
 				miFurtherMenu.MenuItems.Add(oItem);
 	
@@ -1391,13 +1391,13 @@ namespace Briritor.Diagram
 
 			// All three kinds share one list, so the collision checks in a column also see parts
 			// of the other kinds. Sensors are placed first, then modules, then actors.
-			bool iCol1 = this.mbArrangeList( oList , PartKinds.pkSensor, ciSensorDrawingStartX, ciTopMostPartY, bOnlyNew);
-			bool iCol2 = this.mbArrangeList( oList , PartKinds.pkModule, ciModuleMinX, ciTopMostModuleY, bOnlyNew);
-			bool iCol3 = this.mbArrangeList( oList , PartKinds.pkAction , ciActorDrawingStartX, ciTopMostPartY, bOnlyNew);
+			bool bSensorsPlaced = this.mbArrangeList( oList , PartKinds.pkSensor, ciSensorDrawingStartX, ciTopMostPartY, bOnlyNew);
+			bool bModulesPlaced = this.mbArrangeList( oList , PartKinds.pkModule, ciModuleMinX, ciTopMostModuleY, bOnlyNew);
+			bool bActionsPlaced = this.mbArrangeList( oList , PartKinds.pkAction , ciActorDrawingStartX, ciTopMostPartY, bOnlyNew);
 
 			// True when any column placed at least one part.
-			bResult = (iCol1 || iCol2);
-			bResult = (bResult || iCol3);
+			bResult = (bSensorsPlaced || bModulesPlaced);
+			bResult = (bResult || bActionsPlaced);
 
 			oList.Clear();
 			return bResult;

@@ -354,19 +354,19 @@ namespace Devices.Central
 		/// <summary>
 		/// Gets nodedata by configuration tool 4 object id
 		/// </summary>
-		/// <param name="sTcId">object id stored to ct4 project file</param>
+		/// <param name="sCtId">object id stored to ct4 project file</param>
 		/// <returns>NodeData object</returns>
-		public NodeData goGetSubnodeByCtId( string sTcId)
+		public NodeData goGetSubnodeByCtId( string sCtId)
 		{
 			// Matches either a subnode's own CT id or the CT id of the data point in its tag; the
 			// first match wins, and a null id never matches.
-			if (sTcId == null)
+			if (sCtId == null)
 				return null;
 
 			foreach ( NodeData nodeData in foSubnodes)
 			{
 				// serach in tree nodes
-				if ( nodeData.psCtId == sTcId )
+				if ( nodeData.psCtId == sCtId )
 					return nodeData;
 
 				// search in dps
@@ -375,7 +375,7 @@ namespace Devices.Central
 				if ( !(nodeData.poDpTag is DPData) )
 					continue;
 				DPData dpData = (DPData)nodeData.poDpTag;
-				if ( dpData.psCtId == sTcId)
+				if ( dpData.psCtId == sCtId)
 					return nodeData;
 			}
 

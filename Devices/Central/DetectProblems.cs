@@ -100,13 +100,13 @@ namespace Devices.Central
                     mGetPartLinksCount(p, out l);
 
                     if(l.iInLink == 0 && l.iOutLink == 0)
-                        mAppedLine(string.Format(fsPartNotConnected, p.poOwner.psName + " - " + p.psName));
+                        mAppendLine(string.Format(fsPartNotConnected, p.poOwner.psName + " - " + p.psName));
                     }
 
 
             }
 
-        protected void mAppedLine(string s)
+        protected void mAppendLine(string s)
             {
             foProblems.Add(s);
             }
@@ -134,33 +134,33 @@ namespace Devices.Central
                         {
                         case "GT_MODULE_ALARM":
                             if (l.iInLink == 0)
-                                mAppedLine(string.Format(fsAlarmWithoutActivate, p.psName));
+                                mAppendLine(string.Format(fsAlarmWithoutActivate, p.psName));
                             break;
 
                         // The history message has no name placeholder, so it is added as is, once
                         // per unconnected history block.
                         case "GT_MODULE_HISTORY":
                             if (l.iInLink == 0)
-                                mAppedLine(fsHistoryLinkProblem);
+                                mAppendLine(fsHistoryLinkProblem);
                             break;
                             
                         // A scene can add two lines, one for a missing activation link and one for
                         // missing targets.
                         case "GT_MODULE_SCENE":
                             if (l.iInLink == 0)
-                                mAppedLine(string.Format(fsSceneWithoutActivate, p.psName));
+                                mAppendLine(string.Format(fsSceneWithoutActivate, p.psName));
                             if (l.iOutLink == 0)
-                                mAppedLine(string.Format(fsSceneWithoutTarget, p.psName));
+                                mAppendLine(string.Format(fsSceneWithoutTarget, p.psName));
                             break;
 
                         case "GT_MODULE_WEEKTIMER":
                             if (l.iOutLink == 0)
-                                mAppedLine(string.Format(fsTimerWithoutTarget, p.psName));
+                                mAppendLine(string.Format(fsTimerWithoutTarget, p.psName));
                             break;
 
                         case "GT_MODULE_YEARTIMER":
                             if (l.iOutLink == 0)
-                                mAppedLine(string.Format(fsTimerWithoutTarget, p.psName));
+                                mAppendLine(string.Format(fsTimerWithoutTarget, p.psName));
                             break;
 
                         }

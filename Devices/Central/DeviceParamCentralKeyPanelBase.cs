@@ -777,24 +777,24 @@ namespace Devices.Central
         edtExtraTimerValue.Text = (foKeyItem.psExtraTimerValue != null) ? foKeyItem.psExtraTimerValue : oOwnSetting.psExtraTimerValue;
       }
       
-      bool bFunctionsReadOnly = bOwn;
+      bool bFunctionsEditable = bOwn;
 
-      cmbActionGroups.Enabled = bFunctionsReadOnly;
-      cmbKeyLongPressed.Enabled = bFunctionsReadOnly;
-      cmbKeyLongReleased.Enabled = bFunctionsReadOnly;
-      cmbKeyShortPressed.Enabled = bFunctionsReadOnly;
-      cmbKeyShortReleased.Enabled = bFunctionsReadOnly;
-      cmbTimer.Enabled = bFunctionsReadOnly;
-      edtTimerValue.ReadOnly = !bFunctionsReadOnly;
+      cmbActionGroups.Enabled = bFunctionsEditable;
+      cmbKeyLongPressed.Enabled = bFunctionsEditable;
+      cmbKeyLongReleased.Enabled = bFunctionsEditable;
+      cmbKeyShortPressed.Enabled = bFunctionsEditable;
+      cmbKeyShortReleased.Enabled = bFunctionsEditable;
+      cmbTimer.Enabled = bFunctionsEditable;
+      edtTimerValue.ReadOnly = !bFunctionsEditable;
 
-      cmbExtraKeyLongPressed.Enabled = bFunctionsReadOnly;
-      cmbExtraKeyLongReleased.Enabled = bFunctionsReadOnly;
-      cmbExtraKeyShortPressed.Enabled = bFunctionsReadOnly;
-      cmbExtraKeyShortReleased.Enabled = bFunctionsReadOnly;
-      cmbExtraTimer.Enabled = bFunctionsReadOnly;
-      edtExtraTimerValue.ReadOnly = !bFunctionsReadOnly;
+      cmbExtraKeyLongPressed.Enabled = bFunctionsEditable;
+      cmbExtraKeyLongReleased.Enabled = bFunctionsEditable;
+      cmbExtraKeyShortPressed.Enabled = bFunctionsEditable;
+      cmbExtraKeyShortReleased.Enabled = bFunctionsEditable;
+      cmbExtraTimer.Enabled = bFunctionsEditable;
+      edtExtraTimerValue.ReadOnly = !bFunctionsEditable;
 
-      mUpdateEditsAndCombosValues( bFunctionsReadOnly);
+      mUpdateEditsAndCombosValues( bFunctionsEditable);
     }
 
     virtual protected void mCreateValuesControls( EventHandler eChanged, DeviceParamCentralKeyItem oKeyItem)

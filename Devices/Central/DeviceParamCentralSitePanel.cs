@@ -59,24 +59,24 @@ namespace Devices.Central {
     /// An unknown mode leaves the list null, and the foreach then throws.
     /// </summary>
     public void gFillValuesByMode(int iMode) {
-      ArrayList fsRefreshList = null;
+      ArrayList oRefreshList = null;
       switch (iMode) {
         case DeviceParamCentralSite.ciModeRooms:
-          fsRefreshList = oRooms;
+          oRefreshList = oRooms;
           break;
         case DeviceParamCentralSite.ciModeFloor:
-          fsRefreshList = oFloors;
+          oRefreshList = oFloors;
           break;
         case DeviceParamCentralSite.ciModeGroups:
-          fsRefreshList = oGroups;
+          oRefreshList = oGroups;
           break;
         case DeviceParamCentralSite.ciModePrograms:
-          fsRefreshList = oPrograms;
+          oRefreshList = oPrograms;
           break;
       }
       cmbValue.Items.Clear();
       imgGroup.Image = null;
-      foreach (object item in fsRefreshList)
+      foreach (object item in oRefreshList)
         cmbValue.Items.Add(item);
     }
 

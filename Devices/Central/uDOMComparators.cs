@@ -334,27 +334,27 @@ namespace Devices.Central
                         if (oDPData is ZwDPData)
                         {
                             //Create parent subnode
-                            NodeData oZigbeeParent = moGetZwDpNode(oSubNode, (ZwDPData)oDPData);
+                            NodeData oZwParent = moGetZwDpNode(oSubNode, (ZwDPData)oDPData);
                             // The first datapoint with a given ktid creates its folder. The folder
                             // and its first child share the same DPData tag.
-                            if (oZigbeeParent == null)
+                            if (oZwParent == null)
                             {
-                                NodeData oZigbeeParentNew = new NodeData();
-                                oZigbeeParentNew.psText = oDPData.psName;
-                                oZigbeeParentNew.psCtId = oDPData.psCtId;
-                                oZigbeeParentNew.poDpTag = oDPData;
+                                NodeData oZwParentNew = new NodeData();
+                                oZwParentNew.psText = oDPData.psName;
+                                oZwParentNew.psCtId = oDPData.psCtId;
+                                oZwParentNew.poDpTag = oDPData;
 
-                                oSubNode.poSubnodes.Add(oZigbeeParentNew);
-                                oZigbeeParent = oZigbeeParentNew;
+                                oSubNode.poSubnodes.Add(oZwParentNew);
+                                oZwParent = oZwParentNew;
                             }
                             //Create DP node under parent subnode
-                            NodeData oZigbeeChild = new NodeData();
-                            oZigbeeChild.psText = oDPData.psName;
-                            oZigbeeChild.psId = oDPData.psId;
-                            oZigbeeChild.psCtId = oDPData.psCtId;
-                            oZigbeeChild.poDpTag = oDPData;
+                            NodeData oZwChild = new NodeData();
+                            oZwChild.psText = oDPData.psName;
+                            oZwChild.psId = oDPData.psId;
+                            oZwChild.psCtId = oDPData.psCtId;
+                            oZwChild.poDpTag = oDPData;
 
-                            oZigbeeParent.poSubnodes.Add(oZigbeeChild);
+                            oZwParent.poSubnodes.Add(oZwChild);
                         }
                         else
                         {
@@ -381,7 +381,7 @@ namespace Devices.Central
         }
 
         #region KeyConfig
-        private void mFillEmptyCongigData(ArrayList oList)
+        private void mFillEmptyConfigData(ArrayList oList)
         {
             oList.Add(moFillKeyConfigData(KeyConfigDataEnum.kcdScreenSaverDelay, null));
             oList.Add(moFillKeyConfigData(KeyConfigDataEnum.kcdBackLightIdle, null));
@@ -410,25 +410,25 @@ namespace Devices.Central
             // values instead of an error.
             if (oMecfgNode == null)
             {
-                mFillEmptyCongigData(oList);
+                mFillEmptyConfigData(oList);
                 return;
             }
             XmlNode oMertenconfigNode = oMecfgNode["mertenconfig"];
             if (oMertenconfigNode == null)
             {
-                mFillEmptyCongigData(oList);
+                mFillEmptyConfigData(oList);
                 return;
             }
             XmlNode oKCommonConfigNode = oMertenconfigNode["common-config"];
             if (oKCommonConfigNode == null)
             {
-                mFillEmptyCongigData(oList);
+                mFillEmptyConfigData(oList);
                 return;
             }
             XmlNode oCommonConfigNode = oKCommonConfigNode["common-config"];
             if (oCommonConfigNode == null)
             {
-                mFillEmptyCongigData(oList);
+                mFillEmptyConfigData(oList);
                 return;
             }
 

@@ -142,7 +142,7 @@ namespace Devices.Central
         /// Sentinel for an unassigned key datapoint. The constructor gives all three DP fields this
         /// value.
         /// </summary>
-        public const int csEmptyKeyDP = 65535;
+        public const int ciEmptyKeyDP = 65535;
 
         public int piDP1;
         public int piDP2;
@@ -163,10 +163,10 @@ namespace Devices.Central
 
         public CKeyRecord()
         {
-            piDP1 = csEmptyKeyDP;
-            piDP2 = csEmptyKeyDP;
+            piDP1 = ciEmptyKeyDP;
+            piDP2 = ciEmptyKeyDP;
             psFunction = "1";
-            piFeedbackDP = csEmptyKeyDP;
+            piFeedbackDP = ciEmptyKeyDP;
             psAction1 = "0,0,0,0";
             psAction2 = "0,0,0,0";
             psValue1 = "0,0";

@@ -422,15 +422,15 @@ namespace Devices.Diagnostic
 		/// above the good limit get level 4, values at or above the medium limit get level 3, and
 		/// the rest get level 2.
 		/// </summary>
-		private Brush moGetStateBrush(double dLimit)
+		private Brush moGetStateBrush(double dQuality)
 		{
-			if (dLimit == -1) return Brushes.White; // not measured
-			if (dLimit == 0) return foControl.poBrushLevel1;
+			if (dQuality == -1) return Brushes.White; // not measured
+			if (dQuality == 0) return foControl.poBrushLevel1;
 
-			else if (dLimit >= DiagnosticData.poDiagMatrix.pdLimitGood)
+			else if (dQuality >= DiagnosticData.poDiagMatrix.pdLimitGood)
 				return foControl.poBrushLevel4;
 
-			else if (dLimit >= DiagnosticData.poDiagMatrix.pdLimitMedium)
+			else if (dQuality >= DiagnosticData.poDiagMatrix.pdLimitMedium)
 				return foControl.poBrushLevel3;
 
 			else

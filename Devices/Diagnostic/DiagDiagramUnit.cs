@@ -177,20 +177,20 @@ namespace Devices.Diagnostic
             g.DrawImage(foHatchBitmap,oRect);
         }
 
-        private Brush moGetStateBrush(double dLimit)
+        private Brush moGetStateBrush(double dQuality)
         {
             // -1 means no value and is drawn white; exactly 0 is drawn as the worst level; after
             // that, higher limits are tested first.
-            if(dLimit==-1)
+            if(dQuality==-1)
                 return Brushes.White;
 
-            if(dLimit==0)
+            if(dQuality==0)
                 return foControl.poBrushLevel1;
 
-            if(dLimit>=DiagnosticData.poDiagMatrix.pdLimitGood)
+            if(dQuality>=DiagnosticData.poDiagMatrix.pdLimitGood)
                 return foControl.poBrushLevel4;
 
-            if(dLimit>=DiagnosticData.poDiagMatrix.pdLimitMedium)
+            if(dQuality>=DiagnosticData.poDiagMatrix.pdLimitMedium)
                 return foControl.poBrushLevel3;
 
             return foControl.poBrushLevel2;

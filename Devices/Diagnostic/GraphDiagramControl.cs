@@ -215,9 +215,9 @@ namespace Devices.Diagnostic
                     if (iPos>0)
                     {
                         iLastDevice=aiPath[iPos-1];
-                        // giLinkOfDevices ignores direction, so A-B and B-A on different paths
+                        // goLinkOfDevices ignores direction, so A-B and B-A on different paths
                         // give a single link.
-                        if (foLinkList.giLinkOfDevices(iLastDevice, iDevice)==null)
+                        if (foLinkList.goLinkOfDevices(iLastDevice, iDevice)==null)
                         {
                             DiagnosticLink dl=new DiagnosticLink();
                             dl.piDevice1=iLastDevice;
@@ -468,7 +468,7 @@ namespace Devices.Diagnostic
         {
         }
 
-        public DiagnosticLink giLinkOfDevices(int iDev1, int iDev2)
+        public DiagnosticLink goLinkOfDevices(int iDev1, int iDev2)
         {
             foreach (DiagnosticLink oLink in this)
             {

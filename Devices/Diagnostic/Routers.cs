@@ -174,7 +174,7 @@ namespace Devices.Diagnostic
 		/// Indexed [source, destination, k]. Layer 1 holds direct neighbours, layer k (k &gt;= 2)
 		/// holds reachability in exactly k hops, and layer 0 becomes the transitive closure.
 		/// </summary>
-		private bool[,,] mabAccess;
+		private bool[,,] fabAccess;
 
 		/// <summary>
 		/// The view whose devices and items are routed; null for the live matrix.
@@ -218,7 +218,7 @@ namespace Devices.Diagnostic
 			// Up to the AC device count plus one hops, plus layers 0 and 1, which are both seeded
 			// from the neighbour flags.
 			int iHops  = miGetACCount() + 1 + 1; //(1+1) pivot elements
-			mabAccess = new bool[iCount,iCount,iHops];
+			fabAccess = new bool[iCount,iCount,iHops];
 			
 			for(int i = 0; i < iCount; i++)
 			{
@@ -227,8 +227,8 @@ namespace Devices.Diagnostic
 					DiagMatrixItem oDiagItem = moGetItem(i,j);
 					// A missing matrix item counts as no link.
 					bool bNeig = oDiagItem != null? oDiagItem.pbNeighbours : false;
-					mabAccess[i,j,0] = bNeig;
-					mabAccess[i,j,1] = bNeig;
+					fabAccess[i,j,0] = bNeig;
+					fabAccess[i,j,1] = bNeig;
 				}
 			}
 
@@ -244,10 +244,10 @@ namespace Devices.Diagnostic
 
 						for(int cx = 0; cx < iCount; cx++)
 						{
-							bVal |= mabAccess[row, cx, k - 1] && mabAccess[cx, col, 1];
+							bVal |= fabAccess[row, cx, k - 1] && fabAccess[cx, col, 1];
 						}
 
-						mabAccess[row, col, k] = bVal;
+						fabAccess[row, col, k] = bVal;
 					}
 				}
 			}
@@ -260,12 +260,12 @@ namespace Devices.Diagnostic
 					// Merges reachability row by row into layer 0, and each merged row can make
 					// later columns true. This is why layer 0 can only be used as "reachable at
 					// all", never for a hop count.
-					if(! mabAccess[row, col, 0])
+					if(! fabAccess[row, col, 0])
 						continue;
 
 					//We have a match, spill the whole row into any row with a '1' in the current column
 					for(int x = 0; x < iCount; x++)
-						mabAccess[row, x, 0] = mabAccess[row, x, 0] || mabAccess[col, x, 0];
+						fabAccess[row, x, 0] = fabAccess[row, x, 0] || fabAccess[col, x, 0];
 				}
 			}
 		}
@@ -275,9 +275,9 @@ namespace Devices.Diagnostic
 		{
 			// Before gBuildMatrix has run, every route is assumed possible, so the recursive
 			// search is not pruned at all.
-			if(mabAccess == null)
+			if(fabAccess == null)
 				return true;
-			return mabAccess[iDevSrc, iDevDst, iSteps];
+			return fabAccess[iDevSrc, iDevDst, iSteps];
 		}
 
 		public bool gbRoute(int iDevSrc, int iDevDst, DiagPaths oPaths, int iMaxPaths)
