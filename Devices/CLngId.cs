@@ -93,19 +93,10 @@ namespace Devices
         public const string csLngMsg_Diag_NotMeasured = "lngMsg_Diag_NotMeasured";
         public const string csLngMsg_Diag_NoUnitSelected = "lngMsg_Diag_NoUnitSelected";
         public const string csLngMsg_Diag_popMeasureAllLinks = "lngMsg_Diag_popMeasureAllLinks";
-        /// <summary>
-        /// The constant name lacks the leading "p", but the key text is
-        /// "lngMsg_Diag_popMeasureSelectedCell". It sits in the same group as the other "pop" keys
-        /// around it.
-        /// </summary>
-        public const string csLngMsg_Diag_opMeasureSelectedCell = "lngMsg_Diag_popMeasureSelectedCell";
+        public const string csLngMsg_Diag_popMeasureSelectedCell = "lngMsg_Diag_popMeasureSelectedCell";
         public const string csLngMsg_Diag_popMeasureMissing = "lngMsg_Diag_popMeasureMissing";
         public const string csLngMsg_Diag_popMeasureSelectedRow = "lngMsg_Diag_popMeasureSelectedRow";
-        /// <summary>
-        /// The key text carries the "pop" part even though the constant name does not. Lookups use
-        /// "lngMsg_Diag_popDeviceInfo".
-        /// </summary>
-        public const string csLngMsg_Diag_DeviceInfo = "lngMsg_Diag_popDeviceInfo";
+        public const string csLngMsg_Diag_popDeviceInfo = "lngMsg_Diag_popDeviceInfo";
         public const string csLngMsg_Diag_popShowGraph = "lngMsg_Diag_popShowGraph";
         public const string csLngMsg_Diag_SelectSnap = "lngMsg_Diag_SelectSnap";
         public const string csLngMsg_Diag_SnapshotName = "lngMsg_Diag_SnapshotName";
@@ -314,11 +305,7 @@ namespace Devices
         public const string csLngMsg_DiagnosticMeasureRest = "lngMsg_DiagnosticMeasureRest";
         public const string csLngMsg_DiagnosticMeasureSelected = "lngMsg_DiagnosticMeasureSelected";
 
-        /// <summary>
-        /// The key text ends in "RecreateConnect" while the constant name ends in "Connected".
-        /// Lookups use the key text.
-        /// </summary>
-        public const string csLngMsg_RecreateConnected = "lngMsg_RecreateConnect";
+        public const string csLngMsg_RecreateConnect = "lngMsg_RecreateConnect";
         public const string csLngMsg_RecreateVersion = "lngMsg_RecreateVersion";
         public const string csLngMsg_RecreateDefault = "lngMsg_RecreateDefault";
         public const string csLngMsg_RecreateIsPrimary = "lngMsg_RecreateIsPrimary";
@@ -351,11 +338,7 @@ namespace Devices
         public const string csLngMsg_ChangeUser = "lngMsg_ChangeUser";
         public const string csLngMsg_DiagViewRouting = "lngMsg_DiagViewRouting";
         public const string csLngMsg_DiagViewLink = "lngMsg_DiagViewLink";
-        /// <summary>
-        /// The constant name reads "Dave", but the key text is "lngMsg_DiagnosticSave". Text tables
-        /// must use the key text.
-        /// </summary>
-        public const string csLngMsg_DiagnosticDave = "lngMsg_DiagnosticSave";
+        public const string csLngMsg_DiagnosticSave = "lngMsg_DiagnosticSave";
         public const string csLngMsg_LegendEstimated = "lngMsg_LegendEstimated";
         public const string csLngMsg_LegendMeasured = "lngMsg_LegendMeasured";
 

@@ -286,8 +286,8 @@ namespace Devices
      
          TreeNode oNode = goMovePartInTreeTargetNode( oView, sTopologyOrigin, oTopTarget, oPart );
 
-         // The topology change event is raised only when pbAppEventBusy is true.
-         if( CApplication.pbAppEventBusy )
+         // The topology change event is raised only when pbAppEventSubscribed is true.
+         if( CApplication.pbAppEventSubscribed )
          {
          CAppEventTopologyChange oTEvent = 
             new CAppEventTopologyChange( EnumTopologyAction.atcPartMove, sTopologyTarget, oPart, sTopologyOrigin );

@@ -181,7 +181,7 @@ namespace Devices
         /// </summary>
         public override bool gbCheckProjectOverwrite (XmlNode oNode, string sFile)
         {
-            string fileNetworkId = CZWVGlobals.poInstance.psNetworkId;
+            string currentNetworkId = CZWVGlobals.poInstance.psNetworkId;
             string loadVersion = Lib.gsXmlAttr (oNode, "version");
             string openNetworkId = "";
             // Version 1.3 keeps the network in the handler's zwvdata node. Versions 1.0 to 1.2
@@ -205,7 +205,7 @@ namespace Devices
                   return true;
             }
 
-            if ((Lib.gbNullOrEmpty(openNetworkId)) || (openNetworkId == fileNetworkId))
+            if ((Lib.gbNullOrEmpty(openNetworkId)) || (openNetworkId == currentNetworkId))
                  return true;
             string fmt = msGetMsg("lngMsg_MsgProjectOverwriteDiffNetID");
             Messages.MsgWarning (string.Format (fmt, sFile));
@@ -1002,7 +1002,7 @@ namespace Devices
                     device.gSetFlags (512);
                 }
             }
-            base.poHandlerData.pbCraved = (oSelection != null);
+            base.poHandlerData.pbSelection = (oSelection != null);
             // If the pre-save is cancelled, the pbHandlerPerform and flag changes made above are
             // kept, but no dialog is shown.
             if (!CApplication.poApp.gbProjectSave (null))
@@ -1073,13 +1073,13 @@ namespace Devices
             return CApplication.poApp.gbActivateMode (psSystem, csModDevice);
         }
         /// <summary>
-        /// Returns false only if an event listener set pbCancel. When no event dispatch is active,
+        /// Returns false only if an event listener set pbCancel. When no listener is subscribed,
         /// it always returns true.
         /// </summary>
         private bool mbInvokeHandlerAction (EnumHandlerAction eAction, string sAction, bool bSelection)
         {
             bool bCancel = false;
-            if (CApplication.pbAppEventBusy) {
+            if (CApplication.pbAppEventSubscribed) {
                 CAppEventHandlerAction appEvent = new CAppEventHandlerAction (eAction, psSystem, sAction, bSelection);
                 CApplication.pevOnAppEvent (appEvent);
                 bCancel = appEvent.pbCancel;
@@ -1274,18 +1274,18 @@ namespace Devices
                     device.pbHandlerPerform = device.pbUpdateNeeded;
             }
 
-            base.poHandlerData.pbCraved = (oSelection != null);
+            base.poHandlerData.pbSelection = (oSelection != null);
 
             if (!CApplication.poApp.gbProjectSave (null))
                 return false;
-            // Pre- and post-action events are raised only while the application event dispatcher
-            // is busy (see mbInvokeHandlerAction). Their cancel results are ignored here.
-            mbInvokeHandlerAction (EnumHandlerAction.ahaHandlerActionBefore, csActProgram, base.poHandlerData.pbCraved);
+            // Pre- and post-action events are raised only when a listener is subscribed to the
+            // application event (see mbInvokeHandlerAction). Their cancel results are ignored here.
+            mbInvokeHandlerAction (EnumHandlerAction.ahaHandlerActionBefore, csActProgram, base.poHandlerData.pbSelection);
             using (frmZWVHandler form = new frmZWVHandler(CHandlerAction.hmUpdate)) {
                 form.gbShowDialog();
             }
             gRefreshDeviceList();
-            mbInvokeHandlerAction (EnumHandlerAction.ahaHandlerActionAfter, csActProgram, base.poHandlerData.pbCraved);
+            mbInvokeHandlerAction (EnumHandlerAction.ahaHandlerActionAfter, csActProgram, base.poHandlerData.pbSelection);
             CApplication.poApp.gbProjectSave (null);
 
             return true;

@@ -81,7 +81,7 @@ namespace Devices
 		/// True whenever any handler is subscribed, whatever is running; it says nothing about an
 		/// event being in progress.
 		/// </summary>
-		static public bool pbAppEventBusy => ( pevOnAppEvent != null );
+		static public bool pbAppEventSubscribed => ( pevOnAppEvent != null );
 
 		static CApplication() => foParamPrototypes = new SortedList();
 		

@@ -312,15 +312,15 @@ namespace Devices
 				}
 
 				string sParamType = Quabemex.Lib.gsXmlAttr( oNode, csDvcParamType );
-				DependencyItem oItemDetail = new DependencyItem();
-				oItemDetail.peState			= meStateFromString( sParamType );
-				oItemDetail.psParam			= sParam;
-				oItemDetail.psPart			= sPart;
-				oItemDetail.psDeviceInfo	= sDeviceInfo;
+				DependencyItem oDependencyItem = new DependencyItem();
+				oDependencyItem.peState			= meStateFromString( sParamType );
+				oDependencyItem.psParam			= sParam;
+				oDependencyItem.psPart			= sPart;
+				oDependencyItem.psDeviceInfo	= sDeviceInfo;
 			
 				// A value of 0 outside a detail node means a flat list of items; any other case
 				// groups items in a DependencyDetail keyed by that value.
-				if ( ( iValue == 0 ) && ( oRootNode.Name != csDvcDetail ) ) Add( oItemDetail );
+				if ( ( iValue == 0 ) && ( oRootNode.Name != csDvcDetail ) ) Add( oDependencyItem );
 					else
 					{
 						DependencyDetail oDetail = null;
@@ -334,7 +334,7 @@ namespace Devices
 						}
 						if ( oDetail == null ) oDetail = new DependencyDetail( iValue );
 
-						oDetail.poDependencyItems.Add( oItemDetail );
+						oDetail.poDependencyItems.Add( oDependencyItem );
 						// The detail is added again on every dependency node, so one value can
 						// appear more than once in the list.
 						Add( oDetail );
@@ -358,7 +358,7 @@ namespace Devices
 							throw new ExceptionDependency( string.Format( "{0}: property '{1}': {2}!", sInfo, sDeviceInfo, e.Message ) );
 						}
 					}
-					oItemDetail.poValues.Add( sValue );
+					oDependencyItem.poValues.Add( sValue );
 				}
 				// Lets the parameter that is depended on record its dependent, through the owner
 				// override.

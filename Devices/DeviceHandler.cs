@@ -38,7 +38,7 @@ namespace Devices {
 		public string psNetwork;
 		public bool pbAutoLock;
 		public bool pbRoutingTable;
-		public bool pbCraved;
+		public bool pbSelection;
 	}
 
 	/// <summary>

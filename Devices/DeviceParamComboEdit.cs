@@ -255,28 +255,28 @@ namespace Devices
 		/// </summary>
 		public string gsGetData()
 		{
-			CParamComboEditItem oItemOperator = (CParamComboEditItem)foValue;
-			if( oItemOperator == null ) return "";
+			CParamComboEditItem oSelected = (CParamComboEditItem)foValue;
+			if( oSelected == null ) return "";
 
-			ParamItem oItem = (ParamItem)foItems[oItemOperator.iValue];
+			ParamItem oItem = (ParamItem)foItems[oSelected.iValue];
 			if( oItem == null ) return "";
-			if( oItem.sData == "" ) return oItemOperator.sDirectText;
+			if( oItem.sData == "" ) return oSelected.sDirectText;
 			return oItem.sData;
 		}
 
 		public override string ToString()
 		{
-			CParamComboEditItem oItemOperator = (CParamComboEditItem)foValue;
-			if( oItemOperator == null ) return "";
-			ParamItem oItem = (ParamItem)foItems[oItemOperator.iValue];
+			CParamComboEditItem oSelected = (CParamComboEditItem)foValue;
+			if( oSelected == null ) return "";
+			ParamItem oItem = (ParamItem)foItems[oSelected.iValue];
 			if( oItem == null ) return "";
-			string sOperator = "";
+			string sText = "";
 			// For example, item "Other" with typed text "abc" shows as "Other [abc]".
 			if( oItem.sData == "" )
-				sOperator = String.Format("{0} [{1}]", oItem.sText, oItemOperator.sDirectText);
+				sText = String.Format("{0} [{1}]", oItem.sText, oSelected.sDirectText);
 			else
-				sOperator = oItem.sText;
-			return sOperator;
+				sText = oItem.sText;
+			return sText;
 		}
 		#endregion
 	}

@@ -13,7 +13,7 @@ namespace Devices
 	public class DeviceParamConstraint : DeviceParam
 	{
 		#region fields
-		protected const string csDVCParamExtraGroupOperator = "extraconstraint";
+		protected const string csDVCParamExtraConstraint = "extraconstraint";
 
 		private string fsParam1;
 		private string fsParam2;
@@ -60,16 +60,16 @@ namespace Devices
 			if( bLocalizeOnly )
 				return;
 
-			XmlNode oDataNode = oNode[csDVCParamExtraGroupOperator];
+			XmlNode oDataNode = oNode[csDVCParamExtraConstraint];
 			if( oDataNode == null )
 				return;
 
       // <condition id="p1_smaller_p2" message="..." />
-			XmlNode oGroupNode = oDataNode["condition"];
-      if( oGroupNode == null ) return;
+			XmlNode oConditionNode = oDataNode["condition"];
+      if( oConditionNode == null ) return;
 
-      this.fsCondition = Lib.gsXmlAttr(oGroupNode, "id");
-      this.fsMessage = Lib.gsXmlAttr(oGroupNode, "message");
+      this.fsCondition = Lib.gsXmlAttr(oConditionNode, "id");
+      this.fsMessage = Lib.gsXmlAttr(oConditionNode, "message");
 		}
 
 		public override void gAssign(DeviceParam oParam, bool bLocalizeOnly)

@@ -28,7 +28,7 @@ namespace Devices
     /// Atribute pro Format
     /// </summary>
     protected const string csFormat = "format";
-    protected const string csDVCParamExtraFloat = "extraintegerselection";
+    protected const string csDVCParamExtraIntSelection = "extraintegerselection";
     protected const string csDVCParamAddedItems = "addeditems";
 
     protected int fiMin;
@@ -116,7 +116,7 @@ namespace Devices
       }
 
       base.gLoadFromDvcXml(oPartNode, bLocalizeOnly);
-      XmlNode oExtraNode = oPartNode[DeviceParamIntSelection.csDVCParamExtraFloat];
+      XmlNode oExtraNode = oPartNode[DeviceParamIntSelection.csDVCParamExtraIntSelection];
 
       if (oExtraNode == null)
         return;
@@ -386,12 +386,12 @@ namespace Devices
 
     private void mSelectAddressPart(int iPart, string[] asParts, Control oControl)
     {
-      int iS = iPart;
+      int iEnd = iPart;
       for (int i = 0; i <= iPart; i++)
-        iS += asParts[i].Length;
+        iEnd += asParts[i].Length;
 
-      int iL = iS - asParts[iPart].Length;
-      (oControl as TextBox).Select(iL, iS-iL);
+      int iStart = iEnd - asParts[iPart].Length;
+      (oControl as TextBox).Select(iStart, iEnd-iStart);
     }
 
     /// <summary>

@@ -978,15 +978,15 @@ namespace Devices
         }
 
         /// <summary>
-        /// Counts parameters that are not hidden, despite the variable name.
+        /// Counts parameters that are not hidden.
         /// </summary>
         public int giGetVisibleCount()
         {
-            int iHiddenCount = 0;
+            int iVisibleCount = 0;
             foreach (DeviceParam oParam in this)
-                if (!oParam.pbHidden) iHiddenCount++;
+                if (!oParam.pbHidden) iVisibleCount++;
 
-            return iHiddenCount;
+            return iVisibleCount;
         }
 
         /// <summary>

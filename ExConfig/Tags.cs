@@ -291,15 +291,15 @@ namespace ExConfig
                     break;
                 case "[%device.icon%]": 
                     if (oDevice != null)
-                        sText = miIconIndexToNewFile(oDevice.piIconLargeIndex, IconManagers.oDeviceLarge, sPathToFiles);
+                        sText = msIconIndexToNewFileImgTag(oDevice.piIconLargeIndex, IconManagers.oDeviceLarge, sPathToFiles);
                     break;
                 case "[%device.part.icon%]": 
                     if (oDevicePart != null)
-                        sText = miIconIndexToNewFile(oDevicePart.piIconLargeIndex, IconManagers.oLarge, sPathToFiles);
+                        sText = msIconIndexToNewFileImgTag(oDevicePart.piIconLargeIndex, IconManagers.oLarge, sPathToFiles);
                     break;
                 case "[%device.security.icon%]": 
                     if (oDevice != null)
-                        sText = miIconIndexToNewFile(oDevice.prSecurity.piImageIndex, IconManagers.oSmall, sPathToFiles);
+                        sText = msIconIndexToNewFileImgTag(oDevice.prSecurity.piImageIndex, IconManagers.oSmall, sPathToFiles);
                     break;
                 case "[%device.security.state%]": 
                     if (oDevice != null)
@@ -311,7 +311,7 @@ namespace ExConfig
                     break;
                 case "[%device.status.icon%]": 
                     if (oDevice != null)
-                        sText = miIconIndexToNewFile(oDevice.poStatus.iIcon, IconManagers.oSmall, sPathToFiles);
+                        sText = msIconIndexToNewFileImgTag(oDevice.poStatus.iIcon, IconManagers.oSmall, sPathToFiles);
                     break;
                 case "[%link.src.device.name%]": 
                     if (oLink != null)
@@ -333,21 +333,21 @@ namespace ExConfig
                     break;
                 case "[%link.src.device.icon%]":
                     if (oLink != null)
-                        sText = miIconIndexToNewFile(oLink.poSrc.piIconLargeIndex, IconManagers.oDeviceLarge, sPathToFiles);
+                        sText = msIconIndexToNewFileImgTag(oLink.poSrc.piIconLargeIndex, IconManagers.oDeviceLarge, sPathToFiles);
                     break;
                 case "[%link.dst.device.icon%]": 
                     if (oLink != null)
-                        sText = miIconIndexToNewFile(oLink.poDst.piIconLargeIndex, IconManagers.oDeviceLarge, sPathToFiles);
+                        sText = msIconIndexToNewFileImgTag(oLink.poDst.piIconLargeIndex, IconManagers.oDeviceLarge, sPathToFiles);
                     break;
                 case "[%link.src.device.part.icon%]":
                 case "[%link.src.icon%]": 
                     if (oLink != null)
-                        sText = miIconIndexToNewFile(oLink.poSrcPart.piIconLargeIndex, IconManagers.oLarge, sPathToFiles);
+                        sText = msIconIndexToNewFileImgTag(oLink.poSrcPart.piIconLargeIndex, IconManagers.oLarge, sPathToFiles);
                     break;
                 case "[%link.dst.device.part.icon%]":
                 case "[%link.dst.icon%]": 
                     if (oLink != null)
-                        sText = miIconIndexToNewFile(oLink.poDstPart.piIconLargeIndex, IconManagers.oLarge, sPathToFiles);
+                        sText = msIconIndexToNewFileImgTag(oLink.poDstPart.piIconLargeIndex, IconManagers.oLarge, sPathToFiles);
                     break;
                 case "[%link.function.name%]": 
                     if (oLink != null)
@@ -545,8 +545,8 @@ namespace ExConfig
         {
             // sDev and sBat pick a power or battery icon per header, but only sIconFile1 is
             // written into the HTML.
-            string sDev = miIconIndexToFileName(IconManagers.oSmall.iSmallPowerIconIndex, IconManagers.oSmall);
-            string sBat = miIconIndexToFileName(IconManagers.oSmall.iSmallBatteryIconIndex, IconManagers.oSmall);
+            string sDev = msIconIndexToImgTag(IconManagers.oSmall.iSmallPowerIconIndex, IconManagers.oSmall);
+            string sBat = msIconIndexToImgTag(IconManagers.oSmall.iSmallBatteryIconIndex, IconManagers.oSmall);
 
             // Header templates default to "devicename". The words number, devicename, partname and
             // location inside a template are replaced literally.
@@ -589,7 +589,7 @@ namespace ExConfig
                 }
                 int iIconIndex = (bDevView) ? ((Device)o).piIconSmallIndex : ((DevicePart)o).piIconSmallIndex;
                 
-                string sIconFile1 = miIconIndexToFileName(iIconIndex, IconManagers.oSmall);
+                string sIconFile1 = msIconIndexToImgTag(iIconIndex, IconManagers.oSmall);
 
                 string sIconFile = sDev;
                 
@@ -644,7 +644,7 @@ namespace ExConfig
             {
                 int iIconIndex = (bDevView) ? ((Device)o).piIconSmallIndex : ((DevicePart)o).piIconSmallIndex;
                 
-                string sIconFile1 = miIconIndexToFileName(iIconIndex, IconManagers.oSmall);
+                string sIconFile1 = msIconIndexToImgTag(iIconIndex, IconManagers.oSmall);
 
                 string sIconFile = sDev;
 
@@ -851,7 +851,7 @@ namespace ExConfig
 
 
         //********************************************************************
-        private static string miIconIndexToFileName(int iIndex, IconManager oMng)
+        private static string msIconIndexToImgTag(int iIndex, IconManager oMng)
         {
             // The icon path is used only when it lies under the installation IMG folder. Any other
             // path produces an empty string.
@@ -897,14 +897,14 @@ namespace ExConfig
 
 
         //********************************************************************
-        private static string miIconIndexToNewFile(int iIndex, IconManager oMng, string sFilesPath)
+        private static string msIconIndexToNewFileImgTag(int iIndex, IconManager oMng, string sFilesPath)
         {
             string sFilePath = (string)oMng.poNames[iIndex];
             sFilePath = System.IO.Path.ChangeExtension(sFilePath, ".png");
             // Only icon names starting with '_' are exported as PNG files. The others fall back to
             // the installation image path.
             if (!sFilePath.StartsWith("_")) //нет зума - не добавляем
-              return miIconIndexToFileName(iIndex, oMng);
+              return msIconIndexToImgTag(iIndex, oMng);
 
 
             if (!System.IO.File.Exists(sFilesPath + sFilePath))

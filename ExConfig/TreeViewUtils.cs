@@ -229,8 +229,8 @@ namespace ExConfig
 		{
 			TreeNode oTopTarget = goGetTopoNodeByGuidStr(oView.Nodes[0].Nodes, sTopologyTarget);
 			TreeNode oRes = goMovePartInTreeTargetNode(oView, sTopologyOrigin, oTopTarget, oPart);
-			// The move event is raised only while the application event flag is set.
-			if(CApplication.pbAppEventBusy)
+			// The move event is raised only when a listener is subscribed to the application event.
+			if(CApplication.pbAppEventSubscribed)
 			{
 				CAppEventTopologyChange oAppEvent = new CAppEventTopologyChange(EnumTopologyAction.atcPartMove, sTopologyTarget, oPart, sTopologyOrigin);
 				CApplication.pevOnAppEvent(oAppEvent);

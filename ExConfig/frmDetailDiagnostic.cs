@@ -628,7 +628,7 @@ namespace ExConfig {
 				if (oUnit.pbDevDev) iDev = DiagnosticData.poDiagDevices.giIndexOf(oUnit.poDevice1);
 				else iDev = DiagnosticData.poDiagDevices.giIndexOf(oUnit.poSensor.poOwner);
 				int[] aiOtherDevs;
-				this.mGetDiagramRowDevices(out aiOtherDevs);
+				this.mGetDiagramColDevices(out aiOtherDevs);
 
 				// For a single row only the number of other devices is compared with the limit.
 				if (aiOtherDevs.Length > DiagnosticData.poDiagMatrix.piWarningCount) {
@@ -667,11 +667,11 @@ namespace ExConfig {
 				}
 			}
 		}
-		private void mGetDiagramRowDevices(out int[] aiDevices) {
+		private void mGetDiagramColDevices(out int[] aiDevices) {
 			if (this.foSelectedView == null) aiDevices = null;
 			else mGetDiagramDevices(out aiDevices, this.foSelectedView.poActuators);
 		}
-		private void mGetDiagramColDevices(out int[] aiDevices) {
+		private void mGetDiagramRowDevices(out int[] aiDevices) {
 			if (this.foSelectedView == null) aiDevices = null;
 			else mGetDiagramDevices(out aiDevices, this.foSelectedView.poSensors);
 		}
@@ -710,8 +710,8 @@ namespace ExConfig {
 			try {
 				int[] aiDevicesRow;
 				int[] aiDevicesCol;
-				this.mGetDiagramRowDevices(out aiDevicesCol);
-				this.mGetDiagramColDevices(out aiDevicesRow);
+				this.mGetDiagramColDevices(out aiDevicesCol);
+				this.mGetDiagramRowDevices(out aiDevicesRow);
 
 				// The warning counts pairs, not devices. For example, 10 row devices × 12 column
 				// devices = 120 pairs, which is compared with piWarningCount.

@@ -903,9 +903,9 @@ namespace ExConfig
                         }
                 }
 
-                // The topology change event is raised only while the application's event flag is
-                // set.
-                if (CApplication.pbAppEventBusy)
+                // The topology change event is raised only when a listener is subscribed to the
+                // application event.
+                if (CApplication.pbAppEventSubscribed)
                 {
                     CAppEventTopologyChange oChange = new CAppEventTopologyChange(EnumTopologyAction.atcPartMove, null, oModule, oModule.psLogicalLocation);
                     CApplication.pevOnAppEvent(oChange);
@@ -1132,7 +1132,7 @@ namespace ExConfig
             if (oPart.gbEdit(new CDevicePartEditorCfg(false, true)))
             {
                 TreeViewUtils.goCreatePartNode(foTopologyTree, oNode, oPart, true);
-                if (CApplication.pbAppEventBusy)
+                if (CApplication.pbAppEventSubscribed)
                 {
                     // This insert path raises the same removal action constant used by
                     // ddcLink_OnRemoveModule, with the locations in swapped order.

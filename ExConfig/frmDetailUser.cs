@@ -671,10 +671,10 @@ namespace ExConfig
 
 			// True when the list has at least one entry; sorting and searching need entries to act
 			// on.
-			bool bNone = lvwUsers.Items.Count != 0;
+			bool bHasItems = lvwUsers.Items.Count != 0;
 
-			miSearching.Enabled = bNone;
-			miSorting.Enabled = bNone;
+			miSearching.Enabled = bHasItems;
+			miSorting.Enabled = bHasItems;
 
 			bool bSelected = lvwUsers.SelectedItems.Count != 0;
 			string sSelected = null;

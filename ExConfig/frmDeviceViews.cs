@@ -1458,12 +1458,12 @@ namespace ExConfig
          // This is true for any count other than one. The toggle is therefore enabled only for
          // exactly one selected part, and then its check mark shows that part's current fixed
          // flag.
-         bool bEnableItemFixSel = !(lvwDeviceParts.SelectedItems.Count == 1);
+         bool bNotOnePartSelected = !(lvwDeviceParts.SelectedItems.Count == 1);
 
-			miPartsFixedToggle.Enabled = !bEnableItemFixSel;
+			miPartsFixedToggle.Enabled = !bNotOnePartSelected;
 			miPartsFixedToggle.Checked = false;
 
-			if (!bEnableItemFixSel)
+			if (!bNotOnePartSelected)
 			{
 				DevicePart oPart = lvwDeviceParts.SelectedItems[0].Tag as DevicePart;
 				miPartsFixedToggle.Checked = oPart.pbFixedView;
@@ -1584,7 +1584,7 @@ namespace ExConfig
             oRemovedParts.Add(oModule);
             
             //Send to tree inform about removing of FBlock with old one location
-            if (CApplication.pbAppEventBusy)
+            if (CApplication.pbAppEventSubscribed)
             {
                // The topology event is raised while psLogicalLocation still holds the old
                // location, so receivers can still find where the module was. The location is
@@ -1808,22 +1808,22 @@ namespace ExConfig
          for (int i = 0; i < lvwDeviceParts.SelectedItems.Count; i++)
             oParts.giAddPart((lvwDeviceParts.SelectedItems[i]).Tag as DevicePart);
 
-         using (frmSelectTopologyNode oDevNode = new frmSelectTopologyNode())
+         using (frmSelectTopologyNode oDlgSelectNode = new frmSelectTopologyNode())
          {
             // The dialog is prepared from the first selected part only; the choice applies to all
             // selected parts.
-            oDevNode.gPrepareForm(oParts[0]);
+            oDlgSelectNode.gPrepareForm(oParts[0]);
 
-            if (!oDevNode.gbShowDialog()) return;
+            if (!oDlgSelectNode.gbShowDialog()) return;
 
             // Only device containers can hold parts; any other target leaves every part unchanged.
-            if (!oDevNode.poTargetTopology.pbIsDeviceContainer)
+            if (!oDlgSelectNode.poTargetTopology.pbIsDeviceContainer)
             {
                Briritor.Data.Messages.MsgWarning(fsMsgNotDeviceContainer);
                return;
             }
-            string sNewText = oDevNode.psTargetNodeText;
-            string sNewTop = oDevNode.poTargetTopology.psGuid;
+            string sNewText = oDlgSelectNode.psTargetNodeText;
+            string sNewTop = oDlgSelectNode.poTargetTopology.psGuid;
 
             for (int i = 0; i < oParts.Count; i++)
             {
@@ -1878,7 +1878,7 @@ namespace ExConfig
 
       #region DeviceParts
 
-      private void lvwDevicesInPlan_ItemDrag(object sender, System.Windows.Forms.ItemDragEventArgs e)
+      private void lvwDeviceParts_ItemDrag(object sender, System.Windows.Forms.ItemDragEventArgs e)
       {
          if (lvwDeviceParts.SelectedItems.Count == 0) return;
          DevicePartList oParts = new DevicePartList();
@@ -2260,7 +2260,7 @@ namespace ExConfig
 			this.lvwDeviceParts.DoubleClick += new System.EventHandler(this.lvwDeviceParts_DoubleClick);
 			this.lvwDeviceParts.ColumnClick += new System.Windows.Forms.ColumnClickEventHandler(this.lvwDeviceParts_ColumnClick);
 			this.lvwDeviceParts.MouseMove += new System.Windows.Forms.MouseEventHandler(this.lvwDeviceParts_MouseMove);
-			this.lvwDeviceParts.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.lvwDevicesInPlan_ItemDrag);
+			this.lvwDeviceParts.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.lvwDeviceParts_ItemDrag);
 			// 
 			// colPart
 			// 

@@ -327,7 +327,7 @@ namespace ExConfig
 				cmbViewTypes.Enabled=false;
 			}
 			// Existing members are checked in the list; for a new view nothing is checked.
-			Briritor.Common.Methods.gFillDeviceListView(lvwDevicesView,Globals.poDevices,null,true,goGetCheckedDevices(),false,true);	
+			Briritor.Common.Methods.gFillDeviceListView(lvwDevicesView,Globals.poDevices,null,true,moGetCheckedDevices(),false,true);	
 
 			fbLoaded=true;
 
@@ -498,7 +498,7 @@ namespace ExConfig
 				miSearching_Click(null,null);
 		}
 
-		DeviceList goGetCheckedDevices()
+		DeviceList moGetCheckedDevices()
 		{
 		
 			// A new view has no members yet, so null means nothing is pre-checked.

@@ -226,17 +226,17 @@ namespace ExConfig
         {
             base.mLocalize();
             // The title shows the current function name in brackets when the link has one.
-            string asEdit = Localizer.gsText(112, 104, Text);
-            if (foLink.poFunction != null) Text = String.Format("{0} [{1}]", asEdit, foLink.poFunction.psName);
-            else Text = asEdit;
+            string sEdit = Localizer.gsText(112, 104, Text);
+            if (foLink.poFunction != null) Text = String.Format("{0} [{1}]", sEdit, foLink.poFunction.psName);
+            else Text = sEdit;
 
             Localizer.gLocalize(112, 101, lblSrcName );
             Localizer.gLocalize(112, 102, lblDstName);
             Localizer.gLocalize(112, 103, lblFunction);
 
-            string asProps = Localizer.gsText(111, 104);
-            toolTip.SetToolTip(btnSrcProps, asProps);
-            toolTip.SetToolTip(btnDstProps, asProps);
+            string sProps = Localizer.gsText(111, 104);
+            toolTip.SetToolTip(btnSrcProps, sProps);
+            toolTip.SetToolTip(btnDstProps, sProps);
 
             this.fsMsgLinkFunctionChanged = Localizer.gsText(1000, 123);
 			this.fsMsgLinkExcess = Localizer.gsText(1000, 129);

@@ -56,7 +56,7 @@ namespace ExConfig
 			this.btnOK.Enabled = false;
 		}
 
-		private bool mbCheckUser()
+		private bool mbCheckForm()
 		{
 			string sName = this.edtName.Text.Trim();
 			this.edtName.Text = sName;
@@ -126,7 +126,7 @@ namespace ExConfig
 
 		private void btnOK_Click(object sender, System.EventArgs e)
 		{
-			if (this.mbCheckUser() == false)
+			if (this.mbCheckForm() == false)
 				return;
 
 			this.DialogResult = DialogResult.OK;

@@ -14,7 +14,7 @@ namespace ExConfig
 {
 	public partial class frmEditUser : Quabemex.frmBasicDialog
 	{
-		private UserEditorState mEditorState;
+		private UserEditorState feEditorState;
 		private System.Windows.Forms.Label lblFirstName;
 		public System.Windows.Forms.TextBox edtFirstName;
 		private System.Windows.Forms.Label lblLastName;
@@ -40,7 +40,7 @@ namespace ExConfig
 		{
 			this.InitializeComponent();
 			
-			this.mEditorState = eState;
+			this.feEditorState = eState;
 
 			if (eState == UserEditorState.edit)
 			{
@@ -174,9 +174,9 @@ namespace ExConfig
 		protected override void mLocalize()
 		{
 			base.mLocalize();
-			if (this.mEditorState == UserEditorState.add)
+			if (this.feEditorState == UserEditorState.add)
 				this.fsFormCaption = Localizer.gsText(103, 106);
-			if (this.mEditorState == UserEditorState.edit)
+			if (this.feEditorState == UserEditorState.edit)
 				this.fsFormCaption = Localizer.gsText(103, 107);
 
 			Localizer.gLocalize(103, 102, this.lblFirstName);
@@ -361,7 +361,7 @@ namespace ExConfig
 
 		private void btnOK_Click(object sender, System.EventArgs e)
 		{
-			if (this.mEditorState == UserEditorState.add)
+			if (this.feEditorState == UserEditorState.add)
 			{
 				this.fsUserName = this.edtLogin.Text.Trim();
 				if (this.mbCheckForm() == false)
@@ -393,10 +393,10 @@ namespace ExConfig
 
 		private void frmEditUser_Activated(object sender, System.EventArgs e)
 		{
-			if (this.mEditorState == UserEditorState.add)
+			if (this.feEditorState == UserEditorState.add)
 				if (this.edtLogin.CanFocus)
 					this.edtLogin.Focus();
-			if (this.mEditorState == UserEditorState.edit)
+			if (this.feEditorState == UserEditorState.edit)
 				if (this.edtFirstName.CanFocus)
 					this.edtFirstName.Focus();
 		}

@@ -746,7 +746,7 @@ namespace ExConfig
 		/// </summary>
 		private bool mbCheckInvokeProjectAction(EnumProjectAction eAction, string sName, string sFileName, string sVersion, string sToolVersion, object oCaller)
 		{
-			if (!CApplication.pbAppEventBusy)
+			if (!CApplication.pbAppEventSubscribed)
 				return true;
 			CAppEventProject oEvent = new CAppEventProject(eAction, sName, sFileName, sVersion, sToolVersion, oCaller);
 			CApplication.pevOnAppEvent(oEvent);
@@ -755,7 +755,7 @@ namespace ExConfig
 
 		private void mCheckInvokeTopologyChanged(EnumTopologyAction eAction, string sTopology, DevicePart oPart, string sTopologySrc)
 		{
-			if (CApplication.pbAppEventBusy)
+			if (CApplication.pbAppEventSubscribed)
 				CApplication.pevOnAppEvent(new CAppEventTopologyChange(eAction, sTopology, oPart, sTopologySrc));
 		}
 

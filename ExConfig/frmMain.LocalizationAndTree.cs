@@ -367,9 +367,9 @@ namespace ExConfig
 		/// </summary>
 		private bool mbAnyDevice(TopologyItem oSelectedTopology)
 		{
-			string psGuid = oSelectedTopology.psGuid;
+			string sGuid = oSelectedTopology.psGuid;
 			foreach (Device oDev in Globals.poDevices)
-				if (oDev.psLocation == psGuid) 
+				if (oDev.psLocation == sGuid) 
 					return true;
 
 			return false;

@@ -240,7 +240,7 @@ namespace ExConfig
                 else
                     oDevice.pbHandlerPerform = oDevice.pbUpdateNeeded;
             }
-            Globals.poDeviceHandler.poHandlerData.pbCraved =  oDeviceList != null;
+            Globals.poDeviceHandler.poHandlerData.pbSelection =  oDeviceList != null;
 
             using (frmHandler oFrmHandler = new frmHandler(HandlerMode.hmUpdate))
             {
@@ -419,9 +419,9 @@ namespace ExConfig
                     else
                         oDevice.pbHandlerPerform = false;
             }
-            // pbCraved is true only when an explicit device list was given, telling the handler
+            // pbSelection is true only when an explicit device list was given, telling the handler
             // this is a targeted run rather than a run over the whole project.
-            Globals.poDeviceHandler.poHandlerData.pbCraved = oDeviceList != null;
+            Globals.poDeviceHandler.poHandlerData.pbSelection = oDeviceList != null;
 
             using (frmHandler oFrmHandler = new frmHandler(HandlerMode.hmRediscovery))
             {

@@ -293,13 +293,13 @@ namespace ExConfig
 			// device indices, and every slot is passed on as a destination.
 			int [] aiDstIndex = new int[DiagnosticData.poDiagDevices.piACDevicesCount];
 			int [] aiSignal = new int[DiagnosticData.poDiagDevices.piACDevicesCount];
-			int iDCDevicesCount = 0;
+			int iACDevicesCount = 0;
 			for (int i = 0; i < DiagnosticData.poDiagDevices.piCount; i ++)
 			{
 				if (DiagnosticData.poDiagDevices[i].pePowerSource != PowerType.ptAC)
 					continue;
-				aiDstIndex[iDCDevicesCount] = i;
-				iDCDevicesCount ++;
+				aiDstIndex[iACDevicesCount] = i;
+				iACDevicesCount ++;
 			}
 			LinkTestItem oLinkItem = DiagnosticData.poDiagMatrix.poLinkTestItem;
 			MeasureData oMeasure = new MeasureData();
@@ -497,7 +497,7 @@ namespace ExConfig
 				Invoke(new EventMethodBool(mUpdateStatus), new object[]{bMakeStep});
 			else
 			{
-				bool bRedeaw = false;
+				bool bRedraw = false;
 				int iSrc = faiSrcDevs[fiCurrentSrcIndex];
 				int iDst = 0;
 				if (fiCurrentDstIndex >= faiDstDevs.Length) return;
@@ -515,7 +515,7 @@ namespace ExConfig
 				{
 					fiImgLastSrc = iNewImage;
 					imgDevSrc.Image = IconManagers.oDeviceLarge[fiImgLastSrc];
-					bRedeaw = true;
+					bRedraw = true;
 				}
 
 				iNewImage = DiagnosticData.poDiagDevices[iDst].piIconLargeIndex;
@@ -523,7 +523,7 @@ namespace ExConfig
 				{
 					fiImgLastDst = iNewImage;
 					imgDevDst.Image = IconManagers.oDeviceLarge[fiImgLastDst];
-					bRedeaw = true;
+					bRedraw = true;
 				}
 
 				string sSource = DiagnosticData.poDiagDevices[iSrc].psName;
@@ -536,7 +536,7 @@ namespace ExConfig
 
 				if (!pnlLine.Visible) pnlLine.Visible = true;
 				if (bMakeStep && prbStep.Value < prbStep.Maximum) prbStep.Value ++;
-				if (bRedeaw) foDiagram.Invalidate();
+				if (bRedraw) foDiagram.Invalidate();
 				Application.DoEvents();
 			}
 		}

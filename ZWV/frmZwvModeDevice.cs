@@ -1005,7 +1005,7 @@ namespace ZWV
 			}
 		}
 
-		private void lvwDevicesInPlan_ItemDrag(object sender, System.Windows.Forms.ItemDragEventArgs e)
+		private void lvwDeviceParts_ItemDrag(object sender, System.Windows.Forms.ItemDragEventArgs e)
 		{
 			// Channels can be dragged only while the devices tab is active and at least one
 			// channel is selected.
@@ -1270,7 +1270,7 @@ namespace ZWV
 				
 				loPartsToDelete.Add(loPart);
 				// The topology event is raised only while application events are being handled.
-				if (CApplication.pbAppEventBusy)
+				if (CApplication.pbAppEventSubscribed)
 				{
 					CAppEventTopologyChange loAppEvent=new CAppEventTopologyChange(EnumTopologyAction.atcPartMove,null,loPart,loPart.psLogicalLocation);
 					CApplication.pevOnAppEvent(loAppEvent);
@@ -1873,7 +1873,7 @@ namespace ZWV
 			this.lvwDeviceParts.DoubleClick += new System.EventHandler(this.lvwDeviceParts_DoubleClick);
 			this.lvwDeviceParts.ColumnClick += new System.Windows.Forms.ColumnClickEventHandler(this.lvwDeviceParts_ColumnClick);
 			this.lvwDeviceParts.MouseMove += new System.Windows.Forms.MouseEventHandler(this.lvwDeviceParts_MouseMove);
-			this.lvwDeviceParts.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.lvwDevicesInPlan_ItemDrag);
+			this.lvwDeviceParts.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.lvwDeviceParts_ItemDrag);
 			// 
 			// colPart
 			// 
