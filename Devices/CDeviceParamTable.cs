@@ -289,8 +289,7 @@ namespace Devices
 				// list never being filled past the limit by another path.
 				if(piMaxRowCount != 0 && lvwTable.Items.Count == piMaxRowCount)
 				{
-					string lsMessage = String.Format(psMsgMaxRowCountReached, fiMaxRowCount);
-					Messages.MsgWarning(lsMessage);
+					Messages.MsgWarning(String.Format(psMsgMaxRowCountReached, fiMaxRowCount));
 					return;
 				}
 
@@ -816,7 +815,7 @@ namespace Devices
 			if( foTable.piRowsCount <= iRow )
 				return null;
 			
-			return (CTable.CRow)foTable[iRow];
+			return foTable[iRow];
 		}
         
         //--- private functions --------------------------------------
@@ -956,8 +955,7 @@ namespace Devices
 
 			public CRow goNewRow()
 			{
-				CRow loRow = new CRow(foHeader);
-				return loRow;
+				return new CRow(foHeader);
 			}
 
 			public void gClearRows()
@@ -1185,8 +1183,7 @@ namespace Devices
 							{
 								if(bLoadingDefault)
 								{
-									string lsValue = Lib.gsXmlAttr(i_oNodeItem, "value");
-									foParameter.psValue = lsValue;
+									foParameter.psValue = Lib.gsXmlAttr(i_oNodeItem, "value");
 								}
 								else
 									foParameter.gValueFromXml(i_oNodeItem, false);

@@ -121,8 +121,7 @@ namespace Devices
         protected int miGetAddress(int iDiagIndex)
         { // from Index to ZwaveAddress
           // iDiagIndex = Index
-            int addition = Lib.giStrToIntDef (DiagnosticData.poDiagDevices[iDiagIndex].psDeviceAddress, -1);
-            return addition;
+            return Lib.giStrToIntDef (DiagnosticData.poDiagDevices[iDiagIndex].psDeviceAddress, -1);
         }
         /// <summary>
         /// Copies the static routing bits into the diagnostic matrix for every pair of diagnosed
@@ -479,7 +478,7 @@ namespace Devices
                         oDevice.prSecurity.peState = TypeDeviceSecurity.eState.ssUnlocked;
                         break;
                     case HandlerMode.hmRediscovery:
-                        oDevice.gClearFlags (512);
+                        oDevice.gClearFlags ((int)DeviceModeFlags.DiscoverDevice);
                         mbReadRoutingTable (oDevice);
                         break;
                 }
@@ -978,10 +977,10 @@ namespace Devices
             if (acDevices == 0) return false;
             if ((acDevices == 1) && (dcDevices == 0)) return false;
             foreach (Device device in devices) {
-                // With no selection, devices whose flag 512 is set are redone. With a selection,
-                // only the selected devices are.
+                // With no selection, devices whose DiscoverDevice flag is set are redone. With a
+                // selection, only the selected devices are.
                 if (oSelection == null)
-                    device.pbHandlerPerform = device.gbCheckFlags (512);
+                    device.pbHandlerPerform = device.gbCheckFlags ((int)DeviceModeFlags.DiscoverDevice);
                 else 
                     device.pbHandlerPerform = oSelection.Contains (device);
                 if (!device.pbHandlerPerform) continue;
@@ -996,10 +995,10 @@ namespace Devices
                     if (device.pePowerSource == PowerType.ptDC) 
                         device.pbHandlerPerform = true;
                 
-                // Flag 512 marks a device for pending rediscovery. mbCheckRoutingTable reads it to
-                // warn that the routing table is out of date.
+                // The DiscoverDevice flag marks a device for pending rediscovery.
+                // mbCheckRoutingTable reads it to warn that the routing table is out of date.
                 if (device.pbHandlerPerform) {
-                    device.gSetFlags (512);
+                    device.gSetFlags ((int)DeviceModeFlags.DiscoverDevice);
                 }
             }
             base.poHandlerData.pbSelection = (oSelection != null);
@@ -1028,9 +1027,9 @@ namespace Devices
             return true;
         }
         /// <summary>
-        /// Loops until no non-ignored device carries flag 512, or the user declines. No continues
-        /// without rediscovery. Cancel returns false so the caller stops. If a rediscovery leaves
-        /// the flag set, Yes asks again.
+        /// Loops until no non-ignored device carries the DiscoverDevice flag, or the user declines.
+        /// No continues without rediscovery. Cancel returns false so the caller stops. If a
+        /// rediscovery leaves the flag set, Yes asks again.
         /// </summary>
         private bool mbCheckRoutingTable()
         {
@@ -1039,7 +1038,7 @@ namespace Devices
                 needsRediscovery = false;
                 foreach (Device device in CApplication.poApp.goDevices(psSystem)) {
                     if (device.pbIgnore) continue;
-                    if (device.gbCheckFlags (512)) {
+                    if (device.gbCheckFlags ((int)DeviceModeFlags.DiscoverDevice)) {
                         needsRediscovery = true;
                         break;
                     }

@@ -1069,7 +1069,7 @@ namespace Devices
             // The version check runs before anything is read or cached, so a rejected file leaves
             // fsDvcXmlString and the name fields unchanged; the version and icon indexes have
             // already been reset.
-            XmlNode oAppChecksNode = ((XmlNode) oDoc.DocumentElement)[csDVCAppChecks];
+            XmlNode oAppChecksNode = oDoc.DocumentElement[csDVCAppChecks];
             if (!mbCheckAppVersion(oAppChecksNode))
                 throw new ExceptionDevice(Localizer.gsText(1000, 238,
                     "The DVC file is not designed for this application version!"));
@@ -1077,7 +1077,7 @@ namespace Devices
             // and reapply texts for a newly chosen language.
             fsDvcXmlString = oDoc.OuterXml;
             XmlAttribute oAttr;
-            XmlNode oDevNode = ((XmlNode) oDoc.DocumentElement)[csDVCDeviceRoot];
+            XmlNode oDevNode = oDoc.DocumentElement[csDVCDeviceRoot];
             // Without a device root element, the type, name, security, module limits, parameters
             // and menus are not loaded at all.
             if (oDevNode == null) return;
@@ -1105,7 +1105,7 @@ namespace Devices
             // The full load runs with bLocaliseOnly false first; mLocalizeLng then overlays texts
             // from the matching language node onto the structures already built.
             mLoadFromDvcNode(oDoc.DocumentElement, false, oVersion);
-            mLocalizeLng(((XmlNode) oDoc.DocumentElement)[csDVCLangRoot], oVersion);
+            mLocalizeLng(oDoc.DocumentElement[csDVCLangRoot], oVersion);
         }
 
         /// <summary>

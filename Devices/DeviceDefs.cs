@@ -25,8 +25,7 @@ namespace Devices {
 		}
 
 		public static IDeviceConvertor goFindDeviceConvertor(string sDeviceType) {
-			IDeviceConvertor oItem = (IDeviceConvertor)foDeviceConvertor[sDeviceType];
-			return oItem;
+			return (IDeviceConvertor)foDeviceConvertor[sDeviceType];
 		}
 
 		/// <summary>

@@ -218,7 +218,7 @@ namespace Devices
 		public bool gbLinkExist(Device oSrc, Device oDst, string sSrcId, string sDstId) {
 			// Compares devices by reference and part ids by exact string.
 			for(int i=foLinks.Count-1; i>=0; i--) {
-				DeviceLink oLink = (DeviceLink) this[i];
+				DeviceLink oLink = this[i];
 				if(oLink.poSrc == oSrc && oLink.poDst == oDst && oLink.psSrcPartId == sSrcId && oLink.psDstPartId == sDstId) return true;
 			}
 			return false;
@@ -251,7 +251,7 @@ namespace Devices
 		public void gRemoveLinkByDevice(Device oDevice) {
 			// Iterates backwards because gRemoveLink shrinks the list during the loop.
 			for(int i=foLinks.Count-1; i>=0; i--) {
-				DeviceLink oLink = (DeviceLink) this[i];					
+				DeviceLink oLink = this[i];					
 				if(oLink.poSrc == oDevice || oLink.poDst == oDevice) this.gRemoveLink(oLink);
 			}
 		}
@@ -259,7 +259,7 @@ namespace Devices
 		//Remove all links associated with this part of device
 		public void gRemoveLinkByPart(DevicePart oPart) {
 			for(int i=foLinks.Count-1; i>=0; i--) {
-				DeviceLink oLink = (DeviceLink) this[i];					
+				DeviceLink oLink = this[i];					
 				if(oLink.poSrc == oPart.poOwner && oLink.psSrcPartId == oPart.psId ||
 					oLink.poDst == oPart.poOwner && oLink.psDstPartId == oPart.psId) this.gRemoveLink(oLink);
 			}

@@ -366,7 +366,7 @@ namespace Devices
 			{
 				string sName = Quabemex.Lib.gsNullStrToStr(Quabemex.Lib.gsXmlAttr(oChildNode,"name"));
 				// Throws NullReferenceException when a child node has no type attribute.
-				string sDeviceType = ((XmlNode)oChildNode.Attributes["type"]).Value;
+				string sDeviceType = oChildNode.Attributes["type"].Value;
 				Device oDeviceProto = DeviceDefs.goDeviceByTypeString(sDeviceType);
 
 				#region Conversion
@@ -443,7 +443,7 @@ namespace Devices
 				}
 
 				// add to list, later must see if conversion has to be done...
-				this.giAddDevice((Device)oDevice);
+				this.giAddDevice(oDevice);
 				#endregion
 			}
 

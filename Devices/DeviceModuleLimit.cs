@@ -41,8 +41,7 @@ namespace Devices
 		public DeviceModuleLimitItem goGetLimits( string sModuleType )
 		{
 			// Null when the module type has no limit entry.
-			DeviceModuleLimitItem oItem = (DeviceModuleLimitItem) this[ sModuleType ];
-			return oItem;
+			return (DeviceModuleLimitItem) this[ sModuleType ];
 		}
 
 		//----------------------------------------------------------------------------------------------

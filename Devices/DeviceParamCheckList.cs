@@ -109,7 +109,7 @@ namespace Devices
 				iCount++;
 				if(iCount==iIndex)
 				{
-					oItem= (ParamItem)oI;
+					oItem= oI;
 					break;
 				}
 			}
@@ -117,7 +117,7 @@ namespace Devices
 			if(oItem==null)
 				return oParamValue;
 			oParamValue.oData= oItem.sData;
-			oParamValue.oValue= (object)oItem.iValue;
+			oParamValue.oValue= oItem.iValue;
 			return oParamValue;
 		}
 

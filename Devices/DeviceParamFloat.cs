@@ -93,7 +93,7 @@ namespace Devices
 			sValue = Lib.gsXmlNodeAttr(oNode, csMax, "value");
 			fdMax = Lib.gdStrToFloatDef(sValue, fdMax);
 
-			//Max. decimal place into element decimal (R 1.2 Bugfix 
+			// Max. decimal places from element decimal
 			sValue = Lib.gsXmlNodeAttr(oNode, csDecimal, "value");
 			fiMaxDecimalPlaces = Lib.giStrToIntDef(sValue, fiMaxDecimalPlaces);
 		}
@@ -186,7 +186,7 @@ namespace Devices
 				Messages.MsgWarning(string.Format(fsMsgOutOfRangeValue, psName, fdMin, fdMax));
 				return false;
 			}
-			//R1.2  Entered value formatting by defined mask
+			// The entered value must fit the allowed decimal places
 			double dFormattedValue = Math.Round(dValue, fiMaxDecimalPlaces);
 			if(!dValue.Equals(dFormattedValue))
 			{
@@ -206,7 +206,7 @@ namespace Devices
 			double dValue=0;
 			// Cleared first, so an empty or unparsable entry leaves the value null.
 			foValue = null;
-			if(sBuf == "") //version error-> missing setting first to control empty
+			if(sBuf == "")
 			{
 			}
 			else

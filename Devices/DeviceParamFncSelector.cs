@@ -296,8 +296,7 @@ namespace Devices
                 return "";
 
             // Shows the function's name, looked up by stored id.
-            string result = FunctionDefs.goFindById((string)foValue).psName;
-            return result;
+            return FunctionDefs.goFindById((string)foValue).psName;
         }
 
         /// <summary>Nastavi hodnotu parmetru na default </summary>

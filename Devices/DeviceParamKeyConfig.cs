@@ -279,7 +279,7 @@ namespace Devices
 		
 		/** Assigns passed parameter to this one.
 		 * @oParam Parameter to be checked.
-		 * @bLocalizeOnly If true application data are copied.
+		 * @bLocalizeOnly If true only localizable texts are copied.
 		 */
 		public override void gAssign(DeviceParam oParam, bool bLocalizeOnly)
 		{

@@ -132,7 +132,7 @@ namespace Devices
 			// this.cmbMaster
 			this.cmbMaster.Location = new System.Drawing.Point(0, 20);
 			this.cmbMaster.Name = "cmbDevice";
-			this.cmbMaster.Size = new System.Drawing.Size((int)(iWidth/2-8), 21);
+			this.cmbMaster.Size = new System.Drawing.Size(iWidth/2-8, 21);
 			this.cmbMaster.TabIndex = 1;
 			this.cmbMaster.SelectedIndexChanged += new System.EventHandler(cmbMaster_SelectedIndexChanged);
 			this.cmbMaster.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -142,18 +142,18 @@ namespace Devices
 			lblMaster.FlatStyle = FlatStyle.Flat;
 			lblMaster.Location = new System.Drawing.Point(0, 4);
 			lblMaster.Name = "lblMaster";
-			lblMaster.Size = new System.Drawing.Size((int)(iWidth/2-8), 16);
+			lblMaster.Size = new System.Drawing.Size(iWidth/2-8, 16);
 			lblMaster.TabIndex = 0;
 			this.lblDetail.AutoSize = true;
 			this.lblDetail.FlatStyle = FlatStyle.Flat;
 			this.lblDetail.Location = new System.Drawing.Point((int)(iWidth/2+4), 4);
 			this.lblDetail.Name = "lblDetail";
-			this.lblDetail.Size = new System.Drawing.Size((int)(iWidth/2-8), 16);
+			this.lblDetail.Size = new System.Drawing.Size(iWidth/2-8, 16);
 			this.lblDetail.TabIndex = 2;
 			// this.cmbDetail
 			this.cmbDetail.Location = new System.Drawing.Point((int)(iWidth/2+4), 20);
 			this.cmbDetail.Name = "cmbDetail";
-			this.cmbDetail.Size = new System.Drawing.Size((int)(iWidth/2-8), 20);
+			this.cmbDetail.Size = new System.Drawing.Size(iWidth/2-8, 20);
 			this.cmbDetail.TabIndex = 3;
 			this.cmbDetail.Text = "";
 			this.cmbDetail.SelectedIndexChanged += new System.EventHandler(cmbDetail_SelectedIndexChanged);

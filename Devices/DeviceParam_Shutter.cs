@@ -244,7 +244,7 @@ namespace Devices
 			mLoadDefault(oExtraNode, bLocalizeOnly);
 			// When only localizing, the percent visibility flag is kept.
 			if(!bLocalizeOnly) 
-				this.fbPercentVisible=Lib.gbStringToBool(Lib.gsXmlAttr((XmlNode)oExtraNode[csDVCPercentVisible],"value"));
+				this.fbPercentVisible=Lib.gbStringToBool(Lib.gsXmlAttr(oExtraNode[csDVCPercentVisible],"value"));
 		}
 		public override void gAssign(DeviceParam oParam, bool bLocalizeOnly)						
 		{
@@ -382,9 +382,9 @@ namespace Devices
 			XmlNode oNode=moGetLngNode(Localizer.psActualLanguage);
 			if(oNode==null) return;
 			// These are static fields: the last language loaded applies to every shutter panel.
-			DeviceParamShutterPanel.psSelectionUp=Lib.gsXmlNodeAttrList(oNode,"id","ShutterUp","value","Up");
-			DeviceParamShutterPanel.psSelectionDown=Lib.gsXmlNodeAttrList(oNode,"id","ShutterDown","value","Down");
-			DeviceParamShutterPanel.psSelectionStop=Lib.gsXmlNodeAttrList(oNode,"id","ShutterStop","value","Stop");
+			DeviceParamShutterPanel.psSelectionUp=Lib.gsXmlNodeAttrList(oNode,"id","ShutterUp","value",DeviceParamShutterPanel.csSelectionUp);
+			DeviceParamShutterPanel.psSelectionDown=Lib.gsXmlNodeAttrList(oNode,"id","ShutterDown","value",DeviceParamShutterPanel.csSelectionDown);
+			DeviceParamShutterPanel.psSelectionStop=Lib.gsXmlNodeAttrList(oNode,"id","ShutterStop","value",DeviceParamShutterPanel.csSelectionStop);
 		}
 	}
 }

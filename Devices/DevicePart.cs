@@ -282,7 +282,7 @@ namespace Devices
       piModuleInstance = 0;
       if (gbIsModule())
       {
-        oAttr = oRootNode.Attributes["name"];
+        oAttr = oRootNode.Attributes[csPartXmlName];
         if (oAttr != null && oAttr.Value != null)
         {
           psName      = oAttr.Value;
@@ -314,7 +314,7 @@ namespace Devices
           oFunc.poUsedParams.gLoadFromProjectXml(oChild["parameters"]);
         }
       }
-      XmlNode oDetailRoot = oRootNode["details"];
+      XmlNode oDetailRoot = oRootNode[DevicePartDetailList.csXmlProjectPartDetails];
       if (oDetailRoot != null)
       {
         foreach (DevicePartDetail oP in foDetails)
@@ -392,7 +392,7 @@ namespace Devices
       if (!mbSaveEnabled()) return;
 
       XmlDocument oDoc = oRootNode.OwnerDocument;
-      XmlNode oNode = (XmlElement)oDoc.CreateElement(DevicePart.csPartXml);
+      XmlNode oNode = oDoc.CreateElement(DevicePart.csPartXml);
       Lib.gSetNodeAttr(oNode, csPartXmlId, psId);
       Lib.gSetNodeAttr(oNode, csPartXmlLocation, psLogicalLocation);
       // piLocationOrder is -1 when unset, and loading maps a missing value back to -1.
@@ -409,7 +409,7 @@ namespace Devices
       Lib.gSetNodeAttr(oNode, csXmlElementActiveChanged, Lib.gsBoolToString(fbActiveChanged));
       oRootNode.AppendChild(oNode);
 
-      XmlNode o = (XmlElement)oDoc.CreateElement("parameters");
+      XmlNode o = oDoc.CreateElement("parameters");
       oNode.AppendChild(o);
       poUsedParams.gSaveToProjectXml(o);
 
@@ -427,11 +427,11 @@ namespace Devices
           oF.poUsedParams.gSaveToProjectXml(oChild);
         }
       }
-      XmlNode oDetailRoot = (XmlElement)oDoc.CreateElement("details");
+      XmlNode oDetailRoot = oDoc.CreateElement(DevicePartDetailList.csXmlProjectPartDetails);
       oNode.AppendChild(oDetailRoot);
       foreach (DevicePartDetail oD in foDetails)
       {
-        XmlNode oDNode = (XmlElement)oDoc.CreateElement("detail");
+        XmlNode oDNode = oDoc.CreateElement(DevicePartDetail.csXmlProjectDetail);
         oDetailRoot.AppendChild(oDNode);
         oD.gSaveToProjectXml(oDNode);
       }

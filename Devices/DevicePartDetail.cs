@@ -230,7 +230,7 @@ namespace Devices
 			faiAddresses		= new ushort[ fiAddressCount ];
 			// Entries are set to zero, the empty-address value, so every slot starts unassigned.
 			for( int i=0; i<fiAddressCount; i++ )
-				faiAddresses[ i ] = 0;
+				faiAddresses[ i ] = ciEmptyAddress;
 		}
 
 		/// <summary>

@@ -56,7 +56,7 @@ namespace Devices
 		/// </summary>
 		public ICollection poDetailsList
 		{
-			get{ return (ICollection)this; }
+			get{ return this; }
 		}
 
 		//---------- interface implementation ---------

@@ -59,7 +59,7 @@ namespace Devices
 		/// </summary>
 		public ICollection poPartsList
 		{
-			get{ return (ICollection)this; }
+			get{ return this; }
 		}
 		
 		//---------- interface implementation ----------
@@ -77,7 +77,7 @@ namespace Devices
 		
 		public DevicePart	goPartByIndex( int iIndex )
 		{
-			return (DevicePart)this[	iIndex	];
+			return this[	iIndex	];
 		}
 		
 		public int giPartIndex( DevicePart oPart )

@@ -305,7 +305,7 @@ namespace Devices
 		}
 		/// <summary>
 		/// gValueFromXml read parameter value.
-		/// R1.40.p7: After load from commissioning will not be loaded from device - use default.
+		/// A saved value that names no item falls back to the default.
 		/// </summary>
 		/// <param name="oNode">XmlNode</param>
 		public override void gValueFromXml(XmlNode oNode, bool bLoadingDefault)

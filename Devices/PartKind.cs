@@ -33,7 +33,7 @@ namespace Devices
         public static string gsKindToText(PartKinds eKind)
         {
             // Unmatched kinds, including pkUnknown, give "?" rather than throwing.
-            if ((int)eKind == (int)PartKinds.pkSensor)
+            if (eKind == PartKinds.pkSensor)
                 return csKindSensor;
             else if (eKind == PartKinds.pkAction)
                 return csKindAction;
@@ -48,7 +48,7 @@ namespace Devices
         /// </summary>
         public static string gsKindToLocalizedText(PartKinds eKind)
         {
-            if ((int)eKind == (int)PartKinds.pkSensor)
+            if (eKind == PartKinds.pkSensor)
                 return fsKindLocalizedSensor ;
             else if (eKind == PartKinds.pkAction)
                 return fsKindLocalizedAction ;

@@ -117,12 +117,12 @@ namespace Devices
 				{
 					// Nodes other than "producer", and entries missing an id or system attribute,
 					// are skipped without a warning.
-					if (oItem.Name != "producer")
+					if (oItem.Name != Producer.csXmlProducer)
 						continue;
-					sId = Lib.gsConvertId(Lib.gsXmlAttr(oItem, "id"));
+					sId = Lib.gsConvertId(Lib.gsXmlAttr(oItem, Producer.csXmlId));
 					if (sId == null)
 						continue;
-					sSystem = Lib.gsXmlAttr(oItem, "system");
+					sSystem = Lib.gsXmlAttr(oItem, Producer.csXmlSystem);
 					if (sSystem == null)
 						continue;
 					// A second entry with the same [system, id] stops the whole load instead of

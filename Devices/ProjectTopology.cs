@@ -696,7 +696,7 @@ namespace Devices
 			foXml.XmlResolver = null;
 			// The definition file is read once for the whole process; every static method below
 			// works on this document.
-			mOpen(CInstallationDir.psExePath + @"SYS\topology.sys");
+			mOpen(CInstallationDir.psExePath + @"SYS\" + csTopologyDefFileName);
 			Localizer.gRegister(new Briritor.Data.Localizer.EventLocalizerMethod(gLocalize),Briritor.Data.LocalizePriority.lpIndependent);
 		}
 		//*******************************************************************

@@ -215,8 +215,8 @@ namespace Devices
 
 		private void mLocalize()
 		{
-			Localizer.gLocalize(1, 101, (object)btnOK);
-			Localizer.gLocalize(1, 102, (object)btnCancel);
+			Localizer.gLocalize(1, 101, btnOK);
+			Localizer.gLocalize(1, 102, btnCancel);
 		}
 
 	}

@@ -238,8 +238,8 @@ namespace Devices.Central {
         return;
       if (bLocalizeOnly)
         return;
-      ((DeviceParam)this).poValue = new DeviceParamCentralKeyItem();
-      ((DeviceParamCentralKeyItem)((DeviceParam)this).poValue).gAssign((DeviceParamCentralKeyItem)oParam.poValue);
+      poValue = new DeviceParamCentralKeyItem();
+      ((DeviceParamCentralKeyItem)poValue).gAssign((DeviceParamCentralKeyItem)oParam.poValue);
       DeviceParamCentralKey poKeyParam = (DeviceParamCentralKey)oParam;
       foActionGroups = poKeyParam.foActionGroups;
       foTemplates = poKeyParam.foTemplates;
@@ -313,11 +313,11 @@ namespace Devices.Central {
       DeviceParamCentralKeyPanel poControl = (DeviceParamCentralKeyPanel)oControl;
       //Basic:
       if (!CParamTools.gbCheckEdit(poControl.edtValue1, poControl.lblValue1.Text, foValue1Limit.piMin, foValue1Limit.piMax)) {
-        oFocusedControl = (Control)poControl.edtValue1;
+        oFocusedControl = poControl.edtValue1;
         return false;
       }
       if (!CParamTools.gbCheckEdit(poControl.edtValue2, poControl.lblValue2.Text, foValue2Limit.piMin, foValue2Limit.piMax)) {
-        oFocusedControl = (Control)poControl.edtValue2;
+        oFocusedControl = poControl.edtValue2;
         return false;
       }
       // Extra values are checked only in extra mode.
@@ -326,11 +326,11 @@ namespace Devices.Central {
 
       //Extra
       if (!CParamTools.gbCheckEdit(poControl.edtExtraValue1, poControl.lblExtraValue1.Text, foExtraValue1Limit.piMin, foExtraValue1Limit.piMax)) {
-        oFocusedControl = (Control)poControl.edtExtraValue1;
+        oFocusedControl = poControl.edtExtraValue1;
         return false;
       }
       if (!CParamTools.gbCheckEdit(poControl.edtExtraValue2, poControl.lblExtraValue2.Text, foExtraValue2Limit.piMin, foExtraValue2Limit.piMax)) {
-        oFocusedControl = (Control)poControl.edtExtraValue2;
+        oFocusedControl = poControl.edtExtraValue2;
         return false;
       }
       return true;
@@ -346,7 +346,7 @@ namespace Devices.Central {
       DeviceParamCentralKeyPanelBase poControl = (DeviceParamCentralKeyPanelBase)oControl;
       // Hidden timer fields are not range-checked.
       if (poControl.edtTimerValue.Visible && !CParamTools.gbCheckEdit(poControl.edtTimerValue, poControl.lblTimerValue.Text, foTimerValueLimit.piMin, foTimerValueLimit.piMax)) {
-        oFocusedControl = (Control)poControl.edtTimerValue;
+        oFocusedControl = poControl.edtTimerValue;
         return false;
       }
 
@@ -354,7 +354,7 @@ namespace Devices.Central {
         return true;
 
       if (poControl.edtExtraTimerValue.Visible && !CParamTools.gbCheckEdit(poControl.edtExtraTimerValue, poControl.lblExtraTimerValue.Text, foExtraTimerValueLimit.piMin, foExtraTimerValueLimit.piMax)) {
-        oFocusedControl = (Control)poControl.edtExtraTimerValue;
+        oFocusedControl = poControl.edtExtraTimerValue;
         return false;
       }
 
@@ -500,10 +500,10 @@ namespace Devices.Central {
         moValue.psActionGroupId = Lib.gsXmlAttr(oXmlNode, "actiongroup");
         String sMode = Lib.gsXmlAttr(oXmlNode, csDvcMode);
         switch (sMode) {
-          case "extended":
+          case DeviceParamCentralKeyItem.csExtendedMode:
             moValue.peMode = DeviceParamCentralKeyItem.eCentralKeyMode.Extended;
             break;
-          case "extra":
+          case DeviceParamCentralKeyItem.csExtraMode:
             moValue.peMode = DeviceParamCentralKeyItem.eCentralKeyMode.Extra;
             break;
           default:

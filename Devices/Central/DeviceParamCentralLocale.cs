@@ -154,9 +154,9 @@ namespace Devices.Central {
       XmlDocument poXmlDocument = new XmlDocument();
       poXmlDocument.LoadXml(sData);
       TLocalePacket toPacket;
-      toPacket.psFile = Lib.gsXmlAttrDef((XmlNode)poXmlDocument.DocumentElement, "file", "en.clf");
-      toPacket.piCodePage = Lib.giStrToIntDef(Lib.gsXmlAttrDef((XmlNode)poXmlDocument.DocumentElement, "codepage", ""), 1252);
-      toPacket.psGateway = Lib.gsXmlAttrDef((XmlNode)poXmlDocument.DocumentElement, "gateway", "en");
+      toPacket.psFile = Lib.gsXmlAttrDef(poXmlDocument.DocumentElement, "file", "en.clf");
+      toPacket.piCodePage = Lib.giStrToIntDef(Lib.gsXmlAttrDef(poXmlDocument.DocumentElement, "codepage", ""), 1252);
+      toPacket.psGateway = Lib.gsXmlAttrDef(poXmlDocument.DocumentElement, "gateway", "en");
       return toPacket;
     }
 

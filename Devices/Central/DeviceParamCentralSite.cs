@@ -411,8 +411,8 @@ namespace Devices.Central
 				oItem.oValue = null;
 				switch(oItem.iMode)
 				{ 
-					case 1:
-					case 2:
+					case ciModeFloor:
+					case ciModeRooms:
 					{
 						ArrayList oList = new ArrayList();
 						if (oItem.iMode == ciModeRooms)
@@ -433,7 +433,7 @@ namespace Devices.Central
 						oItem.oValue = null;
 							break;
 					}
-					case 3:
+					case ciModeGroups:
 					{
 						// A non-numeric value becomes -1, which is kept only if the group list
 						// really holds id -1.
@@ -447,7 +447,7 @@ namespace Devices.Central
 						oItem.oValue = null;
 						break;
 					}
-					case 4:
+					case ciModePrograms:
 					{
 						int iValue = Lib.giStrToIntDef(sValue, -1);
 						foreach (ParamItem oParamItem in foPrograms)
@@ -482,15 +482,15 @@ namespace Devices.Central
 
 			switch (oItem.iMode)
 			{
-				case 1:
-				case 2:
+				case ciModeFloor:
+				case ciModeRooms:
 					TopologyItem oTopoNode = (TopologyItem)oItem.oValue;
 					// Floors and rooms are stored by guid, groups and programs by their numeric id
 					// as text.
 					Lib.gSetNodeAttr(oTmp, csXmlParamValue, oTopoNode.psGuid);
 					break;
-				case 3:
-				case 4:
+				case ciModeGroups:
+				case ciModePrograms:
 					Lib.gSetNodeAttr(oTmp, csXmlParamValue, oItem.oValue.ToString());
 					break;
 			}

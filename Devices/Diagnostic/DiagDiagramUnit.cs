@@ -38,8 +38,8 @@ namespace Devices.Diagnostic
 		protected Device foDevice2=null;
 		private DevicePart foSensor=null;
 		private DevicePart foActuator=null;
-        protected int fiRowPosition =0;//column in matrix
-        protected int fiColPosition =0;//row in matrix        
+        protected int fiRowPosition =0;//row in matrix
+        protected int fiColPosition =0;//column in matrix        
 
 		//variable for diagnostics
 

@@ -356,8 +356,8 @@ namespace Devices.Diagnostic
 			if(bUpdateMeasured)
 				oItem.pbMeasured = true;
 
-			// The worse-performing direction is not used: the lower of the two values wins. The
-			// reverse direction is skipped when the source runs on battery.
+			// The worse (lower) of the two directions is used; the reverse direction is skipped
+			// when the source runs on battery.
 			if(bBat || dCalSrcDst < dCalDstSrc)
 				oItem.pdQuality = dCalSrcDst;
 			else

@@ -364,9 +364,9 @@ namespace Devices.Diagnostic
         {
             // The hit box is the 32x32 icon, including the edges, and does not include the name
             // label drawn above it.
-            if (p.Y<gdi.oDrawPoint.Y || p.Y>gdi.oDrawPoint.Y+32)
+            if (p.Y<gdi.oDrawPoint.Y || p.Y>gdi.oDrawPoint.Y+ciDeviceIconHeight)
                 return false;
-            if (p.X<gdi.oDrawPoint.X || p.X>gdi.oDrawPoint.X+32)
+            if (p.X<gdi.oDrawPoint.X || p.X>gdi.oDrawPoint.X+ciDeviceIconWidth)
                 return false;
             return true;
         }
