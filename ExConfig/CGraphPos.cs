@@ -135,7 +135,7 @@ namespace ExConfig
 			foTopology = null;
 			if( oNode != null )
 			{
-				oAttrValue = (XmlAttribute)oNode.Attributes[ csXmlValue ];
+				oAttrValue = oNode.Attributes[ csXmlValue ];
 				if( oAttrValue != null )
 				{
 					string sGuid = oAttrValue.Value;

@@ -264,7 +264,7 @@ namespace ExConfig
 
 	static void mSystemElementNotFound(string sElement)
 	{
-		mWarning(String.Format("{0}: element {1} not found", "system.cfg", sElement));
+		mWarning(String.Format("{0}: element {1} not found", CInstallationDir.csSystemFileSystemCfg, sElement));
 	}
 
 	/// <summary>
@@ -287,9 +287,9 @@ namespace ExConfig
 	static bool mbLoadSystemConfig()
 	{
 		MemoryStream ms;
-		if (!ZipHandler.gbLoadSingleFileFromZip(CInstallationDir.psSystemFilePath, "system.cfg", out ms))
+		if (!ZipHandler.gbLoadSingleFileFromZip(CInstallationDir.psSystemFilePath, CInstallationDir.csSystemFileSystemCfg, out ms))
 			{
-			mWarning(String.Format("Unable unpack: [{0}] from [{1}]", "system.cfg", "system.sys"));
+			mWarning(String.Format("Unable unpack: [{0}] from [{1}]", CInstallationDir.csSystemFileSystemCfg, CInstallationDir.csSystemFile));
 			return false;
 			}
 
@@ -345,10 +345,10 @@ namespace ExConfig
 			if (!o.bEncypted)
 				return false;	// system file must be encrypted otherwise is not valid
 
-		foLogoImage = moGetSystemImage("login.png");
-		foSplashImage = moGetSystemImage("splash.png");
-		foToolbarImage = moGetSystemImage("toolbar.png");
-		foMainIcon = moGetSystemIcon("icon.ico");
+		foLogoImage = moGetSystemImage(CInstallationDir.csSystemFileLogo);
+		foSplashImage = moGetSystemImage(CInstallationDir.csSystemFileSplash);
+		foToolbarImage = moGetSystemImage(CInstallationDir.csSystemFileToolbar);
+		foMainIcon = moGetSystemIcon(CInstallationDir.csSystemFileIcon);
 
 		// The config is loaded even when an image failed, so every problem gets its own warning
 		// before the result is combined.

@@ -301,34 +301,34 @@ namespace ExConfig
       /// </summary>
       public void gLoadDesktop(Desktop oDesktop)
       {
-         fbStepByStepScan = oDesktop.gbReadBoolean(csSectionOptions, csKeyStepByStepScan, true);
-         fbCreateParamLog = oDesktop.gbReadBoolean(csSectionOptions, csKeyCreateParamLog, false);
-         fbAutoRediscovery = oDesktop.gbReadBoolean(csSectionOptions, csKeyAutoRediscovery, true);
-         fbDisplayFunctionsInPartEdt = oDesktop.gbReadBoolean(csSectionOptions, csKeyDisplayFunctionsInPartEdt, false);
-         fbAllowFunctionChangeLink = oDesktop.gbReadBoolean(csSectionOptions, csKeyAllowFuncChangeLink, false);
-         fbShowDeviceTooltip = oDesktop.gbReadBoolean(csSectionOptions, csKeyShowDeviceTooltip, false);
-         fbStartMaximized = oDesktop.gbReadBoolean(csSectionOptions, csStartMaximized, true);
-         fbExpandTopologyAfterOpen = oDesktop.gbReadBoolean(csSectionOptions, csExpandTopologyAfterOpen, true);
+         fbStepByStepScan = oDesktop.gbReadBoolean(csSectionOptions, csKeyStepByStepScan, cbGeneralStepByStepScan);
+         fbCreateParamLog = oDesktop.gbReadBoolean(csSectionOptions, csKeyCreateParamLog, cbGeneralCreateParamLog);
+         fbAutoRediscovery = oDesktop.gbReadBoolean(csSectionOptions, csKeyAutoRediscovery, cbGeneralAutoRediscovery);
+         fbDisplayFunctionsInPartEdt = oDesktop.gbReadBoolean(csSectionOptions, csKeyDisplayFunctionsInPartEdt, cbGeneralDisplayFunctionsInPartEdt);
+         fbAllowFunctionChangeLink = oDesktop.gbReadBoolean(csSectionOptions, csKeyAllowFuncChangeLink, cbGeneralAllowFunctionChangeInLink);
+         fbShowDeviceTooltip = oDesktop.gbReadBoolean(csSectionOptions, csKeyShowDeviceTooltip, cbGeneralShowDeviceTooltip);
+         fbStartMaximized = oDesktop.gbReadBoolean(csSectionOptions, csStartMaximized, cbGeneralStartMaximized);
+         fbExpandTopologyAfterOpen = oDesktop.gbReadBoolean(csSectionOptions, csExpandTopologyAfterOpen, cbGeneralExpandTreeAfterProjectOpen);
          fsSelectedPage = oDesktop.gsReadString(csSectionOptions, csSelectedPage, "");
          fsSelectedPageLink = oDesktop.gsReadString(csSectionOptions, csSelectedPageLink, "");
-         fbDemoMode = oDesktop.gbReadBoolean(csSectionOptions, csDemoMode, false);
-         fbDisconnectAutomatically = oDesktop.gbReadBoolean(csSectionOptions, csDisconnectAutomatically, true);
-         fiDisconnectTime = oDesktop.giReadInteger(csSectionOptions, csDisconnectTime, 10);
-         fiRepeatDisconnectTime = oDesktop.giReadInteger(csSectionOptions, csRepeatDisconnectTime, 10);
-         fbRepeatDisconnectByTime = oDesktop.gbReadBoolean(csSectionOptions, csRepeatDisconnectByTime, true);
+         fbDemoMode = oDesktop.gbReadBoolean(csSectionOptions, csDemoMode, cbGeneralDemoMode);
+         fbDisconnectAutomatically = oDesktop.gbReadBoolean(csSectionOptions, csDisconnectAutomatically, cbGeneralDisconnectFromRFIfIdle);
+         fiDisconnectTime = oDesktop.giReadInteger(csSectionOptions, csDisconnectTime, ciGeneralDisconnectFromRFIfIdleMinutes);
+         fiRepeatDisconnectTime = oDesktop.giReadInteger(csSectionOptions, csRepeatDisconnectTime, ciGeneralRepeatDisconnectFromRFIfIdleMinutes);
+         fbRepeatDisconnectByTime = oDesktop.gbReadBoolean(csSectionOptions, csRepeatDisconnectByTime, cbGeneralRepeatDisconnectFromRFIfIdle);
          fiRepeatDisconnectPercent = oDesktop.giReadInteger(csSectionOptions, csRepeatDisconnectPercent, 10);
          fbRepeatDisconnectByPercent = oDesktop.gbReadBoolean(csSectionOptions, csRepeatDisconnectByPercent, true);
-         fbAutoSaveProject = oDesktop.gbReadBoolean(csSectionOptions, csAutoSaveProject, true);
-         fiAutoSaveProjectTime = oDesktop.giReadInteger(csSectionOptions, csAutoSaveProjectTime, 10);
-         fbAutoLockDevice = oDesktop.gbReadBoolean(csSectionOptions, csAutoLockDevice, true);
+         fbAutoSaveProject = oDesktop.gbReadBoolean(csSectionOptions, csAutoSaveProject, cbGeneralSaveProjectEvery);
+         fiAutoSaveProjectTime = oDesktop.giReadInteger(csSectionOptions, csAutoSaveProjectTime, ciGeneralSaveProjectEveryMinutes);
+         fbAutoLockDevice = oDesktop.gbReadBoolean(csSectionOptions, csAutoLockDevice, cbGeneralAutoDeviceLock);
 
          //Background colors
          fiBackgroundActor = oDesktop.giReadInteger(csSectionOptions, csBackgroundAction, ciGeneralActionBackground);
          fiBackgroundSensor = oDesktop.giReadInteger(csSectionOptions, csBackgroundSensor, ciGeneralSensorBackground);
          fiBackgroundModule = oDesktop.giReadInteger(csSectionOptions, csBackgroundModule, ciGeneralModuleBackground);
-         fbBackgroundActor = oDesktop.gbReadBoolean(csSectionOptions, csBackgroundActionEnabled, true);
-         fbBackgroundSensor = oDesktop.gbReadBoolean(csSectionOptions, csBackgroundSensorEnabled, true);
-         fbBackgroundModule = oDesktop.gbReadBoolean(csSectionOptions, csBackgroundModuleEnabled, true);
+         fbBackgroundActor = oDesktop.gbReadBoolean(csSectionOptions, csBackgroundActionEnabled, cbGeneralActionBackground);
+         fbBackgroundSensor = oDesktop.gbReadBoolean(csSectionOptions, csBackgroundSensorEnabled, cbGeneralSensorBackground);
+         fbBackgroundModule = oDesktop.gbReadBoolean(csSectionOptions, csBackgroundModuleEnabled, cbGeneralModuleBackground);
 
          fiPartWrapTextPixels = oDesktop.giReadInteger (csSectionOptions, csPartWrapPixels, ciPartWrapTextPixel);
          fbShowTipsOnStart = oDesktop.gbReadBoolean(csSectionOptions, csShowTipsOnStart, cbShowTipsOnStart);

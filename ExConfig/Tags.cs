@@ -880,7 +880,7 @@ namespace ExConfig
             // The file is written only if it does not exist yet, so an existing file of that name
             // is reused as is.
             if (!System.IO.File.Exists(sFilesPath + sIcon))
-                ((System.Drawing.Image)oBmp).Save(sFilesPath + sIcon, System.Drawing.Imaging.ImageFormat.Png);
+                oBmp.Save(sFilesPath + sIcon, System.Drawing.Imaging.ImageFormat.Png);
 
             if (sFilesPath.EndsWith("\\"))
                 sFilesPath = sFilesPath.Substring(0, sFilesPath.Length - 1);

@@ -180,17 +180,17 @@ namespace ExConfig
             Desktop oDesktop = Globals.goDesktops.poActive;
 
             // These default ARGB integers are used when the desktop has no stored entry.
-            int iStartBrushColor = oDesktop.giReadInteger(csLinkStyleSection, csStartLinkColorKey, -16744256);
-            int iEndBrushColor = oDesktop.giReadInteger(csLinkStyleSection, csEndLinkColorKey, -12582912);
-            int iStartBrushColorFBlocks = oDesktop.giReadInteger(csLinkStyleSection, csStartLinkColorKeyFBlocks, -16744193);
-            int iEndBrushColorFBlocks = oDesktop.giReadInteger(csLinkStyleSection, csEndLinkColorKeyFBlocks, -9001638);
-            bool bAsTranspartent = oDesktop.gbReadBoolean(csLinkStyleSection, csGreyedDeviceAsTransparent, true);
-            int iTransparency = oDesktop.giReadInteger(csLinkStyleSection, csGreyedDeviceTransparency, 45);
+            int iStartBrushColor = oDesktop.giReadInteger(csLinkStyleSection, csStartLinkColorKey, DiagramOptions.ciLinksSensorsActuatorsStartColor);
+            int iEndBrushColor = oDesktop.giReadInteger(csLinkStyleSection, csEndLinkColorKey, DiagramOptions.ciLinksSensorsActuatorsEndColor);
+            int iStartBrushColorFBlocks = oDesktop.giReadInteger(csLinkStyleSection, csStartLinkColorKeyFBlocks, DiagramOptions.ciLinksFBLocksStartColor);
+            int iEndBrushColorFBlocks = oDesktop.giReadInteger(csLinkStyleSection, csEndLinkColorKeyFBlocks, DiagramOptions.ciLinksFBLocksEndColor);
+            bool bAsTranspartent = oDesktop.gbReadBoolean(csLinkStyleSection, csGreyedDeviceAsTransparent, DiagramOptions.cbGrayedDeviceAsTransparent);
+            int iTransparency = oDesktop.giReadInteger(csLinkStyleSection, csGreyedDeviceTransparency, DiagramOptions.ciGrayedDeviceTransparency);
             DiagramOptions.peDrawText = (eDrawText)oDesktop.giReadInteger(csLinkStyleSection, csDrawText, (int)eDrawText.dwtPartLocation);
             // The width is stored as the enum name string. A missing entry falls back to the
             // standard width, while an unknown name makes Enum.Parse throw.
             string sLinkWidth = oDesktop.gsReadString(csLinkStyleSection, csLinkWidth, null);
-            bool bShowFunctionNameAboveLink = oDesktop.gbReadBoolean(csLinkStyleSection, csShowFunctionNameAboveLink, true);
+            bool bShowFunctionNameAboveLink = oDesktop.gbReadBoolean(csLinkStyleSection, csShowFunctionNameAboveLink, DiagramOptions.cbShowFunctionNameAboveLink);
 
             DiagramOptions.piStartBrushColor = iStartBrushColor;
             DiagramOptions.piEndBrushColor = iEndBrushColor;
@@ -200,7 +200,7 @@ namespace ExConfig
             DiagramOptions.pbGrayedDeviceAsTransparent = bAsTranspartent;
             DiagramOptions.pbShowFunctionNameAboveLink = bShowFunctionNameAboveLink;
             if (sLinkWidth == null)
-                DiagramOptions.peLinkWidth = ZWV.frmZwvOption.EnumLinkWidth.elwStandard;
+                DiagramOptions.peLinkWidth = DiagramOptions.ceLinkWidth;
             else
                 DiagramOptions.peLinkWidth = (ZWV.frmZwvOption.EnumLinkWidth)Enum.Parse(typeof(ZWV.frmZwvOption.EnumLinkWidth), sLinkWidth);
 

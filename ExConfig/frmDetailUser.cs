@@ -588,7 +588,7 @@ namespace ExConfig
 			else
 			{
 				// sorting happens the first time //
-				ColumnData oCol = new ColumnData((string)lvwUsers.Columns[e.Column].Text, e.Column, true);
+				ColumnData oCol = new ColumnData(lvwUsers.Columns[e.Column].Text, e.Column, true);
  
 				((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Clear();
 				((CColumnSorter)lvwUsers.ListViewItemSorter).poColumns.Add(oCol);

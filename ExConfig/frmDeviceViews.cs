@@ -510,7 +510,6 @@ namespace ExConfig
       public ListViewItem goAddDevicePartToListView(ListView oView, DevicePart oPart)
       {
          ListViewItem oLVI = new ListViewItem();
-         Device oDev = (Device)oPart.poOwner;
 
          oLVI.Text = oPart.psName;
          oLVI.Tag = oPart;
@@ -1160,7 +1159,7 @@ namespace ExConfig
 
          ((System.ComponentModel.ISupportInitialize)(this.WebBrowser)).EndInit();
 
-         this.pnlBrowser.Controls.Add((Control)this.WebBrowser);
+         this.pnlBrowser.Controls.Add(this.WebBrowser);
 
          this.WebBrowser.Dock = System.Windows.Forms.DockStyle.Fill;
 
@@ -2494,7 +2493,7 @@ namespace ExConfig
             if (oItem.Tag is DevicePart)
             {
                DevicePart oPart = oItem.Tag as DevicePart;
-               oDev = oPart.poOwner as Device;
+               oDev = oPart.poOwner;
             }
             else oDev = oItem.Tag as Device;
 

@@ -219,19 +219,19 @@ namespace ExConfig
 		#region contextmenu
 
 		/// <summary>
-		/// Sorting through the dialog is limited to the address and scan-order columns.
+		/// In the sort dialog the address and scan-order columns compare as numbers.
 		/// </summary>
 		private void miSorting_Click(object sender, System.EventArgs e)
 		{
-			ArrayList	loSortableColumns;
+			ArrayList	loSortAsNumberColumns;
 			if(this.lvwDevices.ListViewItemSorter == null)
 				this.lvwDevices.ListViewItemSorter = new CColumnSorter();
 
-			loSortableColumns = new ArrayList();
-			loSortableColumns.Add(colAddress);
-			loSortableColumns.Add(colScanOrder);
+			loSortAsNumberColumns = new ArrayList();
+			loSortAsNumberColumns.Add(colAddress);
+			loSortAsNumberColumns.Add(colScanOrder);
 
-			using(frmListViewSorter	loDialog = new frmListViewSorter(this.lvwDevices, loSortableColumns))
+			using(frmListViewSorter	loDialog = new frmListViewSorter(this.lvwDevices, loSortAsNumberColumns))
 			{
 				loDialog.Icon = Globals.poIcons.poIconSort;
 				if(loDialog.ShowDialog(this) == DialogResult.Cancel)
@@ -354,7 +354,7 @@ namespace ExConfig
 
 		private void lvwDevices_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			Point		loPoint  = ((Control)this.lvwDevices).PointToClient(new Point(e.X, e.Y));
+			Point		loPoint  = this.lvwDevices.PointToClient(new Point(e.X, e.Y));
 			ListViewItem	 loItem   = this.lvwDevices.GetItemAt(loPoint.X, loPoint.Y);
 			int			 liPos    = 0;
 
@@ -584,7 +584,7 @@ namespace ExConfig
 		{
 			foreach(ListViewItem loItem in this.lvwDevices.Items)
 			{
-				Device	loDevice = (loItem as ListViewItem).Tag as Device;
+				Device	loDevice = loItem.Tag as Device;
 				if(loDevice == null)
 					continue;
 

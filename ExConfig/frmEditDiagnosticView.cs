@@ -446,17 +446,16 @@ namespace ExConfig
 
 		private void miSorting_Click(object sender, System.EventArgs e)
 		{
-			// These numeric columns are excluded from the sort dialog; they can still be sorted by
-			// clicking their header.
-			ArrayList oNotSortableColumns=new ArrayList();
+			// These numeric columns are compared as numbers in the sort dialog.
+			ArrayList oSortAsNumberColumns=new ArrayList();
 
-			oNotSortableColumns.Add(colAddress);
-			oNotSortableColumns.Add(colParts);
-			oNotSortableColumns.Add(colProgramOrder);
-			oNotSortableColumns.Add(colScanOrder);
+			oSortAsNumberColumns.Add(colAddress);
+			oSortAsNumberColumns.Add(colParts);
+			oSortAsNumberColumns.Add(colProgramOrder);
+			oSortAsNumberColumns.Add(colScanOrder);
 	
 
-			using (frmListViewSorter oForm=new frmListViewSorter(lvwDevicesView,oNotSortableColumns))
+			using (frmListViewSorter oForm=new frmListViewSorter(lvwDevicesView,oSortAsNumberColumns))
 			{
 	
 				oForm.Icon=Globals.poIcons.poIconSort;

@@ -173,8 +173,9 @@ public partial class frmEditLinkFilter : Quabemex.frmBasicDialog {
         }
         else
             this.cmbFilters.SelectedIndex = 0; //linkfiltertype
-        // fbFirstComboChanged is always true at this point, so the combo always opens on the first
-        // filter kind, even when the filter passed in is of another type.
+        // Setting an index above has already cleared fbFirstComboChanged in SelectedIndexChanged.
+        // It is still true only when no filter kind matches the type passed in; the combo then
+        // opens on the first kind.
         if (fbFirstComboChanged)
             this.cmbFilters.SelectedIndex = 0;
         // Change events are wired only after the initial selection, so building and preselecting

@@ -643,8 +643,8 @@ namespace ExConfig
 		}
 
 		/// <summary>
-		/// Repeats until no active device has flag 512 set: Yes runs rediscovery on them and checks
-		/// again, No continues anyway (true), Cancel or close stops the task (false).
+		/// Repeats until no active device has the DiscoverDevice flag set: Yes runs rediscovery on them
+		/// and checks again, No continues anyway (true), Cancel or close stops the task (false).
 		/// </summary>
 		public static bool gbCheckRoutingTable()
 		{
@@ -656,7 +656,7 @@ namespace ExConfig
 				oDevices = new DeviceList(false);
 				foreach(Device dev in Devices.CApplication.poApp.poDevices)
 				{
-					if (!dev.pbIgnore && dev.gbCheckFlags(512))
+					if (!dev.pbIgnore && dev.gbCheckFlags((int)DeviceModeFlags.DiscoverDevice))
 						oDevices.Add(dev);
 				}
 				//no devices exit

@@ -502,10 +502,10 @@ namespace ExConfig
 				int iDst = 0;
 				if (fiCurrentDstIndex >= faiDstDevs.Length) return;
 				if (fiCurrentSrcIndex >= faiSrcDevs.Length) return;
-				int iMultCoef = faiSrcDevs.Length;
+				int iDCPhaseOffset = faiSrcDevs.Length;
 				// The offset of faiSrcDevs.Length skips the part of the bar used by the DC phase.
 				// The value is written only while it stays below Maximum.
-				int iQualityProgress = fiCurrentDstIndex + faiSrcDevs.Length * fiCurrentSrcIndex + iMultCoef;
+				int iQualityProgress = fiCurrentDstIndex + faiSrcDevs.Length * fiCurrentSrcIndex + iDCPhaseOffset;
 				if (iQualityProgress < prbQuality.Maximum)
 					prbQuality.Value = iQualityProgress;
 				iDst = faiDstDevs[fiCurrentDstIndex];

@@ -58,18 +58,18 @@ namespace ExConfig
                 xmlDoc.LoadXml(sProjectXml);
                 lblCentralData.Text = "???";
                 XmlNode oNodeProperties, oNodeProject;
-                oNodeProperties = xmlDoc.DocumentElement["properties"];
+                oNodeProperties = xmlDoc.DocumentElement[CProject.csXmlPropertiesNode];
                 if(oNodeProperties != null)
                 {
-                    oNodeProject = oNodeProperties["projectproperties"];
+                    oNodeProject = oNodeProperties[CProject.csXmlProjectNode];
                     if(oNodeProject != null)
                     {
-                        lblCentralData.Text = Lib.gsXmlNodeAttr(oNodeProject, "modified", "datetime");
+                        lblCentralData.Text = Lib.gsXmlNodeAttr(oNodeProject, CProject.csXmlModifiedNode, CProject.csXmlAttrDateTime);
                     }
                 }
 
                 XmlNode oNode;
-                oNode = xmlDoc.DocumentElement["devices"];
+                oNode = xmlDoc.DocumentElement[Devices.DeviceList.csDevicesRoot];
                 if(oNode == null)
                     return;
                 string s;

@@ -197,13 +197,13 @@ namespace ExConfig
 		{
 		Briritor.Data.Localizer.gLocalize(1, (int)Localizer.EnumCommonButtons.btnHelp, btnHelp);
 
-		Briritor.Data.Localizer.gLocalize(141, (int)ctrlLocalizer.EnumTips.btnOpenNextTip, btnNextTip);
-		Briritor.Data.Localizer.gLocalize(141, (int)ctrlLocalizer.EnumTips.btnOpenPrevTip, btnPrev);
-		Briritor.Data.Localizer.gLocalize(141, (int)ctrlLocalizer.EnumTips.cbTipOnStart, cbShowTips);
+		Briritor.Data.Localizer.gLocalize(Catalog.ciCatalogTips, (int)ctrlLocalizer.EnumTips.btnOpenNextTip, btnNextTip);
+		Briritor.Data.Localizer.gLocalize(Catalog.ciCatalogTips, (int)ctrlLocalizer.EnumTips.btnOpenPrevTip, btnPrev);
+		Briritor.Data.Localizer.gLocalize(Catalog.ciCatalogTips, (int)ctrlLocalizer.EnumTips.cbTipOnStart, cbShowTips);
 
 		Briritor.Data.Localizer.gLocalize(1, (int)Localizer.EnumCommonButtons.btnClose, btnClose);
 
-		this.Text = Briritor.Data.Localizer.gsText(141, (int)ctrlLocalizer.EnumTips.wTipOfTheDay);
+		this.Text = Briritor.Data.Localizer.gsText(Catalog.ciCatalogTips, (int)ctrlLocalizer.EnumTips.wTipOfTheDay);
 		}
 	#endregion
 
@@ -279,7 +279,7 @@ public int giLoadDoc()
 		CRtfBookmark oBookmark = new CRtfBookmark();
 		oBookmark.piStartPosition = iStart;
 		// The span ends after the end marker itself. For "{\*\bkmkstart T1}x{\*\bkmkend T1}" at
-		// offset 0, the end is 0 + 17 + 14 = 31.
+		// offset 0, the end is 18 + 15 = 33.
 		oBookmark.piEndPosition = iEnd + sBookmarkEnd.Length;
 		oBookmark.psName = sBookmarkName;
 
