@@ -378,7 +378,7 @@ namespace Quabemex
 		{
 			DaySelectorItem oTemp1 = (DaySelectorItem)x;
 			DaySelectorItem oTemp2 = (DaySelectorItem)y; 
-			return ((System.DateTime)oTemp1.poDate).CompareTo(oTemp2.poDate);
+			return oTemp1.poDate.CompareTo(oTemp2.poDate);
 		}
 	}
 	#endregion

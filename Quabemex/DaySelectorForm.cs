@@ -158,10 +158,10 @@ namespace Quabemex
 		/// Bolds each item's day and month in every year. poItems is not filled here; OK
 		/// rebuilds it from the bolded dates.
 		/// </summary>
-		public void gPassData(ArrayList poItems) 
+		public void gPassData(ArrayList oItems) 
 		{
 			// add bolded dates
-			foreach(DaySelectorItem oItem in poItems)
+			foreach(DaySelectorItem oItem in oItems)
 				mcCalendar.AddAnnuallyBoldedDate(oItem.poDate);
 		}
 			
@@ -199,8 +199,7 @@ namespace Quabemex
 
 				// if this date is not in the list, add it
 				DaySelectorItem oItem = new DaySelectorItem();
-				System.DateTime oTmp = new System.DateTime(oDate.Day <= System.DateTime.DaysInMonth(System.DateTime.Now.Year, oDate.Month) ? System.DateTime.Now.Year : oDate.Year, oDate.Month, oDate.Day);
-				oItem.poDate = oTmp;
+				oItem.poDate = new System.DateTime(oDate.Day <= System.DateTime.DaysInMonth(System.DateTime.Now.Year, oDate.Month) ? System.DateTime.Now.Year : oDate.Year, oDate.Month, oDate.Day);
 				foItems.Add(oItem);	
 				
 			}

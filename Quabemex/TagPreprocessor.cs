@@ -268,7 +268,7 @@ namespace Quabemex
 		{
 			// vemos los ficheros a los que hace referencia el htm lo ponemos para ellos en la carpeta correspondiente
 			// buscamos todos los img src
-			string sImageDir = (CInstallationDir.psExePath + "IMG\\").ToLower();
+			string sImageDir = (CInstallationDir.psExePath + CInstallationDir.csImagesDir).ToLower();
 
 			int iIndex = 0;
 			string sRet = "";

@@ -215,7 +215,7 @@ namespace Quabemex
 			treeTopology.Nodes.Clear();
 			CTreeViewUtils.gBuildTreeView(CApplication.poApp.poTopology.poRootItems, 
 				treeTopology.Nodes, this.foPart.psLogicalLocation);
-			treeTopology.ImageList =		((IconManager)IconManagers.oSmall).poImageList;
+			treeTopology.ImageList =		IconManagers.oSmall.poImageList;
 
 			fsOriginTopology = null;
 			if(treeTopology.SelectedNode!=null)

@@ -111,7 +111,7 @@ namespace ZWV
 				// If an item has no Device in its Tag, the cast gives null and the switch throws.
 				oDevice = oItem.Tag as Device;
 
-				// Power sources other than solid state and battery get no column image.
+				// Power sources other than mains (ptAC) and battery (ptDC) get no column image.
 				switch(oDevice.pePowerSource)
 				{
 					case PowerType.ptAC:

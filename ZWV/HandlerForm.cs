@@ -488,8 +488,8 @@ namespace ZWV
 
         private delegate void EventNotification(CDeviceHandler.HandlerNotificationType eType, string sNotification);
         /// <summary>
-        /// Only a dim-lights request shows the notification, re-parented into this form so it stays
-        /// inside the dialog. Any other notification type hides it.
+        /// Only a show request (hntShow) shows the notification, re-parented into this form so it
+        /// stays inside the dialog. Any other notification type hides it.
         /// </summary>
         private void mDoNotification(CDeviceHandler.HandlerNotificationType eType, string sNotification)
         {

@@ -440,9 +440,7 @@ namespace ZWV
         return;
       if (!CApplication.poApp.gbActionAccess(EnumActionAccess.aacDiagnoseDelete))
         return;
-      bool lbB = Messages.MsgYN(string.Format(fsMsgDeleteView, oView.psName));
-
-      if (lbB)
+      if (Messages.MsgYN(string.Format(fsMsgDeleteView, oView.psName)))
       {
         // Switches back to the live grid before clearing the view, so the diagram never draws a
         // view that has already been cleared.
@@ -1028,7 +1026,7 @@ namespace ZWV
     int miGetDiagnoseMenuWidth(ContextMenu oMenu)
     {
       float lfWidest = 0;
-      Font loFont = new Font("Tahoma", 8, FontStyle.Regular);
+      Font loFont = new Font(IconMenuItem.csFontName, IconMenuItem.ciFontSize, FontStyle.Regular);
       Graphics g = CreateGraphics();
       foreach (MenuItem loMI in oMenu.MenuItems)
       {
@@ -1040,7 +1038,7 @@ namespace ZWV
 
       // The widest item text plus fixed padding, for example 100 px of text gives a 166 px menu.
       // It is used to right-align the popup with the Diagnose button.
-      return (int)lfWidest + 50 + 16;
+      return (int)lfWidest + IconMenuItem.ciItemPadding + 16;
     }
     private void btnDiagnose_Click(object sender, System.EventArgs e)
     {

@@ -749,13 +749,13 @@ namespace ZWV
 			switch (oDev.prSecurity.peState)
 			{
 				case TypeDeviceSecurity.eState.ssUnsupported:
-					securityModeIcon = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallUnsupported];
+					securityModeIcon = IconManagers.oSmall[IconManagers.oSmall.iSmallUnsupported];
 					break;
 				case TypeDeviceSecurity.eState.ssLocked:
-					securityModeIcon = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallLocked];
+					securityModeIcon = IconManagers.oSmall[IconManagers.oSmall.iSmallLocked];
 					break;
 				case TypeDeviceSecurity.eState.ssUnlocked:
-					securityModeIcon = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallUnlocked];
+					securityModeIcon = IconManagers.oSmall[IconManagers.oSmall.iSmallUnlocked];
 					break;
 			}
 			pcxSecurityMode.Image = securityModeIcon;
@@ -763,17 +763,17 @@ namespace ZWV
 			edtDeviceName.ReadOnly = fbReadOnly;
 			cmbLocation.Enabled = !fbReadOnly;
 
-			this.imgIcon.Image = (Image)IconManagers.oDeviceLarge[oDev.piIconLargeIndex];
+			this.imgIcon.Image = IconManagers.oDeviceLarge[oDev.piIconLargeIndex];
 
 			switch (oDev.pePowerSource)
 			{
 				case PowerType.ptAC:
-					imgPower.Image = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallPowerIconIndex];
+					imgPower.Image = IconManagers.oSmall[IconManagers.oSmall.iSmallPowerIconIndex];
 					edtPower.Text = Device.gsPowerToString(oDev.pePowerSource);
 					break;
 
 				case PowerType.ptDC:
-					imgPower.Image = (Image)IconManagers.oSmall[IconManagers.oSmall.iSmallBatteryIconIndex];
+					imgPower.Image = IconManagers.oSmall[IconManagers.oSmall.iSmallBatteryIconIndex];
 					edtPower.Text = Device.gsPowerToString(oDev.pePowerSource);
 					break;
                 

@@ -210,7 +210,7 @@ namespace ZWV
 			// edit.
 			if(lvwDevices.ListViewItemSorter == null)	
 				lvwDevices.ListViewItemSorter = new CColumnSorter();
-			// Address and scan order are passed as extra columns the sort dialog may offer.
+			// Address and scan order compare as numbers in the sort dialog.
 			ArrayList oNumberColumns = new ArrayList();
 			oNumberColumns.Add(colAddress);
 			oNumberColumns.Add(colScanOrder);

@@ -42,8 +42,7 @@ namespace ZWV
 			edtDevice2.Text = poDevDest.psName;
 			// The value is shown as it comes back, followed by a percent sign, so 87.5 displays as
 			// "87.5%" with no rounding.
-			double		ldSignal = DiagnosticData.poDiagMatrix.gdGetSignalRevert(oLink.piDevice1, oLink.piDevice2, oView);
-			edtSignalStrength.Text = string.Format("{0}%", ldSignal);
+			edtSignalStrength.Text = string.Format("{0}%", DiagnosticData.poDiagMatrix.gdGetSignalRevert(oLink.piDevice1, oLink.piDevice2, oView));
 			// The large icon index must be valid in the icon list for both devices.
 			imgDevSrc.Image = IconManagers.oDeviceLarge[poDevSrc.piIconLargeIndex];
 			imgDevDest.Image = IconManagers.oDeviceLarge[poDevDest.piIconLargeIndex];

@@ -274,8 +274,7 @@ namespace ZWV
                 }
                 
                 oItem.pdSignalStrenghtMeasured = aiRSSI[iIndex];
-                double dRecountPercent = DiagnosticData.poDiagMatrix.gdRecountDbToPercent(aiRSSI[iIndex]);
-                oItem.pdSignalStrenght = dRecountPercent;
+                oItem.pdSignalStrenght = DiagnosticData.poDiagMatrix.gdRecountDbToPercent(aiRSSI[iIndex]);
                 // A negative RSSI means no direct link, so the pair is not neighbours.
                 oItem.pbNeighbours = (aiRSSI[iIndex] >= 0);
                 oItem.pbMeasuredSignal = true;
@@ -735,7 +734,7 @@ namespace ZWV
                     continue;
 
                 iRSSICount = 0;
-                this.imgDevSrc.Image = ((IconManager)IconManagers.oDeviceLarge)[oDevSrc.piIconLargeIndex];
+                this.imgDevSrc.Image = IconManagers.oDeviceLarge[oDevSrc.piIconLargeIndex];
                 this.lblSource.Text = oDevSrc.psName;
                 this.prbQuality.Value += 1;
                 if (!this.pnlLine.Visible)
@@ -867,7 +866,7 @@ namespace ZWV
 
                 int[] aiRSSI = new int[iRSSICount];
                 iRSSICount = 0;
-                this.imgDevSrc.Image = ((IconManager)IconManagers.oDeviceLarge)[oDevSrc.piIconLargeIndex];
+                this.imgDevSrc.Image = IconManagers.oDeviceLarge[oDevSrc.piIconLargeIndex];
                 this.lblSource.Text = oDevSrc.psName;
                 this.prbQuality.Value += 1;
                 if (!this.pnlLine.Visible)
@@ -1042,14 +1041,14 @@ namespace ZWV
             if (iImgLast != this.fiImgLastSrc)
             {
                 this.fiImgLastSrc = iImgLast;
-                this.imgDevSrc.Image = ((IconManager)IconManagers.oDeviceLarge)[fiImgLastSrc];
+                this.imgDevSrc.Image = IconManagers.oDeviceLarge[fiImgLastSrc];
                 bInvalidateDiagram = true;
             }
             iImgLast = Devices.Diagnostic.DiagnosticData.poDiagDevices[iDeviceDst].piIconLargeIndex;
             if (iImgLast != this.fiImgLastDst)
             {
                 this.fiImgLastDst = iImgLast;
-                this.imgDevDst.Image = ((IconManager)IconManagers.oDeviceLarge)[fiImgLastDst];
+                this.imgDevDst.Image = IconManagers.oDeviceLarge[fiImgLastDst];
                 bInvalidateDiagram = true;
             }
             oDevSrc = Devices.Diagnostic.DiagnosticData.poDiagDevices[iDeviceSrc];

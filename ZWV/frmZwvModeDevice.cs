@@ -1090,8 +1090,8 @@ namespace ZWV
 
 			if (moActiveList()==lvwDevices)
 			{
-				// Address, program order and scan order are left out of the sort dialog for the
-				// active list.
+				// Address, program order and scan order hold numbers; the sort dialog compares
+				// them as numbers.
 				oNumberColumns.Add(colAddress);
 				oNumberColumns.Add(colProgramOrder);
 				oNumberColumns.Add(colScanOrder);

@@ -277,13 +277,13 @@ namespace ZWrapperLib
 		/// <summary>Un-register all callback events. </summary>
 		public static void RemoveAllEvents()
 		{
-			mpInformation = moRemoveEvent(mpInformation as Delegate) as InformationEvent;
-			mpAppCmdRequest = moRemoveEvent(mpAppCmdRequest as Delegate) as AppCmdRequestEvent;
-			mpAppCmdProcess = moRemoveEvent(mpAppCmdProcess as Delegate) as AppCmdProcessEvent;
-			mpAppCmdResult = moRemoveEvent(mpAppCmdResult as Delegate) as AppCmdResultEvent;
-			mpDongleConnected = moRemoveEvent(mpDongleConnected as Delegate) as DongleConnectedEvent;
-			mpDongleDisconnected = moRemoveEvent(mpDongleDisconnected as Delegate) as DongleDisconnectedEvent;
-			mpTimeout = moRemoveEvent(mpTimeout as Delegate) as TimeoutEvent;
+			mpInformation = moRemoveEvent(mpInformation) as InformationEvent;
+			mpAppCmdRequest = moRemoveEvent(mpAppCmdRequest) as AppCmdRequestEvent;
+			mpAppCmdProcess = moRemoveEvent(mpAppCmdProcess) as AppCmdProcessEvent;
+			mpAppCmdResult = moRemoveEvent(mpAppCmdResult) as AppCmdResultEvent;
+			mpDongleConnected = moRemoveEvent(mpDongleConnected) as DongleConnectedEvent;
+			mpDongleDisconnected = moRemoveEvent(mpDongleDisconnected) as DongleDisconnectedEvent;
+			mpTimeout = moRemoveEvent(mpTimeout) as TimeoutEvent;
 		}
 		#endregion Events management
 
@@ -310,16 +310,14 @@ namespace ZWrapperLib
 		private int miDLLInitialize() 
 		{
 			int iResult=1;
-			Exception oException=null;
 
 			try 
 			{
 				iResult = Module.__crt_dll_initialize();
 			}
-			catch(Exception iEx) 
+			catch(Exception oEx) 
 			{
-				oException = iEx;
-				System.Console.WriteLine(oException.Message);
+				System.Console.WriteLine(oEx.Message);
 				iResult = 0;
 			} 
 			return iResult;
@@ -328,16 +326,14 @@ namespace ZWrapperLib
 		private int miDLLTerminate() 
 		{
 			int iResult=1;
-			Exception oException=null;
 
 			try 
 			{
 				iResult = Module.__crt_dll_terminate();
 			}
-			catch(Exception iEx) 
+			catch(Exception oEx) 
 			{
-				oException = iEx;
-				System.Console.WriteLine(oException.Message);
+				System.Console.WriteLine(oEx.Message);
 				iResult = 0;
 			} 
 			return iResult;
@@ -508,10 +504,7 @@ namespace ZWrapperLib
 		
 		public byte ZW_GetDeviceType(byte byNodeID) 
 		{
-			byte byDeviceType;
-
-			byDeviceType = Module.InstMgm_GetDeviceType(byNodeID);
-			return byDeviceType;
+			return Module.InstMgm_GetDeviceType(byNodeID);
 		}
 
 	}	// END class ZWrapper

@@ -245,7 +245,7 @@ namespace Briritor.Common
 		}
 		#endregion
 
-		#region gCheckedReverse - Invierte el campo Selected del ListView
+		#region gCheckedReverse - Invierte el campo Checked del ListView
 		public static void gCheckedReverse(ListView oView)
 		{
 			foreach(ListViewItem oItem in oView.Items)
@@ -276,8 +276,8 @@ namespace Briritor.Common
 			// 100.
 			int iHeight = oControl1.Height + oControl2.Height;
 
-			oControl1.Height = (int) (iHeight/2);
-			oControl2.Height = (int) (iHeight/2);
+			oControl1.Height = iHeight/2;
+			oControl2.Height = iHeight/2;
 		}
 		#endregion
 
@@ -329,7 +329,7 @@ namespace Briritor.Common
 					if (iPos >= oView.Items.Count)
 						break;
 
-					ListViewItem oItem = oView.Items[iPos] as ListViewItem;
+					ListViewItem oItem = oView.Items[iPos];
 
 					if (oItem != null)
 						oItem.Selected = true;

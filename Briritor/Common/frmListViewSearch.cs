@@ -556,8 +556,7 @@ namespace Briritor.Common
 			}
 			chbCaseSensitive.Checked	= fbCaseSensitive;
 			chbWholeWord.Checked		= fbWholeWordOnly;
-			// OK stays disabled until the text is edited, even when a term is typed or picked
-			// afterwards.
+			// OK stays disabled until the search text changes (typed or picked).
 			btnOK.Enabled				= false;
 		}
 

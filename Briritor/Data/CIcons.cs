@@ -9,8 +9,8 @@ namespace Briritor.Data {
 	/// </summary>
 	public class CIcons {
 		/// <summary>
-		/// Manifest resource names are the default namespace plus folder, so renaming the folder or
-		/// namespace breaks every lookup below.
+		/// The icons are embedded under their file names from resources/ (LogicalName in
+		/// ExConfig.csproj), so csIconsDir, a dot and the icon name must match those file names.
 		/// </summary>
 		const string csIconsDir = "Briritor.Data.icons";
 
@@ -58,8 +58,7 @@ namespace Briritor.Data {
 		/// </summary>
 		private Icon moGetResourceIcon(string sDir, string sFile,Assembly oAsm){
 			string s = string.Format("{0}.{1}",sDir,sFile);
-			Icon o = new Icon(oAsm.GetManifestResourceStream(s));  
-			return o;
+			return new Icon(oAsm.GetManifestResourceStream(s));
 		}
 		/// <summary>
 		/// Returns the new image's index, which is Count - 1 because Add appends; the first icon

@@ -509,8 +509,8 @@ namespace Briritor.Data
 			LocCatalogItem mItem;
 			foreach(XmlNode oCatNode in oElement.ChildNodes)
 			{
-				if (oCatNode.Name.ToString() != csCatalogNodeName) continue;
-				XmlAttribute oIDCat = oCatNode.Attributes["id"];
+				if (oCatNode.Name != csCatalogNodeName) continue;
+				XmlAttribute oIDCat = oCatNode.Attributes[csLangFileCatalogID];
 				if (oIDCat == null) continue;
 				// Catalogues and items in the language file that are not in the base catalogue are
 				// ignored. A non-numeric id throws.
@@ -520,9 +520,9 @@ namespace Briritor.Data
 				foreach(XmlNode oNode in oCatNode.ChildNodes)
 				{
 					if (oNode.Attributes == null) continue;
-					XmlAttribute oId   = oNode.Attributes["id"];
+					XmlAttribute oId   = oNode.Attributes[csLangFileItemID];
 					if (oId == null) continue;
-					XmlAttribute oAttr = oNode.Attributes["text"];
+					XmlAttribute oAttr = oNode.Attributes[csLangFileItemText];
 					if (oAttr == null) continue;
 					if (oAttr.Value == "") continue;
 					int iID = System.Convert.ToInt32(oId.Value);
@@ -572,9 +572,9 @@ namespace Briritor.Data
 
 
 		/// <summary>
-		/// Catalogue ids 1000 and 117 and the item ids used here must exist in catalog.sys,
-		/// otherwise these messages become "". fsMsgOverwriteLangFile and fsMsgFileWriteError are
-		/// never translated.
+		/// Catalogue 1000 and the item ids used here (117, 118, 146, 103) must exist in
+		/// catalog.sys, otherwise these messages become "". fsMsgOverwriteLangFile and
+		/// fsMsgFileWriteError are never translated.
 		/// </summary>
 		private static void LocalizeLocalizer()
 		{
@@ -646,8 +646,7 @@ namespace Briritor.Data
 		/// </summary>
 		public LocCatalogItem grGetItem(int iItemID)
 		{
-			LocCatalogItem rItem =(LocCatalogItem) oItems[iItemID];
-			return rItem; 
+			return (LocCatalogItem) oItems[iItemID];
 		}
 
 		public void gClearTranslates()
@@ -922,8 +921,7 @@ namespace Briritor.Data
 		{
 			get 
 			{
-				string sResult = string.Format("{0}{1}{2}", fsExePath, csSystemDir, csSystemFile);
-				return sResult;
+				return string.Format("{0}{1}{2}", fsExePath, csSystemDir, csSystemFile);
 			}
 		}
 

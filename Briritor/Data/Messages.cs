@@ -72,9 +72,7 @@ namespace Briritor.Data
 	
 		public static DialogResult MsgYNCancel(IWin32Window oOwner, string sMsg)
 		{
-			DialogResult eResult =
-				MessageBox.Show(oOwner, sMsg, msGetDialogTitle(), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button3);
-			return eResult;
+			return MessageBox.Show(oOwner, sMsg, msGetDialogTitle(), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button3);
 		}
 		public static DialogResult MsgYNCancel(string sMsg)
 		{

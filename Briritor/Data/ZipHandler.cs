@@ -181,8 +181,7 @@ namespace Briritor.Data
 						continue;
 
 					TextReader sReader = new StreamReader(sZipStream);
-					string sData = sReader.ReadToEnd();
-					return sData;
+					return sReader.ReadToEnd();
 				}
 			}
 			finally

@@ -375,7 +375,7 @@ namespace Briritor.Diagram
 
 			mCreateLinearBrush();
 
-			foLinkPenDraw = new Pen(Color.FromArgb(80,ciSensorDrawingStartX,ciSensorDrawingStartX));
+			foLinkPenDraw = new Pen(Color.FromArgb(80,30,30));
 			foDragPen = new Pen(Color.FromArgb(255,0,0),3);
 			foLinkFont = new Font(FontFamily.GenericSansSerif,8,System.Drawing.FontStyle.Bold);
 			foFontBrush = Brushes.Black;
@@ -425,13 +425,11 @@ namespace Briritor.Diagram
 
 		private void mDoGenericTypeMarkList(ArrayList oList, bool bMark, string sGenericTypeId)
 		{
-			DevicePart oPart;
 			foreach(DevicePart p in oList)
 			{
 				if (!p.pbVisible) continue;
-				oPart = p as DevicePart;
-				if (oPart.psGenericType != sGenericTypeId) continue;
-				oPart.pbFixedView = bMark;
+				if (p.psGenericType != sGenericTypeId) continue;
+				p.pbFixedView = bMark;
 			}
 		}
 
@@ -589,7 +587,7 @@ namespace Briritor.Diagram
 			foreach(DeviceLink l in this.foLinkControler.poList)
 			{
 				if (!l.pbVisible) continue;
-				oLink = l as DeviceLink;
+				oLink = l;
 				oSrcPart = oLink.poSrcPart;
 				oDstPart = oLink.poDstPart;
 
@@ -1285,7 +1283,7 @@ namespace Briritor.Diagram
 					// connection midpoints.
 					if (Quabemex.Lib.gbPointNearLine(p , pSrc , pDst , 5))
 					{
-						this.fiSelectedLinkIndex = foLinkControler.poList.IndexOf(l as DeviceLink);
+						this.fiSelectedLinkIndex = foLinkControler.poList.IndexOf(l);
 						this.Cursor = Cursors.Hand;
 						return;
 					}//:if
@@ -1405,18 +1403,18 @@ namespace Briritor.Diagram
 
 		private int miGetPartCost(int iX, int iY)
 		{
-			// Packs Y into the high bits and X into the low 16 bits so sorting by cost orders
-			// parts top to bottom, then left to right. The shift count reuses ciAutoscrollMargin
-			// (16). Example: X=200, Y=90 gives (90<<16)|200 = 5898440. X values at or above 65536
-			// would spill into the Y bits.
-			return (int)((iY << ciAutoscrollMargin) | iX);
+			// Packs Y into the high 16 bits and X into the low 16 bits so sorting by cost orders
+			// parts top to bottom, then left to right. Example: X=200, Y=90 gives
+			// (90<<16)|200 = 5898440. X values at or above 65536 would spill into the Y bits.
+			return (iY << 16) | iX;
 		}
         
 		private void mAutoArrangeList(ArrayList oList , PartKinds eKind , int iDefX, int iMinY )
 		{
 			SortedList oSortList = new SortedList();
-			// Unplaced parts (Y == 0) get synthetic Y values from 40000 upward, so they sort after
-			// every placed part and keep their list order among themselves.
+			// Unplaced parts (Y == 0) get synthetic Y values from 40000 upward. 40000<<16 overflows
+			// int to a negative cost (-1673527296), so they sort before every placed part and keep
+			// their list order among themselves.
 			int iNextCostIndex = 40000;
 			int iCost;
 			foreach(DevicePart d in oList)
@@ -1469,8 +1467,8 @@ namespace Briritor.Diagram
 				Point p2 = d.pDiaPos;
 				// Rounds to the nearest multiple of ciPartSize (48) by adding half a cell before
 				// the integer division. Example: X=71 becomes (71+24)/48*48 = 48; X=72 becomes 96.
-				p2.X = (int)((p2.X + ciPartSize/2) / ciPartSize) * ciPartSize;
-				p2.Y = (int)((p2.Y + ciPartSize/2) / ciPartSize) * ciPartSize;
+				p2.X = ((p2.X + ciPartSize/2) / ciPartSize) * ciPartSize;
+				p2.Y = ((p2.Y + ciPartSize/2) / ciPartSize) * ciPartSize;
 
 				bool bOk;
 

@@ -70,9 +70,9 @@ namespace Quabemex.Eval
 			while (true)
 			{
 				if (mbTake("=="))
-					oLeft = giCompare(oLeft, moRelation()) == 0;
+					oLeft = miCompare(oLeft, moRelation()) == 0;
 				else if (mbTake("!="))
-					oLeft = giCompare(oLeft, moRelation()) != 0;
+					oLeft = miCompare(oLeft, moRelation()) != 0;
 				else
 					return oLeft;
 			}
@@ -84,13 +84,13 @@ namespace Quabemex.Eval
 			while (true)
 			{
 				if (mbTake("<="))
-					oLeft = giCompare(oLeft, moAdditive()) <= 0;
+					oLeft = miCompare(oLeft, moAdditive()) <= 0;
 				else if (mbTake(">="))
-					oLeft = giCompare(oLeft, moAdditive()) >= 0;
+					oLeft = miCompare(oLeft, moAdditive()) >= 0;
 				else if (mbTake("<"))
-					oLeft = giCompare(oLeft, moAdditive()) < 0;
+					oLeft = miCompare(oLeft, moAdditive()) < 0;
 				else if (mbTake(">"))
-					oLeft = giCompare(oLeft, moAdditive()) > 0;
+					oLeft = miCompare(oLeft, moAdditive()) > 0;
 				else
 					return oLeft;
 			}
@@ -192,7 +192,7 @@ namespace Quabemex.Eval
 			return oItem.poValue;
 		}
 
-		private static int giCompare(object oLeft, object oRight)
+		private static int miCompare(object oLeft, object oRight)
 		{
 			if (oLeft is int && oRight is int)
 				return ((int)oLeft).CompareTo((int)oRight);
