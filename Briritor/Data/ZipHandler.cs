@@ -213,13 +213,10 @@ namespace Briritor.Data
 					if ( sEntry.Name != sFileName )
 						continue;
 
-					// Reads until the entry ends, since a single Read may return fewer bytes than
+					// Copies until the entry ends, since a single Read may return fewer bytes than
 					// asked.
 					oMemStream = new MemoryStream();
-					Byte[] abBytes = new Byte[512];
-					int iRead;
-					while ( (iRead = sZipStream.Read(abBytes, 0, abBytes.Length)) > 0 )
-						oMemStream.Write(abBytes, 0, iRead);
+					sZipStream.CopyTo(oMemStream);
 					break;
 				}
 			}
@@ -255,10 +252,7 @@ namespace Briritor.Data
 						return false;
 					}
 					oMemStream = new MemoryStream();
-					Byte[] abBytes = new Byte[512];
-					int iRead;
-					while ( (iRead = sZipStream.Read(abBytes, 0, abBytes.Length)) > 0 )
-						oMemStream.Write(abBytes, 0, iRead);
+					sZipStream.CopyTo(oMemStream);
 				}
 				else
 				{
