@@ -567,9 +567,9 @@ namespace Devices
 		}
 
 		/// <summary>
-		/// Restoring defaults replaces foTable with the default table object itself. Later edits
-		/// therefore change foDefault too, and a second restore brings back the edited rows. With
-		/// no default, the rows are just cleared.
+		/// Restoring defaults fills foTable with copies of the default rows, written out and read
+		/// back as a saved value is, so later edits leave foDefault alone. With no default, the
+		/// rows are just cleared.
 		/// </summary>
 		private void mRestoreDefault(object oSender, EventArgs oArg)
 		{
@@ -577,7 +577,11 @@ namespace Devices
 			if(foDefault == null)
 				foTable.gClearRows();
 			else
-				foTable = (CTable)foDefault;
+			{
+				XmlNode loNode = new XmlDocument().CreateElement(csDVCParamDefault);
+				((CTable)foDefault).gSaveToXml(loNode);
+				foTable.gLoadFromXml(loNode, false);
+			}
 
 			// foControl must be the control that goCreateControl returned, because the cast
 			// assumes that type.

@@ -213,14 +213,22 @@ namespace Devices
             mLoadList(foKeys, oNode[csDVCParamKeys], csXmlParamKey, bLocalizeOnly);
             mLoadList(foEvents, oNode[csDVCParamEvents], csXmlParamEvent, bLocalizeOnly);
             mLoadList(foActions, oNode[csDVCParamActions], csXmlParamAction, bLocalizeOnly);
-            // Items are rebuilt after the lists so that localized key and event texts reach the
-            // rows; any settings already entered are dropped here.
+            // A localize-only pass keeps the items with their settings and only renews their texts.
+            if (bLocalizeOnly)
+            {
+                foreach (DeviceParamKeyConfigItem oItem in poItems)
+                {
+                    oItem.psKey = moGetItem(oItem.psKeyId, foKeys).sText;
+                    oItem.psEvent = moGetItem(oItem.psEventId, foEvents).sText;
+                    if (oItem.psActionId != null)
+                        oItem.psAction = moGetItem(oItem.psActionId, foActions).sText;
+                }
+                return;
+            }
+            // Items are built after the lists, and then reset to the defaults just read.
             mCreateItems();
             mLoadDefault(oNode, bLocalizeOnly);
-            // On a full load the items are reset to the defaults just read; a localize-only pass
-            // keeps the rebuilt items without defaults.
-            if (!bLocalizeOnly)
-				gClear();
+			gClear();
 		}
 		
 		/** Array list with items. Simplifies transactions with items.

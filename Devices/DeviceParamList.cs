@@ -601,6 +601,7 @@ namespace Devices
 					string sType = oType.Value;
                     oParam = CApplication.goCreateParameter(sType);
 					if (oParam == null) continue;
+					oParam.poOwner = foOwner;
 				}
 				else
 				{

@@ -121,7 +121,7 @@ namespace Devices
 			iSelectedIndex = 0;
 			if(sItems.Length == 3) 
 				iSelectedIndex = Lib.giStrToIntDef(sItems[2], 0);
-			for(int i=DeviceParamMonthWeekDay.piFirstDay;i<7;i++)
+			for(int i=DeviceParamMonthWeekDay.piFirstDay;i<DeviceParamMonthWeekDay.poDays.Count;i++)
 				oItems.Add(new CMonthWeekDayItem(i, DeviceParamMonthWeekDay.poDays[i].ToString()));
 			//vor erstem Tag
 			for(int i=0;i<DeviceParamMonthWeekDay.piFirstDay;i++)

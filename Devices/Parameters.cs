@@ -75,10 +75,9 @@ namespace Devices
 		}
 		protected override int miGetParamValueCount()
 		{
-			// The current value must match an item; an unknown or null value throws here, before
-			// any detail store is consulted.
-			string sId = moGetItemInternal(foValue as String).sValue;
-			DetailStore oStore = foDetailStores[sId];
+			// A value that matches no item, such as null or an edit item, has no store of its own.
+			ParamItemSel oSel = moGetItemInternal(foValue as String);
+			DetailStore oStore = oSel == null ? null : foDetailStores[oSel.sValue];
 			// A detail store keyed by the selected id gives one value per detail entry; failing
 			// that, a parameter-less store applies to every choice; otherwise the selection alone
 			// is one value.
@@ -150,11 +149,10 @@ namespace Devices
 		#region Virtual abstract methods
 		public override void gProcessHelpMark(ref string sMark)
 		{
-			// The value must name an existing item here, otherwise oItem is null and the next line
-			// throws.
+			// A value that names no item, such as an edit item, leaves the mark as it is.
 			if(foValue == null) return;
 			ParamItemSel oItem = moGetItemInternal(foValue as String);
-			if(oItem.sMark != null) sMark = oItem.sMark;
+			if(oItem != null && oItem.sMark != null) sMark = oItem.sMark;
 		}
 		public override void gLoadFromDvcXml(XmlNode oPartNode, bool bLocalizeOnly)
 		{
@@ -601,8 +599,8 @@ namespace Devices
 		public override bool gbCheckValue(object oValue)
 		{
 			if(oValue == null || foValue == null) return false;
-			// An unboxing cast; it only holds when both values are boxed ints.
-			return (int)oValue == (int)foValue;
+			// The values are compared by their string form, the selected object's text.
+			return oValue.ToString() == foValue.ToString();
 		}
 		public override bool gbCheckValue(Control oControl, ref Control oFocusedControl)
 		{
@@ -822,6 +820,8 @@ namespace Devices
 		#region Serialize
 		public override void gValueToXml(XmlNode oNode)
 		{
+			// No value writes nothing, as in the base class.
+			if(foValue == null) return;
 			string sText = "";
 			string sData;
 			XmlNode oItemsNode = Lib.goAppendNewElement(oNode, csXmlParamItems);

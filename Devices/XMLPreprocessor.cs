@@ -287,9 +287,12 @@ namespace Devices
 				if (faoGuard.IndexOfKey(sIncludeFile) != -1)
 					throw new Exception(String.Format(fsIncludeRecursive, sIncludeFile, oRootNode.Name));
 				faoGuard.Add(sIncludeFile, null);
-				// moLoad also preprocesses the included file, so its children are inserted already
-				// expanded, before the include element and in their original order.
-				XmlDocument oNewXml = moLoad(sIncludeFile);
+				// The included file is inserted raw, with its own includes replaced, before the
+				// include element and in its original order; it is preprocessed with this file.
+				XmlDocument oNewXml = new XmlDocument();
+				oNewXml.XmlResolver = null;
+				oNewXml.LoadXml(Briritor.Data.ZipHandler.gsLoadZipFile(sIncludeFile));
+				mReplaceInclude(oNewXml.DocumentElement);
 				if (oNewXml != null && oNewXml.DocumentElement.ChildNodes.Count > 0)
 				{
 					foreach (XmlNode oIncludeNode in oNewXml.DocumentElement.ChildNodes)
@@ -382,7 +385,7 @@ namespace Devices
 		{
 			XmlNode oNewNode = null;
 			// Element names and attribute values may contain "[%...%]" too; other nodes such as
-			// text are cloned unchanged.
+			// text are copied unchanged.
 			if (oNode is XmlElement)
 			{
 				oNewNode = Lib.goAppendNewElement(oNewRoot, msParseEvaluate(oNode.Name));
@@ -390,7 +393,7 @@ namespace Devices
 					Lib.gSetNodeAttr(oNewNode, oAttr.Name, msParseEvaluate(oAttr.Value));
 			}
 			else
-				oNewNode = oNode.Clone();
+				oNewNode = oNewRoot.AppendChild(oNewRoot.OwnerDocument.ImportNode(oNode, true));
 			return oNewNode;
 		}
         private void mRequiredValue(XmlNode oNode, string sInfo)

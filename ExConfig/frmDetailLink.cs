@@ -693,9 +693,9 @@ namespace ExConfig
         /// <summary>
         /// bSrc selects whether the new link counts as an output or an input of the module. Links
         /// are counted per owner device and generic type, so all modules of the same type on one
-        /// device share the limit. Only the side being added is counted, so iInLinks + iOutLinks
-        /// covers one side only. Example: iOutLinkCount 4 with 4 existing outputs gives 4 &lt; 5,
-        /// so the link is rejected.
+        /// device share the limit. Both sides are counted, so iInLinks + iOutLinks is the total.
+        /// Example: iOutLinkCount 4 with 4 existing outputs gives 4 &lt; 5, so the link is
+        /// rejected.
         /// </summary>
         private bool mbCheckModuleLimit(DevicePart oModule, bool bSrc)
         {
@@ -709,16 +709,10 @@ namespace ExConfig
 
             foreach (DeviceLink oLink in Globals.poLinkControler.poList)
             {
-                if (bSrc)
-                {
-                    if ((oLink.poSrcPart.poOwner == oModule.poOwner) && (oLink.poSrcPart.psGenericType == oModule.psGenericType))
-                        iOutLinks++;
-                }
-                else
-                {
-                    if ((oLink.poDstPart.poOwner == oModule.poOwner) && (oLink.poDstPart.psGenericType == oModule.psGenericType))
-                        iInLinks++;
-                }
+                if ((oLink.poSrcPart.poOwner == oModule.poOwner) && (oLink.poSrcPart.psGenericType == oModule.psGenericType))
+                    iOutLinks++;
+                if ((oLink.poDstPart.poOwner == oModule.poOwner) && (oLink.poDstPart.psGenericType == oModule.psGenericType))
+                    iInLinks++;
             }
 
             Device oDeviceDef = DeviceDefs.goInstanceOf(oModule.poOwner);

@@ -305,10 +305,8 @@ namespace ExConfig
 					break;
 				}
 			}
-			// login keeps the value of the last node examined, so after a loop without a match it
-			// is the last node's login, not null; it is null only when no node carries a login
-			// attribute.
-			if (login==null)
+			// The name attributes are set only when the login was found.
+			if (firstname==null)
 				return;
 			
 			using (frmEditUser oDlg = new frmEditUser(UserEditorState.edit, login.Value))

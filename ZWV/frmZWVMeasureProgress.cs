@@ -926,9 +926,9 @@ namespace ZWV
                     }
 
                     DiagMatrixItem oItem = this.moInitItemCore(iDevIndex, iIndex1);
-                    // Targets that were not measured are recorded as -1, meaning no link.
+                    // Targets that were not measured or not answered are recorded as -1, meaning no link.
                     int iIndex = Array.IndexOf(aiDevIndexes, iIndex1);
-                    if (iIndex > -1)
+                    if (iIndex > -1 && iIndex < iRSSICount)
                     {
                         oItem.pdSignalStrenghtMeasured = aiRSSI[iIndex];
                         oItem.pdSignalStrenght = DiagnosticData.poDiagMatrix.gdRecountDbToPercent(aiRSSI[iIndex]);
@@ -969,7 +969,7 @@ namespace ZWV
                     if (oDevDst.pePowerSource == PowerType.ptAC && !mbIsSlaveListen(oDevDst))
                         continue;
 
-                    DiagMatrixItem oItem = DiagnosticData.poDiagMatrix.goGetItem(iDevIndex, iDevIndexDst);
+                    DiagMatrixItem oItem = this.moInitItemCore(iDevIndex, iDevIndexDst);
                     if (this.fbEnableRouter)
                     {
                         oItem.poPaths = new DiagPaths();

@@ -117,5 +117,34 @@ namespace ExConfig.Tests
 			oParam.gValueFromXml(oDoc.DocumentElement["saved"], false);
 			Assert.Null(oParam.poValue);
 		}
+
+		/// <summary>
+		/// A saved key of another action group than its default's loses its group, and the panel
+		/// then offers the templates of the default's group.
+		/// </summary>
+		[Fact]
+		public void KeyPanelOffersTheTemplatesOfTheDefaultsActionGroup()
+		{
+			Install.gsPrepare();
+			XmlDocument oDoc = new XmlDocument();
+			oDoc.LoadXml("<parameter id='key' type='CentralKey'><name value='Key'/><extracentralkey>"
+				+ "<actiongroups><actiongroup id='g1' name='Lights'/><actiongroup id='g2' name='Blinds'/></actiongroups><templates>"
+				+ "<template id='t1' name='Light on'><actiongroup id='g1'/></template><template id='t2' name='Blind up'><actiongroup id='g2'/></template>"
+				+ "</templates><default actiongroup='g1' template='t1'/></extracentralkey><saved><item><actiongroup id='g2'/><template id='t2'/></item></saved></parameter>");
+			DeviceParamCentralKey oDefinition = new DeviceParamCentralKey();
+			oDefinition.gLoadFromDvcXml(oDoc.DocumentElement, false);
+			DeviceParamCentralKey oParam = new DeviceParamCentralKey();
+			oParam.gAssign(oDefinition, false);
+			// The panel lays out the editor of the device that owns the key.
+			Devices.Device oDevice = new Devices.Device();
+			oDevice.poUsedParams.poParamsPanel = new Panel();
+			oParam.poOwner = oDevice;
+			oParam.gValueFromXml(oDoc.DocumentElement["saved"], false);
+			using (Control oPanel = oParam.goCreateControl(delegate { }, false))
+			{
+				ComboBox oTemplates = (ComboBox)ProgramFixture.goField(oPanel, "cmbTemplates");
+				Assert.Equal("t1", ((DeviceParamCentralKeyListItem)Assert.Single(oTemplates.Items)).psId);
+			}
+		}
 	}
 }

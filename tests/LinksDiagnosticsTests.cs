@@ -169,6 +169,29 @@ namespace ExConfig.Tests
 		}
 
 		[Fact]
+		public void LinkOverAModulesTotalLimitCountsItsInputsToo()
+		{
+			DevicePart oScene = Globals.poDevices.goDeviceByAddress("zwv", "5").poDeviceParts["scene1"];
+			DeviceModuleLimitItem oLimit = oScene.poOwner.poModuleLimits.goGetLimits("scene");
+			int iOutLinkCount = oLimit.iOutLinkCount;
+			oLimit.iOutLinkCount = int.MaxValue;
+			oLimit.iLinkCount = 1;
+			// Only a button feeds a scene, and the remote's button sits on the scene's own device.
+			LinksProject.gSet(oScene.poOwner, "fbEnableInsideLink", true);
+			try
+			{
+				Assert.Empty(moLink(LinksProject.goPart(5), oScene));
+				Assert.StartsWith("Max of link count [1] ", moLink(oScene, LinksProject.goPart(2))[0]);
+				Assert.Equal(1, Globals.poLinkControler.giCount());
+			}
+			finally
+			{
+				oLimit.iOutLinkCount = iOutLinkCount;
+				oLimit.iLinkCount = int.MaxValue;
+			}
+		}
+
+		[Fact]
 		public void ModuleIsRemovedAndInsertedFromTheToolbar()
 		{
 			DevicePart oScene = Globals.poDevices.goDeviceByAddress("zwv", "5").poDeviceParts["scene1"];

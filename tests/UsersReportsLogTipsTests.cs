@@ -121,15 +121,21 @@ namespace ExConfig.Tests
 			Assert.True(Login.gbCheckLogin("jan", "pw3"));
 			Assert.True(Login.gbCheckLogin("admin", "admin"));
 			using (frmDetailUser oPage = new frmDetailUser(foProgram.poMain))
+			using (frmDetailUser oOtherPage = new frmDetailUser(foProgram.poMain))
 			{
 				ListView oList = (ListView)ProgramFixture.goField(oPage, "lvwUsers");
+				ListView oOtherList = (ListView)ProgramFixture.goField(oOtherPage, "lvwUsers");
 				// Mono keeps a selection only in a list that has its window.
 				Assert.NotEqual(IntPtr.Zero, oList.Handle);
+				Assert.NotEqual(IntPtr.Zero, oOtherList.Handle);
 				int iCount = oList.Items.Count;
-				foreach (ListViewItem oItem in oList.Items)
-					oItem.Selected = oItem.Text == "jan";
-				Assert.Single(moMessages(delegate { Install.goCall(oPage, "mDeleteUser"); }));
-				Assert.Equal(iCount - 1, oList.Items.Count);
+				foreach (ListView oUsers in new ListView[] { oList, oOtherList })
+					foreach (ListViewItem oItem in oUsers.Items)
+						oItem.Selected = oItem.Text == "jan";
+				Assert.Single(moMessages(delegate { Install.goCall(oOtherPage, "mDeleteUser"); }));
+				Assert.Equal(iCount - 1, oOtherList.Items.Count);
+				// The first page still lists the user that the other one deleted; Edit opens nothing.
+				Assert.Empty(moMessages(delegate { Install.goCall(oPage, "mEditUser"); }));
 			}
 			Assert.False(Login.gbCheckLogin("jan", "pw3"));
 		}

@@ -24,9 +24,11 @@ namespace Tests
 			string sDir = Path.Combine(Path.GetTempPath(), "xpp-" + Path.GetRandomFileName()) + "/";
 			Directory.CreateDirectory(sDir + "INC");
 			File.WriteAllText(sDir + "INC/common.inc", "<inc><_var_ name='n' type='int' value='2' /><common id='c[%!n*2%]' /></inc>");
+			// An include reads the variables of the file that includes it and of an earlier include.
+			File.WriteAllText(sDir + "INC/uses.inc", "<inc><uses v='[%!max%]' n='[%!n%]' /></inc>");
 			File.WriteAllText(sDir + "test.dvc",
 				"<dvc version='1.0'><include file='common.inc' />" +
-				"<_var_ name='max' type='int' value='3' />" +
+				"<_var_ name='max' type='int' value='3' /><include file='uses.inc' /><name>Text</name>" +
 				"<_if_ condition='[%!max &gt; 2 &amp;&amp; !max &lt; 5%]'><then><big /></then><else><small /></else></_if_>" +
 				"<parts><_for_ var='i' init='1' done='[%!max-1%]'><part id='p[%!i%]' n='[%!i*10%]' /></_for_></parts></dvc>");
 			FieldInfo oExePath = typeof(CInstallationDir).GetField("fsExePath", BindingFlags.NonPublic | BindingFlags.Static);
@@ -36,7 +38,7 @@ namespace Tests
 			{
 				CXMLPreprocessor.pbDisableLocalizer = true;
 				XmlDocument oXml = CXMLPreprocessor.goGetXml(sDir + "test.dvc", sDir, false);
-				Assert.Equal("<dvc version=\"1.0\"><common id=\"c4\" /><big /><parts><part id=\"p1\" n=\"10\" /><part id=\"p2\" n=\"20\" /></parts></dvc>", oXml.OuterXml);
+				Assert.Equal("<dvc version=\"1.0\"><common id=\"c4\" /><uses v=\"3\" n=\"2\" /><name>Text</name><big /><parts><part id=\"p1\" n=\"10\" /><part id=\"p2\" n=\"20\" /></parts></dvc>", oXml.OuterXml);
 			}
 			finally
 			{

@@ -481,7 +481,7 @@ namespace Devices.Central
 
         cmbTemplates.Items.Clear();
         foreach( DeviceParamCentralKeyListItem oTemplateItem in oTemplates.Values)
-          if( (foDefaultKeyItem.psActionGroupId == null) || (oTemplateItem.oKeyItem.psActionGroupId == oKeyItem.psActionGroupId))
+          if( (foDefaultKeyItem.psActionGroupId == null) || (oTemplateItem.oKeyItem.psActionGroupId == foDefaultKeyItem.psActionGroupId))
             if( !oTemplateItem.pbHidden)
               cmbTemplates.Items.Add( oTemplateItem);
 

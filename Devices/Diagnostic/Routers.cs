@@ -253,13 +253,12 @@ namespace Devices.Diagnostic
 			}
 
 			//The universal clousure from [,,0]
-			for(int row = 0; row < iCount; row++)
+			for(int col = 0; col < iCount; col++)
 			{
-				for(int col = 0; col < iCount; col++)
+				for(int row = 0; row < iCount; row++)
 				{
-					// Merges reachability row by row into layer 0, and each merged row can make
-					// later columns true. This is why layer 0 can only be used as "reachable at
-					// all", never for a hop count.
+					// Each device in turn is the pivot: every row that reaches it takes over its
+					// row, so layer 0 ends as "reachable at all", never a hop count.
 					if(! fabAccess[row, col, 0])
 						continue;
 
@@ -319,10 +318,6 @@ namespace Devices.Diagnostic
 				if(oPaths.piPathCount >= iMaxPaths)
 					break;
 
-				//We're looking for AC powered devices
-				if(moGetDevice(iDevDst).pePowerSource != PowerType.ptAC)
-					continue;
-				
 				// Runs the depth-first search only if the hop layer says a route of exactly this
 				// length exists.
 				if(mbIsRoute(iDevSrc, iDevDst, iHops))
