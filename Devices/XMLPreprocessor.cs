@@ -293,7 +293,7 @@ namespace Devices
 				oNewXml.XmlResolver = null;
 				oNewXml.LoadXml(Briritor.Data.ZipHandler.gsLoadZipFile(sIncludeFile));
 				mReplaceInclude(oNewXml.DocumentElement);
-				if (oNewXml != null && oNewXml.DocumentElement.ChildNodes.Count > 0)
+				if (oNewXml.DocumentElement.ChildNodes.Count > 0)
 				{
 					foreach (XmlNode oIncludeNode in oNewXml.DocumentElement.ChildNodes)
 						oRootNode.InsertBefore(oRootNode.OwnerDocument.ImportNode(oIncludeNode, true), oInclude);

@@ -926,7 +926,8 @@ namespace ZWV
                     }
 
                     DiagMatrixItem oItem = this.moInitItemCore(iDevIndex, iIndex1);
-                    // Targets that were not measured or not answered are recorded as -1, meaning no link.
+                    // Targets that were not measured or not answered are recorded as -1, meaning no
+                    // link.
                     int iIndex = Array.IndexOf(aiDevIndexes, iIndex1);
                     if (iIndex > -1 && iIndex < iRSSICount)
                     {

@@ -174,6 +174,7 @@ namespace ExConfig.Tests
 			DevicePart oScene = Globals.poDevices.goDeviceByAddress("zwv", "5").poDeviceParts["scene1"];
 			DeviceModuleLimitItem oLimit = oScene.poOwner.poModuleLimits.goGetLimits("scene");
 			int iOutLinkCount = oLimit.iOutLinkCount;
+			int iLinkCount = oLimit.iLinkCount;
 			oLimit.iOutLinkCount = int.MaxValue;
 			oLimit.iLinkCount = 1;
 			// Only a button feeds a scene, and the remote's button sits on the scene's own device.
@@ -187,7 +188,7 @@ namespace ExConfig.Tests
 			finally
 			{
 				oLimit.iOutLinkCount = iOutLinkCount;
-				oLimit.iLinkCount = int.MaxValue;
+				oLimit.iLinkCount = iLinkCount;
 			}
 		}
 
